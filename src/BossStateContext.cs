@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// ボスステートコンテキスト
+/// </summary>
+public class BossStateContext : CharacterStateContext<Monster> {
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Coop_Model_MatchStart クラス.
+/// </summary>
+public class Coop_Model_MatchStart : Coop_Model_Base
+{
+    public Coop_Model_MatchStart()
+    {
+        packet_type = PACKET_TYPE.MATCH_START;
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DeckEvolveWeaponSendParam
+{
+	public string uwId = (-1).ToString();
+}

@@ -1,0 +1,6 @@
+public class DeckExceedSendParam
+{
+	public string ucId;
+
+	public int exceedType;
+}

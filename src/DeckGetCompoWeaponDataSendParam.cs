@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class DeckGetCompoWeaponDataSendParam
+{
+	public int wId = -1;
+
+	public int level = 1;
+}

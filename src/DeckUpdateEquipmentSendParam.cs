@@ -1,0 +1,6 @@
+public class DeckUpdateEquipmentSendParam
+{
+	public string ueid;
+
+	public string uwid;
+}

@@ -1,0 +1,4 @@
+public class DeckUserCardDetailSendParam
+{
+	public string ucId = 0.ToString();
+}

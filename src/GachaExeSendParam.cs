@@ -1,0 +1,6 @@
+public class GachaExeSendParam
+{
+	public int id;
+
+	public int nowCrystal;
+}

@@ -1,0 +1,6 @@
+public class GachaWeaponExeSendParam
+{
+	public int gId;
+
+	public int nowCrystal;
+}

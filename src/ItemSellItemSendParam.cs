@@ -1,0 +1,6 @@
+public class ItemSellItemSendParam
+{
+	public int iId;
+
+	public int sellNum;
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+
+public class MessageModel : global::BaseModel
+{
+	[Serializable]
+	public class Param
+	{
+		public int pageNumMax;
+
+		public List<global::MessageInfo> messageInfoList = new List<global::MessageInfo>();
+	}
+
+	public global::MessageModel.Param result = new global::MessageModel.Param();
+}

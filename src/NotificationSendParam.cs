@@ -1,0 +1,8 @@
+public class NotificationSendParam
+{
+	public string mainToken;
+
+	public string clientVer;
+
+	public string deviceToken;
+}

@@ -1,0 +1,5 @@
+/// <summary>
+/// プレイヤーステートコンテキスト
+/// </summary>
+public class PlayerStateContext : CharacterStateContext<Player>{
+}

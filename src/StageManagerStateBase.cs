@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// StageManagerのステートベースクラス
+/// </summary>
+public class StageManagerStateBase : StateBase<StageManager> {
+  public StageManagerStateBase(StageManager sm) : base(sm) { }
+  
+  public virtual bool IsInputEnable() { return false; }
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class UI_Hint : MonoBehaviour {
+
+
+
+
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// ポータル、プレイヤーリストメニュー.
+/// </summary>
+public class UI_PortalPlayerListMenu : MonoBehaviour 
+{
+}

@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+
+namespace XXX
+{
+	public class HogeModel : BaseModel
+	{
+	}
+
+	public class GachaModel : BaseModel
+	{
+		public List<GachaInfo> gacha_info;
+	}
+
+	public class GachaInfo
+	{
+		public string chara_name;
+		public string skill;
+		public int evolution;
+		public int rank;
+		public int level;
+		public int hp;
+		public int attack;
+		public int chara_type;
+		public int chara_id;
+	}
+}
