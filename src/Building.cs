@@ -2,7 +2,7 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Network;
+using App.Network;
 
 /// <summary>
 /// BuiltBuildingObject相当。
@@ -751,7 +751,7 @@ public class Building : StageObject
 		// 建築メニュー起動時に呼び出され、建物作成を行う
 		if(isStartup == true && StateContext.CurrentState.GetID() == (int)State.Idle) {
 			// 作成か移動か
-			if(MoveMenu.SelectType.DECIDE == Singleton<TownManager>.I.MoveMenu.selectType) {
+			if(BuildingMoveMenu.SelectType.Decide == Singleton<TownManager>.I.MoveMenu.selectType) {
 				// トランジションを置き換えて建築したてジャミングを壊す
 				Singleton<TownManager>.I.ClearConstructBuilding();
 				if(moveStateMode == MoveMode.StorageMove) {

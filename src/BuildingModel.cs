@@ -9,6 +9,15 @@ public class BuildingModel : BaseModel
 {
 	public Param result;
 
+	/// <summary>
+	/// Status numbers of a user building that the shop lists read: Built is one that is finished
+	/// and kept, off the field (in storage), ready to be placed again.
+	/// </summary>
+	public class InformationType
+	{
+		public const int Built = (int)TownBuildingState.Storage;
+	}
+
 	[System.Serializable]
 	public class Param
 	{

@@ -20,7 +20,7 @@ public class BuildingStateConstruction : BuildingStateBase {
 	public override void Start() {
 		bool isConstructing = false;
 		if (null != owner.Info)
-			isConstructing = (int)Building.Status.Start == owner.Info.status;
+			isConstructing = (int)TownBuildingState.Destroy == owner.Info.status;
 		if (isConstructing) {
 			// 建築途中データ
 			owner.isStartup = true;

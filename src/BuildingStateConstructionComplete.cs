@@ -19,7 +19,7 @@ public class BuildingStateConstructionComplete : BuildingStateBase {
 
 		//建築された時の見た目に変更
 		string modelName = string.Empty;
-		if (owner.Info.status == (int)Building.Status.Start) {
+		if (owner.Info.status == (int)TownBuildingState.Destroy) {
 			if (4 <= owner.GridX && 4 <= owner.GridZ) {
 				modelName = TownManager.fukuroModelNames[5];
 			} else if (3 <= owner.GridX && 3 <= owner.GridZ) {
@@ -96,7 +96,7 @@ public class BuildingStateConstructionComplete : BuildingStateBase {
 		if (bSelect) {
 			bSelect = false;
 			Singleton<TownManager>.I.CancelSelectBuilding(owner);
-			if ((int)Building.Status.Start == owner.Info.status) {
+			if ((int)TownBuildingState.Destroy == owner.Info.status) {
 				// 初回の建築完了
 				Singleton<TownManager>.I.DestroyObstructBuilding(owner);
 				TimeSpan endTime = System.TimeSpan.Parse(owner.Info.buildRestTime);

@@ -11,8 +11,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Refer;
-using MiroLor.Lib.Utility;
+using static Refer;
 using UnityEngine;
 
 /// <summary>
@@ -815,7 +814,7 @@ public class Character : StageObject
 	/// Each call replaces the current state with a new move state, even if one to the same position
 	/// is running.
 	/// </summary>
-	public virtual CharacterStateMoveToPos MovePos(Vector3 targetPosition, bool use_path_find, bool forcedRun)
+	public virtual CharacterStateMoveToPos MovePos(Vector3 targetPosition, bool use_path_find, bool forcedRun = false)
 	{
 		CharacterStateMoveToPos characterStateMoveToPos = new CharacterStateMoveToPos(this);
 		characterStateMoveToPos.goalPosition = targetPosition;
@@ -981,7 +980,7 @@ public class Character : StageObject
 		return characterStateAction;
 	}
 
-	public CharacterStateAction PlayActionPath(string skillPath, Character.ActingActionMode actingActiong, bool isNoDamage)
+	public CharacterStateAction PlayActionPath(string skillPath, Character.ActingActionMode actingActiong = Character.ActingActionMode.Normal, bool isNoDamage = false)
 	{
 		CharacterStateAction characterStateAction = new CharacterStateAction(this);
 		characterStateAction.SetupSkillPath(skillPath, actingActiong);
@@ -1121,12 +1120,9 @@ public class Character : StageObject
 		Motion.CrossFade(base.animation, this.currentAnimationName);
 	}
 
-	/// <summary>
-	/// The alignment field adds no padding, so id 7 yields anm_7.
-	/// </summary>
 	protected virtual string GetMotionName(int id)
 	{
-		return string.Format("anm_{0,00000000}", id);
+		return string.Format("anm_{0:00000000}", id);
 	}
 
 	public virtual List<Character> GetCharactersInsideSensorArea()
@@ -3115,5 +3111,38 @@ public class Character : StageObject
 		Guard,
 		Predation,
 		Max
+	}
+
+	/// <summary>
+	/// Ids the common states return from GetID: the StateID numbers, plus the town carpenter's
+	/// states after every battle state id.
+	/// </summary>
+	public enum State
+	{
+		Idle = (int)StateID.Idle,
+		Action = (int)StateID.Action,
+		MoveToPos = (int)StateID.MoveToPos,
+		Damage = (int)StateID.Damage,
+		DamageBlast = (int)StateID.DamageBlast,
+		DamageUpper = (int)StateID.DamageUpper,
+		Down = (int)StateID.Down,
+		Dead = (int)StateID.Dead,
+		Rolling = (int)StateID.Rolling,
+		Guard = (int)StateID.Guard,
+		Working = 100,
+		JumpBuilding,
+	}
+
+	public const int STATE_IDLE = (int)StateID.Idle;
+
+	/// <summary>
+	/// Motion numbers PlayMotionDirect plays for the town carpenter and the weapon break; the
+	/// numbers follow Motion's (Motion.GetId with no motion or weapon type).
+	/// </summary>
+	public enum MotionType
+	{
+		Dance = 40,
+		AcsWeaponEquipFirst,
+		AcsWeaponBreak,
 	}
 }

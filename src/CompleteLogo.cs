@@ -27,7 +27,7 @@ public class CompleteLogo : MonoBehaviour
 		// 建物が完成してから呼ばれるので、１回位置更新しておく
 		UpdatePosition();
 
-		yield return new WaitForSeconds( Singleton<TownManager>.I.MainCamera.posLerpTime );
+		yield return new WaitForSeconds( TownCamera.posLerpTime );
 
 		Animation playAnimation = null;
 		if( 1 == target.Info.bLevel ){

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 [Serializable]
-public class Coop_Model_Base
+public partial class Coop_Model_Base
 {
     public enum CLIENT_TYPE
     {

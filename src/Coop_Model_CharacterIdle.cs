@@ -3,7 +3,7 @@ using System;
 [StatePacket(typeof(CharacterStateIdle), typeof(Coop_Model_CharacterIdle.Converter))]
 public class Coop_Model_CharacterIdle : Coop_Model_StatePacket
 {
-  private bool isSkillWaitingMode;
+  public bool isSkillWaitingMode;
 
   public Coop_Model_CharacterIdle()
   {

@@ -7,7 +7,7 @@ public class Coop_Model_DoorClose : Coop_Model_StatePacket
 
   public Coop_Model_DoorClose()
   {
-    this.packet_type = Coop_Model_StatePacket.PACKET_TYPE.DOOR_OPEN;
+    this.packet_type = Coop_Model_StatePacket.PACKET_TYPE.DOOR_CLOSE;
   }
 
   public bool WithMessage

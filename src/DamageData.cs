@@ -484,7 +484,7 @@ public class DamageData
     /// <summary>
     /// ヒットエフェクトの再生を行う
     /// </summary>
-    public DamageFont PlayHitEffect(int value, int elementDamageValue, Vector3 fontStartPosition, Vector3 attackerPosition, StageObject parent, bool isDispFont)
+    public DamageFont PlayHitEffect(int value, int elementDamageValue, Vector3 fontStartPosition, Vector3 attackerPosition, StageObject parent, bool isDispFont = true)
     {
         // ダメージによって異なるエフェクトを呼ぶ
         EffectManager.I.Create(HitEffect, parent.myTransform);

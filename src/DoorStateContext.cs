@@ -6,8 +6,8 @@ using UnityEngine;
 public class DoorStateContext : StateContext<Door> {
   protected override bool isSyncState(IState state) { 
     switch(state.GetID()){
-    case (int)Door.ANIME_STATE.Open:
-    case (int)Door.ANIME_STATE.Close: 
+    case (int)Door.StateID.OPEN:
+    case (int)Door.StateID.CLOSE: 
       return true;
     }
     return false;

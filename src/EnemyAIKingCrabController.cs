@@ -4,7 +4,6 @@
  * hits, or at once by a bomb. It is cleared when that skill ends.
  */
 using UnityEngine;
-using StageObjectSystem;
 
 public class EnemyAIKingCrabController : EnemyAIController
 {

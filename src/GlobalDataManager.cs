@@ -332,6 +332,16 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 		public Sort sort = new Sort();
 
 		public Read read = new Read();
+
+		public ResourceSaveData res = new ResourceSaveData();
+
+		/// <summary>
+		/// 共通セーブデータを保存データに置く (端末へは SaveCache / SaveData.Save で書き出す)
+		/// </summary>
+		public void SaveProc()
+		{
+			SaveData.SetData(SaveData.Key.CommonSaveData, this);
+		}
 	}
 
 	public class PlacementObjectData
@@ -588,6 +598,16 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 	{
 		SaveData.SetData(SaveData.Key.Config, m_Config);
 		SaveData.SetData(SaveData.Key.CommonSaveData, m_CommonSaveData);
+		SaveData.Save();
+	}
+
+	/// <summary>
+	/// 保存データを端末に書き出す: url is the key of the local cache entry (T) being saved, whose
+	/// content was put in the save data before (e.g. CommonSaveData.SaveProc for LocalCommonSaveData).
+	/// </summary>
+	public static void SaveCache<T>(string url) where T : BaseModel
+	{
+		Debug.Log("[Save] " + typeof(T).Name + ": " + url);
 		SaveData.Save();
 	}
 

@@ -4,7 +4,6 @@
  * pair and none.
  */
 using UnityEngine;
-using UnityEngine.Rendering;
 
 public class GraphicsManager : Singleton<GraphicsManager>
 {

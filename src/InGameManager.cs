@@ -511,9 +511,9 @@ public class InGameManager : Singleton<InGameManager>
         GlobalDataManager.I.projectileWeapons.Clear();
         GlobalDataManager.I.stageEnvironments.Clear();
 
-        yield return StartCoroutine(GlobalDataManager.I.LoadPlacementObjectData());
-        yield return StartCoroutine(GlobalDataManager.I.LoadProjectileWeaponData());
-        yield return StartCoroutine(GlobalDataManager.I.LoadStageEnvironmentData());
+        yield return StartCoroutine(GlobalDataManager.I.LoadPlacementObjectData(null));
+        yield return StartCoroutine(GlobalDataManager.I.LoadProjectileWeaponData(null));
+        yield return StartCoroutine(GlobalDataManager.I.LoadStageEnvironmentData(null));
 
 
         // 遷移先のステージ情報のリストと、盤面データを収集

@@ -8,7 +8,7 @@ public class JaggerStateAction : CharacterStateAction
 	{
 		Monster_1000 m = owner as Monster_1000;
 		if ( this.SkillId != 11001200 )		// 攻撃スキルではなかったら
-			m.ErasefireBreathArea();			// ブレスを吐く攻撃が中断されたら火柱を消す
+			m.ErasefireBreathArea(0.25f);			// ブレスを吐く攻撃が中断されたら火柱を消す
 
 		base.OnEnter( prev_state );
 	}

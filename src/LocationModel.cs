@@ -26,6 +26,25 @@ public class LocationModel : global::BaseModel
 
 		public string lockBpName;
 
+		public int isolateFlag;		// ルートから離れた (孤立した) ロケーションか
+
+		[NonSerialized]
+		public bool completeFlag;		// 全クエスト完了 (クエスト一覧を受けたときに立てる)
+
+		[NonSerialized]
+		public BaseModel.AssetVersionInfo AssetBundle;	// このロケーションのアセットバンドル (location_<id>)
+
+		/// <summary>
+		/// 背景画像 (読み込み済みのとき; まだなら null)
+		/// </summary>
+		public UnityEngine.Object BackgroundImage
+		{
+			get
+			{
+				return Singleton<ResourceManager>.I.Load(this.GetImageAssetPath());
+			}
+		}
+
 		public Vector2 Pos
 		{
 			get
@@ -52,6 +71,16 @@ public class LocationModel : global::BaseModel
 		public bool IsSecret()
 		{
 			return this.secretFlag != 0;
+		}
+
+		public bool IsIsolated()
+		{
+			return this.isolateFlag != 0;
+		}
+
+		public void SetCompleteFlag(bool flag)
+		{
+			this.completeFlag = flag;
 		}
 
 		public bool IsEventBgImage()

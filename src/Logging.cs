@@ -334,3 +334,67 @@ public class LogRecord {
 		}
 	}
 }
+
+/// <summary>
+/// The logging module: the level names, the level at and below which nothing is logged, and the
+/// loggers by name. GetLogger gives the one logger of a name; the parents of a logger are the
+/// loggers of its dot-separated name's prefixes, up to the root "".
+/// </summary>
+public static class Logging {
+
+	// backing storage for the loggers by name
+	static Dictionary<string, Logger> _loggers = new Dictionary<string, Logger>();
+
+	/// <summary>
+	/// Messages of this level and below are not logged by any logger (0: none disabled).
+	/// </summary>
+	public static int disabledLevel = 0;
+
+	/// <summary>
+	/// Gets the name of the log level: DEBUG (10), INFO (20), WARNING (30), ERROR (40),
+	/// CRITICAL (50), otherwise "Level n".
+	/// </summary>
+	/// <returns>The level name.</returns>
+	/// <param name="level">The log level.</param>
+	public static string GetLevelName (int level) {
+		switch (level) {
+		case 10: return "DEBUG";
+		case 20: return "INFO";
+		case 30: return "WARNING";
+		case 40: return "ERROR";
+		case 50: return "CRITICAL";
+		}
+		return "Level " + level;
+	}
+
+	/// <summary>
+	/// Gets the logger of the specified name, making it on first use.
+	/// </summary>
+	/// <returns>The logger.</returns>
+	/// <param name="name">The logger's name ("" for the root).</param>
+	public static Logger GetLogger (string name) {
+		Logger logger;
+		if (!_loggers.TryGetValue(name, out logger)) {
+			logger = new Logger(name);
+			_loggers.Add(name, logger);
+		}
+		return logger;
+	}
+
+	/// <summary>
+	/// Gets the existing ancestors of the named logger, nearest first, the root last.
+	/// </summary>
+	/// <returns>The parent loggers.</returns>
+	/// <param name="name">The logger's name.</param>
+	public static IEnumerable<Logger> GetParentLoggers (string name) {
+		string parentName = name;
+		while (parentName.Length > 0) {
+			int dot = parentName.LastIndexOf('.');
+			parentName = dot < 0 ? string.Empty : parentName.Substring(0, dot);
+			Logger parent;
+			if (_loggers.TryGetValue(parentName, out parent)) {
+				yield return parent;
+			}
+		}
+	}
+}

@@ -3,7 +3,6 @@
  * attack collision's lifetime, leads to OnHit. OnHit stops the bullet, plays the burst effect, and
  * widens its box collider for half a second before destroying it.
  */
-using StageObjectSystem;
 using UnityEngine;
 
 public class MagicBulletController : BulletController

@@ -21,6 +21,15 @@ public class Monster : Character
 
 		Max
 	}
+
+	/// <summary>
+	/// State ids that MonsterStateContext sends to the room: the damage reaction (the state a hit
+	/// leaves the monster in), whose id is the common Damage state's.
+	/// </summary>
+	public enum STATE_ID
+	{
+		LAST_DAMAGED = (int)Character.StateID.Damage,
+	}
 	public SizeType sizeType = SizeType.Small;
 	public int MonsterId{get;set;}
 	public int MonsterType{get;set;}

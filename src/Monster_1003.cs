@@ -32,7 +32,7 @@ public class Monster_1003 : MiddleMonster
     /// </summary>
     public override CharacterStateMoveTurning MoveTurning()
     {
-        CharacterStateMoveTurning state = new CharacterStateMoveTurning(this); FSMContext context = this.StateContext;
+        CharacterStateMoveTurning state = new CharacterStateMoveTurning(this); IStateContext context = this.StateContext;
         state.timer = Random.Range(0.5f, 1.0f);
         state.speed = 1.0f;
         context.SetState(state, true);

@@ -296,7 +296,7 @@ public class Monster_2000 : BossMonster
     /// </summary>
     public void KnockDown()
     {
-        if (StateContext.CurrentState.GetID() != KingCrabStateKnockDown.ID)
+        if (StateContext.CurrentState.GetID() != (int)CharacterState.Tag.KnockDown)
         {
             StateContext.SetState(new KingCrabStateKnockDown(this));
             ActingAction = ActingActionMode.Normal;

@@ -48,6 +48,11 @@ public class NotificationManager : Singleton<NotificationManager>
 		m_WebViewObject.SetMargins(l, t, r, b);
 	}
 
+	//ワールドクリアのお祝いページをオープン
+	public void OpenCongrats( Action<string> onClose = null ){
+		Open( NetworkManager.APP_HOST + "congrats", onClose );
+	}
+
 	//webviewメッセージ受信
 	void OnWebViewEvent( string msg ){
 

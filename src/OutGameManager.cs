@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using App.Network;
 
 public class OutGameManager : Singleton<OutGameManager>
 {
@@ -105,7 +106,7 @@ public class OutGameManager : Singleton<OutGameManager>
 			info.isShowHint = true;
 
 			//デフォルトでタイトル表示を出すため、タイトルに初遷移の場合は遷移ヒントを出さないように
-			if(m_NextScene == Scene.Title && SceneManager.OldScene == Scene.None )
+			if(m_NextScene == Scene.Title && m_CurrentScene == Scene.None )
 				info.isShowHint = false;
 
 			//インゲームに行く際は遷移ヒントを出さないように

@@ -14,9 +14,18 @@ public class QuestListModel : BaseModel
 		public List<LocationModel.Param> locations = new List<LocationModel.Param>();	// ロケーション
 		public List<QuestModel.Param> quests = new List<QuestModel.Param>();	// クエスト
 		public List<HelperInfo> friends = new List<HelperInfo>();
-		public List<Banner> banner = new List<Banner>();		// バナー
+		public BannerList banner = new BannerList();		// バナー
+		public int worldClear;		// ワールドを全クリアしたか
 
 		public AreaModel.Param.Status AreaStatus {get {return (AreaModel.Param.Status)areaStatus;}}
+
+		public bool IsWorldClear() { return worldClear != 0; }
+
+		// バナーの一覧と、表示するバナー画像
+		public class BannerList : List<Banner> {
+			[System.NonSerialized]
+			public Texture2D BannerInfoTexture;
+		}
 
 		public class Banner{
 			public int id;

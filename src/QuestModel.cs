@@ -136,7 +136,16 @@ public class QuestModel : BaseModel
 			Normal		= 2,	// 挑戦可能
 			ClearedHalfway = 3,	// クリア
 			ClearedComplete = 4,	// 全クリ
+			Hold = New,	// ロケーション: 新しいクエストあり
+			Started = Normal,	// ロケーション: 挑戦中
+			Cleared = ClearedComplete,	// ロケーション: 全クリ
 		}
+	}
+
+	// 難易度 (QuestGenerateModel.RequestSendForm.hard)
+	public static class DifficultyType {
+		public const int NORMAL = 0;
+		public const int HARD = 1;
 	}
 
 	public Param result = new Param();

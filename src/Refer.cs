@@ -65,7 +65,8 @@ public class Refer
 	public enum BuildingResourceType
 	{
 		None,
-		Money
+		Money,
+		Non = None
 	}
 
 	public enum BulletType
@@ -325,7 +326,8 @@ public class Refer
 	public enum ValueType
 	{
 		Value,
-		Rate
+		Rate,
+		Fixed = Value
 	}
 
 	public enum WeaponAttribute
@@ -361,7 +363,8 @@ public class Refer
 		Axe,
 		Spear,
 		Bow,
-		Rod
+		Rod,
+		NONE = None
 	}
 
 	public enum Weather

@@ -88,6 +88,31 @@ public class ResourceManager : Singleton<ResourceManager> {
 			if( onComplete != null ) { onComplete( asset ); }
 		}, isAssetLoad, isPreload ) );
 	}
+
+	/// <summary>
+	/// アセット読み込み要求 (受け取りをすぐ返す)
+	/// The AssetModel handed back at once gets the asset and the error code of path when its load
+	/// is through, and then isDone.
+	/// </summary>
+	public AssetModel LoadAsyncRequest_Immediate( string path, Object owner, bool isAssetLoad = true, bool isPreload = false ) {
+		AssetModel ret = new AssetModel();
+		LoadAsyncRequest( path, owner, asset => {
+			if( asset != null ) {
+				ret.asset       = asset.asset;
+				ret.assetBundle = asset.assetBundle;
+				ret.Error       = asset.Error;
+			}
+			ret.isDone = true;
+		}, isAssetLoad, isPreload );
+		return ret;
+	}
+
+	/// <summary>
+	/// 読み込み要求を進める (要求はそれぞれのコルーチンで進むので、毎フレームの Update と同じ)
+	/// </summary>
+	public void LoadAsyncRequestUpdate() {
+		Update();
+	}
 		
 	/// <summary>
 	/// アセット読み込み要求

@@ -33,6 +33,7 @@ public static class SaveData
         CommonSaveData,             // 共通セーブデータ
         DevelopSaveData,            // デベロップ時に指定するセーブデータを上書きするデータ
         InGame,                     // インゲーム情報
+        LocalCardData,              // カード詳細のキャッシュ (LocalCardDataUtil)
     }
 
     // int型のデータを一時保存

@@ -9,7 +9,7 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using Constant = Refer.Constant;
+using Constant = Refer;
 using UIText = Message.Common_msg;
 
 /// <summary>

@@ -28,6 +28,7 @@ public class SkillTreeListModel : BaseModel
 			Lock = 0,//ロック中
 			Learnable = 1,//取得可能
 			Learned = 2,//獲得済み
+			Locked = Lock,
 		}
 		
 		public int type;

@@ -531,7 +531,14 @@ public class SoundManager : Singleton<SoundManager>
 		Compose,
 		Join,
 
-		Max
+		Max,
+
+		// Other names for the voices above (not counted in Max)
+		Battle = Attack1,
+		Victory = Attack2,
+		Random_0 = Greet1,	// Random_0 + 0..4 = Greet1..Greet5
+		etc5 = Happy,
+		etc6 = Angry
 
 	}
 
@@ -718,7 +725,7 @@ public class SoundManager : Singleton<SoundManager>
 			m_AudioSourceBGM.loop = isLoop;
 			m_AudioSourceBGM.Play();
 			if(onPlay != null)	onPlay();
-		}, isCache: true));
+		}));
 	}
 
 	/// <summary>

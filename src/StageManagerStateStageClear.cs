@@ -76,7 +76,7 @@ public class StageManagerStateStageClear : StageManagerStateBase
 		}
 		else
 		{
-			Singleton<SoundManager>.I.Play(SoundManager.JINGLE.Victory, loop: false);
+			Singleton<SoundManager>.I.Play(SoundManager.JINGLE.Victory, isLoop: false);
 			Singleton<InGameManager>.I.SetupLogo(InGameManager.LogoType.Victory);
 			if (flag)
 			{
@@ -196,7 +196,7 @@ public class StageManagerStateStageClear : StageManagerStateBase
 					cameraAnimePlayer.IsAutoDestroy = false;
 					cameraAnimePlayer.Play(gameObject);
 				}
-				Singleton<SoundManager>.I.Play(SoundManager.JINGLE.Missioncomplete, loop: false);
+				Singleton<SoundManager>.I.Play(SoundManager.JINGLE.Missioncomplete, isLoop: false);
 				DropItem[] componentsInChildren = Singleton<StageManager>.I.gameObject.GetComponentsInChildren<DropItem>();
 				foreach (DropItem dropItem in componentsInChildren)
 				{
@@ -222,7 +222,7 @@ public class StageManagerStateStageClear : StageManagerStateBase
 			timer += Singleton<TimeManager>.I.DeltaTime3D;
 			if ((timer > 7f && !Singleton<InGameManager>.I.IsPlayingLogo()) || Input.GetMouseButtonDown(0))
 			{
-				Singleton<SoundManager>.I.Play(SoundManager.BGM.Title, loop: true);
+				Singleton<SoundManager>.I.Play(SoundManager.BGM.Title, isLoop: true);
 				EndFade();
 			}
 			break;

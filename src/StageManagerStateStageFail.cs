@@ -20,7 +20,7 @@ public class StageManagerStateStageFail : StageManagerStateBase
 			Singleton<SoundManager>.I.StopBGM();
 			if (!Singleton<InGameManager>.I.IsScenario)
 			{
-				Singleton<SoundManager>.I.Play(SoundManager.JINGLE.Missionfaild, loop: false);
+				Singleton<SoundManager>.I.Play(SoundManager.JINGLE.Missionfaild, isLoop: false);
 			}
 			RequestQuestRetire();
 		};

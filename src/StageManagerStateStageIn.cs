@@ -182,7 +182,7 @@ public class StageManagerStateStageIn : StageManagerStateBase
 				cam_anim.Play(gameObject);
 				step = Step.CameraAnime;
 				isBossCameraPlayed = true;
-				Singleton<SoundManager>.I.Play(SoundManager.JINGLE.Bossbattle, loop: false);
+				Singleton<SoundManager>.I.Play(SoundManager.JINGLE.Bossbattle, isLoop: false);
 				return;
 			}
 		}

@@ -29,6 +29,16 @@ public class StageObject : MonoBehaviour
 		PUPPET,			// パペット
 		STANDALONE,		// シングル
 	}
+
+	/// <summary>
+	/// Coop packet addresses that name no single object: the room's members (CoopManager) and the
+	/// stage (StageManager's state packets, sent to 1001).
+	/// </summary>
+	public enum SpecialTargetId
+	{
+		AllRoomCharacters = (int)Coop_Model_Base.DEST_OBJECT_ID.COOP_MANAGER_ID,
+		AllStageObjects = (int)Coop_Model_Base.DEST_OBJECT_ID.STAGE_MANAGER_ID,
+	}
 	private CoopModeType coopMode = CoopModeType.STANDALONE;
 	
 	public CoopModeType CoopMode
@@ -571,7 +581,7 @@ public class StageObject : MonoBehaviour
     /// 攻撃対象から見た弱点位置を取得する
     /// </summary>
     /// <returns>The center position.</returns>
-	public virtual Transform GetWeakPointTransform(StageObject attacker)
+	public virtual Transform GetWeakPointTransform(StageObject attacker = null)
     {
         return myTransform;
     }

@@ -3,7 +3,7 @@
  * every frame.
  */
 using UnityEngine;
-using Constant = Refer.Constant;
+using Constant = Refer;
 using UIText = Message.Common_msg;
 
 /// <summary>

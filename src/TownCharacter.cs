@@ -51,7 +51,7 @@ public class TownCharacter : Player {
 		panel.depth = panel.depth + Index;
         this.depth = panel.depth;
 
-		if((this.Card == null) || (Singleton<TownManager>.I.NowPlayingMode != TownManager.PlayingMode.Free))
+		if((this.Card == null) || (Singleton<TownManager>.I.NowPlayingMode != TownManager.PlayingMode.MyHome))
 		{
 			this.citizenObject.SetActive(false);
 		}
@@ -95,8 +95,8 @@ public class TownCharacter : Player {
 	/// </summary>
 	public override void PlayMotionIdle()
 	{
-		this.currentAnimationName = this.Motion.GetAnimationNameByType(Motion.Type.Idle, this.unit.Card.motionType);
-		this.Motion.CrossFade(this.animation, this.currentAnimationName);
+		this.currentAnimationName = Motion.GetAnimationNameByType(Motion.Type.Idle, this.unit.Card.motionType);
+		Motion.CrossFade(this.animation, this.currentAnimationName);
 	}
 
 	/// <summary>
@@ -104,8 +104,8 @@ public class TownCharacter : Player {
 	/// </summary>
 	public override void PlayMotionWalk()
 	{
-		this.currentAnimationName = this.Motion.GetAnimationNameByType(Motion.Type.Walk, this.unit.Card.motionType);
-		this.Motion.CrossFade(this.animation, this.currentAnimationName);
+		this.currentAnimationName = Motion.GetAnimationNameByType(Motion.Type.Walk, this.unit.Card.motionType);
+		Motion.CrossFade(this.animation, this.currentAnimationName);
 	}
 
 	/// <summary>
@@ -120,8 +120,8 @@ public class TownCharacter : Player {
 		}
 		else
 		{
-			this.currentAnimationName = this.Motion.GetAnimationNameByType(Motion.Type.Run, this.unit.Card.motionType);
-			this.Motion.CrossFade(this.animation, this.currentAnimationName);
+			this.currentAnimationName = Motion.GetAnimationNameByType(Motion.Type.Run, this.unit.Card.motionType);
+			Motion.CrossFade(this.animation, this.currentAnimationName);
 		}
 	}
 
@@ -139,7 +139,7 @@ public class TownCharacter : Player {
 
 	public void OnSelectPlayer()
 	{
-		if (Singleton<TownManager>.I.NowPlayingMode != TownManager.PlayingMode.Free)
+		if (Singleton<TownManager>.I.NowPlayingMode != TownManager.PlayingMode.MyHome)
 		{
 			return;
 		}

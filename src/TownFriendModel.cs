@@ -11,7 +11,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Logic.Command;
 
 
 /// <summary>
@@ -81,6 +80,20 @@ public class TownGetGoldModel : BaseModel
 /// </summary>
 public class TownMasterModel : BaseModel {
 	public Param result = new Param();
+
+	/// <summary>
+	/// Values of BuildingModel.Param.category (Refer.BuildingCategory) the shop tells apart.
+	/// </summary>
+	public class Category {
+		public const int Deco = (int)Refer.BuildingCategory.Decoration;
+	}
+
+	/// <summary>
+	/// Values of BuildingModel.Param.shop: No, the shop does not sell the building.
+	/// </summary>
+	public class Shop {
+		public const int No = 0;
+	}
 	
 	public class Param {
 		public static string path = "ajax/city/master";

@@ -471,7 +471,7 @@ public class TownManager : Singleton<TownManager>
 				cards.Add(card);
 			}
 		}
-		yield return StartCoroutine(Singleton<GlobalDataManager>.I.LoadMonsterMotions(new List<int>() { 80 }));
+		yield return StartCoroutine(Singleton<GlobalDataManager>.I.LoadMonsterMotions(new List<int>() { 80 }, null));
 		yield return StartCoroutine(Singleton<CharacterManager>.I.LoadCardModels(cards));
 		yield return StartCoroutine(Singleton<CharacterManager>.I.LoadCarpenter());
 		yield return StartCoroutine(SetupData());
@@ -1165,7 +1165,7 @@ public class TownManager : Singleton<TownManager>
 		}
 		if (null != alreadySelected)
 		{
-			if (alreadySelected.MoveStateMode != Building.MoveState.None)
+			if (alreadySelected.MoveStateMode != Building.MoveMode.None)
 			{
 				return;
 			}

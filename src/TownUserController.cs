@@ -66,7 +66,7 @@ public class TownUserController : UserControllerBase
                 return;
             }
 
-            if (Singleton<TownManager>.I.NowPlayingMode == TownManager.ModeType.Normal)
+            if (Singleton<TownManager>.I.NowPlayingMode == TownManager.PlayingMode.MyHome)
             {
                 Player player = owner as Player;
 

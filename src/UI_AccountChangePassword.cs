@@ -5,7 +5,6 @@
  * screen-blocking collider stays up while the request is in flight.
  */
 using App.Network;
-using App.Network.RequestModel;
 using System;
 using UnityEngine;
 

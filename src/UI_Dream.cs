@@ -398,7 +398,7 @@ public class UI_Dream : UIController
 				m_ObjPrologue = null;
 			}
 
-			Singleton<UIManager>.I.CommonUI.CloseDialog();
+			Singleton<UIManager>.I.CommonUI.CloseDialog(Dialog.Result.No);
 
 			Singleton<SoundManager>.I.StopBGM();
 			Singleton<SoundManager>.I.StopVoice();
@@ -450,7 +450,7 @@ public class UI_Dream : UIController
 				// サウンド再生しつつシーン再生
 				Singleton<SoundManager>.I.Play(SoundManager.SE.se_cutscene_9999, true);
 				
-				Singleton<CutSceneManager>.I.Play(m_ObjCutScene);
+				Singleton<CutSceneManager>.I.Play(m_ObjCutScene, null, true);
 				
 				{
 					Singleton<UIManager>.I.CommonUI.VoiceIcon = true;
@@ -490,7 +490,7 @@ public class UI_Dream : UIController
 				m_ObjCutScene = null;
 			}
 
-			Singleton<UIManager>.I.CommonUI.CloseDialog();
+			Singleton<UIManager>.I.CommonUI.CloseDialog(Dialog.Result.No);
 			Singleton<SoundManager>.I.StopSELoop();
 			
 			Singleton<UIManager>.I.CommonUI.VoiceIcon = false;

@@ -19,6 +19,7 @@ public class UI_EventLog : MonoBehaviour {
 		Move,
 		Remove,
 		DestroyWait,
+		New = AppearWait,
 	}
 
 	// Use this for initialization

@@ -17,6 +17,8 @@ public class UI_FriendListItem : MonoBehaviour
 		SELECT,			// 選択
 		SELECT_NPC,		// NPC選択(フレンド、NPC)
 		PORTAL,			// ポータル
+		HelperList = SELECT,	// クエストのヘルパー選択
+		NpcList = SELECT_NPC,	// クエストのNPC選択
 	}
 	
 	[SerializeField] private UILabel	m_LabelName;			// 名前

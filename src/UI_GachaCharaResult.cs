@@ -137,10 +137,10 @@ public class UI_GachaCharaResult : MonoBehaviour
         completeCallback = onComplete;
 
         // 予めダウンロードしたキャラがいなかったら
-        if (gachaResult.isGachaCharaDownloaded || !gachaResult.unitParams.Exists(unit => unit.Unit.parentId == gachaResult.order[0].iId))
+        if (gachaResult.isGachaCharaDownloaded || !gachaResult.units.Exists(unit => unit.Card.cId == gachaResult.order[0].cId))
         {
-            // Reached when the characters were downloaded beforehand, or when no unit's parentId
-            // matches the first order's iId (order must hold at least one entry). All character
+            // Reached when the characters were downloaded beforehand, or when no unit's card is
+            // the first order's card (order must hold at least one entry). All character
             // panels are then hidden and the saved skill lists are rebuilt.
             foreach (var l in charaPanelList)
             {
@@ -153,9 +153,9 @@ public class UI_GachaCharaResult : MonoBehaviour
             // emptied and saved with nothing added.
             res.skillGet.CleanUp();
 
-            foreach (var unit in gachaResult.unitParams)
+            foreach (var unit in gachaResult.units)
             {
-                res.skillGet.Add(unit.Unit);
+                res.skillGet.Add(unit.Card.cId);
             }
 
             res.skillGet.Save();
@@ -167,15 +167,15 @@ public class UI_GachaCharaResult : MonoBehaviour
 
         // キャラ(Resources)更新
         ResourceSaveData resources = Singleton<GlobalDataManager>.I.m_CommonSaveData.res;
-        foreach (var unit in gachaResult.unitParams)
+        foreach (var unit in gachaResult.units)
         {
             // #17253
-            if (resources.Resources.GetData(unit.Unit.id) == null)
+            if (resources.Resources.GetData(unit.Card.cId) == null)
             { 
                 // Each unit that is missing from Resources has its ResourcesTemp entry added to
                 // Resources and removed from the temp list when it exists, and both lists are
                 // saved per unit.
-                ResourceSaveData.ResourceData item = resources.ResourcesTemp.GetData(unit.Unit.id);
+                ResourceSaveData.ResourceData item = resources.ResourcesTemp.GetData(unit.Card.cId);
 
                 resources.Resources.m_Remarked.Add(item);
                 if (item != null) resources.ResourcesTemp.m_Remarked.Remove(item);
@@ -189,7 +189,7 @@ public class UI_GachaCharaResult : MonoBehaviour
         camera3D.transform.parent = Singleton<CommonRoot>.I.transform;
 
         // テキスト、画像差し替え
-        string path = GachaExeModel.gachaCharaResultPictPath.Replace("__VALUE1__", gachaResult.gd.wave.ToString()).Replace("__VALUE2__", Singleton<GlobalDataManager>.I.m_UserInfo.LocalCode);
+        string path = GachaExeModel.gachaCharaResultPictPath.Replace("__VALUE1__", gachaResult.gd.wave.ToString()).Replace("__VALUE2__", Singleton<GlobalDataManager>.I.m_Player.info.localCode);
         // The picture path fills __VALUE1__ with the wave and __VALUE2__ with the user's local
         // code. For wave 2 both markers are replaced in the template, and the coroutine polls
         // isDone once per frame until the load finishes.
@@ -222,15 +222,14 @@ public class UI_GachaCharaResult : MonoBehaviour
         }
 
         // キャラはギャラリーから取得する
-        foreach (var unit in gachaResult.unitParams)
+        foreach (var unit in gachaResult.units)
         {
             // The coroutine waits for each Player's setup before starting its idle motion, and
             // only then places it at a fixed offset in front of camera3D.
-            Player charaObj = new Player();
-            charaObj.CreateForGacha();
-            yield return charaObj.StartCoroutine(charaObj.SetupByUnitModelCoroutine(unit.Unit));
-            string idleMotionName = charaObj.data3d.GetMotionName(MotionCategory.IDLE);
-            charaObj.data3d.PlayMotion(idleMotionName);// #151733 所持数0の時にAddFrameEvent を呼ぶとNewMotionClip内でNullReferenceException
+            yield return StartCoroutine(Singleton<CharacterManager>.I.LoadUnit(unit));
+            Player charaObj = Singleton<CharacterManager>.I.PopOutGameCharacter(unit, Vector3.zero, Quaternion.identity, LayerMask.NameToLayer("WCAT_UI (3D)"));
+            charaObj.StateContext.SetState(null, true);
+            charaObj.PlayMotionIdle();// #151733 所持数0の時にAddFrameEvent を呼ぶとNewMotionClip内でNullReferenceException
             charaObj.transform.parent = camera3D.transform;
             charaObj.transform.localPosition = new Vector3(0.33f, -0.9f, -2.1f);
 
@@ -244,20 +243,20 @@ public class UI_GachaCharaResult : MonoBehaviour
         }
 
         // キャラ、アイテムリスト作成
-        foreach (var unit in gachaResult.unitParams)
+        foreach (var unit in gachaResult.units)
         {
             UnitModel.Param target = unit;
             // Units that already have a Player are skipped; every other unit becomes an item whose
-            // path fills __ID__ with the unit id.
-            if (charaList.Exists(o => o.charaData.charaId == target.Unit.id))
+            // path fills __ID__ with the unit's card id; a unit counts one.
+            if (charaList.Exists(o => o.unit.Card.cId == target.Card.cId))
             {
                 continue;
             }
             items.Add(new GetItem()
             {
-                id = unit.Unit.id,
-                path = UI_Resources.ResourcesPath.Replace("__ID__", target.Unit.id.ToString()),
-                num = unit.Num,
+                id = unit.Card.cId,
+                path = UI_Resources.ResourcesPath.Replace("__ID__", target.Card.cId.ToString()),
+                num = 1,
                 obj = null
             });
         }
@@ -265,13 +264,13 @@ public class UI_GachaCharaResult : MonoBehaviour
         // キャラ、アイテムリストを照らして、貰ったキャラがいるか見る
         System.Collections.Generic.List<mh<UnitModel.Param, int>> i_list = new List<mh<UnitModel.Param, int>>();
         // getCharaList keeps the unit params whose unit id equals the iId of some present item.
-        System.Linq.Enumerable.Range(0, gachaResult.unitParams.Count).Each((int i) => i_list.Add(new mh<UnitModel.Param, int>(gachaResult.unitParams[i], i)));
-        List<UnitModel.Param> getCharaList = i_list.FindAll(i => gachaResult.presentItems.Find(item => item.iId == i.v.Unit.id) != null).Map(l => l.v);
+        System.Linq.Enumerable.Range(0, gachaResult.units.Count).Each((int i) => i_list.Add(new mh<UnitModel.Param, int>(gachaResult.units[i], i)));
+        List<UnitModel.Param> getCharaList = i_list.FindAll(i => gachaResult.presentItems.Find(item => item.iId == i.v.Card.cId) != null).Map(l => l.v);
         foreach (var unit in getCharaList)
         {
             // Card details are fetched one unit at a time, and only for received units that also
             // appear in order.
-            if (gachaResult.order.Find(o => o.iId == unit.Unit.id) != null)
+            if (gachaResult.order.Find(o => o.cId == unit.Card.cId) != null)
             {
                 yield return StartCoroutine(RequestDeckCardDetailCoroutine(unit));
             }
@@ -291,9 +290,9 @@ public class UI_GachaCharaResult : MonoBehaviour
 
 
         // レアリティ違う
-        if (getCharaList.Find(o => o.Unit.level != gachaResult.order[0].stars) != null)
+        if (getCharaList.Find(o => o.Card.rarity != gachaResult.order[0].stars) != null)
         {
-            // When any received character's level differs from the first order's stars, a
+            // When any received character's rarity differs from the first order's stars, a
             // rarity-change OK dialog is placed in front of the chain.
             Action<Dialog.Result> tmpcall = func;
             func = (Dialog.Result s) =>
@@ -433,7 +432,7 @@ public class UI_GachaCharaResult : MonoBehaviour
             // the callback of a second dialog that is opened after the notice is confirmed.
             if (popOtherItems == false)
             {
-                func();
+                func(Dialog.Result.None);
             }
             else
             {

@@ -4,8 +4,6 @@
  */
 using System;
 using UnityEngine;
-using ex2D;
-using CustomData;
 
 public class UI_GoogleAchievementDialog : MonoBehaviour 
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using ConfigModel;
+using static ConfigModel;
 
 public class UI_InGamePauseMenu : MonoBehaviour
 {

@@ -1,7 +1,5 @@
 using App;
 using App.Network;
-using MasterData;
-using metrics_sdk;
 using System;
 using System.Collections.Generic;
 using System.Linq;

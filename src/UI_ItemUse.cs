@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using App;
 using App.Network;
-using MasterData;
-using metrics_sdk;
 
 /// <summary>
 /// アイテム使用UI

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Message;
-using Network;
+using App.Network;
 
 public class UI_Menu : UIController
 {

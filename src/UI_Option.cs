@@ -1,9 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using MiniJSON;
 using App;
-using App.MasterData;
 using App.Network;
 
 public class UI_Option : MonoBehaviour

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using App;
 using System;
+using Network = App.Network;
 
 /// <summary>
 /// UI 課金ショップ購入アイテム.
@@ -135,7 +136,7 @@ public class UI_Purchase : MonoBehaviour
 	private IEnumerator Start()
 	{
 		// フェードイン開始.
-		Singleton<SceneManager>.I.TransitionManager.FadeIn(SceneManager.FadeTime);
+		Singleton<TransitionManager>.I.FadeIn(0f, TransitionManager.DefaultTime);
 
 		yield return new WaitForEndOfFrame();
 

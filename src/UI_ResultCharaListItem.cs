@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Linq;
 using UnityEngine;
-using UnitModel = BaseModel.UnitModel;
-using QuestCompleteModel = Network.EntityBase.ApiQuestCompleteV2Request.Response;
 
 public class UI_ResultCharaListItem : MonoBehaviour
 {

@@ -1,7 +1,4 @@
 using UnityEngine;
-using UnitModel = BaseModel.UnitModel;
-using CardModel = BaseModel.CardModel;
-using QuestCompleteModel = Network.EntityBase.ApiQuestCompleteV2Request.Response;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using App.Network;
 
 
 public partial class UI_Talk : MonoBehaviour

@@ -37,6 +37,7 @@ public class UI_UnitEditList : UI_UnitSelectList
 			m_SelectUnitListItems[x.index] = item;
 		}
 		
+		{
 			GameObject prefab				= Instantiate(Resources.Load("UI/Prefabs/UI_UnitMenu")) as GameObject;
 			prefab.transform.parent			= base.transform;
 			prefab.transform.localScale		= Vector3.one;
@@ -44,6 +45,7 @@ public class UI_UnitEditList : UI_UnitSelectList
 
 			m_UnitMenu		= prefab.GetComponent<UI_UnitMenu>();
 			m_UnitMenu.gameObject.SetActive(false);
+		}
 	}
 
 	protected override void SetDeckNo(int deckNo)
@@ -235,6 +237,14 @@ public class UI_UnitEditList : UI_UnitSelectList
 		m_UnitMenu.m_OnClickShowEnhanceTree		= openSoulTree;
 		m_UnitMenu.m_OnClose					= close;
 		m_UnitMenu.Open(item.m_Unit);
+	}
+
+	// 武器変更・ソウルボードから戻ったとき: 隠したキャラと一覧を表示し直す (ユニットの値が変わっている)
+	protected void Resume()
+	{
+		ShowObjects();
+		UpdateSelectItems();
+		UpdateStockItems(false);
 	}
 		
 	#endregion

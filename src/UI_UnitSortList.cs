@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ConfigModel;
+using static ConfigModel;
 
 public class UI_UnitSortList : MonoBehaviour
 {

@@ -128,7 +128,7 @@ public class UI_WeaponShop : MonoBehaviour
         ResourceManager.I.LoadAsyncRequest(pathList, this, (assets) => 
         {
             // 通信エラーダイアログ
-            if (assets.Error != ResourceManager.ErrorType.NONE)
+            if (assets.Error != App.Network.Error.NONE)
             {
                 UIManager.I.CommonUI.OpenDialog(Dialog.Type.YesNo, assets.Error, (sel) => 
                 {

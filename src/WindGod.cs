@@ -32,7 +32,8 @@ public class WindGod : PlacementObject
                     myTransform.position + myTransform.rotation * (Vector3.up * 1.0f + Vector3.forward * 0.5f),
                     transform.rotation,
                     GetAttackValueFromGenerateData(100),
-                    100);
+                    100,
+                    null);
                 var ac = b.GetComponent<AttackCollision>();
                 ac.attack.IsSurehit = true;
             }

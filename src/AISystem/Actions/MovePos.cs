@@ -4,7 +4,6 @@
  * at once.
  */
 using UnityEngine;
-using DarkTonic.MasterAudio;
 using AISystem;
 
 

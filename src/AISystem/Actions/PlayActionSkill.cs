@@ -3,7 +3,6 @@
  * either an inspector default or a named parameter, and the action finishes at once.
  */
 using UnityEngine;
-using DarkTonic.MasterAudio;
 using AISystem;
 
 

@@ -3,7 +3,6 @@
  * only when the target's Character is a Player; any other character is skipped without error.
  */
 using UnityEngine;
-using DarkTonic.MasterAudio;
 using AISystem;
 
 

@@ -5,7 +5,6 @@
  * id for index 0 is written instead.
  */
 using UnityEngine;
-using DarkTonic.MasterAudio;
 using AISystem;
 
 

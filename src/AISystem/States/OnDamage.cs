@@ -5,9 +5,7 @@
  */
 using System;
 using AISystem.Action;
-using ex2D.Detail;
 using UnityEngine;
-using UnityTools;
 
 namespace AISystem.States
 {

@@ -1,0 +1,13 @@
+/*
+ * How a condition compares a float with its value.
+ */
+namespace AISystem
+{
+	public enum FloatComparer
+	{
+		Greater,
+		Less,
+		GreaterEqual,
+		LessEqual,
+	}
+}

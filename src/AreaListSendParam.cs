@@ -1,0 +1,7 @@
+/*
+ * Request body of the area list: the world's id.
+ */
+public class AreaListSendParam
+{
+	public int wid;		// WorldID
+}

@@ -1,0 +1,243 @@
+/*
+ * Master data of the quests: one world of two areas, their locations and quests, the dream
+ * (first) quest, the NPC helper, and what a generated quest holds (stages on map ids, enemies,
+ * monsters, action skills, attacks) in the shape of QuestGenerateModel. The map ids name the stage
+ * data the client loads from its assets (AssetModel.StageData).
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using App.Network;
+
+namespace GameServer
+{
+	public static partial class Master
+	{
+		public sealed class WorldMaster
+		{
+			public int id;
+			public string name = string.Empty;
+		}
+
+		public sealed class AreaMaster
+		{
+			public int areaId;
+			public int worldId;
+			public string name = string.Empty;
+		}
+
+		/// <summary>
+		/// As LocationModel.Param reads it.
+		/// </summary>
+		public sealed class LocationMaster
+		{
+			public int locationId;
+			public int areaId;
+			public string name = string.Empty;
+			public float posX;
+			public float posY;
+			public int prevLocationId;
+			public string bgImg = string.Empty;
+			public string iconName = string.Empty;
+			public int secretFlag;
+			public int lockBpLv;
+			public string lockBpName = string.Empty;
+		}
+
+		public sealed class QuestMaster
+		{
+			public int questId;
+			public int locationId;
+			public string name = string.Empty;		// "location-number": the area screen reads the location's code from it
+			public int requiredStamina = 5;
+			public string clearRequirement = "Defeat all enemies";
+			public string beforeTalkEventName = string.Empty;
+			public string afterTalkEventName = string.Empty;
+			public int exp = 50;
+			public int money = 300;
+			public int soul = 10;
+			public List<StageMaster> stages = new List<StageMaster>();
+
+			public List<int> MapIds
+			{
+				get { return stages.Select(s => s.mapId).ToList(); }
+			}
+		}
+
+		/// <summary>
+		/// A stage as QuestGenerateModel.Stage reads it (the lists the master leaves out stay empty).
+		/// </summary>
+		public sealed class StageMaster
+		{
+			public int stageId;
+			public int mapId;
+			public int routeId;
+			public List<EnemyParamMaster> stageEnemyParams = new List<EnemyParamMaster>();
+			public List<EnemyMaster> stageEnemies = new List<EnemyMaster>();
+		}
+
+		public sealed class EnemyParamMaster
+		{
+			public int smonId;
+			public int monsterId;
+			public int strongFlag;
+			public int hp;
+			public int atk;
+			public int def;
+			public int hit;
+			public int agi;
+			public int exp;
+			public int gold;
+			public int aether;
+			public int ai;
+			public float range = 1.5f;
+			public float scale = 1f;
+			public int level = 1;
+			public int weaponId;
+		}
+
+		public sealed class EnemyMaster
+		{
+			public int id;
+			public int spawnId;
+			public int group;
+			public int smonId;
+			public int dropId;
+			public int dropNum;
+			public int cardId;
+			public int cardNum;
+			public int weaponId;
+			public int ornamentId;
+			public int itemId;
+			public int appear;
+			public int boss;
+		}
+
+		public sealed class MonsterMaster
+		{
+			public int id;
+			public string name = string.Empty;
+			public int modelId;
+			public float range = 1.5f;
+			public float angle = 60f;
+			public float speed = 2f;
+			public float height = 1f;
+		}
+
+		public sealed class ActionSkillMaster
+		{
+			public int skillId;
+			public string name = string.Empty;
+			public int sp;
+			public float range = 1.5f;
+			public int cancel;
+			public int recast;
+			public int hitFlg = 1;
+			public int atkId1;
+			public int category;
+		}
+
+		public sealed class AttackMaster
+		{
+			public int atkId;
+			public string name = string.Empty;
+			public string actId = string.Empty;
+			public List<HitMaster> hits = new List<HitMaster>();
+		}
+
+		public sealed class HitMaster
+		{
+			public int orderId;
+			public int knockBack;
+			public int val = 100;
+			public int target;
+			public int type;
+			public int elem;
+		}
+
+		public static readonly List<WorldMaster> Worlds = new List<WorldMaster>
+		{
+			new WorldMaster { id = 1, name = "First Island" },
+		};
+
+		public static readonly List<AreaMaster> Areas = new List<AreaMaster>
+		{
+			new AreaMaster { areaId = 1, worldId = 1, name = "Meadow" },
+			new AreaMaster { areaId = 2, worldId = 1, name = "Forest" },
+		};
+
+		public static readonly List<LocationMaster> Locations = new List<LocationMaster>
+		{
+			new LocationMaster { locationId = 1, areaId = 1, name = "Village Road", posX = -100, posY = 0, bgImg = "a_bg_001", iconName = "icon_001" },
+			new LocationMaster { locationId = 2, areaId = 1, name = "Old Bridge", posX = 100, posY = 50, prevLocationId = 1, bgImg = "a_bg_002", iconName = "icon_002" },
+			new LocationMaster { locationId = 3, areaId = 2, name = "Deep Woods", posX = 0, posY = 0, bgImg = "a_bg_003", iconName = "icon_003" },
+		};
+
+		public const int DreamQuestId = 9001;
+
+		public static readonly List<QuestMaster> Quests = new List<QuestMaster>
+		{
+			NewQuest(1, 1, "1-1", 1),
+			NewQuest(2, 1, "1-2", 1),
+			NewQuest(3, 2, "2-1", 1),
+			NewQuest(4, 3, "3-1", 1),
+			NewQuest(DreamQuestId, 0, "Dream", 1),
+		};
+
+		/// <summary>
+		/// A quest of one stage on mapId with two small monsters.
+		/// </summary>
+		private static QuestMaster NewQuest(int questId, int locationId, string name, int mapId)
+		{
+			QuestMaster quest = new QuestMaster { questId = questId, locationId = locationId, name = name };
+			StageMaster stage = new StageMaster { stageId = 1, mapId = mapId };
+			stage.stageEnemyParams.Add(new EnemyParamMaster { smonId = 1, monsterId = 1, hp = 100 + questId * 20, atk = 20, def = 10, hit = 10, agi = 10, exp = 10, gold = 50 });
+			stage.stageEnemies.Add(new EnemyMaster { id = 1, spawnId = 1, smonId = 1 });
+			stage.stageEnemies.Add(new EnemyMaster { id = 2, spawnId = 2, smonId = 1, itemId = 1 });
+			quest.stages.Add(stage);
+			return quest;
+		}
+
+		public static readonly List<MonsterMaster> Monsters = new List<MonsterMaster>
+		{
+			new MonsterMaster { id = 1, name = "Slime", modelId = 1 },
+		};
+
+		public static readonly List<ActionSkillMaster> ActionSkills = new List<ActionSkillMaster>
+		{
+			new ActionSkillMaster { skillId = 10000001, name = "Attack", range = 1.5f, atkId1 = 1 },
+		};
+
+		public static readonly List<AttackMaster> Attacks = new List<AttackMaster>
+		{
+			new AttackMaster { atkId = 1, name = "Attack", actId = "attack", hits = { new HitMaster { orderId = 1, val = 100 } } },
+		};
+
+		public static QuestMaster GetQuest(int questId)
+		{
+			QuestMaster quest = Quests.FirstOrDefault(q => q.questId == questId);
+			if (quest == null) { throw new ApiException(Error.ERR_QUEST_NOT_OPEN); }
+			return quest;
+		}
+
+		public static int AreaOfQuest(QuestMaster quest)
+		{
+			LocationMaster location = Locations.FirstOrDefault(l => l.locationId == quest.locationId);
+			return location == null ? 0 : location.areaId;
+		}
+
+		/// <summary>
+		/// The quests of an area, in order.
+		/// </summary>
+		public static List<QuestMaster> QuestsOfArea(int areaId)
+		{
+			return Quests.Where(q => AreaOfQuest(q) == areaId).ToList();
+		}
+
+		/// <summary>
+		/// The NPC helper offered with every quest.
+		/// </summary>
+		public const int NpcUserId = 0;
+		public const int NpcCardId = 10400000;
+	}
+}

@@ -1,0 +1,193 @@
+// Stands in for the Unity engine's physics: colliders, Rigidbody, CharacterController, Ray, RaycastHit and
+// Physics. They keep what is set; there is no simulation, and a raycast hits nothing.
+using System;
+
+namespace UnityEngine
+{
+	public struct Ray
+	{
+		Vector3 m_Origin;
+		Vector3 m_Direction;
+
+		public Ray(Vector3 origin, Vector3 direction)
+		{
+			m_Origin = origin;
+			m_Direction = direction.normalized;
+		}
+
+		public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
+		public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
+	}
+
+	public struct RaycastHit
+	{
+		public Vector3 point { get; set; }
+		public float distance { get; set; }
+		public Collider collider { get; internal set; }
+		public Transform transform { get { return collider == null ? null : collider.transform; } }
+	}
+
+	public struct ContactPoint
+	{
+		public Collider otherCollider { get; internal set; }
+	}
+
+	public class Collision
+	{
+		public ContactPoint[] contacts { get; internal set; } = new ContactPoint[0];
+	}
+
+	public class Collider : Component
+	{
+		bool m_Enabled = true;
+		bool m_IsTrigger;
+
+		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+		public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
+	}
+
+	public class BoxCollider : Collider
+	{
+		Vector3 m_Center;
+		Vector3 m_Size = Vector3.one;
+
+		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
+		public Vector3 size { get { return m_Size; } set { m_Size = value; } }
+	}
+
+	public class SphereCollider : Collider
+	{
+		Vector3 m_Center;
+		float m_Radius = 0.5f;
+
+		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
+		public float radius { get { return m_Radius; } set { m_Radius = value; } }
+	}
+
+	public class CapsuleCollider : Collider
+	{
+		Vector3 m_Center;
+		float m_Radius = 0.5f;
+		float m_Height = 2f;
+		int m_Direction = 1;
+
+		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
+		public float radius { get { return m_Radius; } set { m_Radius = value; } }
+		public float height { get { return m_Height; } set { m_Height = value; } }
+		public int direction { get { return m_Direction; } set { m_Direction = value; } }
+	}
+
+	public class MeshCollider : Collider
+	{
+		Mesh m_SharedMesh;
+
+		public Mesh sharedMesh { get { return m_SharedMesh; } set { m_SharedMesh = value; } }
+	}
+
+	public enum CollisionFlags
+	{
+		None = 0,
+		Sides = 1,
+		Above = 2,
+		Below = 4
+	}
+
+	// moves by what it is told; no collision
+	public class CharacterController : Collider
+	{
+		Vector3 m_Center;
+		float m_Radius = 0.5f;
+		float m_Height = 2f;
+
+		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
+		public float radius { get { return m_Radius; } set { m_Radius = value; } }
+		public float height { get { return m_Height; } set { m_Height = value; } }
+
+		// moves by speed (units a second) over this frame; gravity is left out, there is no ground here
+		public bool SimpleMove(Vector3 speed)
+		{
+			speed.y = 0f;
+			transform.position += speed * Time.deltaTime;
+			return true;
+		}
+
+		public CollisionFlags Move(Vector3 motion)
+		{
+			transform.position += motion;
+			return CollisionFlags.None;
+		}
+	}
+
+	public class Rigidbody : Component
+	{
+		Vector3 m_Velocity;
+		Vector3 m_AngularVelocity;
+		float m_Mass = 1f;
+		bool m_UseGravity = true;
+		bool m_IsKinematic;
+		bool m_Sleeping;
+
+		public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
+		public Vector3 angularVelocity { get { return m_AngularVelocity; } set { m_AngularVelocity = value; } }
+		public float mass { get { return m_Mass; } set { m_Mass = value; } }
+		public bool useGravity { get { return m_UseGravity; } set { m_UseGravity = value; } }
+		public bool isKinematic { get { return m_IsKinematic; } set { m_IsKinematic = value; } }
+
+		public void AddForce(Vector3 force) { }
+		public void Sleep() { m_Sleeping = true; }
+		public void WakeUp() { m_Sleeping = false; }
+	}
+
+	public static class Physics
+	{
+		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+
+		public static bool Raycast(Vector3 origin, Vector3 direction) { return false; }
+		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { return false; }
+		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { return false; }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { return Miss(out hitInfo); }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { return Miss(out hitInfo); }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) { return Miss(out hitInfo); }
+		public static bool Raycast(Ray ray) { return false; }
+		public static bool Raycast(Ray ray, float distance) { return false; }
+		public static bool Raycast(Ray ray, float distance, int layerMask) { return false; }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Miss(out hitInfo); }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Miss(out hitInfo); }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) { return Miss(out hitInfo); }
+
+		public static bool Linecast(Vector3 start, Vector3 end) { return false; }
+		public static bool Linecast(Vector3 start, Vector3 end, int layerMask) { return false; }
+		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo) { return Miss(out hitInfo); }
+		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask) { return Miss(out hitInfo); }
+
+		public static void IgnoreCollision(Collider collider1, Collider collider2) { }
+		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore) { }
+		public static void IgnoreLayerCollision(int layer1, int layer2) { }
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { }
+
+		static bool Miss(out RaycastHit hitInfo)
+		{
+			hitInfo = new RaycastHit();
+			return false;
+		}
+	}
+
+	public class Cloth : Component
+	{
+		bool m_Enabled = true;
+
+		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+	}
+
+	public class InteractiveCloth : Cloth
+	{
+		Vector3 m_ExternalAcceleration;
+
+		public Vector3 externalAcceleration { get { return m_ExternalAcceleration; } set { m_ExternalAcceleration = value; } }
+	}
+
+	public class NavMeshAgent : Behaviour
+	{
+		public bool isOnOffMeshLink { get { return false; } }
+	}
+}

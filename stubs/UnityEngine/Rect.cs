@@ -1,0 +1,43 @@
+// Stands in for the Unity engine: Rect, an axis-aligned 2D rectangle.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public struct Rect
+	{
+		float m_XMin;
+		float m_YMin;
+		float m_Width;
+		float m_Height;
+
+		public Rect(float x, float y, float width, float height) { m_XMin = x; m_YMin = y; m_Width = width; m_Height = height; }
+
+		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
+		{
+			return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
+		}
+
+		public float x { get { return m_XMin; } set { m_XMin = value; } }
+		public float y { get { return m_YMin; } set { m_YMin = value; } }
+		public float width { get { return m_Width; } set { m_Width = value; } }
+		public float height { get { return m_Height; } set { m_Height = value; } }
+		public float xMin { get { return m_XMin; } set { float old = xMax; m_XMin = value; m_Width = old - m_XMin; } }
+		public float yMin { get { return m_YMin; } set { float old = yMax; m_YMin = value; m_Height = old - m_YMin; } }
+		public float xMax { get { return m_Width + m_XMin; } set { m_Width = value - m_XMin; } }
+		public float yMax { get { return m_Height + m_YMin; } set { m_Height = value - m_YMin; } }
+
+		public static bool operator ==(Rect a, Rect b)
+		{
+			return a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height;
+		}
+		public static bool operator !=(Rect a, Rect b) { return !(a == b); }
+		public override bool Equals(object other) { return other is Rect && this == (Rect)other; }
+		public override int GetHashCode() { return x.GetHashCode() ^ (width.GetHashCode() << 2) ^ (y.GetHashCode() >> 2) ^ (height.GetHashCode() >> 1); }
+		public override string ToString()
+		{
+			return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
+		}
+	}
+}
