@@ -112,6 +112,22 @@ namespace UnityEngine
 			return op;
 		}
 
+		static readonly Dictionary<string, Action<GameObject>> s_Prefabs = new Dictionary<string, Action<GameObject>>();
+
+		// what the prefab at a Resources path holds beyond its blank placeholder (the editor's data,
+		// which the host supplies): run on the placeholder each time one is made for that path
+		public static void RegisterPrefab(string path, Action<GameObject> fill)
+		{
+			s_Prefabs[path] = fill;
+		}
+
+		internal static GameObject FillPrefab(string path, GameObject prefab)
+		{
+			Action<GameObject> fill;
+			if (s_Prefabs.TryGetValue(path, out fill)) fill(prefab);
+			return prefab;
+		}
+
 		// --- live objects ---------------------------------------------------------------------
 
 		static readonly List<GameObject> s_Live = new List<GameObject>();

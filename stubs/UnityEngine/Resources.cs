@@ -88,11 +88,11 @@ namespace UnityEngine
 					blankAsset.m_Name = name;
 					return blankAsset;
 				}
-				return Placeholders.Prefab(name, null);
+				return Engine.FillPrefab(path, Placeholders.Prefab(name, null));
 			}
 			if (typeof(Component).IsAssignableFrom(type))
 			{
-				GameObject go = Placeholders.Prefab(name, type);
+				GameObject go = Engine.FillPrefab(path, Placeholders.Prefab(name, type));
 				return go.GetComponent(type);
 			}
 			if (type.IsAbstract) return null;

@@ -1,0 +1,55 @@
+/*
+ * The example: plays the game as Unity would, on the engine stand-in. Start the game server
+ * stand-in first (dotnet run --project stubs/GameServer). Commands, one a line:
+ *   tap NAME [FUNCTION]   taps the object NAME (or the screen's button of that name)
+ *   frames N              runs N frames
+ *   quit
+ * After each command the active screen is printed.
+ */
+using System;
+using UnityEngine;
+
+static class Program
+{
+	static void Main(string[] args)
+	{
+		SceneManager.Scene scene = args.Length > 0 ? (SceneManager.Scene)Enum.Parse(typeof(SceneManager.Scene), args[0]) : SceneManager.Scene.OutGame;
+		Host.Boot(scene);
+		Engine.Run(150);
+		Console.Write(Host.Screen());
+		string line;
+		while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+		{
+			string[] words = line.Trim().Split(' ', 2);
+			switch (words[0])
+			{
+				case "quit":
+					return;
+				case "frames":
+					Engine.Run(int.Parse(words[1]));
+					break;
+				case "tap":
+					string[] tap = words.Length > 1 ? SplitTap(words[1]) : new string[] { "" };
+					if (!Host.Tap(tap[0], tap[1])) Console.WriteLine("nothing to tap: " + tap[0]);
+					Engine.Run(60);
+					break;
+				default:
+					Engine.Run(30);
+					break;
+			}
+			Console.WriteLine("----");
+			Console.Write(Host.Screen());
+		}
+	}
+
+	// "NAME" or "NAME FUNCTION", where NAME may hold spaces ("Button (btn_start)") and FUNCTION is a method name
+	static string[] SplitTap(string text)
+	{
+		int last = text.LastIndexOf(' ');
+		if (last > 0 && text.Substring(last + 1).StartsWith("On", StringComparison.Ordinal))
+		{
+			return new[] { text.Substring(0, last), text.Substring(last + 1) };
+		}
+		return new[] { text, null };
+	}
+}
