@@ -8,7 +8,6 @@
 using System;
 using System.Linq;
 using System.Net;
-using System.Threading;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.Server;
@@ -36,9 +35,7 @@ namespace GameServer
 			using (RunningServer server = Start(port))
 			{
 				Console.WriteLine("Game server stand-in listening on http://127.0.0.1:" + server.Port + "/ (Ctrl+C to stop)");
-				ManualResetEventSlim stop = new ManualResetEventSlim();
-				Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
-				stop.Wait();
+				server.WaitForShutdown();
 			}
 			return 0;
 		}
@@ -86,6 +83,14 @@ namespace GameServer
 			this.app = app;
 			Api = api;
 			Port = port;
+		}
+
+		/// <summary>
+		/// Waits until the server is told to stop (Ctrl+C, SIGTERM).
+		/// </summary>
+		public void WaitForShutdown()
+		{
+			app.Lifetime.ApplicationStopping.WaitHandle.WaitOne();
 		}
 
 		public void Dispose()
