@@ -47,8 +47,8 @@ public static class Host
 		Engine.RegisterPrefab("UIManager", prefab => prefab.transform.Find("uiHpBars").gameObject.AddComponent<UIPanel>());
 		// prefabs named other than their script
 		Engine.RegisterPrefab("UI/Prefabs/UI_WeaponEditListEq", prefab => prefab.AddComponent<UI_WeaponEditList>());
-		Engine.RegisterPrefab("OutGame/WeaponShop/weaponshop.prefab", prefab => prefab.AddComponent<UI_WeaponShop>());
-		Engine.RegisterPrefab("OutGame/MyRoom/myroom.prefab", prefab => {
+		Engine.RegisterPrefab("OutGame/WeaponShop/weaponshop", prefab => prefab.AddComponent<UI_WeaponShop>());
+		Engine.RegisterPrefab("OutGame/MyRoom/myroom", prefab => {
 			for (int i = 0; i < 2; i++) Child(prefab, "Camera" + i).AddComponent<Camera>();
 		});
 		Engine.RegisterPrefab("OutGame/Titleback/Titleback", prefab => {
@@ -102,7 +102,8 @@ public static class Host
 
 	// a tap on the object of that name; where the screen has no such object (its prefab's buttons
 	// are not here), the button's UIButtonMessage is played: the newest live script with a handler
-	// (`function`, else OnButton or OnClick taking the button) gets a button of that name
+	// (`function`, as "Method" or "Script.Method", else OnButton or OnClick taking the button) gets
+	// a button of that name
 	public static bool Tap(string name, string function = null)
 	{
 		GameObject go = GameObject.Find(name);
@@ -113,8 +114,11 @@ public static class Host
 		}
 		MonoBehaviour target = null;
 		MethodInfo handler = null;
+		string script = function != null && function.Contains(".") ? function.Substring(0, function.LastIndexOf('.')) : null;
+		if (script != null) function = function.Substring(script.Length + 1);
 		foreach (MonoBehaviour behaviour in Object.FindObjectsOfType<MonoBehaviour>())
 		{
+			if (script != null && behaviour.GetType().Name != script) continue;
 			foreach (string method in function != null ? new[] { function } : new[] { "OnButton", "OnClick" })
 			{
 				MethodInfo m = Handler(behaviour.GetType(), method);

@@ -1,7 +1,8 @@
 /*
  * The example: plays the game as Unity would, on the engine stand-in. Start the game server
  * stand-in first (dotnet run --project stubs/GameServer). Commands, one a line:
- *   tap NAME [FUNCTION]   taps the object NAME (or the screen's button of that name)
+ *   tap NAME [FUNCTION]   taps the object NAME (or the screen's button of that name, whose
+ *                         handler FUNCTION may be named as OnClick or UI_Title.OnClick)
  *   frames N              runs N frames
  *   quit
  * After each command the active screen is printed.
@@ -46,7 +47,7 @@ static class Program
 	static string[] SplitTap(string text)
 	{
 		int last = text.LastIndexOf(' ');
-		if (last > 0 && text.Substring(last + 1).StartsWith("On", StringComparison.Ordinal))
+		if (last > 0 && text.Substring(last + 1).Replace(".", "").Length > 0 && (text.Substring(last + 1).StartsWith("On", StringComparison.Ordinal) || text.Substring(last + 1).Contains(".On")))
 		{
 			return new[] { text.Substring(0, last), text.Substring(last + 1) };
 		}

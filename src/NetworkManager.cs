@@ -401,19 +401,11 @@ public class NetworkManager : Singleton<NetworkManager>
 	}
 
 	/// <summary>
-	/// Resources.Load of the path as it stands, else of the path without its extension.
+	/// Resources.Load of the path without its extension, as Resources names its assets.
 	/// </summary>
 	private static UnityEngine.Object LoadLocalAsset(string path)
 	{
-		UnityEngine.Object asset = Resources.Load(path);
-		if (asset == null)
-		{
-			string extension = System.IO.Path.GetExtension(path);
-			if (!string.IsNullOrEmpty(extension))
-			{
-				asset = Resources.Load(path.Substring(0, path.Length - extension.Length));
-			}
-		}
-		return asset;
+		string extension = System.IO.Path.GetExtension(path);
+		return Resources.Load(string.IsNullOrEmpty(extension) ? path : path.Substring(0, path.Length - extension.Length));
 	}
 }

@@ -4,7 +4,7 @@
  * runtime controller starts. A runtime controller works on its own copy (Clone), so owners of the
  * same asset keep their own parameter values and node state.
  *
- * The asset is a ScriptableObject file (path + ".asset", read from "<path>.asset.json") that the
+ * The asset is a ScriptableObject file (path + ".asset", read from Resources "<path>.json") that the
  * engine fills by its serialized fields below; the graph (Parameters, States, Triggers) is read
  * from them when first needed. Example:
  *

@@ -168,8 +168,8 @@ namespace GameServer
 
 		private static string TimeText(TimeSpan time)
 		{
-			if (time < TimeSpan.Zero) { time = TimeSpan.Zero; }
-			return new TimeSpan(time.Days, time.Hours, time.Minutes, time.Seconds).ToString();
+			// whole seconds, rounded up: the client's clock must not finish before the server's
+			return TimeSpan.FromSeconds(Math.Max(0, Math.Ceiling(time.TotalSeconds))).ToString();
 		}
 
 		/// <summary>

@@ -158,7 +158,7 @@ public class AIRuntimeTests
 	[Fact]
 	public void TheEnemyAssetFileIsRead()
 	{
-		var asset = Resources.Load("AISystem/Monster/AI000000.asset") as AIController;
+		var asset = Resources.Load("AISystem/Monster/AI000000") as AIController;
 		Assert.NotNull(asset);
 
 		var runtime = Run(asset);
