@@ -15,7 +15,7 @@ public static class Host
 	static readonly string[] CommonManagers = {
 		"SceneManager", "GlobalDataManager", "UIManager", "NetworkManager", "MessageManager", "TimeManager",
 		"TransitionManager", "ResourceManager", "SoundManager", "EffectManager", "NotificationManager",
-		"CoopManager", "ShopReceiver", "GraphicsManager", "CameraManager", "CharacterManager",
+		"CoopManager", "ShopReceiver", "GraphicsManager", "CameraManager", "CharacterManager", "ValnetixWebSocket",
 	};
 
 	static bool s_Registered;
@@ -46,6 +46,7 @@ public static class Host
 		// UIManager: the HP bars object carries its panel
 		Engine.RegisterPrefab("UIManager", prefab => prefab.transform.Find("uiHpBars").gameObject.AddComponent<UIPanel>());
 		// prefabs named other than their script
+		Engine.RegisterPrefab("OutGame/Portal/Portal", prefab => prefab.AddComponent<UI_PortalCounter>());
 		Engine.RegisterPrefab("UI/Prefabs/UI_WeaponEditListEq", prefab => prefab.AddComponent<UI_WeaponEditList>());
 		Engine.RegisterPrefab("OutGame/WeaponShop/weaponshop", prefab => prefab.AddComponent<UI_WeaponShop>());
 		Engine.RegisterPrefab("OutGame/MyRoom/myroom", prefab => {

@@ -111,6 +111,12 @@ public class CoopManager : Singleton<CoopManager>
 		}
 	}
 
+	protected override void Awake()
+	{
+		base.Awake();
+		RegisterPacketRecieveAction();
+	}
+
 	// 受信パケットをハンドリングするデリゲートを登録
 	public void RegisterPacketRecieveAction()
 	{

@@ -42,7 +42,7 @@ namespace UnityEngine
 
 	public sealed class WWW : IDisposable
 	{
-		static readonly HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+		static readonly HttpClient s_Client = new HttpClient(new HttpClientHandler { UseCookies = false }) { Timeout = TimeSpan.FromSeconds(30) };
 
 		readonly string m_Url;
 		readonly Task<Answer> m_Task;
