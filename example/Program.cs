@@ -25,6 +25,7 @@ static class Program
 			switch (words[0])
 			{
 				case "quit":
+					Engine.Quit();
 					return;
 				case "frames":
 					Engine.Run(int.Parse(words[1]));
@@ -41,6 +42,8 @@ static class Program
 			Console.WriteLine("----");
 			Console.Write(Host.Screen());
 		}
+		// the input ended: the app quits
+		if (!Engine.QuitRequested) Engine.Quit();
 	}
 
 	// "NAME" or "NAME FUNCTION", where NAME may hold spaces ("Button (btn_start)") and FUNCTION is a method name

@@ -264,14 +264,10 @@ public class CharacterManager : Singleton<CharacterManager>
 		Object asset = Resources.Load(ActionPath + "/" + actionPath);
 		GameObject prefab = asset as GameObject;
 		action = asset;
-		if (prefab != null)
+		if (prefab != null || asset == null)
 		{
-			// The table is the prefab's ActionObjectTable (a blank one when the prefab has none).
-			action = prefab.GetComponent(typeof(ActionObjectTable));
-			if (action == null)
-			{
-				action = prefab.AddComponent(typeof(ActionObjectTable));
-			}
+			// The table is a data asset (ScriptableObject): where none ships, a blank table, whose action ends at once.
+			action = ScriptableObject.CreateInstance<ActionObjectTable>();
 		}
 		actions[actionPath] = action;
 		return action;
@@ -665,6 +661,8 @@ public class CharacterManager : Singleton<CharacterManager>
 		if (obj == null)
 		{
 			obj = new GameObject(name);
+			// no model: the bare object carries the animation every model carries
+			obj.AddComponent<Animation>();
 			obj.transform.position = pos;
 			obj.transform.rotation = rot;
 		}

@@ -17,6 +17,8 @@ public class FriendModel : global::BaseModel
 
 		public static string followerPath = "ajax/friend/followerlist";
 
+		public static string messagePath = "ajax/friend/messagelist";
+
 		public int page;
 	}
 

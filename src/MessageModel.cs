@@ -11,5 +11,7 @@ public class MessageModel : global::BaseModel
 		public List<global::MessageInfo> messageInfoList = new List<global::MessageInfo>();
 	}
 
+	public static string URL = "ajax/friend/messagedetaillist";
+
 	public global::MessageModel.Param result = new global::MessageModel.Param();
 }

@@ -401,11 +401,18 @@ public class NetworkManager : Singleton<NetworkManager>
 	}
 
 	/// <summary>
-	/// Resources.Load of the path without its extension, as Resources names its assets.
+	/// Resources.Load of the path without its extension, as Resources names its assets; a sound or a
+	/// picture loads as the clip or texture that its file holds.
 	/// </summary>
 	private static UnityEngine.Object LoadLocalAsset(string path)
 	{
 		string extension = System.IO.Path.GetExtension(path);
-		return Resources.Load(string.IsNullOrEmpty(extension) ? path : path.Substring(0, path.Length - extension.Length));
+		string name = string.IsNullOrEmpty(extension) ? path : path.Substring(0, path.Length - extension.Length);
+		switch (extension.ToLowerInvariant())
+		{
+			case ".wav": case ".mp3": case ".ogg": return Resources.Load(name, typeof(AudioClip));
+			case ".png": case ".jpg": case ".tga": case ".exr": return Resources.Load(name, typeof(Texture2D));
+		}
+		return Resources.Load(name);
 	}
 }

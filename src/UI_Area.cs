@@ -1458,10 +1458,11 @@ public partial class UI_Area : UIController {
 		// カードデータのキャッシュをつくる
 		yield return StartCoroutine( LocalCardDataUtil.CacheDeckAllCards() );
 		
-		RequestWorldList(()=>
+		RequestWorldList(()=> RequestAreaList(()=>
 		{
             var params_ = new QuestListSendParam();
             params_.wid = Singleton<GlobalDataManager>.I.m_CurrentWorld.worldId;
+            params_.aid = Singleton<GlobalDataManager>.I.m_CurrentArea.areaId;
 		
 			var netParam = new NetworkManager.Param<NetworkManager.Method.POST> {
 				endpoint = QuestListModel.URL,
@@ -1578,7 +1579,7 @@ public partial class UI_Area : UIController {
 				}
 			};
 			NetworkManager.Request( netParam );
-		});
+		}));
 	}
 
 	bool IsLocationComplete( int locationId )

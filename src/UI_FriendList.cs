@@ -279,7 +279,7 @@ public class UI_FriendList : MonoBehaviour
 	}
 	
 	// フォローを実行する
-	private void ExecFollow(UI_FriendListItem item)
+	public void ExecFollow(UI_FriendListItem item)
 	{
 		Singleton<UIManager>.I.CommonUI.FrontalCollider = true;
 		
@@ -319,7 +319,7 @@ public class UI_FriendList : MonoBehaviour
 	}
 	
 	// アンフォローを実行する
-	private void ExecUnfollow(UI_FriendListItem item)
+	public void ExecUnfollow(UI_FriendListItem item)
 	{
 		Singleton<UIManager>.I.CommonUI.FrontalCollider = true;
 		

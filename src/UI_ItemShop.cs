@@ -161,6 +161,28 @@ public class UI_ItemShop : MonoBehaviour
 	}
 
 	/// <summary>
+	/// 開始時: アイテムショップ情報を取得して商品を並べる.
+	/// </summary>
+	private void Start()
+	{
+		this.RequestShopItemList(() =>
+		{
+			foreach (ItemShopListModel.Param info in this.m_ShopItemList)
+			{
+				GameObject obj = GameObject.Instantiate(Resources.Load("UI/Prefabs/UI_ItemShopListItem")) as GameObject;
+				obj.transform.parent = this.m_PanelItemList.transform;
+				obj.transform.localPosition = new Vector3(0, 100 - 130 * this.m_ShopListItems.Count, 0);
+				obj.transform.localScale = Vector3.one;
+				UI_ItemShopListItem item = obj.GetComponent<UI_ItemShopListItem>();
+				item.Open(info);
+				item.m_OnButton = this.OnSelectItem;
+				this.m_ShopListItems.Add(item);
+			}
+			this.m_LabelNotFound.gameObject.SetActive(this.m_ShopItemList.Count == 0);
+		});
+	}
+
+	/// <summary>
 	/// オープン
 	/// </summary>
 	public void Open()

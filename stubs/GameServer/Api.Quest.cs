@@ -68,8 +68,10 @@ namespace GameServer
 				{ "locationId", quest.locationId },
 				{ "requiredStamina", quest.requiredStamina },
 				{ "clearRequirement", quest.clearRequirement },
+				{ "beforeTalkEventNameTitle", quest.beforeTalkEventNameTitle },
 				{ "beforeTalkEventName", quest.beforeTalkEventName },
 				{ "beforeRead", progress.beforeRead },
+				{ "afterTalkEventNameTitle", quest.afterTalkEventNameTitle },
 				{ "afterTalkEventName", quest.afterTalkEventName },
 				{ "afterRead", progress.afterRead },
 				{ "questStatus", QuestStatus(player, quest) },
@@ -168,12 +170,14 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// QuestGetDreamModel: the dream (first) quest with the player's hero and a sword.
+		/// QuestGetDreamModel: the dream (first) quest with the player's hero and a sword; the
+		/// player's tutorial begins with it.
 		/// </summary>
 		[Url("ajax/quest/getdream")]
 		object GetDream(Call call)
 		{
 			Player player = call.Player;
+			player.AdvanceTutorial(Player.TutorialNone, Player.TutorialQuestDream);
 			Card hero = player.cards.FirstOrDefault(c => c.cId == Master.HeroCardId) ?? Master.GetCard(Master.HeroCardId);
 			return new Dictionary<string, object>
 			{
@@ -286,7 +290,8 @@ namespace GameServer
 		/// <summary>
 		/// QuestCompleteSendParam (qt, result: gold, soul, cardIds, weaponIds, itemIds, ...) ->
 		/// QuestCompleteModel.Param: the quest is cleared; its exp, gold and soul (doubled by a
-		/// running boost) and what the battle dropped go to the player.
+		/// running boost) and what the battle dropped go to the player; the first and the second
+		/// quest of the tutorial move it on.
 		/// </summary>
 		[Url("ajax/quest/complete")]
 		object QuestComplete(Call call)
@@ -318,6 +323,11 @@ namespace GameServer
 
 			player.Quest(quest.questId).status = QuestCleared;
 			player.questToken = null;
+			if (quest.questId != Master.DreamQuestId)
+			{
+				player.AdvanceTutorial(Player.TutorialLocationSelect, Player.TutorialUnitEnhance);
+				player.AdvanceTutorial(Player.TutorialQuestDream, Player.TutorialUpdateUserName);
+			}
 
 			Dictionary<string, object> data = DeckAll(player);
 			data["boostType"] = boostType;

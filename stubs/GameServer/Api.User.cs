@@ -57,7 +57,8 @@ namespace GameServer
 
 		/// <summary>
 		/// AssetBundleVersionModel: the asset versions (none: this server holds no asset bundles,
-		/// the client reads its assets locally), and the caller's info and status.
+		/// the client reads its assets locally), and the caller's info and status; a banned caller
+		/// gets ERR_BAN_USER with them.
 		/// </summary>
 		[Url("ajax/asset/version")]
 		object AssetVersion(Call call)
@@ -67,6 +68,10 @@ namespace GameServer
 			{
 				result["userInfo"] = call.Player.info;
 				result["userStatus"] = call.Player.status;
+				if (call.Player.banned)
+				{
+					throw new ApiException(Error.ERR_BAN_USER, result);
+				}
 			}
 			return new Reply { result = result, assetVersion = new List<AssetVersionInfo>() };
 		}
@@ -118,7 +123,7 @@ namespace GameServer
 
 		/// <summary>
 		/// UserUpdateNameSendParam -> UserUpdateNameModel (DeckAll + userInfo);
-		/// ERR_USER_CHANGE_NAME for an empty or too long name.
+		/// ERR_USER_CHANGE_NAME for an empty or too long name. The name set moves the tutorial on.
 		/// </summary>
 		[Url("ajax/user/updatename")]
 		object UpdateName(Call call)
@@ -131,6 +136,7 @@ namespace GameServer
 			}
 			player.info.name = name;
 			player.info.modiedName = 1;
+			player.AdvanceTutorial(Player.TutorialUpdateUserName, Player.TutorialLocationSelect);
 			Dictionary<string, object> data = DeckAll(player);
 			data["userInfo"] = player.info;
 			return data;
@@ -198,15 +204,16 @@ namespace GameServer
 		//==========================================================================================
 
 		/// <summary>
-		/// UserSetPasswordSendParam: turns the parental lock on with password (newPassword and
-		/// confirmPassword, when given, must match).
+		/// UserSetPasswordSendParam: turns the parental lock on with password; confirmPassword must
+		/// repeat it (or newPassword, when that is given).
 		/// </summary>
 		[Url("ajax/user/setpassword")]
 		object SetPassword(Call call)
 		{
 			Player player = call.Player;
 			string password = call.Str("password");
-			if (password.Length == 0 || call.OptStr("newPassword") != call.OptStr("confirmPassword"))
+			string newPassword = call.OptStr("newPassword");
+			if (password.Length == 0 || (newPassword.Length > 0 ? newPassword : password) != call.OptStr("confirmPassword"))
 			{
 				throw new ApiException(Error.ERR_USER_SETPASSWORD_DB_ERROR);
 			}

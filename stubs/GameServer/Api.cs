@@ -3,7 +3,8 @@
  * over files by area (Api.User.cs, Api.Quest.cs, ...). A method gets the Call (the request's JSON
  * body, the caller's player) and returns the answer's result (or a Reply of its own); Handle writes
  * {"error": 0, "result": ...}. An ApiException becomes {"error": code}; an unknown URL answers
- * InvalidURL, a body that is no JSON object NullRequest, a missing or ill-typed parameter Unknown.
+ * InvalidURL, a body that is no JSON object NullRequest, a missing or ill-typed parameter Unknown;
+ * while the service is closed (State.ServiceError: maintenance, forced update) every call answers that.
  * The session is the cookie "pt" (a player's token): the answer sets it whenever the call had a
  * player. Calls run one at a time (under the state's lock).
  */
@@ -53,6 +54,11 @@ namespace GameServer
 		public int error;
 		public object result;
 		public List<AssetVersionInfo> assetVersion;
+
+		/// <summary>
+		/// The caller's tutorial step (left out while the caller is out of the tutorial).
+		/// </summary>
+		public int? tutorial;
 
 		/// <summary>
 		/// Fields of a model beside result (AssetsModel.assetBundleList).
@@ -147,6 +153,10 @@ namespace GameServer
 
 			lock (State)
 			{
+				if (State.ServiceError() != Error.None)
+				{
+					return new Reply { error = (int)State.ServiceError() };
+				}
 				Call call = new Call(State, url, json, token);
 				call.Host = host ?? "127.0.0.1";
 				Reply reply;
@@ -163,6 +173,10 @@ namespace GameServer
 				if (call.SessionPlayer != null)
 				{
 					sessionToken = call.SessionPlayer.token;
+					if (call.SessionPlayer.tutorial != Player.TutorialNone)
+					{
+						reply.tutorial = call.SessionPlayer.tutorial;
+					}
 				}
 				return reply;
 			}

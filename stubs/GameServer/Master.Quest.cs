@@ -51,7 +51,9 @@ namespace GameServer
 			public string name = string.Empty;		// "location-number": the area screen reads the location's code from it
 			public int requiredStamina = 5;
 			public string clearRequirement = "Defeat all enemies";
+			public string beforeTalkEventNameTitle = string.Empty;
 			public string beforeTalkEventName = string.Empty;
+			public string afterTalkEventNameTitle = string.Empty;
 			public string afterTalkEventName = string.Empty;
 			public int exp = 50;
 			public int money = 300;
@@ -74,6 +76,71 @@ namespace GameServer
 			public int routeId;
 			public List<EnemyParamMaster> stageEnemyParams = new List<EnemyParamMaster>();
 			public List<EnemyMaster> stageEnemies = new List<EnemyMaster>();
+			public List<WarpMaster> stageWarps = new List<WarpMaster>();
+			public List<TreasureMaster> stageTreasures = new List<TreasureMaster>();
+			public List<PlacementMaster> stageObjects = new List<PlacementMaster>();
+			public List<DoorMaster> stageDoors = new List<DoorMaster>();
+		}
+
+		/// <summary>
+		/// A warp box of the map (spawnId = its box id) and where it leads: a stage of the quest
+		/// (coming out of box moveId there, -1: the player start) or, to no stage, the goal.
+		/// </summary>
+		public sealed class WarpMaster
+		{
+			public int id;
+			public int mapId;
+			public int spawnId;
+			public int warpStageId;
+			public int moveId = -1;
+		}
+
+		/// <summary>
+		/// A treasure box on the map's spawn point (spawnId) and what it holds (dropId: the client's
+		/// Refer.ItemType, 8 = an item).
+		/// </summary>
+		public sealed class TreasureMaster
+		{
+			public int id;
+			public int mapId;
+			public int spawnId;
+			public int dropId;
+			public int dropNum;
+			public int itemId;
+			public int rarity;
+		}
+
+		/// <summary>
+		/// The quest's data of the map's placement objects of one object id (spawnId): hp, attack,
+		/// target (0 none, 1 defend, 2 neutral) and drops.
+		/// </summary>
+		public sealed class PlacementMaster
+		{
+			public int id;
+			public int spawnId;
+			public string name = string.Empty;
+			public int hp;
+			public int atk;
+			public int dropId;
+			public int dropNum;
+			public int itemId;
+			public int target;
+		}
+
+		/// <summary>
+		/// When the map's door (spawnId = its door id) opens and closes: open0 2 = when the switches of
+		/// object id open0_val1 are on (open0_val2 of them, -1: all), close0 4 = when they are off.
+		/// </summary>
+		public sealed class DoorMaster
+		{
+			public int spawnId;
+			public string name = string.Empty;
+			public int open0;
+			public int open0_val1;
+			public int open0_val2;
+			public int close0;
+			public int close0_val1;
+			public int close0_val2;
 		}
 
 		public sealed class EnemyParamMaster
@@ -150,9 +217,11 @@ namespace GameServer
 			public int orderId;
 			public int knockBack;
 			public int val = 100;
-			public int target;
+			public int target;		// Refer.AttackTarget: 0 all, 5 enemies
 			public int type;
 			public int elem;
+			public int stat;		// Refer.AbnormalState (4 poison) and its build-up
+			public int statGain;
 		}
 
 		public static readonly List<WorldMaster> Worlds = new List<WorldMaster>
@@ -173,19 +242,21 @@ namespace GameServer
 			new LocationMaster { locationId = 3, areaId = 2, name = "Deep Woods", posX = 0, posY = 0, bgImg = "a_bg_003", iconName = "icon_003" },
 		};
 
-		public const int DreamQuestId = 9001;
+		public const int DreamQuestId = 9999999;	// the id UI_Dream asks for
 
 		public static readonly List<QuestMaster> Quests = new List<QuestMaster>
 		{
-			NewQuest(1, 1, "1-1", 1),
-			NewQuest(2, 1, "1-2", 1),
+			Talks(NewQuest(1, 1, "1-1", 1), null, "talk_quest_0001_after", "After the road"),
+			Talks(NewQuest(2, 1, "1-2", 1), "talk_quest_0002_before", null, "Before the bridge"),
 			NewQuest(3, 2, "2-1", 1),
 			NewQuest(4, 3, "3-1", 1),
 			NewQuest(DreamQuestId, 0, "Dream", 1),
 		};
 
 		/// <summary>
-		/// A quest of one stage on mapId with two small monsters.
+		/// A quest of one stage on mapId (StageData/00000001: a boss map, cleared when its enemies are
+		/// down, with a goal warp too) with two small monsters, the second dropping item 1; a treasure
+		/// box of gold, a pot, a poison mushroom, and a switch that opens the door.
 		/// </summary>
 		private static QuestMaster NewQuest(int questId, int locationId, string name, int mapId)
 		{
@@ -193,7 +264,12 @@ namespace GameServer
 			StageMaster stage = new StageMaster { stageId = 1, mapId = mapId };
 			stage.stageEnemyParams.Add(new EnemyParamMaster { smonId = 1, monsterId = 1, hp = 100 + questId * 20, atk = 20, def = 10, hit = 10, agi = 10, exp = 10, gold = 50 });
 			stage.stageEnemies.Add(new EnemyMaster { id = 1, spawnId = 1, smonId = 1 });
-			stage.stageEnemies.Add(new EnemyMaster { id = 2, spawnId = 2, smonId = 1, itemId = 1 });
+			stage.stageEnemies.Add(new EnemyMaster { id = 2, spawnId = 2, smonId = 1, dropId = 8, dropNum = 1, itemId = 1 });
+			stage.stageWarps.Add(new WarpMaster { id = 1, mapId = mapId, spawnId = 1 });
+			stage.stageTreasures.Add(new TreasureMaster { id = 1, mapId = mapId, spawnId = 1, dropId = 2, dropNum = 100 });
+			stage.stageObjects.Add(new PlacementMaster { id = 1, spawnId = 1, name = "obj_00010001", hp = 1 });
+			stage.stageObjects.Add(new PlacementMaster { id = 2, spawnId = 2, name = "obj_00010002", atk = 20 });
+			stage.stageDoors.Add(new DoorMaster { spawnId = 1, name = "obj_00010004", open0 = 2, open0_val1 = 3, open0_val2 = -1, close0 = 4, close0_val1 = 3, close0_val2 = -1 });
 			quest.stages.Add(stage);
 			return quest;
 		}
@@ -210,8 +286,28 @@ namespace GameServer
 
 		public static readonly List<AttackMaster> Attacks = new List<AttackMaster>
 		{
-			new AttackMaster { atkId = 1, name = "Attack", actId = "attack", hits = { new HitMaster { orderId = 1, val = 100 } } },
+			new AttackMaster { atkId = 1, name = "Attack", actId = "attack", hits = { new HitMaster { orderId = 1, val = 100, target = 5 } } },
+			// the poison mushroom's spores (PoisonMushroom)
+			new AttackMaster { atkId = 20009000, name = "Spores", actId = "trap", hits = { new HitMaster { orderId = 1, val = 100, stat = 4, statGain = 100 } } },
 		};
+
+		/// <summary>
+		/// The quest with a story (talk) before or after it, under title.
+		/// </summary>
+		private static QuestMaster Talks(QuestMaster quest, string before, string after, string title)
+		{
+			if (before != null)
+			{
+				quest.beforeTalkEventName = before;
+				quest.beforeTalkEventNameTitle = title;
+			}
+			if (after != null)
+			{
+				quest.afterTalkEventName = after;
+				quest.afterTalkEventNameTitle = title;
+			}
+			return quest;
+		}
 
 		public static QuestMaster GetQuest(int questId)
 		{

@@ -153,9 +153,12 @@ namespace GameServer
 			throw new ApiException(Error.Unknown);
 		}
 
-		public const int BoostExpItemId = 101;
-		public const int BoostMoneyItemId = 102;
-		public const int BoostSoulItemId = 103;
+		// the client's own item ids: runes of a colour (UI_RuneList, 1001x0-1006x0, 20002x-20004x),
+		// boosts among the other items (UI_OtherItemList)
+		public const int BoostExpItemId = 300110;
+		public const int BoostMoneyItemId = 300210;
+		public const int BoostSoulItemId = 300310;
+		public const int RedRuneItemId = 100110;
 
 		public static readonly Dictionary<int, Item> Items = new List<Item>
 		{
@@ -165,6 +168,7 @@ namespace GameServer
 			new Item { iId = BoostExpItemId, rar = 2, price = 0, name = "Exp Boost", text = "Exp of quests up for an hour." },
 			new Item { iId = BoostMoneyItemId, rar = 2, price = 0, name = "Gold Boost", text = "Gold of quests up for an hour." },
 			new Item { iId = BoostSoulItemId, rar = 2, price = 0, name = "Soul Boost", text = "Soul of quests up for an hour." },
+			new Item { iId = RedRuneItemId, rar = 1, price = 50, name = "Red Rune", text = "A small rune of fire." },
 		}.ToDictionary(i => i.iId);
 
 		public static Item GetItem(int iId)
@@ -203,7 +207,7 @@ namespace GameServer
 			new ShopEntry { sId = 1, iId = BoostExpItemId, crystal = 10 },
 			new ShopEntry { sId = 2, iId = BoostMoneyItemId, crystal = 10 },
 			new ShopEntry { sId = 3, iId = BoostSoulItemId, crystal = 10 },
-			new ShopEntry { sId = 4, iId = 1, crystal = 5 },
+			new ShopEntry { sId = 4, iId = RedRuneItemId, crystal = 5 },
 		};
 
 		/// <summary>

@@ -121,6 +121,13 @@ namespace UnityEngine
 			s_Prefabs[path] = fill;
 		}
 
+		// for a prefab whose name is not its script's (in a RegisterPrefab fill): adds the script to the
+		// placeholder, its serialized fields filled as a placeholder's are
+		public static Component AddPrefabComponent(GameObject prefab, Type type)
+		{
+			return Placeholders.AddFilled(prefab, type);
+		}
+
 		internal static GameObject FillPrefab(string path, GameObject prefab)
 		{
 			Action<GameObject> fill;

@@ -1,5 +1,6 @@
 // Stands in for the Unity engine's physics: colliders, Rigidbody, CharacterController, Ray, RaycastHit and
-// Physics. They keep what is set; there is no simulation, and a raycast hits nothing.
+// Physics. They keep what is set; there is no simulation. A raycast hits the enabled box colliders (as
+// boxes along the world axes), and a CharacterController stands on the box under it.
 using System;
 
 namespace UnityEngine
@@ -111,11 +112,23 @@ namespace UnityEngine
 			return true;
 		}
 
+		// moves by motion, stopping on the top of a box collider under it (stepping up at most stepOffset)
 		public CollisionFlags Move(Vector3 motion)
 		{
-			transform.position += motion;
+			Vector3 from = transform.position;
+			Vector3 to = from + motion;
+			RaycastHit hit;
+			if (motion.y < 0f && Physics.Cast(new Vector3(to.x, from.y + stepOffset, to.z), Vector3.down, out hit, stepOffset - motion.y, Physics.DefaultRaycastLayers, this))
+			{
+				to.y = hit.point.y;
+				transform.position = to;
+				return CollisionFlags.Below;
+			}
+			transform.position = to;
 			return CollisionFlags.None;
 		}
+
+		public float stepOffset { get; set; } = 0.3f;
 	}
 
 	public class Rigidbody : Component
@@ -142,33 +155,66 @@ namespace UnityEngine
 	{
 		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
-		public static bool Raycast(Vector3 origin, Vector3 direction) { return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { return Miss(out hitInfo); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { return Miss(out hitInfo); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) { return Miss(out hitInfo); }
-		public static bool Raycast(Ray ray) { return false; }
-		public static bool Raycast(Ray ray, float distance) { return false; }
-		public static bool Raycast(Ray ray, float distance, int layerMask) { return false; }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Miss(out hitInfo); }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Miss(out hitInfo); }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) { return Miss(out hitInfo); }
+		public static bool Raycast(Vector3 origin, Vector3 direction) { RaycastHit hit; return Cast(origin, direction, out hit, float.PositiveInfinity, DefaultRaycastLayers, null); }
+		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { RaycastHit hit; return Cast(origin, direction, out hit, distance, DefaultRaycastLayers, null); }
+		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { RaycastHit hit; return Cast(origin, direction, out hit, distance, layerMask, null); }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { return Cast(origin, direction, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers, null); }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { return Cast(origin, direction, out hitInfo, distance, DefaultRaycastLayers, null); }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) { return Cast(origin, direction, out hitInfo, distance, layerMask, null); }
+		public static bool Raycast(Ray ray) { return Raycast(ray.origin, ray.direction); }
+		public static bool Raycast(Ray ray, float distance) { return Raycast(ray.origin, ray.direction, distance); }
+		public static bool Raycast(Ray ray, float distance, int layerMask) { return Raycast(ray.origin, ray.direction, distance, layerMask); }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray.origin, ray.direction, out hitInfo); }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray.origin, ray.direction, out hitInfo, distance); }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) { return Raycast(ray.origin, ray.direction, out hitInfo, distance, layerMask); }
 
-		public static bool Linecast(Vector3 start, Vector3 end) { return false; }
-		public static bool Linecast(Vector3 start, Vector3 end, int layerMask) { return false; }
-		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo) { return Miss(out hitInfo); }
-		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask) { return Miss(out hitInfo); }
+		public static bool Linecast(Vector3 start, Vector3 end) { return Linecast(start, end, DefaultRaycastLayers); }
+		public static bool Linecast(Vector3 start, Vector3 end, int layerMask) { RaycastHit hit; return Linecast(start, end, out hit, layerMask); }
+		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo) { return Linecast(start, end, out hitInfo, DefaultRaycastLayers); }
+		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask) { return Cast(start, end - start, out hitInfo, (end - start).magnitude, layerMask, null); }
 
 		public static void IgnoreCollision(Collider collider1, Collider collider2) { }
 		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore) { }
 		public static void IgnoreLayerCollision(int layer1, int layer2) { }
 		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { }
 
-		static bool Miss(out RaycastHit hitInfo)
+		public const int DefaultRaycastLayers = ~(1 << 2);
+
+		// the nearest enabled box collider (but `ignore`) of the mask along the ray, within distance
+		internal static bool Cast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask, Collider ignore)
 		{
 			hitInfo = new RaycastHit();
-			return false;
+			Vector3 dir = direction.normalized;
+			bool found = false;
+			foreach (Object o in Engine.FindLive(typeof(BoxCollider)))
+			{
+				BoxCollider box = (BoxCollider)o;
+				if (!box.enabled || box == ignore || (layerMask & (1 << box.gameObject.layer)) == 0) continue;
+				Vector3 scale = box.transform.lossyScale;
+				Vector3 center = box.transform.TransformPoint(box.center);
+				Vector3 half = new Vector3(Mathf.Abs(box.size.x * scale.x), Mathf.Abs(box.size.y * scale.y), Mathf.Abs(box.size.z * scale.z)) * 0.5f;
+				float enter = 0f, exit = distance;
+				bool hits = true;
+				for (int axis = 0; axis < 3 && hits; axis++)
+				{
+					float o0 = origin[axis], d = dir[axis], min = center[axis] - half[axis], max = center[axis] + half[axis];
+					if (Mathf.Abs(d) < 1e-6f)
+					{
+						hits = o0 >= min && o0 <= max;
+						continue;
+					}
+					float t1 = (min - o0) / d, t2 = (max - o0) / d;
+					enter = Mathf.Max(enter, Mathf.Min(t1, t2));
+					exit = Mathf.Min(exit, Mathf.Max(t1, t2));
+					hits = enter <= exit;
+				}
+				if (hits && (!found || enter < hitInfo.distance))
+				{
+					found = true;
+					hitInfo = new RaycastHit { point = origin + dir * enter, distance = enter, collider = box };
+				}
+			}
+			return found;
 		}
 	}
 

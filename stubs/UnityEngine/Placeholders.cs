@@ -4,8 +4,9 @@
 // stands for art; any other engine part that the code asks for through the Unity 4 shortcut properties,
 // .camera, .collider, ..., is added empty when asked for). Its serialized fields of a component
 // type hold child placeholders (a child named after the field, carrying that component, filled the same way
-// to a depth limit and never again with a type already on the way down), of type GameObject a blank child;
-// strings become "", lists and arrays empty, [Serializable] classes new instances.
+// to a depth limit and never again with a type already on the way down), of type GameObject a blank child,
+// of type Material a blank material; strings become "", lists and arrays empty, [Serializable] classes new instances (filled the same way, as
+// are the instances that their initializers made).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,8 +27,8 @@ namespace UnityEngine
 			HashSet<Type> path = new HashSet<Type>();
 			Type own = ProjectType(name);
 			if (own != null && typeof(Component).IsAssignableFrom(own)) AddFilled(go, own, path, 0);
-			// a prefab stands for art: it has a renderer and an animation, both empty
-			if (go.GetComponent<Renderer>() == null) go.AddComponent<MeshRenderer>();
+			// a prefab stands for art: it has a renderer (with one blank material) and an animation, both empty
+			if (go.GetComponent<Renderer>() == null) go.AddComponent<MeshRenderer>().sharedMaterial = new Material();
 			if (go.GetComponent<Animation>() == null) go.AddComponent<Animation>();
 			if (wanted != null && !wanted.IsAbstract && go.GetComponent(wanted) == null) AddFilled(go, wanted, path, 0);
 			return go;
@@ -41,6 +42,11 @@ namespace UnityEngine
 			go.m_Transform.m_IsAsset = true;
 			if (parent != null) go.m_Transform.Attach(parent.m_Transform);
 			return go;
+		}
+
+		internal static Component AddFilled(GameObject go, Type type)
+		{
+			return AddFilled(go, type, new HashSet<Type>(), 0);
 		}
 
 		static Component AddFilled(GameObject go, Type type, HashSet<Type> path, int depth)
@@ -58,8 +64,14 @@ namespace UnityEngine
 			foreach (FieldInfo f in Serialization.Fields(target.GetType()))
 			{
 				if (f.DeclaringType.Assembly == typeof(Object).Assembly) continue;
-				if (f.GetValue(target) != null) continue;
 				Type ft = f.FieldType;
+				object value = f.GetValue(target);
+				if (value != null)
+				{
+					// an instance its class's initializer made: the prefab's data fills it all the same
+					if (Serialization.IsSerializableClass(ft) && classDepth < MaxClassDepth) Fill(go, value, path, depth, classDepth + 1);
+					continue;
+				}
 				if (ft == typeof(string))
 					f.SetValue(target, "");
 				else if (ft.IsArray)
@@ -68,6 +80,8 @@ namespace UnityEngine
 					f.SetValue(target, Activator.CreateInstance(ft));
 				else if (ft == typeof(GameObject))
 					f.SetValue(target, Blank(f.Name, go));
+				else if (ft == typeof(Material))
+					f.SetValue(target, new Material());	// art: a blank material
 				else if (typeof(Component).IsAssignableFrom(ft))
 				{
 					if (depth >= MaxDepth || path.Contains(ft) || ft.IsAbstract || ft == typeof(Component)) continue;

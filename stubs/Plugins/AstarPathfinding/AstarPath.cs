@@ -116,6 +116,16 @@ public class AIPath : MonoBehaviour
 {
 	public Transform target;
 	public float turningSpeed = 5f;
+
+	// the path is the straight line (the graph has no obstacles): turns toward the target on the ground
+	void Update()
+	{
+		if (target == null) return;
+		Vector3 to = target.position - transform.position;
+		to.y = 0f;
+		if (to.sqrMagnitude < 1e-6f) return;
+		transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.LookRotation(to), Mathf.Clamp01(turningSpeed * Time.deltaTime));
+	}
 }
 
 public class DynamicGridObstacle : MonoBehaviour

@@ -1,0 +1,6 @@
+public class MessageSendParam
+{
+	public int friendUserId;
+
+	public int page;
+}

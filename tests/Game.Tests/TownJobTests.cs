@@ -1,0 +1,234 @@
+// The town's jobs (69-75), each played from the town's own menus against the server stand-in: the
+// town opens; a building is bought, placed, built and finished; a carpenter is hired; a mine's gold
+// is collected; a citizen is greeted, and one awakens; a friend's town is visited; the region grows.
+extern alias server;
+
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using ServerCard = server::GameServer.Card;
+using ServerPlayer = server::GameServer.Player;
+
+[Collection("Engine")]
+public class TownJobTests
+{
+	static TownManager Town { get { return TownWorld.Town; } }
+
+	static UserStatusModel.Param Status { get { return TownWorld.Player.status; } }
+
+	// 69
+	[Fact]
+	public void TheTownOpensWithItsHallRubbleAndCarpenter()
+	{
+		using (GameWorld game = new GameWorld())
+		{
+			game.OpenTown();
+			Assert.Equal(40, Singleton<GlobalDataManager>.I.townMaster.fieldXMax);
+			Assert.Equal(0, Town.CityBases.Data.bId);
+			Assert.Equal(new[] { 0, 23 }, Town.Buildings.Select(b => b.Data.bId).OrderBy(i => i).ToArray());
+			Assert.All(Town.Buildings, b => Assert.IsType<BuildingStateIdle>(b.StateContext.CurrentState));
+			Assert.Equal(100, Town.RegionPosList.Count);
+			Assert.True(Town.MainMenu.gameObject.activeSelf);
+			CarpenterMenu carpenters = TownWorld.Field<CarpenterMenu>(Town, "carpenterMenu");
+			Assert.Equal("1/1", TownWorld.Field<UILabel>(carpenters, "carpenterValueLabel").text);
+		}
+	}
+
+	// 70
+	[Fact]
+	public void AMineIsBoughtPlacedBuiltAndFinishedWithCrystals()
+	{
+		using (GameWorld game = new GameWorld())
+		{
+			ServerPlayer player = game.OpenTown();
+			ShopMenu shop = TownWorld.Field<ShopMenu>(Town.MainMenu, "shopMenu");
+			game.Click(Town.MainMenu, "OnClickShop");
+			game.Click(TownWorld.Field<UI_ShopCategory>(shop, "caetgoryMenu"), "OnButtonResource");
+			ShopBuildingList list = shop.GetComponentInChildren<ShopBuildingList>();
+			game.Click(list.ItemList.Single(i => i.BuildingId == 18), "OnButtonBuild");
+			Assert.True(Town.BuildingConfirmMenu.gameObject.activeSelf);
+			game.Click(Town.BuildingConfirmMenu, "OnClickDecide");
+			game.Until(() => game.Building(18) != null, 60);
+
+			// lifted at the centre of the screen, then put down
+			Building mine = game.Building(18);
+			Assert.Equal(Building.MoveMode.ConstructMove, mine.MoveStateMode);
+			Assert.True(Town.IsEnablePlacement(mine));
+			game.Click(Town.MoveMenu, "OnClickDecide");
+			Assert.True(game.Until(() => mine.Info != null, 300));
+			Assert.IsType<BuildingStateConstruction>(mine.StateContext.CurrentState);
+			Assert.Equal((int)TownBuildingState.Constructing, mine.Info.status);
+			Assert.Equal(4500, Status.gold);
+			Assert.Equal(4500, player.status.money);
+
+			// finished at once for a crystal: the skip of the building's menu
+			game.TapBuilding(mine);
+			game.Click(Town.BuildingMenu, "OnClickComplete");
+			game.Click(TownWorld.Field<BuildingSkipMenu>(Town.BuildingMenu, "skipMenu"), "OnClickAction");
+			Assert.True(game.Until(() => mine.Info.status == (int)TownBuildingState.Complete, 600));
+			Assert.True(game.Until(() => game.OpenDialog() != null, 300), "the finished building's dialog");
+			Assert.True(game.AnswerDialog(Dialog.Result.Yes));
+			Assert.True(game.Until(() => mine.StateContext.CurrentState is BuildingStateIdle, 300));
+			Assert.Equal(49, Status.crystal);
+			Assert.Equal(50, Status.exp);
+			Assert.Equal(1, player.town.userCityBuildingArr.Single(b => b.bId == 18).status);
+		}
+	}
+
+	// 71
+	[Fact]
+	public void ACarpenterIsHiredForCrystals()
+	{
+		using (GameWorld game = new GameWorld())
+		{
+			game.OpenTown(p => p.status.crystal = 150);
+			CarpenterMenu carpenters = TownWorld.Field<CarpenterMenu>(Town, "carpenterMenu");
+			game.Click(carpenters, "OnButtonCarpenter");
+			game.Click(TownWorld.Field<CarpenterAddMenu>(carpenters, "carpenterAddMenu"), "OnClickAction");
+			Assert.True(game.Until(() => TownWorld.Player.town.carpenterNum == 2, 300));
+			Assert.True(game.AnswerDialog(Dialog.Result.Yes));
+			Assert.Equal(50, Status.crystal);
+			Assert.Equal(200, TownWorld.Player.town.crystalForCarpenter);
+			Assert.Equal("2/2", TownWorld.Field<UILabel>(carpenters, "carpenterValueLabel").text);
+		}
+	}
+
+	// 72
+	[Fact]
+	public void TheGoldOfAMineIsCollected()
+	{
+		using (GameWorld game = new GameWorld())
+		{
+			DateTime now = DateTime.Now;
+			ServerPlayer player = game.OpenTown(p => p.Build(game, 18, 1, 16, 16, TownBuildingState.Complete, now, now.AddSeconds(-120)));
+			Building mine = game.Building(18);
+			ProductionValueIcon icon = TownWorld.Field<ProductionValueIcon>(mine, "productionValueIcon");
+			Assert.True(game.Until(() => icon.IsShow(), 60));
+			Assert.InRange(mine.ProductionValue, 120, 140);
+			int gold = Status.gold;
+			game.Click(icon, "OnButton");
+			Assert.True(game.Until(() => Status.gold > gold, 300));
+			Assert.InRange(Status.gold - gold, 120, 140);
+			Assert.Equal(player.status.money, Status.gold);
+			Assert.True(mine.ProductionValue < 10);
+		}
+	}
+
+	// 73
+	[Fact]
+	public void ACitizenIsGreeted()
+	{
+		using (GameWorld game = new GameWorld())
+		{
+			ServerPlayer player = game.OpenTown();
+			List<TownCharacter> citizens = TownWorld.Field<List<TownCharacter>>(Town, "walkCharas");
+			TownCharacter citizen = citizens.First(c => c.Card.cId != 10100000);
+			string ucId = citizen.Card.ucId;
+			citizen.OnSelectPlayer();
+			Assert.True(game.Until(() => citizen.Card.love == 20, 300));
+			Assert.Equal(20, player.FindCard(ucId).love);
+			Assert.Equal(CharacterEvent.Status.Released, citizen.Card.talkEventName0Status);
+		}
+	}
+
+	// 73
+	[Fact]
+	public void ACitizenWhoseTalksAreAllSeenAwakens()
+	{
+		using (GameWorld game = new GameWorld())
+		{
+			ServerCard card = null;
+			ServerPlayer player = game.OpenTown(p =>
+			{
+				card = p.cards[1];
+				card.love = card.loveMax;
+				card.talkEventName0 = "talk_town_a"; card.talkEventName1 = "talk_town_b"; card.talkEventName2 = "talk_town_c";
+				card.talkEventName3 = "talk_town_d"; card.talkEventName4 = "talk_town_e"; card.talkEventName5 = "talk_town_f";
+				card.talkEventName0Status = card.talkEventName1Status = card.talkEventName2Status = card.talkEventName3Status = card.talkEventName4Status = 2;
+				game.Server.State.AddItem(p, 3, 1);
+			});
+			TownCharacter citizen = TownWorld.Field<List<TownCharacter>>(Town, "walkCharas").Single(c => c.Card.ucId == card.ucId);
+			citizen.OnSelectPlayer();
+			Assert.True(Town.GiftMenu.gameObject.activeSelf);
+			game.Click(Town.GiftMenu, "OnButtonOK");
+			Assert.True(game.Until(() => Town.IsEvolu, 300));
+			Assert.Equal(card.cId, Town.EvoluCardId);
+			Assert.Equal(1, card.awakeFlag);
+			Assert.DoesNotContain(player.items, i => i.iId == 3);
+			// the awakening's screen
+			Assert.True(game.Until(() => Singleton<OutGameManager>.I.GetCurrentScene() == OutGameManager.Scene.CharaEvolu, 600));
+		}
+	}
+
+	// 73
+	[Fact]
+	public void TheCitizensBatheInTheBathHouse()
+	{
+		using (GameWorld game = new GameWorld())
+		{
+			DateTime now = DateTime.Now;
+			game.OpenTown(p => p.Build(game, 2, 1, 20, 16, TownBuildingState.Complete, now, now));
+			Building bath = game.Building(2);
+			game.TapBuilding(bath);
+			game.Click(Town.BuildingMenu, "OnClickAction");
+			Assert.True(game.Until(() => Town.State.CurrentState is TownStateInTheBath, 300));
+			List<TownCharacter> bathing = TownWorld.Field<List<TownCharacter>>(Town, "bathCharas");
+			Assert.True(game.Until(() => bathing.Count > 0, 60));
+			Assert.Equal(TownWorld.Player.CurrentDeck.HandUnits.Count, bathing.Count);
+			Assert.All(bathing, c => Assert.Equal(Vector3.one, c.transform.localScale));
+		}
+	}
+
+	// 74
+	[Fact]
+	public void AFriendsTownIsVisitedAndLeft()
+	{
+		using (GameWorld game = new GameWorld())
+		{
+			ServerPlayer friend = null;
+			game.OpenTown(p =>
+			{
+				friend = game.Server.State.CreatePlayer(Guid.NewGuid().ToString("N"));
+				p.follows.Add(friend.info.id);
+			});
+			game.Click(Town.MainMenu, "OnClickOdekake");
+			Assert.True(game.Until(() => Town.NowPlayingMode == TownManager.PlayingMode.Odekake && Town.State.CurrentState is TownStateIdle, 3000));
+			Assert.Equal(friend.info.id, Town.OdekakeFriendInfo.userInfo.id);
+			OdekakeMenu odekake = TownWorld.Field<OdekakeMenu>(Town, "odekakeMenu");
+			Assert.True(odekake.gameObject.activeSelf);
+			Assert.False(Town.MainMenu.gameObject.activeSelf);
+			Assert.Same(Singleton<GlobalDataManager>.I.m_FriendCity, Town.Data);
+
+			game.Click(odekake, "OnClickGoHome");
+			Assert.True(game.Until(() => Town.NowPlayingMode == TownManager.PlayingMode.MyHome && Town.State.CurrentState is TownStateIdle, 3000));
+			Assert.True(Town.MainMenu.gameObject.activeSelf);
+		}
+	}
+
+	// 75
+	[Fact]
+	public void TheRegionGrowsWhenTheHallReachesLevelTwo()
+	{
+		using (GameWorld game = new GameWorld())
+		{
+			// the Town Hall's level up to 2 is finished and waits for the player
+			DateTime now = DateTime.Now;
+			ServerPlayer player = game.OpenTown(p =>
+			{
+				p.status.level = 2;
+				p.Build(game, 0, 2, 17, 21, TownBuildingState.Constructing, now.AddSeconds(-1), now);
+			});
+			Assert.IsType<BuildingStateConstructionComplete>(Town.CityBases.StateContext.CurrentState);
+
+			game.TapBuilding(Town.CityBases);
+			Assert.True(game.Until(() => TownWorld.Player.town.regionId == 2, 300));
+			// the hall's finishing: its logo, then its dialog; then the region's upgrade
+			Assert.True(game.Until(() => game.OpenDialog() != null, 300));
+			Assert.True(game.AnswerDialog(Dialog.Result.Yes));
+			Assert.True(game.Until(() => Town.RegionPosList.Count == 196 && !Town.IsRegulateUI, 3000));
+			Assert.Equal(2, player.town.regionId);
+		}
+	}
+}
