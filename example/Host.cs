@@ -37,7 +37,9 @@ public static class Host
 			// the camera manager of the scene's 3D view: each content scene holds its own (InGame makes its own; Singleton<CameraManager>.I must find that one there)
 			Put(root, "CameraManager"); });
 		Engine.RegisterScene("InGame", () => Put(Scene(SceneManager.Scene.InGame), "InGameManager"));
-		Engine.RegisterScene("ActionEditor", () => { GameObject root = Scene(SceneManager.Scene.ActionEditor); Put(root, "ActionEditor"); Put(root, "CameraManager"); });
+		Engine.RegisterScene("ActionEditor", () => { GameObject root = Scene(SceneManager.Scene.ActionEditor); Put(root, "ActionEditor"); Put(root, "CameraManager");
+			// the editor's floor, which the test enemy stands on (its top at y = 0)
+			BoxCollider floor = Child(root, "Floor").AddComponent<BoxCollider>(); floor.size = new Vector3(100f, 1f, 100f); floor.center = new Vector3(0f, -0.5f, 0f); });
 		Engine.RegisterScene("EmptyScene", () => Put(Root("EmptyScene"), "EmptyScene"));
 
 		// UI_Common: its ten object layers
@@ -98,15 +100,66 @@ public static class Host
 		// the talk's balloons of the other talk types (UI_Talk's TALK loads UI_TalkListItem<type>): a UI_TalkListItem of that type
 		foreach (UI_Talk.TalkType type in new[] { UI_Talk.TalkType.MONOLOGUE, UI_Talk.TalkType.STRONG, UI_Talk.TalkType.SHOUT, UI_Talk.TalkType.WHISPER })
 		{
-			Engine.RegisterPrefab("UI/Prefabs/UI_TalkListItem" + type, prefab => ((UI_TalkListItem)HostTown.Carry(prefab, typeof(UI_TalkListItem))).mTalkType = type);
+			Engine.RegisterPrefab("UI/Prefabs/UI_TalkListItem" + type, prefab => ((UI_TalkListItem)Engine.AddPrefabComponent(prefab, typeof(UI_TalkListItem))).mTalkType = type);
 		}
 		// prefabs named other than their script
-		// the battle's HUD (for the right or the left hand): its minimap is drawn on a texture
+		// the battle's field: its ground (the map chips' mesh colliders are art, not here) is a box the characters stand on
+		Engine.RegisterPrefab("Common/Prefabs/FieldModel", prefab => {
+			GameObject ground = Child(prefab, "Ground");
+			ground.layer = LayerMask.NameToLayer("Stage");
+			BoxCollider box = ground.AddComponent<BoxCollider>();
+			box.size = new Vector3(200f, 1f, 200f);
+			box.center = new Vector3(0f, -0.5f, 0f);
+		});
+		// the quest's result screen: four affection slots and four party slots, eight drop frames with
+		// their counts, the sub-missions' three stars
+		Engine.RegisterPrefab("UI/Prefabs/UI_Result", prefab => {
+			UI_Result result = prefab.GetComponent<UI_Result>();
+			for (int i = 0; i < 4; i++)
+			{
+				Field<List<UI_ResultLoveListItem>>(result, "m_ResultLoveListItems").Add((UI_ResultLoveListItem)Engine.AddPrefabComponent(Child(prefab, "Love" + i), typeof(UI_ResultLoveListItem)));
+				Field<List<GameObject>>(result, "m_ResultCharaListItemParents").Add(Child(prefab, "Chara" + i));
+			}
+			for (int i = 0; i < 8; i++)
+			{
+				Field<List<UITexture>>(result, "m_TextureCards").Add(Child(prefab, "Drop" + i).AddComponent<UITexture>());
+				Field<List<UILabel>>(result, "m_LabelDropNums").Add(Child(prefab, "DropNum" + i).AddComponent<UILabel>());
+			}
+			for (int i = 0; i < 3; i++)
+			{
+				Field<List<UISprite>>(result, "m_SpriteStars").Add(Child(prefab, "Star" + i).AddComponent<UISprite>());
+				Field<List<UISprite>>(result, "m_SpriteStarsShines").Add(Child(prefab, "StarShine" + i).AddComponent<UISprite>());
+				Field<List<UILabel>>(result, "m_LabelStars").Add(Child(prefab, "StarLabel" + i).AddComponent<UILabel>());
+			}
+		});
+		// a character's shadow
+		Engine.RegisterPrefab("Common/Prefabs/Shadow", prefab => prefab.AddComponent<CircleShadow>());
+		// the player models (the cards' of the server stand-in): the bones the battle finds by name
+		foreach (int model in new[] { 10100000, 10200000, 10300000, 10400000, 10500000, 10600000 })
+			Engine.RegisterPrefab("Character/Prefabs/Player/ply_" + model.ToString("00000000"), prefab => {
+				GameObject root = Child(prefab, "Root");
+				foreach (string bone in new[] { "Head", "Foot_R", "Foot_L", "WepPos_R", "WepPos_L" }) Child(root, bone);
+			});
+		// the battle's HUD (for the right or the left hand): its minimap is drawn on a texture; the
+		// party's faces are buttons (a tap on a member's face switches to it), so is the pause button
 		foreach (string hand in new[] { "Right", "Left" })
 			Engine.RegisterPrefab("UI/Prefabs/UI_InGame_" + hand, prefab => {
 				UI_InGame ui = (UI_InGame)Engine.AddPrefabComponent(prefab, typeof(UI_InGame));
 				ui.isLeft = hand == "Left";
 				ui.MiniMap.gameObject.AddComponent<UITexture>();
+				ui.chainLogo.gameObject.AddComponent<UISprite>();
+				foreach (UI_InGameCharacter member in new UI_InGameCharacter[] { ui.uiInGamePlayer, ui.uiInGameHelper })
+				{
+					GameObject face = member.icon.chara.gameObject;
+					face.AddComponent<UIButton>();
+					face.AddComponent<UIButtonScale>();
+					UIButtonMessage message = face.AddComponent<UIButtonMessage>();
+					message.target = member.gameObject;
+					message.functionName = member is UI_InGamePlayer ? "OnClickCharacter" : null;
+				}
+				UIButtonMessage pause = ui.pauseButton.AddComponent<UIButtonMessage>();
+				pause.target = prefab;
+				pause.functionName = "OnClickPause";
 			});
 		// the battle's logos (start, complete, failed, boss, victory): a Logo with its animation
 		foreach (string logo in new[] { "logo_start", "logo_missioncomplete", "logo_missionfaild", "logo_boss", "logo_victory" })
@@ -144,11 +197,42 @@ public static class Host
 			prefab.AddComponent<BoxCollider>().size = new Vector3(4f, 3f, 0.5f);
 		});
 		Engine.RegisterPrefab("OutGame/Portal/Portal", prefab => prefab.AddComponent<UI_PortalCounter>());
-		// the soul board: its four limit-break gems and the four background circles
+		// the soul board: its four limit-break gems and the four background circles; the menu (made by Open) is not in it
 		Engine.RegisterPrefab("UI/Prefabs/SoulBoard/UI_UnitEnhanceTree", prefab => {
 			UI_UnitEnhanceTree tree = prefab.GetComponent<UI_UnitEnhanceTree>();
+			Unset(tree, "m_Menu");
 			for (int i = 0; i < tree.limitBreakGems.Length; i++) tree.limitBreakGems[i] = Child(prefab, "LimitBreakGem" + i).AddComponent<LimitBreakGem>();
 			for (int i = 0; i < tree.bgCircles.Length; i++) tree.bgCircles[i] = Child(prefab, "bgCircle" + i).AddComponent<UITexture>();
+		});
+		// the soul board's menu: its three windows (parameters, status blocks, skills; six lines each) and the limit-break
+		// button's four stars, which point back at the menu; the character and the details are made when it runs
+		Engine.RegisterPrefab("UI/Prefabs/SoulBoard/UI_UnitEnhanceTreeMenu", prefab => {
+			UI_UnitEnhanceTreeMenu menu = prefab.GetComponent<UI_UnitEnhanceTreeMenu>();
+			Unset(menu, "m_Character", "m_UI_UnitEnhanceDetail", "m_UI_UnitEnhanceLimitBreakDetail", "levelUpLogo");
+			Unset(menu.limitBreakButton, "menu");
+			menu.limitBreakButton.menu = menu;
+			for (int i = 0; i < 4; i++) menu.limitBreakButton.stars.Add(Child(menu.limitBreakButton.gameObject, "star" + i).AddComponent<UITexture>());
+			foreach (Type type in new[] { typeof(UI_UnitEnhanceTreeMenuParameterWindow), typeof(UI_UnitEnhanceTreeMenuStatusBlockWindow), typeof(UI_UnitEnhanceTreeMenuSkillWindow) })
+			{
+				UI_UnitEnhanceTreeMenuWindowBase window = (UI_UnitEnhanceTreeMenuWindowBase)Engine.AddPrefabComponent(Child(prefab, type.Name), type);
+				Unset(window, "parentMenu");
+				window.parentMenu = menu;
+				for (int i = 0; i < 6; i++) window.parameters.Add((UI_UnitEnhanceTreeMenuParameter)Engine.AddPrefabComponent(Child(window.gameObject, "parameter" + i), typeof(UI_UnitEnhanceTreeMenuParameter)));
+				menu.menus.Add(window);
+			}
+		});
+		// a node of the soul board and its label: what they point at is set when the board is built
+		Engine.RegisterPrefab("UI/Prefabs/SoulBoard/UI_UnitEnhanceTreeItem", prefab => Unset(prefab.GetComponent<UI_UnitEnhanceTreeItem>(), "m_Label", "m_Gem", "m_GemStone", "parentCamera", "m_PrevItem", "m_ParentTree"));
+		Engine.RegisterPrefab("UI/Prefabs/SoulBoard/UI_UnitEnhanceTreeItemLabel", prefab => Unset(prefab.GetComponent<UI_UnitEnhanceTreeItemLabel>(), "parentCamera", "parent"));
+		Engine.RegisterPrefab("UI/Prefabs/SoulBoard/UI_UnitEnhanceDetail", prefab => Unset(prefab.GetComponent<UI_UnitEnhanceDetail>(), "treeItem", "panel"));
+		// the limit break's detail: its four stars, and the rune button (copied for each cost) that sends its click to the detail
+		Engine.RegisterPrefab("UI/Prefabs/SoulBoard/UI_UnitEnhanceLimitBreakDetail", prefab => {
+			UI_UnitEnhanceLimitBreakDetail detail = prefab.GetComponent<UI_UnitEnhanceLimitBreakDetail>();
+			for (int i = 0; i < 4; i++) Field<List<UITexture>>(detail, "stars").Add(Child(prefab, "star" + i).AddComponent<UITexture>());
+			UI_UnitEnhanceLimitBreakRuneButton rune = Field<UI_UnitEnhanceLimitBreakRuneButton>(detail, "m_LimitBreakRuneButton");
+			Unset(rune, "detail");
+			rune.detail = detail;
+			rune.gameObject.AddComponent<UIButtonMessage>().functionName = "OnClick";
 		});
 		Engine.RegisterPrefab("UI/Prefabs/UI_WeaponEditListEq", prefab => Engine.AddPrefabComponent(prefab, typeof(UI_WeaponEditList)));
 		Engine.RegisterPrefab("OutGame/WeaponShop/weaponshop", prefab => Engine.AddPrefabComponent(prefab, typeof(UI_WeaponShop)));
@@ -157,11 +241,13 @@ public static class Host
 		});
 		Engine.RegisterPrefab("OutGame/DailyBonus/DailyBonus", prefab => HostTown.Carry(prefab, typeof(UI_DailyBonus)));
 		// the area map: its walking character stands idle (no script here gives it a unit to show), its
-		// render-texture camera carries the blur, the pages' backgrounds are UI_CommonBG textures
+		// render-texture camera carries the blur, the location page has the render texture that the
+		// location's camera draws into, the pages' backgrounds are UI_CommonBG textures
 		Engine.RegisterPrefab("UI/Prefabs/UI_Area", prefab => {
 			UI_Area area = prefab.GetComponent<UI_Area>();
 			area.m_MapInfo.m_Character.gameObject.SetActive(false);
 			area.m_MapInfo.m_3DCameraRenderTexture.gameObject.AddComponent<BlurEffect>();
+			area.m_LocationInfo.m_RenderTexture = new RenderTexture(512, 512, 16);
 			foreach (GameObject bg in new[] { area.m_EventSelectInfo.CommonBG, area.m_LocationInfo.CommonBG, area.m_FriendInfo.CommonBG, area.m_DeckInfo.CommonBG })
 			{
 				bg.AddComponent<UITexture>();
@@ -173,6 +259,8 @@ public static class Host
 		{
 			Engine.RegisterPrefab("Location/Prefab/" + bg, prefab => Child(prefab, "BGCamera").AddComponent<Camera>());
 		}
+		// the title's recommendation of a transferable account: its window's open tween
+		Engine.RegisterPrefab("UI/Prefabs/UI_AdvancedRecommend", prefab => Serialize(prefab.GetComponent<UI_AdvancedRecommend>(), "openTween", Child(prefab, "openTween").AddComponent<TweenAlpha>()));
 		// the menu's talk-read reward: its OK button sends OnClickOK to it
 		Engine.RegisterPrefab("UI/Prefabs/UI_Menu", prefab => {
 			Component reward = prefab.GetComponent<UI_Menu>().AreaTalkReadReward;
@@ -246,6 +334,24 @@ public static class Host
 		component.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(component, value);
 	}
 
+	static T Field<T>(object component, string field)
+	{
+		return (T)component.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(component);
+	}
+
+	// fields that the prefab leaves empty (its script fills them when it runs): their placeholder children go
+	static void Unset(Component component, params string[] fields)
+	{
+		foreach (string field in fields)
+		{
+			FieldInfo f = component.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+			Object value = f.GetValue(component) as Object;
+			GameObject go = value is Component ? ((Component)value).gameObject : value as GameObject;
+			if (go != null && go.transform.parent == component.transform) Object.DestroyImmediate(go, true);
+			f.SetValue(component, null);
+		}
+	}
+
 	// a tap on the object of that name; where the screen has no such object (its prefab's buttons
 	// are not here), the button's UIButtonMessage is played: the newest live script with a handler
 	// (`function`, as "Method" or "Script.Method", else OnButton or OnClick taking the button; a
@@ -309,7 +415,8 @@ public static class Host
 		if (shown)
 		{
 			text.Append(' ', depth * 2).Append(t.name);
-			if (label != null && !string.IsNullOrEmpty(label.text)) text.Append(": \"").Append(label.text.Replace("\n", "\\n")).Append('"');
+			// the text as the label shows it: NGUI's colour codes ([FFFFFF], [-]) are not shown
+			if (label != null && !string.IsNullOrEmpty(label.text)) text.Append(": \"").Append(System.Text.RegularExpressions.Regex.Replace(label.text, @"\[([0-9a-fA-F]{6}|-)\]", "").Replace("\n", "\\n")).Append('"');
 			text.Append('\n');
 			depth++;
 		}

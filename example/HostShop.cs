@@ -28,6 +28,59 @@ public static class HostShop
 			UnityEngine.Object.DestroyImmediate(gacha.uiCharaGacha.gameObject, true);
 			gacha.uiCharaGacha = null;
 		});
+		// the character gacha's cuts (the parts the reveal finds by name): the court models (the
+		// second's body carries its material), the third cut's camera with its animation and its
+		// back lights; the rarity logo's marks
+		Engine.RegisterPrefab("OutGame/CharacterGacha/Prefabs/CharacterGacha_Cut01", prefab => Child(prefab, "ply_courtmodel"));
+		Engine.RegisterPrefab("OutGame/CharacterGacha/Prefabs/CharacterGacha_Cut02", prefab =>
+			Child(Child(prefab, "ply_courtmodel"), "body").AddComponent<SkinnedMeshRenderer>());
+		Engine.RegisterPrefab("OutGame/CharacterGacha/Prefabs/CharacterGacha_Cut03", prefab => {
+			Child(prefab, "gacha_cut03_camera").AddComponent<Animation>();
+			foreach (string light in new[] { "light_back_star02", "light_back_star03", "light_back_star04" }) Child(prefab, light);
+		});
+		Engine.RegisterPrefab("OutGame/CharacterGacha/Prefabs/logo_rarity", prefab => {
+			foreach (string mark in new[] { "star_01", "star_02", "star_03", "star_04", "star_05", "rainbow_lune", "rainbow_highlune", "raobow_starlune", "new", "get" })
+				Child(prefab, mark);
+		});
+		// the weapon gacha's effect: the lion's material, a pivot for each weapon type (sword, glove,
+		// axe, spear, bow, rod)
+		Engine.RegisterPrefab("OutGame/WeaponGacha/Prefabs/WeaponGacha", prefab => {
+			WeaponGacha effect = prefab.GetComponent<WeaponGacha>();
+			effect.m_MeshRendererLion.sharedMaterial = new Material(Shader.Find("Unlit/Texture"));
+			for (int i = 0; i < 6; i++) List<GameObject>(effect, "m_ObjPivots").Add(Child(prefab, "Pivot" + i));
+		});
+		// the weapon gacha's terms: named other than its script, which is the rune terms' (UI_Gacha reads its height so)
+		Engine.RegisterPrefab("UI/Prefabs/Gacha/UI_GachaTermsWeapon", prefab => Engine.AddPrefabComponent(prefab, typeof(UI_GachaTermsRune)));
+		// the birthday entry: the year's and the month's choice lists show the choice on the labels
+		// the entry reads
+		Engine.RegisterPrefab("UI/Prefabs/UI_InputBirthday", prefab => {
+			UI_InputBirthday entry = prefab.GetComponent<UI_InputBirthday>();
+			UIPopupList year = (UIPopupList)Field(entry, "m_PopupYear").GetValue(entry);
+			UIPopupList month = (UIPopupList)Field(entry, "m_PopupMonth").GetValue(entry);
+			year.textLabel = (UILabel)Field(entry, "m_LabelYear").GetValue(entry);
+			month.textLabel = (UILabel)Field(entry, "m_LabelMonth").GetValue(entry);
+			for (int y = DateTime.Now.Year; y >= 1900; y--) year.items.Add(y.ToString());
+			for (int m = 1; m <= 12; m++) month.items.Add(m.ToString());
+		});
+		// the player's profile: its invite button opens the invitation box prefab
+		Engine.RegisterPrefab("UI/Prefabs/UI_UserStatus", prefab => {
+			UI_UserStatus status = prefab.GetComponent<UI_UserStatus>();
+			UnityEngine.Object.DestroyImmediate((GameObject)Field(status, "m_InvitationBoxPrefab").GetValue(status), true);
+			Serialize(status, "m_InvitationBoxPrefab", Resources.Load("UI/Prefabs/UI_InvitationBox"));
+		});
+		// the invitation box: its background carries the open and the close tween (by tween group,
+		// idle until played); the close tween, when finished, calls OnCloseComplete
+		Engine.RegisterPrefab("UI/Prefabs/UI_InvitationBox", prefab => {
+			UI_InvitationBox box = prefab.GetComponent<UI_InvitationBox>();
+			GameObject bg = ((UISprite)Field(box, "m_SpriteBG").GetValue(box)).gameObject;
+			TweenAlpha open = bg.AddComponent<TweenAlpha>();
+			open.tweenGroup = (int)eInvitationBoxTweenGroup.Open;
+			open.enabled = false;
+			TweenAlpha close = bg.AddComponent<TweenAlpha>();
+			close.tweenGroup = (int)eInvitationBoxTweenGroup.Close;
+			close.enabled = false;
+			close.onFinished.Add(new EventDelegate(box, "OnCloseComplete"));
+		});
 	}
 
 	static GameObject Child(GameObject parent, string name)

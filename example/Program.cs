@@ -4,6 +4,9 @@
  *   tap NAME [FUNCTION]   taps the object NAME (or the screen's button of that name, whose
  *                         handler FUNCTION may be named as OnClick or UI_Title.OnClick)
  *   frames N              runs N frames
+ *   talk NAME             plays the talk script Event/NAME.txt of the resources folder as the game
+ *                         plays a talk (UI_Common.OpenTalk); `tap Sprite Window BG UI_Talk.OnButton`
+ *                         reads on, `tap Button Skip Talk UI_Talk.OnButton` skips
  *   quit
  * After each command the active screen is printed.
  */
@@ -29,6 +32,10 @@ static class Program
 					return;
 				case "frames":
 					Engine.Run(int.Parse(words[1]));
+					break;
+				case "talk":
+					UIManager.I.CommonUI.OpenTalk(words[1], UIManager.I.gameObject, () => Console.WriteLine("(the talk has ended)"));
+					Engine.Run(60);
 					break;
 				case "tap":
 					string[] tap = words.Length > 1 ? SplitTap(words[1]) : new string[] { "" };

@@ -180,7 +180,7 @@ public class CharacterManager : Singleton<CharacterManager>
 	}
 
 	/// <summary>
-	/// Loads the helper's unit.
+	/// Loads the helper's unit and the AI it acts by (FriendAIController: its weapon type's AI 00).
 	/// </summary>
 	public IEnumerator LoadAsyncFriendUnit()
 	{
@@ -190,6 +190,7 @@ public class CharacterManager : Singleton<CharacterManager>
 			yield break;
 		}
 		yield return StartCoroutine(LoadUnit(helperUnit));
+		yield return StartCoroutine(LoadPaths(new List<string> { "AISystem/Player/FriendAI_" + ((int)helperUnit.Weapon.WeaponType).ToString("0000") + "00.asset" }));
 	}
 
 	/// <summary>

@@ -110,7 +110,7 @@ public class StageManager : Singleton<StageManager>
 	#region Loading
 	/// <summary>
 	/// Loads what every stage of the quest needs (stage objects, map chips, enemies and their AI,
-	/// monster motions, stage events), then calls onComplete.
+	/// monster motions, stage events, the models of the drops), then calls onComplete.
 	/// </summary>
 	public void LoadAsyncStageDataRequest(Action onComplete)
 	{
@@ -139,6 +139,15 @@ public class StageManager : Singleton<StageManager>
 			if (!string.IsNullOrEmpty(stage.ev))
 			{
 				AddPath(paths, StageEventAIPath + stage.ev + ".asset");
+			}
+			// the models of what its enemies, boxes and objects drop
+			foreach (int itemId in stage.DropItemIds())
+			{
+				AddPath(paths, ItemModel.GetModelPath(itemId));
+			}
+			foreach (int weaponId in stage.DropWeaponIds())
+			{
+				AddPath(paths, WeaponModel.GetModelPath(weaponId));
 			}
 			foreach (QuestGenerateModel.Stage.EnemyParam param in stage.stageEnemyParams)
 			{

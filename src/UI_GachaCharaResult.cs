@@ -410,6 +410,8 @@ public class UI_GachaCharaResult : MonoBehaviour
 
         yield return new WaitForEndOfFrame();
 
+        // ガチャ側で暗転しているので明ける
+        Singleton<TransitionManager>.I.FadeIn(0.0f, 0.3f);
 
         // 臨時施策対応 #5726
         {

@@ -140,6 +140,12 @@ public class UI_Purchase : MonoBehaviour
 
 		yield return new WaitForEndOfFrame();
 
+		// 誕生日が未登録なら入力画面を開く.
+		if(!UI_InputBirthday.hasUserRegisterBirthDay())
+		{
+			yield return StartCoroutine(this.CheckBirthdayCoroutine());
+		}
+
 		bool isRequesting = true;
 		this.RequestUserPurchaseItemList(() =>
 		{

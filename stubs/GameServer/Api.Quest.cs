@@ -195,7 +195,8 @@ namespace GameServer
 		/// QuestGenerateModel.RequestSendForm (qt, qid, did, fid, fcid, hard) -> the quest's
 		/// stages, monsters, skills and attacks, qt back and a continue token. ERR_QUEST_NOT_OPEN
 		/// for a locked quest, ERR_DECK_NO_SET_CARD for a party without leader,
-		/// ERR_QUEST_COST_OVER when the party costs more than the player's maxCost.
+		/// ERR_QUEST_COST_OVER when the party costs more than the player's maxCost,
+		/// ERR_QUEST_NOT_ENOUGH_STAMINA when the player's stamina is short of the quest's.
 		/// </summary>
 		[Url("ajax/quest/generate")]
 		object QuestGenerate(Call call)
@@ -212,6 +213,7 @@ namespace GameServer
 			if (!party.Any(u => u.odrNo == 0)) { throw new ApiException(Error.ERR_DECK_NO_SET_CARD); }
 			int cost = party.Sum(u => { Card c = player.FindCard(u.ucId); return c == null ? 0 : c.cost; });
 			if (cost > player.status.maxCost + player.addParameter.costUp) { throw new ApiException(Error.ERR_QUEST_COST_OVER); }
+			if (quest.questId != Master.DreamQuestId && !player.SpendStamina(State.Now(), quest.requiredStamina)) { throw new ApiException(Error.ERR_QUEST_NOT_ENOUGH_STAMINA); }
 
 			QuestProgress progress = player.Quest(quest.questId);
 			if (QuestStatus(player, quest) == QuestNew) { progress.status = QuestNormal; }
@@ -335,8 +337,8 @@ namespace GameServer
 			{
 				{ "before", before },
 				{ "after", player.status },
-				{ "expInfos", new List<object>() },
-				{ "bpInfos", new List<object>() },
+				{ "expInfos", Enumerable.Range(before.level, player.status.level - before.level + 1).Select(lv => new Dictionary<string, object> { { "level", lv }, { "expPrev", lv > 1 ? Master.ExpNext(lv - 1) : 0 }, { "expNext", Master.ExpNext(lv) } }).ToList() },
+				{ "bpInfos", new List<object> { new Dictionary<string, object> { { "bpLevel", player.status.bpLevel }, { "bpPrev", player.status.bpPrev }, { "bpNext", player.status.bpNext }, { "bpName", player.status.bpName } } } },
 			};
 			data["userCards"] = new List<object>();
 			data["retRewards"] = new Dictionary<string, object>

@@ -253,14 +253,22 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// UserStaminaRecoverySendParam: this server keeps no stamina (quests never run short of
-		/// it), so stamina is always full: ERR_USER_STAMINA_MAX with the status, nothing spent.
+		/// UserStaminaRecoverySendParam (nowCrystal): fills the stamina for StaminaRecoveryCrystal
+		/// crystals -> the status (State.Stamina.cs); ERR_USER_STAMINA_MAX with the status, nothing
+		/// spent, when it is full.
 		/// </summary>
 		[Url("ajax/user/staminarecovery")]
 		object StaminaRecovery(Call call)
 		{
+			Player player = call.Player;
 			call.Int("nowCrystal");
-			return Answer(Error.ERR_USER_STAMINA_MAX, new Dictionary<string, object> { { "userStatus", call.Player.status } });
+			if (player.Stamina(State.Now()) >= Master.StaminaMax(player.status.level))
+			{
+				return Answer(Error.ERR_USER_STAMINA_MAX, new Dictionary<string, object> { { "userStatus", player.status } });
+			}
+			Error code = SpendCrystal(call, player, Master.StaminaRecoveryCrystal);
+			player.FillStamina(State.Now());
+			return Answer(code, new Dictionary<string, object> { { "userStatus", player.status } });
 		}
 
 		//==========================================================================================

@@ -246,7 +246,7 @@ namespace GameServer
 
 		public static readonly List<QuestMaster> Quests = new List<QuestMaster>
 		{
-			Talks(NewQuest(1, 1, "1-1", 1), null, "talk_quest_0001_after", "After the road"),
+			NewQuest(1, 1, "1-1", 1),
 			Talks(NewQuest(2, 1, "1-2", 1), "talk_quest_0002_before", null, "Before the bridge"),
 			NewQuest(3, 2, "2-1", 1),
 			NewQuest(4, 3, "3-1", 1),
@@ -262,7 +262,7 @@ namespace GameServer
 		{
 			QuestMaster quest = new QuestMaster { questId = questId, locationId = locationId, name = name };
 			StageMaster stage = new StageMaster { stageId = 1, mapId = mapId };
-			stage.stageEnemyParams.Add(new EnemyParamMaster { smonId = 1, monsterId = 1, hp = 100 + questId * 20, atk = 20, def = 10, hit = 10, agi = 10, exp = 10, gold = 50 });
+			stage.stageEnemyParams.Add(new EnemyParamMaster { smonId = 1, monsterId = 1, hp = 100 + questId * 20, atk = 20, def = 10, hit = 10, agi = 10, exp = 10, gold = 50, range = 5f });
 			stage.stageEnemies.Add(new EnemyMaster { id = 1, spawnId = 1, smonId = 1 });
 			stage.stageEnemies.Add(new EnemyMaster { id = 2, spawnId = 2, smonId = 1, dropId = 8, dropNum = 1, itemId = 1 });
 			stage.stageWarps.Add(new WarpMaster { id = 1, mapId = mapId, spawnId = 1 });
@@ -279,10 +279,18 @@ namespace GameServer
 			new MonsterMaster { id = 1, name = "Slime", modelId = 1 },
 		};
 
+		/// <summary>
+		/// The monsters' attack 10000001 (also the hero's action skill), the other cards' action skills
+		/// 10000002-6, and the three steps of each weapon type's normal attack combo (Player.
+		/// GetNormalAttackSkillId: weapon type * 10000 + 100 + step); all hit with attack 1.
+		/// </summary>
 		public static readonly List<ActionSkillMaster> ActionSkills = new List<ActionSkillMaster>
 		{
 			new ActionSkillMaster { skillId = 10000001, name = "Attack", range = 1.5f, atkId1 = 1 },
-		};
+		}
+		.Concat(Enumerable.Range(2, 5).Select(n => new ActionSkillMaster { skillId = 10000000 + n, name = "Strike", sp = 30, range = 1.5f, atkId1 = 1 }))
+		.Concat(Enumerable.Range(1, 6).SelectMany(w => Enumerable.Range(0, 3).Select(step => new ActionSkillMaster { skillId = w * 10000 + 100 + step, name = "Combo", range = 1.5f, atkId1 = 1 })))
+		.ToList();
 
 		public static readonly List<AttackMaster> Attacks = new List<AttackMaster>
 		{

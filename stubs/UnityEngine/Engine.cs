@@ -2,7 +2,7 @@
 // registers scene builders, runs frames and resets the engine between tests.
 //
 // One frame (Step): WWW answers and additive async scene loads of the last frame are taken in; Start of new
-// scripts; Update; coroutines waiting on null, WaitForSeconds, WWW, AsyncOperation and nested coroutines;
+// scripts; trigger events (Triggers); Update; coroutines waiting on null, WaitForSeconds, WWW, AsyncOperation and nested coroutines;
 // Invoke timers; LateUpdate; coroutines waiting on WaitForEndOfFrame; deferred Destroy; then Time advances by
 // FrameTime * timeScale. Time is simulated; a WWW request sent in a frame is answered by the next one.
 using System;
@@ -533,6 +533,7 @@ namespace UnityEngine
 				if (routine != null && !mb.m_Destroyed && mb.m_GameObject.activeInHierarchy) mb.StartCoroutine(routine);
 			}
 
+			Triggers.Step();
 			CallAll("Update");
 			RunCoroutines(false);
 			RunInvokes();
@@ -609,6 +610,7 @@ namespace UnityEngine
 			s_Invokes.Clear();
 			s_PendingDestroy.Clear();
 			s_PendingLoads.Clear();
+			Triggers.Reset();
 			lock (s_Requests) s_Requests.Clear();
 			s_AtEndOfFrame = false;
 			s_Loading = 0;

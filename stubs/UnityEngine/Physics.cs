@@ -118,7 +118,7 @@ namespace UnityEngine
 			Vector3 from = transform.position;
 			Vector3 to = from + motion;
 			RaycastHit hit;
-			if (motion.y < 0f && Physics.Cast(new Vector3(to.x, from.y + stepOffset, to.z), Vector3.down, out hit, stepOffset - motion.y, Physics.DefaultRaycastLayers, this))
+			if (motion.y < 0f && Physics.Cast(new Vector3(to.x, from.y + stepOffset, to.z), Vector3.down, out hit, stepOffset - motion.y, Physics.DefaultRaycastLayers, this, false))
 			{
 				to.y = hit.point.y;
 				transform.position = to;
@@ -180,8 +180,9 @@ namespace UnityEngine
 
 		public const int DefaultRaycastLayers = ~(1 << 2);
 
-		// the nearest enabled box collider (but `ignore`) of the mask along the ray, within distance
-		internal static bool Cast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask, Collider ignore)
+		// the nearest enabled box collider (but `ignore`; triggers too unless told not: a controller stands on solid ones only)
+		// of the mask along the ray, within distance
+		internal static bool Cast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask, Collider ignore, bool triggers = true)
 		{
 			hitInfo = new RaycastHit();
 			Vector3 dir = direction.normalized;
@@ -189,7 +190,7 @@ namespace UnityEngine
 			foreach (Object o in Engine.FindLive(typeof(BoxCollider)))
 			{
 				BoxCollider box = (BoxCollider)o;
-				if (!box.enabled || box == ignore || (layerMask & (1 << box.gameObject.layer)) == 0) continue;
+				if (!box.enabled || box == ignore || (!triggers && box.isTrigger) || (layerMask & (1 << box.gameObject.layer)) == 0) continue;
 				Vector3 scale = box.transform.lossyScale;
 				Vector3 center = box.transform.TransformPoint(box.center);
 				Vector3 half = new Vector3(Mathf.Abs(box.size.x * scale.x), Mathf.Abs(box.size.y * scale.y), Mathf.Abs(box.size.z * scale.z)) * 0.5f;

@@ -18,6 +18,10 @@ public class ActionEditorTests
 			Monster enemy = game.Find<Monster>();
 			Assert.Equal(100, enemy.Hp);
 			Assert.Equal(100, enemy.MaxHp);
+			// it stands on the editor's floor
+			Engine.Run(60);
+			Assert.Equal(100, enemy.Hp);
+			Assert.Equal(0f, enemy.transform.position.y, 3);
 		}
 	}
 }

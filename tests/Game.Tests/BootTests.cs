@@ -52,9 +52,9 @@ public class BootTests
 			game.BootToTitle();
 			Assert.True(game.Until(() => GlobalDataManager.I.m_Player.info.id > 0), "signed in");
 			UI_Title title = game.Find<UI_Title>();
-			OutGameManager.I.ChangeScene(OutGameManager.Scene.Inn);
-			Assert.True(game.Until(() => game.Find<UI_Inn>() != null));
-			Assert.Equal(OutGameManager.Scene.Inn, OutGameManager.I.GetCurrentScene());
+			OutGameManager.I.ChangeScene(OutGameManager.Scene.World);
+			Assert.True(game.Until(() => game.Find<UI_World>() != null));
+			Assert.Equal(OutGameManager.Scene.World, OutGameManager.I.GetCurrentScene());
 			Assert.True(title == null);
 		}
 	}

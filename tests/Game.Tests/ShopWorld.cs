@@ -1,7 +1,7 @@
-// What the item, shop, present, purchase, serial and gacha tests share: a player who has named
-// themselves, signed in as the title signs in (ajax/regist/check, ajax/deck/defaultweapon); a tap
-// on the prefab's button of one particular screen or row (the prefab's UIButtonMessage); the
-// common dialog's text and its answer.
+// What the item, shop, present, purchase, serial, stamina and gacha tests share: a player who has
+// named themselves, signed in as the title signs in (ajax/regist/check, ajax/deck/defaultweapon);
+// the server's record of that player; a tap on the prefab's button of one particular screen or
+// row (the prefab's UIButtonMessage); the common dialog's text and its answer.
 extern alias server;
 
 using System;
@@ -12,9 +12,11 @@ using ServerPlayer = server::GameServer.Player;
 
 internal static class ShopWorld
 {
-	// a new player on the server stand-in, named, with crystals, signed in as the title does
-	public static ServerPlayer Shopper(this GameWorld game, int crystal = 100)
+	// a new player on the server stand-in, named, with these crystals (and whatever setup adds),
+	// signed in as the title does once the title has opened
+	public static ServerPlayer Shopper(this GameWorld game, int crystal = 100, Action<ServerPlayer> setup = null)
 	{
+		Assert.True(game.Until(() => game.Find<UI_TitleBack>() != null), "the title has opened");
 		string token = Guid.NewGuid().ToString("N");
 		ServerPlayer player;
 		lock (game.Server.State)
@@ -22,6 +24,7 @@ internal static class ShopWorld
 			player = game.Server.State.CreatePlayer(token);
 			player.info.modiedName = 1;
 			player.status.crystal = crystal;
+			if (setup != null) setup(player);
 		}
 		Singleton<GlobalDataManager>.I.m_Account.token = token;
 		bool done = false;
@@ -49,6 +52,15 @@ internal static class ShopWorld
 		return player;
 	}
 
+	// reads the server's record of the player under the state's lock
+	public static T On<T>(this GameWorld game, Func<T> read)
+	{
+		lock (game.Server.State)
+		{
+			return read();
+		}
+	}
+
 	// a tap on the button of that name in the prefab of this screen or row: its UIButtonMessage
 	// sends function to the screen
 	public static void Press(this GameWorld game, Component screen, string button, string function = "OnButton")
@@ -63,11 +75,16 @@ internal static class ShopWorld
 		Engine.Run(5);
 	}
 
-	// the open common dialog's text, null when none is open (waits for one a few frames)
+	static UI_Dialog OpenDialog()
+	{
+		return Array.Find(UnityEngine.Object.FindObjectsOfType<UI_Dialog>(), d => d.IsEnable());
+	}
+
+	// the open common dialog's text once one is open (null when none opens)
 	public static string Dialog(this GameWorld game)
 	{
 		UI_Dialog dialog = null;
-		game.Until(() => (dialog = Array.Find(UnityEngine.Object.FindObjectsOfType<UI_Dialog>(), d => d.IsEnable())) != null, 60);
+		game.Until(() => (dialog = OpenDialog()) != null, 120);
 		return dialog == null ? null : ((UILabel)typeof(UI_Dialog).GetField("m_LabelBody", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).text;
 	}
 
@@ -76,6 +93,18 @@ internal static class ShopWorld
 	{
 		Assert.NotNull(game.Dialog());
 		game.Tap("Button (" + button + ") Dialog", "UI_Common.OnClick");
-		game.Until(() => Array.Find(UnityEngine.Object.FindObjectsOfType<UI_Dialog>(), d => d.IsEnable()) == null, 60);
+		Assert.True(game.Until(() => OpenDialog() == null, 120), "the dialog closes");
+		Engine.Run(5);
+	}
+
+	// a serialized part of a screen (a label, a button, a child screen)
+	public static T Part<T>(this Component screen, string field)
+	{
+		for (Type t = screen.GetType(); t != null; t = t.BaseType)
+		{
+			FieldInfo f = t.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+			if (f != null) return (T)f.GetValue(screen);
+		}
+		throw new ArgumentException(field);
 	}
 }

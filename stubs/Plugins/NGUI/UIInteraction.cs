@@ -1,6 +1,6 @@
 // Stand-in for the NGUI plug-in's interaction components (UIWidgetContainer, UIButtonColor,
 // UIButton, UIButtonMessage, UIButtonScale, UIInput, UIProgressBar, UISlider, UIScrollBar,
-// UIPopupList): they keep their values; a click (see UICamera.Tap) runs UIButton's onClick
+// UIPopupList, whose choice shows on its textLabel): they keep their values; a click (see UICamera.Tap) runs UIButton's onClick
 // delegates and makes UIButtonMessage send its function to its target.
 using System.Collections.Generic;
 using UnityEngine;
@@ -95,11 +95,17 @@ public class UIPopupList : UIWidgetContainer
 {
 	public List<string> items = new List<string>();
 	[SerializeField] string mSelectedItem = "";
+	// the label that shows the chosen item, if any
+	public UILabel textLabel;
 
 	// Until something is chosen the list shows its first item.
 	public string value
 	{
 		get { return (string.IsNullOrEmpty(mSelectedItem) && items.Count > 0) ? items[0] : mSelectedItem; }
-		set { mSelectedItem = value; }
+		set
+		{
+			mSelectedItem = value;
+			if (textLabel != null) textLabel.text = value;
+		}
 	}
 }

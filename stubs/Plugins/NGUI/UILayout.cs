@@ -1,16 +1,11 @@
 // Stand-in for the NGUI plug-in's layout helpers (UIRoot, UIAnchor, UIGrid, UIScrollView,
-// SpringPanel, UICenterOnChild, UISpriteAnimation): UIRoot scales itself as NGUI's does, UIGrid lays its active children out in a row
+// SpringPanel, UICenterOnChild, UISpriteAnimation): UIGrid lays its active children out in a row
 // of cells, UICenterOnChild reports its first active child as centred; the others keep what is set.
 using UnityEngine;
 
 public class UIRoot : MonoBehaviour
 {
 	public int manualHeight = 720;
-
-	// as NGUI's root: it scales itself so that manualHeight pixels span the view's 2 units
-	void Start() { Rescale(); }
-	void Update() { Rescale(); }
-	void Rescale() { if (manualHeight > 0) transform.localScale = Vector3.one * (2f / manualHeight); }
 }
 
 public class UIAnchor : MonoBehaviour
