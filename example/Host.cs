@@ -234,8 +234,26 @@ public static class Host
 			rune.detail = detail;
 			rune.gameObject.AddComponent<UIButtonMessage>().functionName = "OnClick";
 		});
+		// the weapon shop's details (named other than their script); the evolution's shows three material slots
+		Engine.RegisterPrefab("UI/Prefabs/UI_WeaponEnhanceDetail", prefab => Engine.AddPrefabComponent(prefab, typeof(UI_WeaponDetail)));
+		Engine.RegisterPrefab("UI/Prefabs/UI_WeaponEvolutionDetail", prefab => {
+			UI_WeaponDetail detail = (UI_WeaponDetail)Engine.AddPrefabComponent(prefab, typeof(UI_WeaponDetail));
+			for (int i = 0; i < 3; i++)
+			{
+				GameObject slot = Child(prefab, "CostItem" + i);
+				Field<List<UI_WeaponDetail.ViewCostItem>>(detail, "m_ViewCostItems").Add(new UI_WeaponDetail.ViewCostItem {
+					m_ObjRoot = slot, m_TextureImage = Child(slot, "Image").AddComponent<UITexture>(), m_LabelNum = Child(slot, "Num").AddComponent<UILabel>(),
+					m_spriteOverlay = Child(slot, "Overlay").AddComponent<UISprite>(), m_LabelNumOwn = Child(slot, "NumOwn").AddComponent<UILabel>(),
+					m_TweenColorTitle = slot.AddComponent<TweenColor>(), m_TweenColorNum = slot.AddComponent<TweenColor>(),
+				});
+			}
+		});
 		Engine.RegisterPrefab("UI/Prefabs/UI_WeaponEditListEq", prefab => Engine.AddPrefabComponent(prefab, typeof(UI_WeaponEditList)));
-		Engine.RegisterPrefab("OutGame/WeaponShop/weaponshop", prefab => Engine.AddPrefabComponent(prefab, typeof(UI_WeaponShop)));
+		// the weapon shop: the parents of the result's weapon, one a weapon type
+		Engine.RegisterPrefab("OutGame/WeaponShop/weaponshop", prefab => {
+			UI_WeaponShop shop = (UI_WeaponShop)Engine.AddPrefabComponent(prefab, typeof(UI_WeaponShop));
+			for (int i = 0; i < 6; i++) Field<List<GameObject>>(shop, "m_ParentOutputWeapons").Add(Child(prefab, "OutputWeapon" + i));
+		});
 		Engine.RegisterPrefab("OutGame/MyRoom/myroom", prefab => {
 			for (int i = 0; i < 2; i++) Child(prefab, "Camera" + i).AddComponent<Camera>();
 		});

@@ -192,7 +192,8 @@ namespace GameServer
 		//==========================================================================================
 
 		/// <summary>
-		/// DeckGetCompoWeaponDataSendParam (wId, level) -> the stats of that weapon at the next level.
+		/// DeckGetCompoWeaponDataSendParam (wId, level: the level after the enhance) -> the stats of
+		/// that weapon at that level.
 		/// </summary>
 		[Url("ajax/deck/getcompoweapondata")]
 		object GetCompoWeaponData(Call call)
@@ -205,11 +206,11 @@ namespace GameServer
 				{ "compoWeapon", new Dictionary<string, object>
 					{
 						{ "wId", master.wId },
-						{ "level", level + 1 },
-						{ "atk", master.atk + ComposeAtk * level },
-						{ "def", master.def + ComposeDef * level },
-						{ "hit", master.hit + ComposeHit * level },
-						{ "agi", master.agi + ComposeAgi * level },
+						{ "level", level },
+						{ "atk", master.atk + ComposeAtk * (level - 1) },
+						{ "def", master.def + ComposeDef * (level - 1) },
+						{ "hit", master.hit + ComposeHit * (level - 1) },
+						{ "agi", master.agi + ComposeAgi * (level - 1) },
 					}
 				},
 			};
