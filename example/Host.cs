@@ -197,10 +197,11 @@ public static class Host
 			prefab.AddComponent<BoxCollider>().size = new Vector3(4f, 3f, 0.5f);
 		});
 		Engine.RegisterPrefab("OutGame/Portal/Portal", prefab => prefab.AddComponent<UI_PortalCounter>());
-		// the soul board: its four limit-break gems and the four background circles; the menu (made by Open) is not in it
+		// the soul board: its nodes' list scrolls, its four limit-break gems and the four background circles; the menu (made by Open) is not in it
 		Engine.RegisterPrefab("UI/Prefabs/SoulBoard/UI_UnitEnhanceTree", prefab => {
 			UI_UnitEnhanceTree tree = prefab.GetComponent<UI_UnitEnhanceTree>();
-			Unset(tree, "m_Menu");
+			Unset(tree, "m_Menu", "m_uiScrollView");
+			tree.m_uiScrollView = Field<UIPanel>(tree, "m_ItemList").gameObject.AddComponent<UIScrollView>();
 			for (int i = 0; i < tree.limitBreakGems.Length; i++) tree.limitBreakGems[i] = Child(prefab, "LimitBreakGem" + i).AddComponent<LimitBreakGem>();
 			for (int i = 0; i < tree.bgCircles.Length; i++) tree.bgCircles[i] = Child(prefab, "bgCircle" + i).AddComponent<UITexture>();
 		});
@@ -224,16 +225,37 @@ public static class Host
 		// a node of the soul board and its label: what they point at is set when the board is built
 		Engine.RegisterPrefab("UI/Prefabs/SoulBoard/UI_UnitEnhanceTreeItem", prefab => Unset(prefab.GetComponent<UI_UnitEnhanceTreeItem>(), "m_Label", "m_Gem", "m_GemStone", "parentCamera", "m_PrevItem", "m_ParentTree"));
 		Engine.RegisterPrefab("UI/Prefabs/SoulBoard/UI_UnitEnhanceTreeItemLabel", prefab => Unset(prefab.GetComponent<UI_UnitEnhanceTreeItemLabel>(), "parentCamera", "parent"));
-		Engine.RegisterPrefab("UI/Prefabs/SoulBoard/UI_UnitEnhanceDetail", prefab => Unset(prefab.GetComponent<UI_UnitEnhanceDetail>(), "treeItem", "panel"));
-		// the limit break's detail: its four stars, and the rune button (copied for each cost) that sends its click to the detail
+		// a node's detail: its three rune slots
+		Engine.RegisterPrefab("UI/Prefabs/SoulBoard/UI_UnitEnhanceDetail", prefab => {
+			UI_UnitEnhanceDetail detail = prefab.GetComponent<UI_UnitEnhanceDetail>();
+			Unset(detail, "treeItem", "panel");
+			for (int i = 0; i < 3; i++) Field<List<UI_UnitEnhanceDetailRune>>(detail, "runes").Add((UI_UnitEnhanceDetailRune)Engine.AddPrefabComponent(Child(prefab, "rune" + i), typeof(UI_UnitEnhanceDetailRune)));
+		});
+		// the limit break's detail: its four stars, and the rune button (copied for each cost, with its button message) that points at the detail
 		Engine.RegisterPrefab("UI/Prefabs/SoulBoard/UI_UnitEnhanceLimitBreakDetail", prefab => {
 			UI_UnitEnhanceLimitBreakDetail detail = prefab.GetComponent<UI_UnitEnhanceLimitBreakDetail>();
 			for (int i = 0; i < 4; i++) Field<List<UITexture>>(detail, "stars").Add(Child(prefab, "star" + i).AddComponent<UITexture>());
 			UI_UnitEnhanceLimitBreakRuneButton rune = Field<UI_UnitEnhanceLimitBreakRuneButton>(detail, "m_LimitBreakRuneButton");
 			Unset(rune, "detail");
 			rune.detail = detail;
-			rune.gameObject.AddComponent<UIButtonMessage>().functionName = "OnClick";
+			rune.gameObject.AddComponent<UIButtonMessage>();
 		});
+		// the party slots' unit items (named other than their script)
+		foreach (string item in new[] { "UI/Prefabs/UI_UnitListItemMM", "UI/Prefabs/UI_UnitListItemM" }) Engine.RegisterPrefab(item, prefab => Engine.AddPrefabComponent(prefab, typeof(UI_UnitListItem)));
+		// the inn's unit lists: the party's four slots (the slot, the unit's place in it, the empty mark Empty0-3)
+		foreach (string list in new[] { "UI/Prefabs/UI_UnitEditList", "UI/Prefabs/UI_UnitSellList" })
+		{
+			Engine.RegisterPrefab(list, prefab => {
+				UI_UnitSelectList select = prefab.GetComponent<UI_UnitSelectList>();
+				for (int i = 0; i < 4; i++)
+				{
+					GameObject slot = Child(prefab, "Slot" + i);
+					Field<List<GameObject>>(select, "m_SlotItems").Add(slot);
+					Field<List<GameObject>>(select, "m_SlotUnits").Add(Child(slot, "Unit"));
+					select.m_SelectEmptyItems.Add(Child(slot, "Empty" + i));
+				}
+			});
+		}
 		// the weapon shop's details (named other than their script); the evolution's shows three material slots
 		Engine.RegisterPrefab("UI/Prefabs/UI_WeaponEnhanceDetail", prefab => Engine.AddPrefabComponent(prefab, typeof(UI_WeaponDetail)));
 		Engine.RegisterPrefab("UI/Prefabs/UI_WeaponEvolutionDetail", prefab => {
@@ -257,7 +279,8 @@ public static class Host
 		Engine.RegisterPrefab("OutGame/MyRoom/myroom", prefab => {
 			for (int i = 0; i < 2; i++) Child(prefab, "Camera" + i).AddComponent<Camera>();
 		});
-		Engine.RegisterPrefab("OutGame/DailyBonus/DailyBonus", prefab => HostTown.Carry(prefab, typeof(UI_DailyBonus)));
+		// the login bonus (its camera among the parts)
+		Engine.RegisterPrefab("OutGame/DailyBonus/DailyBonus", prefab => Engine.AddPrefabComponent(prefab, typeof(UI_DailyBonus)));
 		// the area map: its walking character stands idle (no script here gives it a unit to show), its
 		// render-texture camera carries the blur, the location page has the render texture that the
 		// location's camera draws into, the pages' backgrounds are UI_CommonBG textures
@@ -269,7 +292,7 @@ public static class Host
 			foreach (GameObject bg in new[] { area.m_EventSelectInfo.CommonBG, area.m_LocationInfo.CommonBG, area.m_FriendInfo.CommonBG, area.m_DeckInfo.CommonBG })
 			{
 				bg.AddComponent<UITexture>();
-				HostTown.Carry(bg, typeof(UI_CommonBG));
+				Engine.AddPrefabComponent(bg, typeof(UI_CommonBG));
 			}
 		});
 		// the locations' scenes (of the server stand-in's locations): their background camera
@@ -287,12 +310,12 @@ public static class Host
 			ok.functionName = "OnClickOK";
 		});
 		// a quest's helper in the helper list
-		Engine.RegisterPrefab("UI/Prefabs/UI_FriendListItemQuest", prefab => HostTown.Carry(prefab, typeof(UI_FriendListItem)));
+		Engine.RegisterPrefab("UI/Prefabs/UI_FriendListItemQuest", prefab => Engine.AddPrefabComponent(prefab, typeof(UI_FriendListItem)));
 		// the area map's location icons (the event's icon too is a UI_AreaLocation): their sprite and texture are buttons
 		foreach (string location in new[] { "UI/Prefabs/UI_AreaLocation", "UI/Prefabs/UI_AreaLocationEvent" })
 		{
 			Engine.RegisterPrefab(location, prefab => {
-				if (prefab.GetComponent<UI_AreaLocation>() == null) HostTown.Carry(prefab, typeof(UI_AreaLocation));
+				if (prefab.GetComponent<UI_AreaLocation>() == null) Engine.AddPrefabComponent(prefab, typeof(UI_AreaLocation));
 				foreach (string part in new[] { "m_UISprite", "m_UITexture" }) prefab.transform.Find(part).gameObject.AddComponent<UIButton>();
 			});
 		}

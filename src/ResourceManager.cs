@@ -587,7 +587,7 @@ public class ResourceManager : Singleton<ResourceManager> {
 		bool isAssetLoad = true, bool isPreload = false ) {
 		
 		// 読み込み済みでバージョンが異なる場合は改めて読み込みする
-		List<string> updatedPaths = paths.FindAll( p => m_ResourceInfos.ContainsKey( p ) );
+		List<string> updatedPaths = paths.Distinct().Where( p => m_ResourceInfos.ContainsKey( p ) ).ToList();
 		foreach( string path in updatedPaths ) {
 			string requestURL   = NetworkManager.GetRequestURL( path );
 

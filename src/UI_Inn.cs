@@ -12,6 +12,7 @@ public class UI_Inn : UIController
         InnTop,
         InnCardEdit,
         InnWeaponEdit,
+        InnUnitSell,
         InnExit,
         WeaponEnter,
         WeaponTop,
@@ -1139,6 +1140,34 @@ public class UI_Inn : UIController
         }
     }
 
+    public class State_InnUnitSell : State_Base
+    {
+        public override void Open()
+        {
+            Singleton<OutGameManager>.I.Menu.CloseTopMenu();
+            Singleton<OutGameManager>.I.Menu.OpenBottomMenu();
+
+            this.owner.m_PlaceInn.SetActive(true);
+            this.owner.m_PlaceInnCardEdit.SetActive(true);
+
+            this.owner.m_InnUnitSellList.gameObject.SetActive(true);
+            this.owner.m_InnUnitSellList.Open(Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.units, (based, units) =>
+                {
+                    this.owner.m_StateContext.ChangeState(UI_Inn.State.InnTop);
+                });
+
+            this.owner.SetOverAll(false);
+        }
+
+        public override void Close(State nextState, System.Action onComplete)
+        {
+            this.owner.m_InnUnitSellList.Clear();
+            this.owner.m_InnUnitSellList.gameObject.SetActive(false);
+
+            base.Close(nextState, onComplete);
+        }
+    }
+
     public class State_InnExit : State_Base
     {
         public override void Open()
@@ -2050,6 +2079,8 @@ public class UI_Inn : UIController
 
     UI_UnitEditList m_InnUnitEditList;
 
+    UI_UnitSellList m_InnUnitSellList;
+
     UI_WeaponEditList m_InnWeaponEditList;
 
     UI_UnitEnhanceTree m_UnitEnhanceTree;
@@ -2140,6 +2171,13 @@ public class UI_Inn : UIController
         objCardEdit.transform.localPosition = Vector3.zero;
         m_InnUnitEditList = objCardEdit.GetComponent<UI_UnitEditList>();
         m_InnUnitEditList.gameObject.SetActive(false);
+
+        GameObject objUnitSell = Object.Instantiate(Resources.Load("UI/Prefabs/UI_UnitSellList")) as GameObject;
+        objUnitSell.transform.parent = m_PlaceInnCardEdit.transform;
+        objUnitSell.transform.localScale = Vector3.one;
+        objUnitSell.transform.localPosition = Vector3.zero;
+        m_InnUnitSellList = objUnitSell.GetComponent<UI_UnitSellList>();
+        m_InnUnitSellList.gameObject.SetActive(false);
 
         GameObject objUnitBar = Object.Instantiate(Resources.Load("UI/Prefabs/UI_UnitBar")) as GameObject;
         objUnitBar.transform.parent = m_InnUnitBarParent.transform;
@@ -2275,6 +2313,10 @@ public class UI_Inn : UIController
             case "Button (btn_back) Inn":
                 this.SetOverAll(true);
                 this.m_StateContext.ChangeState(UI_Inn.State.InnExit);
+                break;
+            case "Button (Sell) Inn":
+                this.SetOverAll(true);
+                this.m_StateContext.ChangeState(UI_Inn.State.InnUnitSell);
                 break;
 
             // weapon

@@ -1,6 +1,6 @@
 /*
- * URLs of the party and its equipment: deck lists and edits, weapons (default weapons, compose,
- * evolve, sell), card detail, limit break (exceed) and the soul board (skill tree).
+ * URLs of the party and its equipment: deck lists and edits, unit sell, weapons (default weapons,
+ * compose, evolve, sell), card detail, limit break (exceed) and the soul board (skill tree).
  */
 using System;
 using System.Collections.Generic;
@@ -92,6 +92,41 @@ namespace GameServer
 			return DeckAll(player);
 		}
 
+		/// <summary>
+		/// DeckSellCardSendParam (ucid0..9, "-1" for none) -> DeckAll, the gold got (sell: 100 a
+		/// rarity star of each card) and money; a card that stands in a party of any deck is not
+		/// sold (the client does not let it be chosen).
+		/// </summary>
+		[Url("ajax/deck/sellcard")]
+		object SellCard(Call call)
+		{
+			Player player = call.Player;
+			List<Card> sold = new List<Card>();
+			for (int i = 0; i < 10; i++)
+			{
+				string ucid = call.Str("ucid" + i);
+				if (ucid == "-1") { continue; }
+				Card card = player.FindCard(ucid);
+				if (card == null) { throw new ApiException(Error.ERR_DECK_NO_SET_CARD); }
+				if (player.decks.Any(d => d.units.Any(u => u.ucId == ucid && u.odrNo >= 0))) { throw new ApiException(Error.Unknown); }
+				if (!sold.Contains(card)) { sold.Add(card); }
+			}
+			int sell = sold.Sum(c => 100 * c.rar);
+			foreach (Card card in sold)
+			{
+				player.cards.Remove(card);
+				foreach (Deck deck in player.decks)
+				{
+					deck.units.RemoveAll(u => u.ucId == card.ucId);
+				}
+			}
+			player.status.money += sell;
+			Dictionary<string, object> result = DeckAll(player);
+			result["sell"] = sell;
+			result["money"] = player.status.money;
+			return result;
+		}
+
 		private Card OwnedCard(Call call, Player player, Error notFound)
 		{
 			Card card = player.FindCard(call.Str("ucId"));
@@ -107,7 +142,7 @@ namespace GameServer
 			return new Dictionary<string, object>
 			{
 				{ "cId", card.cId },
-				{ "text", card.desc },
+				{ "text", Master.GetCard(card.cId).desc },
 				{ "cvName", card.cvName },
 				{ "lsId", card.lsId },
 				{ "lsName", card.lsName },
@@ -248,15 +283,16 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// DeckEvolveWeaponSendParam (uwId) -> money and the weapon's next evolution (next wId,
-		/// level 1, stats a fifth up), for eMoney and its item cost.
+		/// DeckEvolveWeaponSendParam (uwId) -> money and the weapon's next evolution (its evolve
+		/// wId, level 1, stats a fifth up), for eMoney and its item cost; the weapon must be at its
+		/// level max, and the last evolution (evolStep evolMax) evolves no more.
 		/// </summary>
 		[Url("ajax/deck/evolveweapon")]
 		object EvolveWeapon(Call call)
 		{
 			Player player = call.Player;
 			Weapon weapon = OwnedWeapon(player, call.Str("uwId"));
-			if (weapon.evolve >= weapon.evolMax) { throw new ApiException(Error.Unknown); }
+			if (weapon.evolve == 0 || weapon.level < weapon.levelMax) { throw new ApiException(Error.Unknown); }
 			foreach (Item cost in weapon.itemCost)
 			{
 				Item item = player.items.FirstOrDefault(i => i.iId == cost.iId);
@@ -267,8 +303,10 @@ namespace GameServer
 			{
 				TakeItem(player, cost.iId, cost.num, Error.Unknown);
 			}
-			weapon.wId++;
-			weapon.evolve++;
+			weapon.wId = weapon.evolve;
+			weapon.evolve = weapon.wId % 10 < weapon.evolMax ? weapon.wId + 1 : 0;
+			weapon.name = weapon.evolveName;
+			weapon.evolveName = weapon.name + "+";
 			weapon.level = 1;
 			weapon.atk = weapon.atk * 6 / 5;
 			weapon.def = weapon.def * 6 / 5;
@@ -335,8 +373,9 @@ namespace GameServer
 		};
 
 		/// <summary>
-		/// SkillTreeListModel.Skill list of a card: learned (2), learnable (1: first, or after a
-		/// learned one) or locked (0).
+		/// SkillTreeListModel.Skill list of a card: learned (2) or learnable (1); the client asks
+		/// for the node before it itself (learnStatus 0 locks a node for other reasons, which this
+		/// board has none of).
 		/// </summary>
 		private static List<Dictionary<string, object>> SkillList(Card card)
 		{
@@ -344,7 +383,7 @@ namespace GameServer
 			{
 				{ "no", node.no },
 				{ "prevNo", node.prevNo },
-				{ "learnStatus", card.learnedSkills.Contains(node.no) ? 2 : (node.prevNo == 0 || card.learnedSkills.Contains(node.prevNo)) ? 1 : 0 },
+				{ "learnStatus", card.learnedSkills.Contains(node.no) ? 2 : 1 },
 				{ "type", 1 },
 				{ "typeName", "Status" },
 				{ "effectType", node.effectType },

@@ -247,7 +247,7 @@ namespace GameServer
 		public static readonly List<QuestMaster> Quests = new List<QuestMaster>
 		{
 			NewQuest(1, 1, "1-1", 1),
-			Talks(NewQuest(2, 1, "1-2", 1), "talk_quest_0002_before", null, "Before the bridge"),
+			StoryBefore(NewQuest(2, 1, "1-2", 1), "talk_quest_0002_before", "Before the bridge"),
 			NewQuest(3, 2, "2-1", 1),
 			NewQuest(4, 3, "3-1", 1),
 			NewQuest(DreamQuestId, 0, "Dream", 1),
@@ -300,20 +300,12 @@ namespace GameServer
 		};
 
 		/// <summary>
-		/// The quest with a story (talk) before or after it, under title.
+		/// The quest with a story (talk script Event/&lt;talk&gt;) before it, under title.
 		/// </summary>
-		private static QuestMaster Talks(QuestMaster quest, string before, string after, string title)
+		private static QuestMaster StoryBefore(QuestMaster quest, string talk, string title)
 		{
-			if (before != null)
-			{
-				quest.beforeTalkEventName = before;
-				quest.beforeTalkEventNameTitle = title;
-			}
-			if (after != null)
-			{
-				quest.afterTalkEventName = after;
-				quest.afterTalkEventNameTitle = title;
-			}
+			quest.beforeTalkEventName = talk;
+			quest.beforeTalkEventNameTitle = title;
 			return quest;
 		}
 

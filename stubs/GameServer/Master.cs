@@ -135,7 +135,7 @@ namespace GameServer
 			return new Weapon
 			{
 				wId = wId, name = name, rar = rar, atk = atk, def = def, hit = hit, agi = agi,
-				level = 1, levelMax = 10 + rar * 10, evolMax = 3, evolve = 1,
+				level = 1, levelMax = 10 + rar * 10, evolMax = 3, evolve = wId + 1,
 				cMoney = 100 * rar, sMoney = 50 * rar, eMoney = 1000 * rar,
 				evolveName = name + "+",
 				itemCost = new List<Item> { new Item { iId = 1, num = rar, name = "Rune of Power" } },

@@ -275,7 +275,7 @@ namespace GameServer
 		public string name = string.Empty;
 		public string preName = string.Empty;
 		public string cvName = string.Empty;
-		public string desc = string.Empty;
+		[JsonIgnore] public string desc = string.Empty;	// a detail: the lists leave it out (CardDetail's text is the master card's)
 		public int lv = 1;
 		public int exp;
 		public int hp;
@@ -354,7 +354,7 @@ namespace GameServer
 		public int sMoney;
 		public int eMoney;
 		public int evolMax;
-		public int evolve;
+		public int evolve;				// the wId it evolves into (0: none)
 		public string evolveName = string.Empty;
 		public int elem;
 		public int elemAtk;
