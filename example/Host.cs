@@ -222,8 +222,11 @@ public static class Host
 				menu.menus.Add(window);
 			}
 		});
-		// a node of the soul board and its label: what they point at is set when the board is built
-		Engine.RegisterPrefab("UI/Prefabs/SoulBoard/UI_UnitEnhanceTreeItem", prefab => Unset(prefab.GetComponent<UI_UnitEnhanceTreeItem>(), "m_Label", "m_Gem", "m_GemStone", "parentCamera", "m_PrevItem", "m_ParentTree"));
+		// a node of the soul board (a button) and its label: what they point at is set when the board is built
+		Engine.RegisterPrefab("UI/Prefabs/SoulBoard/UI_UnitEnhanceTreeItem", prefab => {
+			Unset(prefab.GetComponent<UI_UnitEnhanceTreeItem>(), "m_Label", "m_Gem", "m_GemStone", "parentCamera", "m_PrevItem", "m_ParentTree");
+			prefab.AddComponent<UIButtonMessage>().functionName = "OnButton";
+		});
 		Engine.RegisterPrefab("UI/Prefabs/SoulBoard/UI_UnitEnhanceTreeItemLabel", prefab => Unset(prefab.GetComponent<UI_UnitEnhanceTreeItemLabel>(), "parentCamera", "parent"));
 		// a node's detail: its three rune slots
 		Engine.RegisterPrefab("UI/Prefabs/SoulBoard/UI_UnitEnhanceDetail", prefab => {
@@ -239,6 +242,24 @@ public static class Host
 			Unset(rune, "detail");
 			rune.detail = detail;
 			rune.gameObject.AddComponent<UIButtonMessage>();
+		});
+		// the evolution's scene (named other than its script): the card's and the frame's materials
+		Engine.RegisterPrefab("OutGame/CharaEvolu/CharaEvolu", prefab => {
+			UI_CharaEvoluActing acting = (UI_CharaEvoluActing)Engine.AddPrefabComponent(prefab, typeof(UI_CharaEvoluActing));
+			Serialize(acting, "cardMaterial", new Material(Shader.Find("Diffuse")));
+			Serialize(acting, "frameMaterial", new Material(Shader.Find("Diffuse")));
+		});
+		// the unit detail: its parameter window (a sprite) with the six stat rows and the helper's six values
+		Engine.RegisterPrefab("UI/Prefabs/UI_UnitDetail", prefab => {
+			UI_UnitDetailParameterWindow window = Field<UI_UnitDetailParameterWindow>(prefab.GetComponent<UI_UnitDetail>(), "m_ParameterWindow");
+			window.gameObject.AddComponent<UISprite>();
+			UI_UnitDetailParameterItem[] rows = Field<UI_UnitDetailParameterItem[]>(window, "parameters");
+			UILabel[] values = Field<UILabel[]>(window, "helperValues");
+			for (int i = 0; i < rows.Length; i++)
+			{
+				rows[i] = (UI_UnitDetailParameterItem)Engine.AddPrefabComponent(Child(window.gameObject, "parameter" + i), typeof(UI_UnitDetailParameterItem));
+				values[i] = Child(window.gameObject, "helperValue" + i).AddComponent<UILabel>();
+			}
 		});
 		// the party slots' unit items (named other than their script)
 		foreach (string item in new[] { "UI/Prefabs/UI_UnitListItemMM", "UI/Prefabs/UI_UnitListItemM" }) Engine.RegisterPrefab(item, prefab => Engine.AddPrefabComponent(prefab, typeof(UI_UnitListItem)));
