@@ -13,10 +13,12 @@ using Object = UnityEngine.Object;
 public static class Host
 {
 	static readonly string[] CommonManagers = {
-		"SceneManager", "GlobalDataManager", "UIManager", "NetworkManager", "MessageManager", "TimeManager",
-		"TransitionManager", "ResourceManager", "SoundManager", "EffectManager", "NotificationManager",
-		"CoopManager", "ShopReceiver", "GraphicsManager", "CharacterManager", "ValnetixWebSocket",
+		"SceneManager", "GlobalDataManager", "NetworkManager", "MessageManager", "TimeManager",
+		"ResourceManager", "SoundManager", "EffectManager", "NotificationManager",
+		"CoopManager", "ShopReceiver", "GraphicsManager", "ValnetixWebSocket",
 	};
+
+	static readonly string[] SceneManagers = { "UIManager", "TransitionManager", "CharacterManager" };
 
 	static bool s_Registered;
 
@@ -31,13 +33,16 @@ public static class Host
 		HostShop.Register();
 
 		Engine.RegisterScene("Common", () => { GameObject root = Root("Common"); root.AddComponent<CommonRoot>(); foreach (string m in CommonManagers) Put(root, m); });
-		Engine.RegisterScene("OutGame", () => { GameObject root = Scene(SceneManager.Scene.OutGame); GameObject go = Put(root, "OutGameManager"); go.AddComponent<Camera>();
+		Engine.RegisterScene("OutGame", () => { GameObject root = Scene(SceneManager.Scene.OutGame);
+			// the managers of a content scene's screens, characters and fades (InGame makes its own)
+			foreach (string m in SceneManagers) Put(root, m);
+			GameObject go = Put(root, "OutGameManager"); go.AddComponent<Camera>();
 			// the out-game's managers beside it: cut scenes (Dream, Intro, town) and the area screen's assets
 			Put(root, "CutSceneManager"); Put(root, "AreaManager");
-			// the camera manager of the scene's 3D view: each content scene holds its own (InGame makes its own; Singleton<CameraManager>.I must find that one there)
+			// and of its 3D view (InGame, too, makes its own of each: Singleton<X>.I must find that one there)
 			Put(root, "CameraManager"); });
 		Engine.RegisterScene("InGame", () => Put(Scene(SceneManager.Scene.InGame), "InGameManager"));
-		Engine.RegisterScene("ActionEditor", () => { GameObject root = Scene(SceneManager.Scene.ActionEditor); Put(root, "ActionEditor"); Put(root, "CameraManager");
+		Engine.RegisterScene("ActionEditor", () => { GameObject root = Scene(SceneManager.Scene.ActionEditor); foreach (string m in SceneManagers) Put(root, m); Put(root, "ActionEditor"); Put(root, "CameraManager");
 			// the editor's floor, which the test enemy stands on (its top at y = 0)
 			BoxCollider floor = Child(root, "Floor").AddComponent<BoxCollider>(); floor.size = new Vector3(100f, 1f, 100f); floor.center = new Vector3(0f, -0.5f, 0f); });
 		Engine.RegisterScene("EmptyScene", () => Put(Root("EmptyScene"), "EmptyScene"));
@@ -55,14 +60,14 @@ public static class Host
 			close.enabled = false;
 			close.onFinished.Add(new EventDelegate(prefab.GetComponent<UI_Dialog>(), "OnCloseComplete"));
 		});
-		// UIManager: the HP bars object carries its panel (InGame makes one more from Common/Prefabs/UIManager)
-		// (and the root and the UI camera's panel, over which the battle's logs move in)
-		Engine.RegisterPrefab("UIManager", prefab => {
-			prefab.transform.Find("uiHpBars").gameObject.AddComponent<UIPanel>();
-			prefab.AddComponent<UIRoot>();
-			prefab.transform.Find("m_UICamera").gameObject.AddComponent<UIPanel>();
-		});
-		Engine.RegisterPrefab("Common/Prefabs/UIManager", prefab => prefab.transform.Find("uiHpBars").gameObject.AddComponent<UIPanel>());
+		// UIManager (OutGame's, and InGame's own from Common/Prefabs/UIManager): the HP bars object carries
+		// its panel; the root, and the UI camera's panel, over which the battle's logs move in
+		foreach (string path in new[] { "UIManager", "Common/Prefabs/UIManager" })
+			Engine.RegisterPrefab(path, prefab => {
+				prefab.transform.Find("uiHpBars").gameObject.AddComponent<UIPanel>();
+				prefab.AddComponent<UIRoot>();
+				prefab.transform.Find("m_UICamera").gameObject.AddComponent<UIPanel>();
+			});
 		// InGameManager: its field camera (a Camera with the FieldCamera) holds the backup camera of the emergency dodge
 		Engine.RegisterPrefab("InGameManager", prefab => {
 			GameObject fieldCamera = prefab.transform.Find("fieldCamera").gameObject;
@@ -110,6 +115,15 @@ public static class Host
 			BoxCollider box = ground.AddComponent<BoxCollider>();
 			box.size = new Vector3(200f, 1f, 200f);
 			box.center = new Vector3(0f, -0.5f, 0f);
+		});
+		// the battle's pause menu: the sub-missions' three labels and the three separators
+		Engine.RegisterPrefab("UI/Prefabs/UI_InGamePauseMenu", prefab => {
+			UI_InGamePauseMenu menu = prefab.GetComponent<UI_InGamePauseMenu>();
+			for (int i = 0; i < 3; i++)
+			{
+				Field<UILabel[]>(menu, "subMissions")[i] = Child(prefab, "subMission" + i).AddComponent<UILabel>();
+				Field<UISprite[]>(menu, "separators")[i] = Child(prefab, "separator" + i).AddComponent<UISprite>();
+			}
 		});
 		// the quest's result screen: four affection slots and four party slots, eight drop frames with
 		// their counts, the sub-missions' three stars
@@ -459,6 +473,66 @@ public static class Host
 			if (m != null) return m;
 		}
 		return null;
+	}
+
+	// --- the battle's input, as a player's finger gives it (the touch-gesture plug-in's events) ---
+
+	static readonly Vector2 TouchStart = new Vector2(400f, 300f);
+
+	// the player holds the virtual stick toward a point of the field (the stick's up is the field
+	// camera's forward) until the character stands within reach of it, at most maxFrames; true when there
+	public static bool Walk(Vector3 point, float reach = 1f, int maxFrames = 300)
+	{
+		Gesture.RaiseTouchDown(TouchStart);
+		bool arrived = Engine.RunUntil(() =>
+		{
+			Character me = CharacterManager.I.myChara;
+			if (me == null) return false;
+			Vector3 d = point - me.myTransform.position;
+			d.y = 0f;
+			if (d.magnitude <= reach) return true;
+			Transform cam = StageManager.I.mainCamera.transform;
+			Vector3 right = cam.right, forward = cam.forward;
+			right.y = 0f;
+			forward.y = 0f;
+			Gesture.RaiseTouch(TouchStart + new Vector2(Vector3.Dot(d, right.normalized), Vector3.Dot(d, forward.normalized)).normalized * 200f);
+			return false;
+		}, maxFrames);
+		Gesture.RaiseTouchUp(TouchStart);
+		Engine.Run(2);
+		return arrived;
+	}
+
+	// the player taps the field: an attack (the next of the combo)
+	public static void TapField()
+	{
+		Gesture.RaiseTouchDown(TouchStart);
+		Engine.Step();
+		Gesture.RaiseTouchUp(TouchStart);
+		Engine.Run(2);
+	}
+
+	// the battle's field as a person sees it: the stage's state, the characters (where, HP, state),
+	// the placement objects and the drops lying there
+	public static string Field()
+	{
+		if (!StageManager.IsValid() || StageManager.I.StateContext == null) return "";
+		StringBuilder text = new StringBuilder("field (").Append(StageManager.I.StateContext.CurrentState).Append(")\n");
+		foreach (Character c in CharacterManager.I.GetCharas())
+		{
+			if (!c.gameObject.activeInHierarchy) continue;
+			Vector3 p = c.myTransform.position;
+			text.AppendFormat("  {0}{1} at ({2:0.0}, {3:0.0}) HP {4}/{5} {6}\n", c == CharacterManager.I.myChara ? "(you) " : "", c.name, p.x, p.z, c.Hp, c.MaxHp,
+				c.StateContext == null || c.StateContext.CurrentState == null ? "" : c.StateContext.CurrentState.GetType().Name);
+		}
+		foreach (StageObject o in StageManager.I.stageObjects)
+		{
+			if (o is PlacementObject && o != null)
+				text.AppendFormat("  {0} {1} at ({2:0.0}, {3:0.0})\n", o.GetType().Name, o.name, o.myTransform.position.x, o.myTransform.position.z);
+		}
+		int drops = StageManager.I.dropItems.FindAll(d => d != null).Count;
+		if (drops > 0) text.AppendFormat("  {0} drops lying\n", drops);
+		return text.ToString();
 	}
 
 	// the active objects that a person reads: screens, buttons and labels with their text

@@ -7,8 +7,11 @@
  *   talk NAME             plays the talk script Event/NAME.txt of the resources folder as the game
  *                         plays a talk (UI_Common.OpenTalk); `tap Sprite Window BG UI_Talk.OnButton`
  *                         reads on, `tap Button Skip Talk UI_Talk.OnButton` skips
+ *   walk X Z              in a battle: holds the virtual stick toward the field point (X, Z) until
+ *                         the character is there
+ *   attack [N]            in a battle: taps the field N times (attacks; 1 by default)
  *   quit
- * After each command the active screen is printed.
+ * After each command the active screen is printed, and in a battle the field (characters, objects).
  */
 using System;
 using UnityEngine;
@@ -42,12 +45,27 @@ static class Program
 					if (!Host.Tap(tap[0], tap[1])) Console.WriteLine("nothing to tap: " + tap[0]);
 					Engine.Run(60);
 					break;
+				case "walk":
+					string[] at = words.Length > 1 ? words[1].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0];
+					if (at.Length == 2) Host.Walk(new Vector3(float.Parse(at[0], System.Globalization.CultureInfo.InvariantCulture), 0f, float.Parse(at[1], System.Globalization.CultureInfo.InvariantCulture)));
+					else Console.WriteLine("walk X Z");
+					break;
+				case "attack":
+					// each tap once the last attack is through
+					for (int i = words.Length > 1 ? int.Parse(words[1]) : 1; i > 0; i--)
+					{
+						Host.TapField();
+						Engine.RunUntil(() => CharacterManager.I.myChara == null || !(CharacterManager.I.myChara.StateContext.CurrentState is PlayerStateAction), 30);
+					}
+					Engine.Run(30);
+					break;
 				default:
 					Engine.Run(30);
 					break;
 			}
 			Console.WriteLine("----");
 			Console.Write(Host.Screen());
+			Console.Write(Host.Field());
 		}
 		// the input ended: the app quits
 		if (!Engine.QuitRequested) Engine.Quit();

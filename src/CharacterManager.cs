@@ -308,7 +308,7 @@ public class CharacterManager : Singleton<CharacterManager>
 	{
 		foreach (Refer.EmotionType emotion in Enum.GetValues(typeof(Refer.EmotionType)))
 		{
-			string name = "anm_" + Motion.GetId(30 + (int)emotion, chara.motionType, 0);
+			string name = "anm_" + Motion.GetId(30 + (int)emotion, chara.motionType, 0).ToString("00000000");
 			chara.AddAnimationClip(LoadCharacterAnimation(name), name);
 		}
 		AttachPlayerAnimation(obj, chara, 1);
@@ -356,6 +356,7 @@ public class CharacterManager : Singleton<CharacterManager>
 		}
 		chara.name = "Enemy_" + enemy.data.id;
 		chara.myTransform.parent = EnemyRoot.transform;
+		chara.TargetRotate = rot;
 		SetLayer(chara.gameObject, LayerMask.NameToLayer("Enemy"));
 		chara.baseData = enemy;
 		chara.stageEnemyData = enemy;

@@ -59,33 +59,22 @@ public class TownMainMenu : MonoBehaviour
 
 	public void ScreenIn(float time = 1.0f)
 	{
-		if (0 == time)
-		{
-			menuObject.transform.localPosition = Vector3.zero;
-		}
-		else
-		{
-			menuObject.transform.localPosition = new Vector3(300.0f, 0.0f);
-			iTween.MoveTo(menuObject, iTween.Hash(
-				"position", Vector3.zero,
-				"islocal", true,
-				"time", time,
-				"easetype", iTween.EaseType.easeOutExpo
-			));
-		}
+		Slide(new Vector3(300.0f, 0.0f), Vector3.zero, time);
 	}
 
 	public void ScreenOut(float time = 1.0f)
 	{
-		if (0 == time)
+		Slide(Vector3.zero, new Vector3(300.0f, 0.0f), time);
+	}
+
+	// the buttons slide from one place to the other (time 0: put there at once)
+	private void Slide(Vector3 from, Vector3 to, float time)
+	{
+		menuObject.transform.localPosition = (0 == time) ? to : from;
+		if (0 != time)
 		{
-			menuObject.transform.localPosition = new Vector3(300.0f, 0.0f);
-		}
-		else
-		{
-			menuObject.transform.localPosition = Vector3.zero;
 			iTween.MoveTo(menuObject, iTween.Hash(
-				"position", new Vector3(300.0f, 0.0f),
+				"position", to,
 				"islocal", true,
 				"time", time,
 				"easetype", iTween.EaseType.easeOutExpo

@@ -1590,7 +1590,7 @@ public partial class UI_Area : UIController {
 		return allComplete;
 	}
 	
-	void RequestWorldList( System.Action onComplete )
+	internal static void RequestWorldList( System.Action onComplete )
 	{
 		Singleton<NetworkManager>.I.Request<WorldListModel>(
 			WorldListModel.URL,

@@ -20,7 +20,7 @@ public class UI_World : UIController
 
 	public override void Open( System.Action<bool> onComplete )
 	{
-		RequestWorldList( () =>
+		UI_Area.RequestWorldList( () =>
 		{
 			RequestAreaList( () =>
 			{
@@ -28,33 +28,6 @@ public class UI_World : UIController
 				if( null != onComplete ) onComplete( true );
 			});
 		});
-	}
-
-	void RequestWorldList( System.Action onComplete )
-	{
-		Singleton<NetworkManager>.I.Request<WorldListModel>(
-			WorldListModel.URL,
-			ret => {
-				switch(ret.Error) {
-				case App.Network.Error.None:
-					List<WorldModel.Param> worlds = ret.result.worlds;
-					var findWorld = worlds.Where( w => w.id == Singleton<GlobalDataManager>.I.m_CommonSaveData.lastWorldId );
-					WorldModel.Param currentWorld = ( 0 < findWorld.Count() ) ? findWorld.FirstOrDefault() : worlds[0];
-
-					Singleton<GlobalDataManager>.I.m_CurrentWorld = currentWorld;
-					Singleton<GlobalDataManager>.I.m_CommonSaveData.lastWorldId = currentWorld.id;
-					onComplete();
-					break;
-				default:
-					Singleton<UIManager>.I.CommonUI.OpenDialog( Dialog.Type.YesNo, ret.Error, sel => {
-						if( sel == Dialog.Result.Yes ) RequestWorldList( onComplete );
-						else SceneManager.ChangeOutGame( OutGameManager.Scene.Fatal );
-					});
-					break;
-				}
-			},
-			string.Empty
-		);
 	}
 
 	void RequestAreaList( System.Action onComplete )

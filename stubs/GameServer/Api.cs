@@ -99,10 +99,6 @@ namespace GameServer
 			}
 		}
 
-		public IEnumerable<string> Urls
-		{
-			get { return handlers.Keys; }
-		}
 
 		public async Task Handle(HttpContext context)
 		{
@@ -261,15 +257,6 @@ namespace GameServer
 			int number;
 			if (value.ValueKind == JsonValueKind.Number && value.TryGetInt32(out number)) { return number; }
 			if (value.ValueKind == JsonValueKind.String && int.TryParse(value.GetString(), out number)) { return number; }
-			throw new ApiException(Error.Unknown);
-		}
-
-		public long Long(string name)
-		{
-			JsonElement value = Get(name);
-			long number;
-			if (value.ValueKind == JsonValueKind.Number && value.TryGetInt64(out number)) { return number; }
-			if (value.ValueKind == JsonValueKind.String && long.TryParse(value.GetString(), out number)) { return number; }
 			throw new ApiException(Error.Unknown);
 		}
 

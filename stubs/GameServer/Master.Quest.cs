@@ -218,10 +218,11 @@ namespace GameServer
 			public int knockBack;
 			public int val = 100;
 			public int target;		// Refer.AttackTarget: 0 all, 5 enemies
-			public int type;
+			public int type;		// Refer.ValueType: 0 val is the damage, 1 val is a percent of attack against defence
 			public int elem;
-			public int stat;		// Refer.AbnormalState (4 poison) and its build-up
+			public int stat;		// Refer.AbnormalState (4 poison), its build-up and its strength (poison: HP a tick)
 			public int statGain;
+			public int statVal1;
 		}
 
 		public static readonly List<WorldMaster> Worlds = new List<WorldMaster>
@@ -262,13 +263,13 @@ namespace GameServer
 		{
 			QuestMaster quest = new QuestMaster { questId = questId, locationId = locationId, name = name };
 			StageMaster stage = new StageMaster { stageId = 1, mapId = mapId };
-			stage.stageEnemyParams.Add(new EnemyParamMaster { smonId = 1, monsterId = 1, hp = 100 + questId * 20, atk = 20, def = 10, hit = 10, agi = 10, exp = 10, gold = 50, range = 5f });
+			stage.stageEnemyParams.Add(new EnemyParamMaster { smonId = 1, monsterId = 1, hp = 100 + (questId == DreamQuestId ? 0 : questId * 20), atk = 60, def = 10, hit = 10, agi = 10, exp = 10, gold = 50, range = 5f });
 			stage.stageEnemies.Add(new EnemyMaster { id = 1, spawnId = 1, smonId = 1 });
 			stage.stageEnemies.Add(new EnemyMaster { id = 2, spawnId = 2, smonId = 1, dropId = 8, dropNum = 1, itemId = 1 });
 			stage.stageWarps.Add(new WarpMaster { id = 1, mapId = mapId, spawnId = 1 });
 			stage.stageTreasures.Add(new TreasureMaster { id = 1, mapId = mapId, spawnId = 1, dropId = 2, dropNum = 100 });
 			stage.stageObjects.Add(new PlacementMaster { id = 1, spawnId = 1, name = "obj_00010001", hp = 1 });
-			stage.stageObjects.Add(new PlacementMaster { id = 2, spawnId = 2, name = "obj_00010002", atk = 20 });
+			stage.stageObjects.Add(new PlacementMaster { id = 2, spawnId = 2, name = "obj_00010002", hp = 1, atk = 20 });
 			stage.stageDoors.Add(new DoorMaster { spawnId = 1, name = "obj_00010004", open0 = 2, open0_val1 = 3, open0_val2 = -1, close0 = 4, close0_val1 = 3, close0_val2 = -1 });
 			quest.stages.Add(stage);
 			return quest;
@@ -294,9 +295,9 @@ namespace GameServer
 
 		public static readonly List<AttackMaster> Attacks = new List<AttackMaster>
 		{
-			new AttackMaster { atkId = 1, name = "Attack", actId = "attack", hits = { new HitMaster { orderId = 1, val = 100, target = 5 } } },
+			new AttackMaster { atkId = 1, name = "Attack", actId = "attack", hits = { new HitMaster { orderId = 1, val = 100, target = 5, type = 1 } } },
 			// the poison mushroom's spores (PoisonMushroom)
-			new AttackMaster { atkId = 20009000, name = "Spores", actId = "trap", hits = { new HitMaster { orderId = 1, val = 100, stat = 4, statGain = 100 } } },
+			new AttackMaster { atkId = 20009000, name = "Spores", actId = "trap", hits = { new HitMaster { orderId = 1, val = 30, stat = 4, statGain = 100, statVal1 = 10 } } },
 		};
 
 		/// <summary>

@@ -156,8 +156,6 @@ namespace GameServer
 		[JsonIgnore] public string deviceId = string.Empty;
 		[JsonIgnore] public string accountMail = string.Empty;
 		[JsonIgnore] public string accountPassword = string.Empty;
-		[JsonIgnore] public string googleAccount = string.Empty;
-		[JsonIgnore] public string googlePassword = string.Empty;
 		[JsonIgnore] public int secretQuestionType;
 		[JsonIgnore] public string secretQuestionAnswer = string.Empty;
 		[JsonIgnore] public string parentPassword = string.Empty;

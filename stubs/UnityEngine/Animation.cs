@@ -125,7 +125,6 @@ namespace UnityEngine
 		}
 
 		public void CrossFade(string animation) { Play(animation); }
-		public void CrossFade(string animation, float fadeLength) { Play(animation); }
 
 		public AnimationState PlayQueued(string animation)
 		{
@@ -191,8 +190,6 @@ namespace UnityEngine
 		public bool GetBool(string name) { bool v; return m_Bools.TryGetValue(name, out v) && v; }
 
 		public void Play(string stateName) { m_State = stateName ?? ""; }
-		public void Play(string stateName, int layer) { Play(stateName); }
-		public void Play(string stateName, int layer, float normalizedTime) { Play(stateName); }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{

@@ -1,5 +1,5 @@
 // Stands in for the Unity engine: Application. Loading a level runs the scene builder that the host registered
-// with Engine.RegisterScene; LoadLevel first destroys the live objects (but those kept by DontDestroyOnLoad).
+// with Engine.RegisterScene; LoadLevel first destroys the live objects.
 namespace UnityEngine
 {
 	public static class Application
@@ -8,7 +8,6 @@ namespace UnityEngine
 
 		public static bool isPlaying { get { return true; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static string persistentDataPath { get { return Engine.DataPath; } }
 
 		public static void OpenURL(string url) { }
 
@@ -17,7 +16,6 @@ namespace UnityEngine
 
 		public static void LoadLevel(string name) { Engine.LoadLevel(name, false); }
 
-		public static void LoadLevelAdditive(string name) { Engine.LoadLevel(name, true); }
 
 		// the scene is built at the start of the next frame, and the operation is done then
 		public static AsyncOperation LoadLevelAdditiveAsync(string levelName) { return Engine.LoadLevelAdditiveAsync(levelName); }

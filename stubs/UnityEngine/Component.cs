@@ -17,11 +17,6 @@ namespace UnityEngine
 			set { if (m_GameObject != null) m_GameObject.name = value; else m_Name = value; }
 		}
 
-		public string tag
-		{
-			get { return m_GameObject.tag; }
-			set { m_GameObject.tag = value; }
-		}
 
 		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
@@ -37,14 +32,6 @@ namespace UnityEngine
 		public Animation animation { get { return m_GameObject.animation; } }
 		public Camera camera { get { return m_GameObject.camera; } }
 
-		public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, SendMessageOptions options) { m_GameObject.SendMessage(methodName, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			m_GameObject.BroadcastMessage(methodName, parameter, options);
-		}
 	}
 
 	public class Behaviour : Component
@@ -63,9 +50,5 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isActiveAndEnabled
-		{
-			get { return m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy; }
-		}
 	}
 }

@@ -29,9 +29,6 @@ namespace UnityEngine
 		internal bool m_IsDone;
 
 		public bool isDone { get { return m_IsDone; } }
-		public float progress { get { return m_IsDone ? 1f : 0f; } }
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -39,7 +36,6 @@ namespace UnityEngine
 		internal enum Wait { NextFrame, Seconds, EndOfFrame, Coroutine, Until }
 
 		internal readonly MonoBehaviour m_Owner;
-		internal readonly IEnumerator m_Routine;
 		internal readonly string m_MethodName;
 		internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
 		internal bool m_Done;
@@ -53,7 +49,6 @@ namespace UnityEngine
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
 		{
 			m_Owner = owner;
-			m_Routine = routine;
 			m_MethodName = methodName;
 			m_Stack.Push(routine);
 		}

@@ -3,7 +3,7 @@
 //
 // One frame (Step): WWW answers and additive async scene loads of the last frame are taken in; Start of new
 // scripts; trigger events (Triggers); Update; coroutines waiting on null, WaitForSeconds, WWW, AsyncOperation and nested coroutines;
-// Invoke timers; LateUpdate; coroutines waiting on WaitForEndOfFrame; deferred Destroy; then Time advances by
+// LateUpdate; coroutines waiting on WaitForEndOfFrame; deferred Destroy; then Time advances by
 // FrameTime * timeScale. Time is simulated; a WWW request sent in a frame is answered by the next one.
 using System;
 using System.Collections;
@@ -84,8 +84,7 @@ namespace UnityEngine
 			Action build = SceneBuilder(name);
 			if (!additive)
 			{
-				foreach (GameObject root in Roots)
-					if (!root.m_DontDestroyOnLoad) DestroyNow(root);
+				foreach (GameObject root in Roots) DestroyNow(root);
 			}
 			Application.s_LoadedLevelName = name;
 			// as Unity loads a scene: every object of it is there before the first Awake
@@ -263,7 +262,6 @@ namespace UnityEngine
 					mb.m_Destroying = true;
 					if (mb.m_Awoken) Messages.Call(mb, "OnDestroy");
 					mb.StopAllCoroutines();
-					CancelInvoke(mb, null);
 				}
 				c.m_Destroyed = true;
 			}
@@ -282,7 +280,6 @@ namespace UnityEngine
 				RefreshBehaviour(mb);
 				if (mb.m_Awoken) Messages.Call(mb, "OnDestroy");
 				mb.StopAllCoroutines();
-				CancelInvoke(mb, null);
 			}
 			c.m_Destroyed = true;
 			if (c.m_GameObject != null) c.m_GameObject.m_Components.Remove(c);
@@ -448,43 +445,6 @@ namespace UnityEngine
 			}
 		}
 
-		// --- Invoke ---------------------------------------------------------------------------
-
-		sealed class InvokeTimer
-		{
-			public MonoBehaviour Owner;
-			public string Method;
-			public float Due;
-			public bool Cancelled;
-		}
-
-		static readonly List<InvokeTimer> s_Invokes = new List<InvokeTimer>();
-
-		internal static void AddInvoke(MonoBehaviour mb, string methodName, float time)
-		{
-			s_Invokes.Add(new InvokeTimer { Owner = mb, Method = methodName, Due = Time.s_Time + time });
-		}
-
-		internal static void CancelInvoke(MonoBehaviour mb, string methodName)
-		{
-			foreach (InvokeTimer t in s_Invokes)
-				if (t.Owner == (object)mb && (methodName == null || t.Method == methodName)) t.Cancelled = true;
-			s_Invokes.RemoveAll(t => t.Cancelled);
-		}
-
-		static void RunInvokes()
-		{
-			foreach (InvokeTimer t in s_Invokes.ToArray())
-			{
-				if (t.Cancelled || t.Owner.m_Destroyed) { t.Cancelled = true; continue; }
-				if (Time.s_Time + Time.Epsilon < t.Due) continue;
-				t.Cancelled = true;
-				MethodInfo m = Messages.FindMethod(t.Owner.GetType(), t.Method, 0);
-				if (m == null) Debug.LogError("Trying to Invoke method: " + t.Owner.GetType().Name + "." + t.Method + " couldn't be called.");
-				else Messages.Invoke(t.Owner, m, null);
-			}
-			s_Invokes.RemoveAll(t => t.Cancelled);
-		}
 
 		// --- WWW ------------------------------------------------------------------------------
 
@@ -536,7 +496,6 @@ namespace UnityEngine
 			Triggers.Step();
 			CallAll("Update");
 			RunCoroutines(false);
-			RunInvokes();
 			CallAll("LateUpdate");
 			RunCoroutines(true);
 			RunDueDestroys();
@@ -607,7 +566,6 @@ namespace UnityEngine
 			s_Live.Clear();
 			s_Behaviours.Clear();
 			s_Coroutines.Clear();
-			s_Invokes.Clear();
 			s_PendingDestroy.Clear();
 			s_PendingLoads.Clear();
 			Triggers.Reset();

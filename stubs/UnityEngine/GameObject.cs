@@ -12,7 +12,6 @@ namespace UnityEngine
 		[NonSerialized] internal bool m_ActiveSelf = true;
 		[NonSerialized] internal bool m_Live;
 		[NonSerialized] internal bool m_Destroying;
-		[NonSerialized] internal bool m_DontDestroyOnLoad;
 		[NonSerialized] internal bool m_Placeholder;   // made by Placeholders, or a copy of such
 		[NonSerialized] string m_Tag = "Untagged";
 		[NonSerialized] int m_Layer;
@@ -55,11 +54,6 @@ namespace UnityEngine
 			get { return m_Live && !m_Destroyed && ActiveChain(); }
 		}
 
-		public bool active
-		{
-			get { return activeInHierarchy; }
-			set { SetActive(value); }
-		}
 
 		// active, as are all its parents (live or not)
 		internal bool ActiveChain()
@@ -193,21 +187,6 @@ namespace UnityEngine
 				throw new InvalidOperationException("SendMessage " + methodName + " has no receiver!");
 		}
 
-		// SendMessage to this object and all below it
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool received = Broadcast(this, methodName, parameter);
-			if (!received && options == SendMessageOptions.RequireReceiver && activeInHierarchy)
-				throw new InvalidOperationException("BroadcastMessage " + methodName + " has no receiver!");
-		}
-
-		static bool Broadcast(GameObject go, string methodName, object parameter)
-		{
-			bool received = Messages.Send(go, methodName, parameter);
-			foreach (Transform child in go.m_Transform.m_Children.ToArray())
-				received |= Broadcast(child.m_GameObject, methodName, parameter);
-			return received;
-		}
 
 		// --- scene searches (live, active objects) --------------------------------------------
 

@@ -1,15 +1,9 @@
-// Stands in for the Unity engine: Input. No touch unless the host gives them (Input.SetTouches, a stand-in
-// hook), no mouse button; the location service never starts (no position on this machine).
+// Stands in for the Unity engine: Input. No touch (the gesture plug-in stand-in carries the host's touches),
+// no mouse button; the location service never starts (no position on this machine).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public struct Touch
-	{
-		public Vector2 position { get; set; }
-	}
-
 	public enum LocationServiceStatus
 	{
 		Stopped = 0,
@@ -38,19 +32,14 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		static Touch[] s_Touches = new Touch[0];
 		static LocationService s_Location = new LocationService();
-
-		// stand-in hook: the touches the host gives for the coming frames
-		public static void SetTouches(params Touch[] touches) { s_Touches = touches ?? new Touch[0]; }
 
 		internal static void Reset()
 		{
-			s_Touches = new Touch[0];
 			s_Location = new LocationService();
 		}
 
-		public static int touchCount { get { return s_Touches.Length; } }
+		public static int touchCount { get { return 0; } }
 
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
 		public static bool GetMouseButton(int button) { return false; }

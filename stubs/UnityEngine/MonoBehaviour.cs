@@ -1,6 +1,6 @@
 // Stands in for the Unity engine: MonoBehaviour, the base of the game's scripts. The engine calls its
 // messages (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy, ...) by reflection; it runs
-// coroutines and Invoke timers (see Engine).
+// coroutines (see Engine).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -59,31 +59,11 @@ namespace UnityEngine
 				if (co.m_MethodName == methodName) co.Stop();
 		}
 
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine co in m_Coroutines.ToArray())
-				if (co.m_Routine == routine) co.Stop();
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null && routine.m_Owner == this) routine.Stop();
-		}
 
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine co in m_Coroutines.ToArray()) co.Stop();
 		}
 
-		// --- Invoke ---------------------------------------------------------------------------
-
-		public void Invoke(string methodName, float time)
-		{
-			Engine.AddInvoke(this, methodName, time);
-		}
-
-		public void CancelInvoke() { Engine.CancelInvoke(this, null); }
-
-		public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
 	}
 }

@@ -1,5 +1,5 @@
 // Stands in for the Unity engine: Object, the base of every engine object (destroyed objects compare equal
-// to null), with Instantiate, Destroy, DestroyImmediate, DontDestroyOnLoad and FindObject(s)OfType.
+// to null), with Instantiate, Destroy, DestroyImmediate and FindObject(s)OfType.
 using System;
 using System.Collections.Generic;
 
@@ -105,14 +105,6 @@ namespace UnityEngine
 			if (obj.m_IsAsset) return true;
 			Component c = obj as Component;
 			return c != null && c.m_GameObject != null && c.m_GameObject.m_IsAsset;
-		}
-
-		public static void DontDestroyOnLoad(Object target)
-		{
-			if (IsNull(target)) return;
-			GameObject go = target as GameObject;
-			if (go == null && target is Component) go = ((Component)target).m_GameObject;
-			if (go != null) go.m_Transform.root.m_GameObject.m_DontDestroyOnLoad = true;
 		}
 
 		// --- search (live, active scene objects only) -----------------------------------------

@@ -44,12 +44,6 @@ namespace UnityEngine
 			m_Name = "";
 		}
 
-		public Material(Material source)
-		{
-			m_Shader = source.m_Shader;
-			m_Name = source.m_Name;
-			m_Properties = new Dictionary<string, object>(source.m_Properties);
-		}
 
 		internal Material() : this(Shader.Find("Diffuse")) { }
 
@@ -79,7 +73,6 @@ namespace UnityEngine
 		public void SetColor(string propertyName, Color color) { m_Properties[propertyName] = color; }
 		public Color GetColor(string propertyName) { return Get(propertyName, Color.white); }
 		public void SetFloat(string propertyName, float value) { m_Properties[propertyName] = value; }
-		public float GetFloat(string propertyName) { return Get(propertyName, 0f); }
 		public void SetVector(string propertyName, Vector4 vector) { m_Properties[propertyName] = vector; }
 		public void SetTexture(string propertyName, Texture texture) { m_Properties[propertyName] = texture; }
 		public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName, null); }
@@ -172,16 +165,11 @@ namespace UnityEngine
 
 	public class RenderTexture : Texture
 	{
-		int m_Depth;
-
 		public RenderTexture(int width, int height, int depth)
 		{
 			m_Width = width;
 			m_Height = height;
-			m_Depth = depth;
 		}
-
-		public int depth { get { return m_Depth; } set { m_Depth = value; } }
 	}
 
 	public class Mesh : Object
@@ -318,9 +306,6 @@ namespace UnityEngine
 
 	public class SkinnedMeshRenderer : Renderer
 	{
-		Mesh m_SharedMesh;
-
-		public Mesh sharedMesh { get { return m_SharedMesh; } set { m_SharedMesh = value; } }
 	}
 
 	public class ClothRenderer : Renderer

@@ -44,6 +44,5 @@ namespace UnityEngine
 		// unscaled simulated seconds since the start
 		public static float realtimeSinceStartup { get { return s_RealTime; } }
 
-		public static int frameCount { get { return s_FrameCount; } }
 	}
 }

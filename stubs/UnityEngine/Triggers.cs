@@ -1,9 +1,10 @@
 // Stands in for the Unity engine's trigger events (the physics engine's overlap of colliders): once a
 // frame, before Update, every pair of enabled colliders on active objects, one of them a trigger, is
 // tested for overlap (boxes as oriented boxes, spheres, capsules and character controllers as capsules;
-// mesh colliders and shapeless ones never overlap), and OnTriggerEnter / OnTriggerStay / OnTriggerExit(Collider other) go to
-// the scripts of both colliders' objects as Unity sends them. There is no layer matrix and no rigidbody
-// rule: every such pair counts. A pair whose collider goes (destroyed, disabled, inactive) ends without Exit.
+// mesh colliders and shapeless ones never overlap), and OnTriggerEnter / OnTriggerStay / OnTriggerExit
+// (Collider other) go to the scripts of both colliders' objects as Unity sends them. There is no layer
+// matrix and no rigidbody rule: every such pair counts. A pair whose collider goes (destroyed, disabled,
+// inactive) ends without Exit.
 using System.Collections.Generic;
 
 namespace UnityEngine

@@ -1,9 +1,8 @@
-// Stands in for the Unity engine: WWW (real HTTP on a background task: GET, or POST of a form or bytes,
-// with headers), WWWForm and AssetBundle (whose assets are the ones Resources gives). A request's answer is
+// Stands in for the Unity engine: WWW (real HTTP on a background task: GET, or POST of bytes, with
+// headers) and AssetBundle (whose assets are the ones Resources gives). A request's answer is
 // taken in at the start of the next frame (Engine.Step waits for it), so whatever waits on it goes on then,
 // deterministically.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
@@ -12,39 +11,10 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public sealed class WWWForm
-	{
-		readonly List<KeyValuePair<string, string>> m_Fields = new List<KeyValuePair<string, string>>();
-
-		public void AddField(string fieldName, string value) { m_Fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-
-		public Dictionary<string, string> headers
-		{
-			get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
-		}
-
-		public byte[] data
-		{
-			get
-			{
-				StringBuilder sb = new StringBuilder();
-				foreach (var kv in m_Fields)
-				{
-					if (sb.Length > 0) sb.Append('&');
-					sb.Append(WWW.EscapeURL(kv.Key)).Append('=').Append(WWW.EscapeURL(kv.Value));
-				}
-				return Encoding.UTF8.GetBytes(sb.ToString());
-			}
-		}
-	}
-
 	public sealed class WWW : IDisposable
 	{
 		static readonly HttpClient s_Client = new HttpClient(new HttpClientHandler { UseCookies = false }) { Timeout = TimeSpan.FromSeconds(30) };
 
-		readonly string m_Url;
 		readonly Task<Answer> m_Task;
 		bool m_Done;
 		Answer m_Answer;
@@ -56,17 +26,8 @@ namespace UnityEngine
 			public Dictionary<string, string> Headers = new Dictionary<string, string>();
 		}
 
-		public WWW(string url) : this(url, null, (Dictionary<string, string>)null) { }
-
-		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-
-		public WWW(string url, byte[] postData) : this(url, postData, (Dictionary<string, string>)null) { }
-
-		public WWW(string url, byte[] postData, Hashtable headers) : this(url, postData, ToDictionary(headers)) { }
-
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
-			m_Url = url;
 			try
 			{
 				m_Task = Send(Request(url, postData, headers));
@@ -101,14 +62,6 @@ namespace UnityEngine
 			return request;
 		}
 
-		static Dictionary<string, string> ToDictionary(Hashtable headers)
-		{
-			if (headers == null) return null;
-			Dictionary<string, string> d = new Dictionary<string, string>();
-			foreach (DictionaryEntry e in headers) d[e.Key.ToString()] = e.Value == null ? "" : e.Value.ToString();
-			return d;
-		}
-
 		static async Task<Answer> Send(HttpRequestMessage request)
 		{
 			Answer answer = new Answer();
@@ -138,11 +91,8 @@ namespace UnityEngine
 			m_Done = true;
 		}
 
-		public string url { get { return m_Url; } }
 		public bool isDone { get { return m_Done; } }
-		public float progress { get { return m_Done ? 1f : 0f; } }
 		public string error { get { return m_Done ? m_Answer.Error : null; } }
-		public byte[] bytes { get { return m_Done ? m_Answer.Bytes : new byte[0]; } }
 
 		public string text
 		{

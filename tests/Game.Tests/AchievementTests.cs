@@ -12,7 +12,7 @@ public class AchievementTests
 			game.Member();
 			game.Tap("Button (Achievement) CommonMenu", "UI_Menu.OnButton");
 			Assert.False(GlobalDataManager.I.m_CommonSaveData.isGameCenterSignedin);
-			Assert.Null(game.Said());
+			Assert.Null(game.Dialog());
 		}
 	}
 }

@@ -19,8 +19,7 @@ internal static class AreaPlay
 	public static void ReadDialog(this GameWorld game, string text, string button = "OK")
 	{
 		Assert.True(game.Until(() => game.DialogShows(text)), "a dialog: " + text);
-		game.Tap("Button (" + button + ") Dialog", "UI_Common.OnClick");
-		Assert.True(game.Until(() => !UIManager.I.CommonUI.CurrentDialog.IsEnable()));
+		game.Answer(button);
 	}
 
 	// the title shows its start button; the player taps it

@@ -1,39 +1,101 @@
-using System;
+// The battle (issue 8) on the stand-ins, driven through the engine's frames: entering the battle
+// (53), the player's control and switching (55), the fighters' state machines (56) and the HUD's
+// extras (64).
+using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 [Collection("Engine")]
 public class BattleTests
 {
 	[Fact]
-	public void Probe()
+	public void AGeneratedQuestLoadsTheInGameSceneWithThePartyTheEnemiesTheObjectsAndTheHud()
 	{
-		var w = new System.IO.StreamWriter("/tmp/jbattle-probe.log"){AutoFlush=true}; Console.SetError(w);
 		using (BattleWorld world = new BattleWorld())
 		{
-			world.Game.Until(() => StageManager.IsValid() && StageManager.I.StateContext.CurrentState is StageManagerStatePlaying, 600);
-			Console.Error.WriteLine("STATE " + (StageManager.IsValid() ? "" + StageManager.I.StateContext.CurrentState : "none"));
-			Console.Error.WriteLine("MOVE " + world.MoveTo(new Vector3(0, 0, 6f), 1.2f));
-			for (int k = 0; k < 20; k++) world.TapField();
-			Console.Error.WriteLine("MOVE2 " + world.MoveTo(new Vector3(3, 0, 8f), 1.2f));
-			for (int i = 0; i < 20; i++)
-			{
-				for (int k = 0; k < 10; k++) world.TapField();
-				Console.Error.WriteLine("STAGE " + StageManager.I.StateContext.CurrentState);
-				Character me = CharacterManager.I.myChara;
-				Console.Error.WriteLine("T" + Time.time + " ME " + (me ? me.name + " " + me.myTransform.position + " hp " + me.Hp + " " + me.StateContext.CurrentState : "null"));
-				foreach (Character e in CharacterManager.I.GetEnemies()) Console.Error.WriteLine("  EN " + e.name + " " + e.GetType().Name + " " + e.myTransform.position + " hp " + e.Hp + " " + e.StateContext.CurrentState + " ctrl " + e.controller);
-			}
-			world.Game.Until(() => UnityEngine.Object.FindObjectOfType(typeof(UI_Result)) != null, 600);
-			world.Game.Until(() => false, 200);
-			Console.Error.WriteLine("SCREEN1\n" + Host.Screen());
-			foreach (string b in new[] { "Button Chara Next", "Button Player Next" }) { Console.Error.WriteLine("TAP " + b + " " + Host.Tap(b, "UI_Result.OnButton")); world.Game.Until(() => false, 150); Console.Error.WriteLine("SCREEN " + b + "\n" + Host.Screen()); }
-			Console.Error.WriteLine("TAP OK " + Host.Tap("Button OK", "UI_ResultRewardDialog.OnButton"));
-			for (int f = 0; f < 30; f++) { world.Game.Until(() => false, 10); Console.Error.WriteLine("F" + f + " def=" + OutGameManager.m_DefaultScene + " scene=" + SceneManager.CurrentScene + " ogm=" + (OutGameManager.IsValid() ? OutGameManager.I.GetCurrentScene().ToString() : "-") + " stage=" + (StageManager.IsValid() ? "" + StageManager.I.StateContext.CurrentState : "-")); }
-			Console.Error.WriteLine("SCREENEND\n" + Host.Screen());
-			Console.Error.WriteLine("END " + SceneManager.CurrentScene + " " + OutGameManager.I);
-			foreach (MiniMap m in UnityEngine.Object.FindObjectsOfType<MiniMap>()) { Console.Error.Write("MINIMAP " + m.name + " parent " + (m.transform.parent ? m.transform.parent.name : "-") + ":"); foreach (Component c in m.GetComponents<Component>()) Console.Error.Write(" " + c.GetType().Name); Console.Error.WriteLine(); }
+			Assert.Equal(SceneManager.Scene.InGame, SceneManager.CurrentScene);
+			Player me = Assert.IsType<Player>(world.Me);
+			Assert.Contains("10100000", me.name);
+			Assert.IsType<UserController>(me.controller);
+			Assert.IsType<FriendAIController>(CharacterManager.I.helper.controller);
+			Assert.Equal(new Vector3(0f, 6f), Flat(world.Enemy(1)));
+			Assert.Equal(new Vector3(3f, 8f), Flat(world.Enemy(2)));
+			Assert.All(CharacterManager.I.GetEnemies(), e => Assert.IsType<EnemyAIController>(e.controller));
+			Assert.Equal(new[] { "Door", "PoisonMushroom", "Pot", "StepOnSwitch", "TreasureBox" },
+				StageManager.I.stageObjects.OfType<PlacementObject>().Select(o => o.GetType().Name).OrderBy(n => n).ToArray());
+			Assert.NotNull(InGameManager.I.InGameUI);
+			Assert.Equal("1-1", InGameManager.I.InGameUI.questName.text);
 		}
+	}
+
+	[Fact]
+	public void ThePlayerWalksWithTheStickAttacksWithATapAndSwitchesToAnotherMember()
+	{
+		using (BattleWorld world = new BattleWorld())
+		{
+			Assert.True(world.Walk(-2f, -1f, 0.3f));
+			Assert.True((Flat(world.Me) - new Vector3(-2f, -1f)).magnitude <= 0.3f);
+
+			Host.TapField();
+			PlayerStateAction action = Assert.IsType<PlayerStateAction>(world.Me.StateContext.CurrentState);
+			Assert.Equal(10100, action.SkillId);	// the sword's first combo step
+
+			// a tap on the second member's face in the HUD
+			Character first = world.Me;
+			Assert.True(world.Game.Until(() => first.StateContext.CurrentState is CharacterStateIdle));
+			UICamera.Tap(InGameManager.I.InGameUI.playerInfos[1].icon.chara.gameObject);
+			Assert.True(world.Game.Until(() => world.Me == InGameManager.I.players[1] && world.Me.controller is UserController));
+			Assert.True(world.Me.gameObject.activeInHierarchy);
+			Assert.False(first.gameObject.activeSelf);
+			Assert.Equal(1, InGameManager.I.CurrentCharacterSlotNo);
+		}
+	}
+
+	[Fact]
+	public void AMonsterHitByThePlayerTakesDamageAndFallsLeavingItsDropForThePicking()
+	{
+		using (BattleWorld world = new BattleWorld())
+		{
+			Character enemy = world.Enemy(2);
+			Assert.True(world.Walk(3f, 8f, 1.2f));
+			int hp = enemy.Hp;
+			Host.TapField();
+			Assert.True(world.Game.Until(() => enemy.Hp < hp, 60));
+			Assert.Contains(world.Me, enemy.HateMap.Keys);
+
+			Assert.True(world.Defeat(2));
+			Assert.True(enemy.IsDead());
+			Assert.False(InGameManager.I.stages[1].enemies.First(e => e.data.id == 2).IsAlive);
+			// the rune it dropped lies where it fell, for the picking
+			Host.Walk(enemy.myTransform.position, 0.2f);
+			Assert.True(world.Game.Until(() => InGameManager.I.result.itemIds.Contains(1), 30));
+		}
+	}
+
+	[Fact]
+	public void TheHudShowsTheMiniMapCursorsTheBossAppearLogsAndTheEventLog()
+	{
+		using (BattleWorld world = new BattleWorld(play: false))
+		{
+			// the boss map's enemies are announced at the stage's start
+			Assert.True(world.Game.Until(() => Object.FindObjectsOfType<UI_BossAppearLog>().Length == 2));
+			Assert.True(world.Game.Until(() => BattleWorld.StageIs<StageManagerStatePlaying>()));
+			// the party's and the enemies' cursors on the minimap
+			CharaPosCursor[] cursors = Object.FindObjectsOfType<CharaPosCursor>();
+			Assert.Contains(cursors, c => c.ParentCharacter == world.Me);
+			Assert.Contains(cursors, c => c.ParentCharacter == world.Enemy(1));
+			Assert.Contains(cursors, c => c.ParentCharacter == world.Enemy(2));
+
+			// opening the treasure box is logged
+			Assert.True(world.Walk(4f, 2f, 1.1f));
+			Host.TapField();
+			Assert.True(world.Game.Until(() => Object.FindObjectsOfType<UI_EventLog>().Any(l => l.label.text == "宝箱を開けた！"), 60));
+		}
+	}
+
+	static Vector3 Flat(StageObject o)
+	{
+		Vector3 p = o.myTransform.position;
+		return new Vector3((float)System.Math.Round(p.x, 1), (float)System.Math.Round(p.z, 1));
 	}
 }

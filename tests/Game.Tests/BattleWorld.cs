@@ -1,8 +1,11 @@
 // The battle's test world (jobs 53-64, 59): a registered device's player signed in at the title as
-// the title signs in (ajax/regist/check with the saved token, the default weapons), the world, area
+// the title signs in (ajax/regist/check with the saved token, the default weapons), the start-up
+// download, the world, area
 // and quest chosen and the quest generated as the area screen does (its lists, the quest's NPC
 // helper, ajax/quest/generate), then the InGame scene loaded as OutGameManager's GoToInGame does,
-// up to the stage's play.
+// up to the stage's play. The example quest's map (StageData/00000001): the party starts at the
+// origin, enemies at (0, 6) and (3, 8), a pot at (-2, 2), a poison mushroom at (2, -3), a switch
+// at (-4, -4) opening the door at (0, 11), a treasure box at (4, 2), the goal at (0, 14).
 extern alias server;
 
 using System;
@@ -32,6 +35,9 @@ internal sealed class BattleWorld : IDisposable
 		data.m_Player.decks = registered.result.decks;
 		data.m_Environment.defaultWeapons = Request<object, DefaultWeaponModel>(DefaultWeaponModel.URL, null).result;
 		data.m_Player.RefreshDecks();
+		// the start-up download (the battle's effects among its assets), which hands on to the area
+		Singleton<OutGameManager>.I.ChangeScene(OutGameManager.Scene.StartupDownload);
+		Assert.True(Game.Until(() => Singleton<OutGameManager>.I.GetCurrentScene() == OutGameManager.Scene.Area), "the start-up download");
 
 		data.m_CurrentWorld = Request<object, WorldListModel>(WorldListModel.URL, null).result.worlds[0];
 		data.m_CurrentArea = Request<AreaListSendParam, WorldModel>(WorldModel.URL, new AreaListSendParam { wid = data.m_CurrentWorld.worldId }).result.areas[0];
@@ -58,39 +64,54 @@ internal sealed class BattleWorld : IDisposable
 		return StageManager.IsValid() && StageManager.I.StateContext.CurrentState is T;
 	}
 
-	static readonly Vector2 TouchStart = new Vector2(400f, 300f);
+	public Character Me { get { return CharacterManager.I.myChara; } }
 
-	// the player drags the virtual stick toward a point of the field (the stick's up is the camera's
-	// forward) until the character stands within reach of it, at most maxFrames
-	public bool MoveTo(Vector3 point, float reach = 1f, int maxFrames = 300)
+	// the enemy of that id in the quest (Enemy_1, Enemy_2)
+	public Character Enemy(int id)
 	{
-		Gesture.RaiseTouchDown(TouchStart);
-		bool arrived = Game.Until(() =>
-		{
-			Character me = Singleton<CharacterManager>.I.myChara;
-			Vector3 d = point - me.myTransform.position;
-			d.y = 0f;
-			if (d.magnitude <= reach) return true;
-			Transform cam = Singleton<StageManager>.I.mainCamera.transform;
-			Vector3 right = cam.right, forward = cam.forward;
-			right.y = 0f;
-			forward.y = 0f;
-			Vector2 stick = new Vector2(Vector3.Dot(d, right.normalized), Vector3.Dot(d, forward.normalized)).normalized * 200f;
-			Gesture.RaiseTouch(TouchStart + stick);
-			return false;
-		}, maxFrames);
-		Gesture.RaiseTouchUp(TouchStart);
-		Engine.Run(2);
-		return arrived;
+		return CharacterManager.I.GetEnemies().FirstOrDefault(e => e.name == "Enemy_" + id);
 	}
 
-	// the player taps the field (an attack), then a few frames
-	public void TapField()
+	// the placement object of that script on the stage
+	public T Placed<T>() where T : StageObject
 	{
-		Gesture.RaiseTouchDown(TouchStart);
-		Engine.Step();
-		Gesture.RaiseTouchUp(TouchStart);
-		Engine.Run(2);
+		return StageManager.I.stageObjects.OfType<T>().FirstOrDefault();
+	}
+
+	public bool Walk(float x, float z, float reach = 1f)
+	{
+		return Host.Walk(new Vector3(x, 0f, z), reach);
+	}
+
+	// the player goes up to the enemy and attacks it until it is down (at most taps attacks)
+	public bool Defeat(int id, int taps = 40)
+	{
+		Character enemy = Enemy(id);
+		for (int i = 0; i < taps && enemy.IsAlive(); i++)
+		{
+			if ((enemy.myTransform.position - Me.myTransform.position).magnitude > 1.6f) Host.Walk(enemy.myTransform.position, 1.2f);
+			Host.TapField();
+			Game.Until(() => !(Me.StateContext.CurrentState is PlayerStateAction), 30);
+		}
+		return !enemy.IsAlive();
+	}
+
+	// a hit of the attack table whose effect is the status (statVal1 its strength) comes on the character
+	public static void Afflict(Character chara, Refer.Status status, int strength)
+	{
+		const int attackId = 99000001;
+		AttackTable.Datas[attackId] = new AttackTable.Data { attackId = attackId, hitDatas = { new AttackTable.HitData { attackId = attackId, effect = (int)status, stat = 1, statVal1 = strength } } };
+		Assert.NotNull(chara.SetupStatus(null, attackId, 0));
+	}
+
+	// a button of a screen's prefab: its UIButtonMessage sends function with the button to the screen
+	public void Press(Component screen, string button, string function = "OnButton")
+	{
+		GameObject go = new GameObject(button);
+		go.transform.parent = screen.transform;
+		screen.gameObject.SendMessage(function, go, SendMessageOptions.RequireReceiver);
+		UnityEngine.Object.Destroy(go);
+		Engine.Run(5);
 	}
 
 	T Request<S, T>(string url, S send) where T : BaseModel, new()

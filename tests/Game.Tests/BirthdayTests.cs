@@ -16,8 +16,8 @@ public class BirthdayTests
 			Assert.True(game.Until(() => game.Find<UI_InputBirthday>() != null), "the birthday entry opens");
 			UI_InputBirthday entry = game.Find<UI_InputBirthday>();
 			Assert.Null(game.Find<UI_PurchaseListItem>());
-			entry.Part<UIPopupList>("m_PopupYear").value = "1990";
-			entry.Part<UIPopupList>("m_PopupMonth").value = "4";
+			GameWorld.Field<UIPopupList>(entry, "m_PopupYear").value = "1990";
+			GameWorld.Field<UIPopupList>(entry, "m_PopupMonth").value = "4";
 
 			game.Press(entry, "Button OK");
 			game.Answer("Yes");
@@ -37,7 +37,7 @@ public class BirthdayTests
 			PurchaseTests.OpenStore(game, false);
 			Assert.True(game.Until(() => game.Find<UI_InputBirthday>() != null));
 			UI_InputBirthday entry = game.Find<UI_InputBirthday>();
-			entry.Part<UIPopupList>("m_PopupMonth").value = "4";
+			GameWorld.Field<UIPopupList>(entry, "m_PopupMonth").value = "4";
 
 			game.Press(entry, "Button OK");
 			game.Answer("OK");

@@ -16,9 +16,7 @@ public class CoopBattleTests
 	{
 		using (CoopTestWorld world = new CoopTestWorld())
 		{
-			string token;
-			int userId;
-			world.StartGame(out token, out userId);
+			world.StartGame();
 			CoopManager coop = Singleton<CoopManager>.I;
 			coop.Clear();
 
@@ -90,9 +88,7 @@ public class CoopBattleTests
 	{
 		using (CoopTestWorld world = new CoopTestWorld())
 		{
-			string token;
-			int userId;
-			world.StartGame(out token, out userId);
+			world.StartGame();
 			CoopManager coop = Singleton<CoopManager>.I;
 			coop.Clear();
 

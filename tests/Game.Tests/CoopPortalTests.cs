@@ -21,9 +21,7 @@ public class CoopPortalTests
 	{
 		using (CoopTestWorld world = new CoopTestWorld())
 		{
-			string token;
-			int userId;
-			world.StartGame(out token, out userId);
+			world.StartGame();
 			OpenPortal();
 
 			// UI_Portal.Open_Imp's request, then UI_PortalQuestListMenu's quests of the mission
@@ -45,9 +43,7 @@ public class CoopPortalTests
 	{
 		using (CoopTestWorld world = new CoopTestWorld())
 		{
-			string token;
-			int userId;
-			world.StartGame(out token, out userId);
+			world.StartGame();
 			CoopManager coop = OpenPortal();
 
 			// UI_PortalSelectMenu.CreateRoom
@@ -99,9 +95,7 @@ public class CoopPortalTests
 	{
 		using (CoopTestWorld world = new CoopTestWorld())
 		{
-			string token;
-			int userId;
-			world.StartGame(out token, out userId);
+			world.StartGame();
 			CoopManager coop = OpenPortal();
 
 			int hostUserId;
@@ -141,9 +135,7 @@ public class CoopPortalTests
 	{
 		using (CoopTestWorld world = new CoopTestWorld())
 		{
-			string token;
-			int userId;
-			world.StartGame(out token, out userId);
+			string token = world.StartGame();
 			CoopManager coop = OpenPortal();
 
 			bool? created = null;
@@ -207,9 +199,7 @@ public class CoopPortalTests
 	{
 		using (CoopTestWorld world = new CoopTestWorld())
 		{
-			string token;
-			int userId;
-			world.StartGame(out token, out userId);
+			world.StartGame();
 			CoopManager coop = OpenPortal();
 
 			bool? created = null;

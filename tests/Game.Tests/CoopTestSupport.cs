@@ -84,9 +84,9 @@ internal sealed class CoopTestWorld : IDisposable
 	/// <summary>
 	/// The game's side: the Common scene's managers of coop play, the coop socket with the coop
 	/// manager's packet handling registered; signed in as a new player as the intro does (its
-	/// session token and user id), the default weapons read as the title does.
+	/// session token), the default weapons read as the title does.
 	/// </summary>
-	public void StartGame(out string token, out int userId)
+	public string StartGame()
 	{
 		GameObject common = new GameObject("Common");
 		common.tag = "SceneObject";
@@ -107,9 +107,7 @@ internal sealed class CoopTestWorld : IDisposable
 		data.m_Player.stockCards = registered.result.cards;
 		data.m_Player.stockWeapons = registered.result.weapons;
 		data.m_Player.decks = registered.result.decks;
-		token = Singleton<NetworkManager>.I.m_TokenTemp;
-		userId = registered.result.userId;
-		Assert.Equal(userId, data.m_Player.info.id);
+		Assert.Equal(registered.result.userId, data.m_Player.info.id);
 
 		DefaultWeaponModel weapons = null;
 		Singleton<NetworkManager>.I.Request(DefaultWeaponModel.URL, (DefaultWeaponModel ret) => weapons = ret);
@@ -117,6 +115,7 @@ internal sealed class CoopTestWorld : IDisposable
 		Assert.Equal(App.Network.Error.None, weapons.Error);
 		data.m_Environment.defaultWeapons = weapons.result;
 		data.m_Player.RefreshDecks();
+		return Singleton<NetworkManager>.I.m_TokenTemp;
 	}
 
 	/// <summary>

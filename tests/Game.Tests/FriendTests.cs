@@ -71,8 +71,8 @@ public class FriendTests
 			Tab(game, "Button Follower List", UI_FriendList.DispType.FOLLOWER);
 			game.Tap("Root", "UI_FriendListItem.OnButton");
 			game.Tap("Button Follow", "UI_Friend.OnButton");
-			Assert.StartsWith("ERR_FRIEND_FOLLOW_MAX", game.Said());
-			game.Reply("OK");
+			Assert.StartsWith("ERR_FRIEND_FOLLOW_MAX", game.Dialog());
+			game.Answer("OK");
 			lock (game.Server.State)
 			{
 				Assert.Empty(me.follows);
@@ -84,7 +84,7 @@ public class FriendTests
 			game.Tap("Root", "UI_FriendListItem.OnButton");
 			lock (game.Server.State) me.follows.Clear();
 			game.Tap("Button Unfollow", "UI_Friend.OnButton");
-			Assert.StartsWith("ERR_FRIEND_UNFOLLOW_SET_DB_ERROR", game.Said());
+			Assert.StartsWith("ERR_FRIEND_UNFOLLOW_SET_DB_ERROR", game.Dialog());
 			Assert.True(game.Find<UI_FriendList>().m_ItemList[0].m_FriendInfo.following);
 		}
 	}

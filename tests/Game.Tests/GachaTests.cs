@@ -31,7 +31,7 @@ public class GachaTests
 			UI_Gacha gacha = OpenGacha(game);
 			game.Press(game.Find<UI_GachaCharaCrystal>(), "Button Exec");
 			game.Answer("Yes");
-			Assert.True(game.Until(() => gacha.Part<bool>("m_bEndCharaGachaEffect")), "the reveal plays to its end");
+			Assert.True(game.Until(() => GameWorld.Field<bool>(gacha, "m_bEndCharaGachaEffect")), "the reveal plays to its end");
 			game.Press(gacha, "Page Acting");
 			Assert.True(game.Until(() => game.Find<UI_GachaCharaResult>() != null && Shown()), "the result is shown");
 
@@ -39,7 +39,7 @@ public class GachaTests
 			Assert.Equal(95, GlobalDataManager.I.m_Player.status.crystal);
 			Assert.Equal(cards + 1, GlobalDataManager.I.m_Player.stockCards.Count);
 			UI_GachaCharaResult result = game.Find<UI_GachaCharaResult>();
-			List<Player> shown = result.Part<List<Player>>("charaList");
+			List<Player> shown = GameWorld.Field<List<Player>>(result, "charaList");
 			Assert.Single(shown);
 			Assert.Equal(GlobalDataManager.I.m_Player.stockCards[cards].cId, shown[0].unit.Card.cId);
 
@@ -59,7 +59,7 @@ public class GachaTests
 			Assert.True(game.Until(() => game.Find<UI_GachaWeaponCrystal>() != null), "the weapon offers");
 			game.Press(game.Find<UI_GachaWeaponCrystal>(), "Button Exec");
 			game.Answer("Yes");
-			Assert.True(game.Until(() => gacha.Part<GameObject>("m_PageActing").activeSelf), "the reveal plays");
+			Assert.True(game.Until(() => GameWorld.Field<GameObject>(gacha, "m_PageActing").activeSelf), "the reveal plays");
 			game.Press(gacha, "Page Acting");
 			Assert.True(game.Until(() => game.Find<UI_GachaWeaponResult>() != null && Shown()), "the result is shown");
 
@@ -105,7 +105,7 @@ public class GachaTests
 			Engine.Run(30);
 			Assert.Equal(100, game.On(() => player.status.crystal));
 			Assert.Equal(cards, game.On(() => player.cards.Count));
-			Assert.True(gacha.Part<GameObject>("m_PageTop").activeSelf);
+			Assert.True(GameWorld.Field<GameObject>(gacha, "m_PageTop").activeSelf);
 		}
 	}
 }

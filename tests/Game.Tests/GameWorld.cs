@@ -11,6 +11,7 @@ using UnityEngine;
 using Xunit;
 using GameServerStandIn = server::GameServer;
 using Object = UnityEngine.Object;
+using ServerPlayer = server::GameServer.Player;
 
 internal sealed class GameWorld : IDisposable
 {
@@ -101,6 +102,90 @@ internal sealed class GameWorld : IDisposable
 	{
 		Assert.True(Host.Tap(name, function), "something to tap: " + name);
 		Engine.Run(5);
+	}
+
+	public static PlayerModel.Param Player { get { return Singleton<GlobalDataManager>.I.m_Player; } }
+
+	// a player of a fresh token on the server stand-in, seeded, signed in as the title signs in
+	// (ajax/regist/check, then the default weapons) once the title shows its buttons
+	public ServerPlayer SignIn(Action<ServerPlayer> seed = null)
+	{
+		Assert.True(Until(() => GameObject.Find("m_ButtonCacheClear") != null), "the title's buttons");
+		string token = Guid.NewGuid().ToString("N");
+		ServerPlayer player;
+		lock (Server.State)
+		{
+			player = Server.State.CreatePlayer(token);
+			if (seed != null) seed(player);
+		}
+		Singleton<GlobalDataManager>.I.m_Account.token = token;
+		bool done = false;
+		Singleton<NetworkManager>.I.Request(CheckRegisterModel.URL, (CheckRegisterModel ret) =>
+		{
+			Player.info = ret.result.userInfo;
+			Player.status = ret.result.userStatus;
+			Player.addParameter = ret.result.addParameter;
+			Player.stockCards = ret.result.cards;
+			Player.stockWeapons = ret.result.weapons;
+			Player.stockItems = ret.result.items;
+			Player.decks = ret.result.decks;
+			done = true;
+		});
+		Assert.True(Until(() => done), "signed in");
+		done = false;
+		Singleton<NetworkManager>.I.Request(DefaultWeaponModel.URL, (DefaultWeaponModel ret) =>
+		{
+			Singleton<GlobalDataManager>.I.m_Environment.defaultWeapons = ret.result;
+			Player.RefreshDecks();
+			done = true;
+		});
+		Assert.True(Until(() => done), "the default weapons");
+		return player;
+	}
+
+	// a tap on the button of that name in the prefab of this screen or row: its UIButtonMessage
+	// sends function with the button to the screen
+	public void Press(Component screen, string button, string function = "OnButton")
+	{
+		GameObject go = new GameObject(button);
+		go.transform.parent = screen.transform;
+		screen.gameObject.SendMessage(function, go, SendMessageOptions.RequireReceiver);
+		Object.Destroy(go);
+		Engine.Run(5);
+	}
+
+	// the open common dialog, or null
+	public UI_Dialog OpenDialog()
+	{
+		return Array.Find(Object.FindObjectsOfType<UI_Dialog>(), d => d.IsEnable());
+	}
+
+	// the open common dialog's text once one is open (null when none opens)
+	public string Dialog()
+	{
+		UI_Dialog dialog = null;
+		Until(() => (dialog = OpenDialog()) != null, 120);
+		return dialog == null ? null : Field<UILabel>(dialog, "m_LabelBody").text;
+	}
+
+	// answers the common dialog with its button ("OK", "Yes" or "No") and lets it close
+	public void Answer(string button)
+	{
+		Assert.NotNull(Dialog());
+		Tap("Button (" + button + ") Dialog", "UI_Common.OnClick");
+		Assert.True(Until(() => OpenDialog() == null, 120), "the dialog closes");
+		Engine.Run(5);
+	}
+
+	// a serialized part of a script (a private field)
+	public static T Field<T>(object owner, string name)
+	{
+		for (Type t = owner.GetType(); t != null; t = t.BaseType)
+		{
+			FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+			if (f != null) return (T)f.GetValue(owner);
+		}
+		throw new ArgumentException(name);
 	}
 
 	public void Dispose()

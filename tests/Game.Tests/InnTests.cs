@@ -19,7 +19,7 @@ public class InnTests
 		InnWorld.OpenInn(game);
 		game.Tap("Button (CardEdit) Inn", "UI_Inn.OnButton");
 		Assert.True(game.Until(() => InnWorld.At(game, UI_Inn.State.InnCardEdit) && game.Find<UI_UnitEditList>() != null
-			&& !InnWorld.Field<GameObject>(game.Find<UI_UnitEditList>(), "m_OverAll").activeSelf), "the party edit");
+			&& !GameWorld.Field<GameObject>(game.Find<UI_UnitEditList>(), "m_OverAll").activeSelf), "the party edit");
 		return game.Find<UI_UnitEditList>();
 	}
 
@@ -49,12 +49,12 @@ public class InnTests
 
 			InnWorld.Drop(game, list, Stock(list, "Axeman"), "Empty3");
 			Assert.Equal(new[] { "Hero", "Brawler", "Archer", "Axeman" }, Party(list));
-			Assert.Equal("18", InnWorld.Field<UILabel>(list, "m_LabelTotalCost").text);
-			InnWorld.Press(game, list, "Button Decide");
+			Assert.Equal("18", GameWorld.Field<UILabel>(list, "m_LabelTotalCost").text);
+			game.Press(list, "Button Decide");
 
 			Assert.True(game.Until(() => InnWorld.At(game, UI_Inn.State.InnTop)), "back at the inn's top");
 			Assert.Equal(new[] { "Hero", "Brawler", "Archer", "Axeman" }, ServerParty(player));
-			Assert.Equal(new[] { "Hero", "Brawler", "Archer", "Axeman" }, InnWorld.Player.CurrentDeck.HandUnits.Select(u => u.Name));
+			Assert.Equal(new[] { "Hero", "Brawler", "Archer", "Axeman" }, GameWorld.Player.CurrentDeck.HandUnits.Select(u => u.Name));
 		}
 	}
 
@@ -84,13 +84,13 @@ public class InnTests
 
 			InnWorld.Drop(game, list, Stock(list, "Axeman"), "Empty3");
 			Assert.False(list.m_ButtonOK.isEnabled);
-			InnWorld.Press(game, list, "Button Cancel");
-			Assert.Equal("INN_DECK_COSTOVER_BACK", InnWorld.Dialog(game));
-			InnWorld.Answer(game, "Yes");
+			game.Press(list, "Button Cancel");
+			Assert.Equal("INN_DECK_COSTOVER_BACK", game.Dialog());
+			game.Answer("Yes");
 
 			Assert.True(game.Until(() => InnWorld.At(game, UI_Inn.State.InnTop)), "back at the inn's top");
 			Assert.Equal(new[] { "Hero", "Brawler", "Archer" }, ServerParty(player));
-			Assert.Equal(3, InnWorld.Player.CurrentDeck.HandUnits.Count);
+			Assert.Equal(3, GameWorld.Player.CurrentDeck.HandUnits.Count);
 		}
 	}
 
@@ -103,9 +103,9 @@ public class InnTests
 			UI_UnitEditList list = OpenPartyEdit(game);
 
 			InnWorld.Drop(game, list, Stock(list, "Axeman"), "Empty3");
-			InnWorld.Press(game, list, "Button Cancel");
-			Assert.Equal("INN_DECK_CHANGE_CONFIRM", InnWorld.Dialog(game));
-			InnWorld.Answer(game, "No");
+			game.Press(list, "Button Cancel");
+			Assert.Equal("INN_DECK_CHANGE_CONFIRM", game.Dialog());
+			game.Answer("No");
 
 			Assert.True(game.Until(() => InnWorld.At(game, UI_Inn.State.InnTop)), "back at the inn's top");
 			Assert.Equal(new[] { "Hero", "Brawler", "Archer" }, ServerParty(player));
@@ -121,11 +121,11 @@ public class InnTests
 			UI_UnitEditList list = OpenPartyEdit(game);
 			Assert.Equal(new[] { "Hero", "Brawler", "Archer", "Axeman" }, list.StockUnitListItems.Take(4).Select(i => i.m_Unit.Name));
 
-			InnWorld.Press(game, list, "Button Rotation");
+			game.Press(list, "Button Rotation");
 			UI_UnitSortList sort = game.Find<UI_UnitSortList>();
-			InnWorld.Press(game, sort, "Button Sort HP");
-			InnWorld.Press(game, sort, "Button Order Desc");
-			InnWorld.Press(game, sort, "Button OK");
+			game.Press(sort, "Button Sort HP");
+			game.Press(sort, "Button Order Desc");
+			game.Press(sort, "Button OK");
 
 			// HP: Axeman 550, Hero 500, Brawler 450, Archer 420
 			Assert.Equal(new[] { "Axeman", "Hero", "Brawler", "Archer" }, list.StockUnitListItems.Take(4).Select(i => i.m_Unit.Name));

@@ -21,7 +21,7 @@ public class ItemTests
 
 	static UI_RuneListRow RedRow(GameWorld game)
 	{
-		return game.Find<UI_RuneList>().Part<List<UI_RuneListRow>>("m_RuneListRows")[0];
+		return GameWorld.Field<List<UI_RuneListRow>>(game.Find<UI_RuneList>(), "m_RuneListRows")[0];
 	}
 
 	[Fact]
@@ -32,16 +32,16 @@ public class ItemTests
 			game.Shopper(setup: p => { game.Server.State.AddItem(p, Master.RedRuneItemId, 3); game.Server.State.AddItem(p, Master.BoostExpItemId, 1); });
 			UI_ItemList pouch = OpenPouch(game);
 			UI_RuneListRow red = RedRow(game);
-			Assert.Equal("赤のルーン", red.Part<UILabel>("m_LabelRuneType").text);
-			Assert.Equal("×3", red.Part<List<UILabel>>("m_LabelNums")[0].text);
-			Assert.Equal("×0", red.Part<List<UILabel>>("m_LabelNums")[1].text);
+			Assert.Equal("赤のルーン", GameWorld.Field<UILabel>(red, "m_LabelRuneType").text);
+			Assert.Equal("×3", GameWorld.Field<List<UILabel>>(red, "m_LabelNums")[0].text);
+			Assert.Equal("×0", GameWorld.Field<List<UILabel>>(red, "m_LabelNums")[1].text);
 
 			game.Press(pouch, "Button Others");
 			Assert.True(game.Until(() => game.Find<UI_OtherItemListItem>() != null));
 			Assert.Null(game.Find<UI_RuneList>());
 			UI_OtherItemListItem boost = game.Find<UI_OtherItemListItem>();
 			Assert.Equal(Master.BoostExpItemId, boost.GetItem().iId);
-			Assert.Equal("×1", boost.Part<UILabel>("m_LabelNum").text);
+			Assert.Equal("×1", GameWorld.Field<UILabel>(boost, "m_LabelNum").text);
 		}
 	}
 
@@ -54,10 +54,10 @@ public class ItemTests
 			OpenPouch(game);
 			game.Press(RedRow(game), "Button Rune0");
 			UI_ItemSale sale = game.Find<UI_ItemSale>();
-			Assert.Equal("Red Rune", sale.Part<UILabel>("m_LabelItemName").text);
+			Assert.Equal("Red Rune", GameWorld.Field<UILabel>(sale, "m_LabelItemName").text);
 			game.Press(sale, "Button Sell Num +");
 			game.Press(sale, "Button Sell Num +");
-			Assert.Equal("100", sale.Part<UILabel>("m_LabelSalePrice").text);
+			Assert.Equal("100", GameWorld.Field<UILabel>(sale, "m_LabelSalePrice").text);
 
 			game.Press(sale, "Button Sell OK");
 			game.Answer("Yes");
@@ -66,9 +66,9 @@ public class ItemTests
 			Assert.Equal(5100, game.On(() => player.status.money));
 			Assert.Equal(1, game.On(() => player.items.Find(i => i.iId == Master.RedRuneItemId).num));
 			Assert.Equal(5100, GlobalDataManager.I.m_Player.status.gold);
-			Assert.Equal("1", sale.Part<UILabel>("m_LabelStockNum").text);
-			Assert.Equal("0", sale.Part<UILabel>("m_LabelSaleNum").text);
-			Assert.Equal("×1", RedRow(game).Part<List<UILabel>>("m_LabelNums")[0].text);
+			Assert.Equal("1", GameWorld.Field<UILabel>(sale, "m_LabelStockNum").text);
+			Assert.Equal("0", GameWorld.Field<UILabel>(sale, "m_LabelSaleNum").text);
+			Assert.Equal("×1", GameWorld.Field<List<UILabel>>(RedRow(game), "m_LabelNums")[0].text);
 		}
 	}
 
@@ -81,16 +81,16 @@ public class ItemTests
 			OpenPouch(game);
 			game.Press(RedRow(game), "Button Rune0");
 			UI_ItemSale sale = game.Find<UI_ItemSale>();
-			Assert.False(sale.Part<UIButton>("m_ButtonSaleOK").isEnabled);
+			Assert.False(GameWorld.Field<UIButton>(sale, "m_ButtonSaleOK").isEnabled);
 			game.Press(sale, "Button Sell Num +");
 			game.Press(sale, "Button Sell Num +");
-			Assert.Equal("1", sale.Part<UILabel>("m_LabelSaleNum").text);
-			Assert.False(sale.Part<UIButton>("m_ButtonSaleNumP").isEnabled);
-			Assert.True(sale.Part<UIButton>("m_ButtonSaleOK").isEnabled);
+			Assert.Equal("1", GameWorld.Field<UILabel>(sale, "m_LabelSaleNum").text);
+			Assert.False(GameWorld.Field<UIButton>(sale, "m_ButtonSaleNumP").isEnabled);
+			Assert.True(GameWorld.Field<UIButton>(sale, "m_ButtonSaleOK").isEnabled);
 			game.Press(sale, "Button Sell Num -");
 			game.Press(sale, "Button Sell Num -");
-			Assert.Equal("0", sale.Part<UILabel>("m_LabelSaleNum").text);
-			Assert.False(sale.Part<UIButton>("m_ButtonSaleOK").isEnabled);
+			Assert.Equal("0", GameWorld.Field<UILabel>(sale, "m_LabelSaleNum").text);
+			Assert.False(GameWorld.Field<UIButton>(sale, "m_ButtonSaleOK").isEnabled);
 		}
 	}
 
@@ -105,7 +105,7 @@ public class ItemTests
 			Assert.True(game.Until(() => game.Find<UI_OtherItemListItem>() != null));
 			game.Press(game.Find<UI_OtherItemListItem>(), "Button Item");
 			UI_ItemUse use = game.Find<UI_ItemUse>();
-			Assert.Equal("Exp Boost", use.Part<UILabel>("titleLabel").text);
+			Assert.Equal("Exp Boost", GameWorld.Field<UILabel>(use, "titleLabel").text);
 
 			game.Press(use, "Button Use");
 			game.Answer("Yes");

@@ -19,9 +19,9 @@ public class MenuTests
 			Assert.True(game.Until(() => InnWorld.At(game, UI_Inn.State.InnTop)), "the inn's top");
 			Assert.Equal(OutGameManager.Scene.Inn, Singleton<OutGameManager>.I.GetCurrentScene());
 			Assert.True(Menu.IsActiveBottomMenu());
-			Assert.True(InnWorld.Field<UITexture>(Menu, "m_SpriteBottomInnSelectingLight").gameObject.activeSelf);
+			Assert.True(GameWorld.Field<UITexture>(Menu, "m_SpriteBottomInnSelectingLight").gameObject.activeSelf);
 			Assert.True(Menu.IsActiveTopMenu());
-			Assert.Equal("5,000", InnWorld.Field<UILabel>(InnWorld.Field<UI_TopMenu>(Menu, "m_TopMenu"), "m_LabelGold").text);
+			Assert.Equal("5,000", GameWorld.Field<UILabel>(GameWorld.Field<UI_TopMenu>(Menu, "m_TopMenu"), "m_LabelGold").text);
 		}
 	}
 
@@ -32,12 +32,12 @@ public class MenuTests
 		{
 			InnWorld.Guest(game);
 			InnWorld.OpenInn(game);
-			GameObject common = InnWorld.Field<GameObject>(Menu, "m_CommonMenu");
+			GameObject common = GameWorld.Field<GameObject>(Menu, "m_CommonMenu");
 			Assert.False(common.activeSelf);
 
-			InnWorld.Press(game, Menu, "Button Menu");
+			game.Press(Menu, "Button Menu");
 			Assert.True(common.activeSelf);
-			InnWorld.Press(game, Menu, "Button (Back) CommonMenu");
+			game.Press(Menu, "Button (Back) CommonMenu");
 			Assert.False(common.activeSelf);
 		}
 	}
@@ -50,11 +50,11 @@ public class MenuTests
 			InnWorld.Guest(game);
 			InnWorld.OpenInn(game);
 
-			InnWorld.Press(game, Menu, "Button Status");
-			Assert.Equal("MENU_WARN_LOCKED", InnWorld.Dialog(game));
-			InnWorld.Answer(game, "OK");
-			InnWorld.Press(game, Menu, "Button (Friend) CommonMenu");
-			Assert.Equal("MENU_WARN_LOCKED", InnWorld.Dialog(game));
+			game.Press(Menu, "Button Status");
+			Assert.Equal("MENU_WARN_LOCKED", game.Dialog());
+			game.Answer("OK");
+			game.Press(Menu, "Button (Friend) CommonMenu");
+			Assert.Equal("MENU_WARN_LOCKED", game.Dialog());
 			Assert.Equal(OutGameManager.Scene.Inn, Singleton<OutGameManager>.I.GetCurrentScene());
 		}
 	}

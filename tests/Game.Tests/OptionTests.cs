@@ -43,14 +43,14 @@ public class OptionTests
 			ServerPlayer me = game.Member();
 			OpenOptions(game);
 			game.Tap("Button Stopper ON", "UI_Option.OnButton");
-			Assert.Equal("使いすぎストッパーをONにしました。", game.Said());
-			game.Reply("OK");
+			Assert.Equal("使いすぎストッパーをONにしました。", game.Dialog());
+			game.Answer("OK");
 			Assert.True(GlobalDataManager.I.m_Player.info.IsStopperSet);
 			lock (game.Server.State) Assert.Equal(1, me.info.stopper);
 
 			game.Tap("Button Stopper OFF", "UI_Option.OnButton");
-			Assert.Equal("使いすぎストッパーをOFFにしました。", game.Said());
-			game.Reply("OK");
+			Assert.Equal("使いすぎストッパーをOFFにしました。", game.Dialog());
+			game.Answer("OK");
 			Assert.False(GlobalDataManager.I.m_Player.info.IsStopperSet);
 			lock (game.Server.State) Assert.Equal(0, me.info.stopper);
 		}

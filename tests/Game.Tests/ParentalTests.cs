@@ -26,16 +26,16 @@ public class ParentalTests
 			Type(game, "Button Parent ON", "m_InputPasswordRegister", "1234");
 			FriendWorld.Live("m_InputPasswordConfirmRegister").GetComponent<UIInput>().value = "1234";
 			game.Tap("Button OK Register", "UI_ParentalLock.OnButton");
-			Assert.StartsWith("ご家族安心設定をONにしました。", game.Said());
-			game.Reply("OK");
+			Assert.StartsWith("ご家族安心設定をONにしました。", game.Dialog());
+			game.Answer("OK");
 			Assert.True(game.Until(() => game.Find<UI_ParentalLock>() == null));
 			Assert.True(GlobalDataManager.I.m_Player.info.IsParentPassSet);
 			lock (game.Server.State) Assert.Equal(1, me.info.parentPass);
 
 			Type(game, "Button Parent OFF", "m_InputPasswordUnregister", "1234");
 			game.Tap("Button OK Unregister", "UI_ParentalLock.OnButton");
-			Assert.Equal("ご家族安心設定をOFFにしました。", game.Said());
-			game.Reply("OK");
+			Assert.Equal("ご家族安心設定をOFFにしました。", game.Dialog());
+			game.Answer("OK");
 			Assert.False(GlobalDataManager.I.m_Player.info.IsParentPassSet);
 			lock (game.Server.State) Assert.Equal(0, me.info.parentPass);
 		}
@@ -51,8 +51,8 @@ public class ParentalTests
 			Type(game, "Button Parent ON", "m_InputPasswordRegister", "1234");
 			FriendWorld.Live("m_InputPasswordConfirmRegister").GetComponent<UIInput>().value = "4321";
 			game.Tap("Button OK Register", "UI_ParentalLock.OnButton");
-			Assert.StartsWith("ERR_USER_SETPASSWORD_DB_ERROR", game.Said());
-			game.Reply("OK");
+			Assert.StartsWith("ERR_USER_SETPASSWORD_DB_ERROR", game.Dialog());
+			game.Answer("OK");
 			Assert.NotNull(game.Find<UI_ParentalLock>());
 			Assert.False(GlobalDataManager.I.m_Player.info.IsParentPassSet);
 			game.Tap("Button Back", "UI_ParentalLock.OnButton");
@@ -65,8 +65,8 @@ public class ParentalTests
 			}
 			Type(game, "Button Parent OFF", "m_InputPasswordUnregister", "9999");
 			game.Tap("Button OK Unregister", "UI_ParentalLock.OnButton");
-			Assert.StartsWith("ERR_USER_CHECKPASSWORD_DB_ERROR", game.Said());
-			game.Reply("OK");
+			Assert.StartsWith("ERR_USER_CHECKPASSWORD_DB_ERROR", game.Dialog());
+			game.Answer("OK");
 			Assert.NotNull(game.Find<UI_ParentalLock>());
 			lock (game.Server.State) Assert.Equal(1, me.info.parentPass);
 		}

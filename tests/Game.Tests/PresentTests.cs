@@ -22,11 +22,11 @@ public class PresentTests
 			var player = game.Shopper(setup: p => game.Server.State.AddPresent(p, 5, "10", "10 Crystals"));
 			UI_Present box = OpenPresents(game, 1);
 			UI_PresentListItem present = game.Find<UI_PresentListItem>();
-			Assert.Equal("10 Crystals", present.Part<UILabel>("m_LabelTitle").text);
+			Assert.Equal("10 Crystals", GameWorld.Field<UILabel>(present, "m_LabelTitle").text);
 
 			game.Press(present, "Button Get");
 			game.Answer("OK");
-			Assert.True(game.Until(() => game.Find<UI_PresentListItem>() == null && box.Part<UILabel>("m_LabelNotFound").gameObject.activeSelf), "the box is empty");
+			Assert.True(game.Until(() => game.Find<UI_PresentListItem>() == null && GameWorld.Field<UILabel>(box, "m_LabelNotFound").gameObject.activeSelf), "the box is empty");
 			Assert.Equal(110, game.On(() => player.status.crystal));
 			Assert.Empty(game.On(() => player.presents));
 			Assert.Equal(110, GlobalDataManager.I.m_Player.status.crystal);

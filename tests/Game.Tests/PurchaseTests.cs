@@ -37,7 +37,7 @@ public class PurchaseTests
 			UI_Purchase store = OpenStore(game);
 			Assert.Null(game.Find<UI_InputBirthday>());
 			UI_PurchaseListItem pack = Product("10 Crystals");
-			Assert.Equal("¥1036", pack.Part<UILabel>("m_LabelPrice").text);
+			Assert.Equal("¥1036", GameWorld.Field<UILabel>(pack, "m_LabelPrice").text);
 
 			game.Press(pack, "Button Buy");
 			Assert.True(game.Until(() => store == null), "the store closes");
@@ -72,7 +72,7 @@ public class PurchaseTests
 			game.Press(Product("10 Crystals"), "Button Buy");
 			UI_ParentalLock lockScreen = game.Find<UI_ParentalLock>();
 			Assert.NotNull(lockScreen);
-			lockScreen.Part<UIInput>("m_InputPasswordAuth").value = "0000";
+			GameWorld.Field<UIInput>(lockScreen, "m_InputPasswordAuth").value = "0000";
 			game.Press(lockScreen, "Button OK Auth");
 			Assert.Contains(((int)App.Network.Error.ERR_GOLD_SAFETY_LOCK_PASSWORD_IS_NOT_VALID).ToString("D8"), game.Dialog());
 			game.Answer("OK");

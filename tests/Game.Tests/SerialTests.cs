@@ -22,13 +22,13 @@ public class SerialTests
 
 	static void Send(GameWorld game, UI_SerialCodeListItem row, string code)
 	{
-		row.Part<UIInput>("m_SerialInput").value = code;
+		GameWorld.Field<UIInput>(row, "m_SerialInput").value = code;
 		game.Press(row, "Button (Send) Serial");
 	}
 
 	static UI_SerialCodeListItem Row(UI_SerialCodeListItem[] rows, string title)
 	{
-		return Array.Find(rows, r => r.Part<UILabel>("m_TitleLabel").text == title);
+		return Array.Find(rows, r => GameWorld.Field<UILabel>(r, "m_TitleLabel").text == title);
 	}
 
 	[Fact]
@@ -43,7 +43,7 @@ public class SerialTests
 			game.Answer("OK");
 			Assert.False(GlobalDataManager.I.m_Player.info.inputInviteFlag);
 			Assert.Single(game.On(() => player.presents));
-			Assert.False(game.Find<UI_Menu>().Part<UI_InputSerial>("m_SerialInput").gameObject.activeSelf, "the list closes");
+			Assert.False(GameWorld.Field<UI_InputSerial>(game.Find<UI_Menu>(), "m_SerialInput").gameObject.activeSelf, "the list closes");
 		}
 	}
 
@@ -55,7 +55,7 @@ public class SerialTests
 			var friend = game.On(() => game.Server.State.CreatePlayer("friend"));
 			var player = game.Shopper();
 			UI_SerialCodeListItem[] rows = OpenSerials(game, 1 + Master.Serials.Count);
-			Send(game, Array.Find(rows, r => r.Part<UILabel>("m_DateLabel").text == ""), friend.info.inviteCode);
+			Send(game, Array.Find(rows, r => GameWorld.Field<UILabel>(r, "m_DateLabel").text == ""), friend.info.inviteCode);
 			game.Answer("OK");
 			Assert.True(GlobalDataManager.I.m_Player.info.inputInviteFlag);
 			Assert.Single(game.On(() => player.presents));
@@ -91,8 +91,8 @@ public class SerialTests
 			game.Press(profile, "Button Invite");
 			UI_InvitationBox box = game.Find<UI_InvitationBox>();
 			Assert.NotNull(box);
-			Assert.Equal(player.info.inviteCode, box.Part<UILabel>("m_LabelInviteCode").text);
-			Assert.False(box.Part<UIButton>("m_ButtonMail").gameObject.activeSelf);
+			Assert.Equal(player.info.inviteCode, GameWorld.Field<UILabel>(box, "m_LabelInviteCode").text);
+			Assert.False(GameWorld.Field<UIButton>(box, "m_ButtonMail").gameObject.activeSelf);
 
 			game.Press(box, "Button Close");
 			Assert.True(game.Until(() => game.Find<UI_InvitationBox>() == null), "the box closes");

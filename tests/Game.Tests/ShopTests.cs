@@ -25,7 +25,7 @@ public class ShopTests
 	static void Buy(GameWorld game, string name)
 	{
 		UI_ItemShopListItem row = Array.Find(Object.FindObjectsOfType<UI_ItemShopListItem>(), r => r.m_Info.iName == name);
-		Assert.Equal("5", row.Part<UILabel>("m_LabelPrice").text);
+		Assert.Equal("5", GameWorld.Field<UILabel>(row, "m_LabelPrice").text);
 		game.Press(row, "Button BG");
 		game.Answer("Yes");
 	}
@@ -46,8 +46,8 @@ public class ShopTests
 
 			game.Press(game.Find<UI_ItemList>(), "Button Back");
 			game.Tap("Button Pouch", "UI_Menu.OnButtonPouch");
-			Assert.True(game.Until(() => game.Find<UI_RuneListRow>() != null && game.Find<UI_RuneList>().Part<System.Collections.Generic.List<UI_RuneListRow>>("m_RuneListRows").Count == 7));
-			Assert.Equal("×1", game.Find<UI_RuneList>().Part<System.Collections.Generic.List<UI_RuneListRow>>("m_RuneListRows")[0].Part<System.Collections.Generic.List<UILabel>>("m_LabelNums")[0].text);
+			Assert.True(game.Until(() => game.Find<UI_RuneListRow>() != null && GameWorld.Field<System.Collections.Generic.List<UI_RuneListRow>>(game.Find<UI_RuneList>(), "m_RuneListRows").Count == 7));
+			Assert.Equal("×1", GameWorld.Field<System.Collections.Generic.List<UILabel>>(GameWorld.Field<System.Collections.Generic.List<UI_RuneListRow>>(game.Find<UI_RuneList>(), "m_RuneListRows")[0], "m_LabelNums")[0].text);
 		}
 	}
 

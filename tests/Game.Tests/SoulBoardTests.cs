@@ -24,15 +24,15 @@ public class SoulBoardTests
 
 	static List<UI_UnitEnhanceTreeItem> Nodes(UI_UnitEnhanceTree tree)
 	{
-		return InnWorld.Field<List<UI_UnitEnhanceTreeItem>>(tree, "m_UnitEnhanceTreeItems");
+		return GameWorld.Field<List<UI_UnitEnhanceTreeItem>>(tree, "m_UnitEnhanceTreeItems");
 	}
 
 	// a tap on the node no, then, once its detail is up, the detail's button
 	static void Learn(GameWorld game, UI_UnitEnhanceTree tree, int no, string button)
 	{
-		InnWorld.Press(game, Nodes(tree).Single(n => n.m_Skill.no == no), "Button");
-		Assert.True(game.Until(() => InnWorld.Field<bool>(tree.m_Menu.m_UI_UnitEnhanceDetail, "isOpened")), "the node's detail");
-		InnWorld.Press(game, tree.m_Menu.m_UI_UnitEnhanceDetail, button);
+		game.Press(Nodes(tree).Single(n => n.m_Skill.no == no), "Button");
+		Assert.True(game.Until(() => GameWorld.Field<bool>(tree.m_Menu.m_UI_UnitEnhanceDetail, "isOpened")), "the node's detail");
+		game.Press(tree.m_Menu.m_UI_UnitEnhanceDetail, button);
 	}
 
 	static ServerCard Leader(ServerPlayer player)
@@ -50,13 +50,13 @@ public class SoulBoardTests
 			int hp = tree.m_Unit.HP;
 
 			Learn(game, tree, 1, "Button OK Crystal");
-			Assert.Contains("ジュエルを1個", InnWorld.Dialog(game));
-			InnWorld.Answer(game, "Yes");
+			Assert.Contains("ジュエルを1個", game.Dialog());
+			game.Answer("Yes");
 
 			Assert.True(game.Until(() => Nodes(tree)[0].m_Skill.IsLearned()), "the node is open");
 			Assert.Equal(new[] { 1 }, Leader(player).learnedSkills);
 			Assert.Equal(49, player.status.crystal);
-			Assert.Equal(49, InnWorld.Player.status.crystal);
+			Assert.Equal(49, GameWorld.Player.status.crystal);
 			Assert.Equal(hp + 30, tree.m_Unit.HP);
 			Assert.True(game.Until(() => tree.m_Menu.m_UI_UnitEnhanceDetail == null), "the detail closes");
 		}
@@ -71,16 +71,16 @@ public class SoulBoardTests
 			UI_UnitEnhanceTree tree = OpenSoulBoard(game);
 
 			Learn(game, tree, 1, "Button OK Normal");
-			InnWorld.Answer(game, "Yes");
+			game.Answer("Yes");
 			Assert.True(game.Until(() => Nodes(tree)[0].m_Skill.IsLearned()), "the first node is open");
 			Learn(game, tree, 2, "Button OK Normal");
-			InnWorld.Answer(game, "Yes");
+			game.Answer("Yes");
 			Assert.True(game.Until(() => Nodes(tree)[1].m_Skill.IsLearned()), "the second node is open");
 
 			Assert.Equal(70, player.status.soul);
 			Assert.Empty(player.items);
 			Assert.Equal(50, player.status.crystal);
-			Assert.Equal(70, InnWorld.Player.status.soul);
+			Assert.Equal(70, GameWorld.Player.status.soul);
 		}
 	}
 
@@ -93,9 +93,9 @@ public class SoulBoardTests
 			UI_UnitEnhanceTree tree = OpenSoulBoard(game);
 
 			Learn(game, tree, 1, "Button OK Normal");
-			InnWorld.Answer(game, "Yes");
-			Assert.StartsWith("ERR_SKILL_NOT_ENOUGH_SOUL", InnWorld.Dialog(game));
-			InnWorld.Answer(game, "OK");
+			game.Answer("Yes");
+			Assert.StartsWith("ERR_SKILL_NOT_ENOUGH_SOUL", game.Dialog());
+			game.Answer("OK");
 
 			Assert.False(Nodes(tree)[0].m_Skill.IsLearned());
 			Assert.Empty(Leader(player).learnedSkills);
@@ -111,13 +111,13 @@ public class SoulBoardTests
 			UI_UnitEnhanceTree tree = OpenSoulBoard(game);
 
 			Learn(game, tree, 2, "Button OK Crystal");
-			Assert.Equal("前提スキルを解放していません。", InnWorld.Dialog(game));
-			InnWorld.Answer(game, "OK");
+			Assert.Equal("前提スキルを解放していません。", game.Dialog());
+			game.Answer("OK");
 			Learn(game, tree, 1, "Button OK Crystal");
-			InnWorld.Answer(game, "Yes");
+			game.Answer("Yes");
 			Assert.True(game.Until(() => Nodes(tree)[0].m_Skill.IsLearned()), "the first node is open");
 			Learn(game, tree, 1, "Button OK Crystal");
-			Assert.Equal("既に解放済みです。", InnWorld.Dialog(game));
+			Assert.Equal("既に解放済みです。", game.Dialog());
 
 			Assert.Equal(new[] { 1 }, Leader(player).learnedSkills);
 		}
@@ -131,11 +131,11 @@ public class SoulBoardTests
 			ServerPlayer player = InnWorld.Guest(game, p => game.Server.State.AddItem(p, 1, 1));
 			UI_UnitEnhanceTree tree = OpenSoulBoard(game);
 
-			InnWorld.Press(game, tree.m_Menu.limitBreakButton, "Button", "OnClickLimitBreak");
+			game.Press(tree.m_Menu.limitBreakButton, "Button", "OnClickLimitBreak");
 			UI_UnitEnhanceLimitBreakDetail detail = tree.m_Menu.m_UI_UnitEnhanceLimitBreakDetail;
-			InnWorld.Press(game, InnWorld.Field<List<UI_UnitEnhanceLimitBreakRuneButton>>(detail, "buttons").Single(), "Button", "OnClick");
-			Assert.StartsWith("Rune of Power を\n1 個　消費して", InnWorld.Dialog(game));
-			InnWorld.Answer(game, "Yes");
+			game.Press(GameWorld.Field<List<UI_UnitEnhanceLimitBreakRuneButton>>(detail, "buttons").Single(), "Button", "OnClick");
+			Assert.StartsWith("Rune of Power を\n1 個　消費して", game.Dialog());
+			game.Answer("Yes");
 
 			Assert.True(game.Until(() => tree.m_Unit.Card.exceedCnt == 1 && tree.m_Menu.gameObject.activeSelf), "the limit break plays");
 			Assert.Equal(1, Leader(player).exceedCnt);
@@ -153,11 +153,11 @@ public class SoulBoardTests
 			ServerPlayer player = InnWorld.Guest(game);
 			UI_UnitEnhanceTree tree = OpenSoulBoard(game);
 
-			InnWorld.Press(game, tree.m_Menu.limitBreakButton, "Button", "OnClickLimitBreak");
+			game.Press(tree.m_Menu.limitBreakButton, "Button", "OnClickLimitBreak");
 			UI_UnitEnhanceLimitBreakDetail detail = tree.m_Menu.m_UI_UnitEnhanceLimitBreakDetail;
-			InnWorld.Press(game, InnWorld.Field<List<UI_UnitEnhanceLimitBreakRuneButton>>(detail, "buttons").Single(), "Button", "OnClick");
-			Assert.StartsWith("限界突破をするには", InnWorld.Dialog(game));
-			InnWorld.Answer(game, "OK");
+			game.Press(GameWorld.Field<List<UI_UnitEnhanceLimitBreakRuneButton>>(detail, "buttons").Single(), "Button", "OnClick");
+			Assert.StartsWith("限界突破をするには", game.Dialog());
+			game.Answer("OK");
 
 			Assert.Equal(0, Leader(player).exceedCnt);
 			Assert.Equal(0, tree.m_Unit.Card.exceedCnt);

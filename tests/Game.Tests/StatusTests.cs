@@ -45,12 +45,12 @@ public class StatusTests
 		using (GameWorld game = new GameWorld())
 		{
 			game.Tap("Button Status", "UI_Menu.OnButton");
-			Assert.Equal("MENU_WARN_LOCKED", game.Said());
-			game.Reply("OK");
+			Assert.Equal("MENU_WARN_LOCKED", game.Dialog());
+			game.Answer("OK");
 			Assert.Null(game.Find<UI_UserStatus>());
 			game.Tap("Button (Friend) CommonMenu", "UI_Menu.OnButton");
-			Assert.Equal("MENU_WARN_LOCKED", game.Said());
-			game.Reply("OK");
+			Assert.Equal("MENU_WARN_LOCKED", game.Dialog());
+			game.Answer("OK");
 			Assert.Null(game.Find<UI_Friend>());
 		}
 	}

@@ -16,7 +16,7 @@ public class TownJobTests
 {
 	static TownManager Town { get { return TownWorld.Town; } }
 
-	static UserStatusModel.Param Status { get { return TownWorld.Player.status; } }
+	static UserStatusModel.Param Status { get { return GameWorld.Player.status; } }
 
 	// 69
 	[Fact]
@@ -31,8 +31,8 @@ public class TownJobTests
 			Assert.All(Town.Buildings, b => Assert.IsType<BuildingStateIdle>(b.StateContext.CurrentState));
 			Assert.Equal(100, Town.RegionPosList.Count);
 			Assert.True(Town.MainMenu.gameObject.activeSelf);
-			CarpenterMenu carpenters = TownWorld.Field<CarpenterMenu>(Town, "carpenterMenu");
-			Assert.Equal("1/1", TownWorld.Field<UILabel>(carpenters, "carpenterValueLabel").text);
+			CarpenterMenu carpenters = GameWorld.Field<CarpenterMenu>(Town, "carpenterMenu");
+			Assert.Equal("1/1", GameWorld.Field<UILabel>(carpenters, "carpenterValueLabel").text);
 		}
 	}
 
@@ -43,20 +43,20 @@ public class TownJobTests
 		using (GameWorld game = new GameWorld())
 		{
 			ServerPlayer player = game.OpenTown();
-			ShopMenu shop = TownWorld.Field<ShopMenu>(Town.MainMenu, "shopMenu");
-			game.Click(Town.MainMenu, "OnClickShop");
-			game.Click(TownWorld.Field<UI_ShopCategory>(shop, "caetgoryMenu"), "OnButtonResource");
+			ShopMenu shop = GameWorld.Field<ShopMenu>(Town.MainMenu, "shopMenu");
+			game.Press(Town.MainMenu, "Button", "OnClickShop");
+			game.Press(GameWorld.Field<UI_ShopCategory>(shop, "caetgoryMenu"), "Button", "OnButtonResource");
 			ShopBuildingList list = shop.GetComponentInChildren<ShopBuildingList>();
-			game.Click(list.ItemList.Single(i => i.BuildingId == 18), "OnButtonBuild");
+			game.Press(list.ItemList.Single(i => i.BuildingId == 18), "Button", "OnButtonBuild");
 			Assert.True(Town.BuildingConfirmMenu.gameObject.activeSelf);
-			game.Click(Town.BuildingConfirmMenu, "OnClickDecide");
+			game.Press(Town.BuildingConfirmMenu, "Button", "OnClickDecide");
 			game.Until(() => game.Building(18) != null, 60);
 
 			// lifted at the centre of the screen, then put down
 			Building mine = game.Building(18);
 			Assert.Equal(Building.MoveMode.ConstructMove, mine.MoveStateMode);
 			Assert.True(Town.IsEnablePlacement(mine));
-			game.Click(Town.MoveMenu, "OnClickDecide");
+			game.Press(Town.MoveMenu, "Button", "OnClickDecide");
 			Assert.True(game.Until(() => mine.Info != null, 300));
 			Assert.IsType<BuildingStateConstruction>(mine.StateContext.CurrentState);
 			Assert.Equal((int)TownBuildingState.Constructing, mine.Info.status);
@@ -65,11 +65,11 @@ public class TownJobTests
 
 			// finished at once for a crystal: the skip of the building's menu
 			game.TapBuilding(mine);
-			game.Click(Town.BuildingMenu, "OnClickComplete");
-			game.Click(TownWorld.Field<BuildingSkipMenu>(Town.BuildingMenu, "skipMenu"), "OnClickAction");
+			game.Press(Town.BuildingMenu, "Button", "OnClickComplete");
+			game.Press(GameWorld.Field<BuildingSkipMenu>(Town.BuildingMenu, "skipMenu"), "Button", "OnClickAction");
 			Assert.True(game.Until(() => mine.Info.status == (int)TownBuildingState.Complete, 600));
 			Assert.True(game.Until(() => game.OpenDialog() != null, 300), "the finished building's dialog");
-			Assert.True(game.AnswerDialog(Dialog.Result.Yes));
+			game.Answer("Yes");
 			Assert.True(game.Until(() => mine.StateContext.CurrentState is BuildingStateIdle, 300));
 			Assert.Equal(49, Status.crystal);
 			Assert.Equal(50, Status.exp);
@@ -84,14 +84,14 @@ public class TownJobTests
 		using (GameWorld game = new GameWorld())
 		{
 			game.OpenTown(p => p.status.crystal = 150);
-			CarpenterMenu carpenters = TownWorld.Field<CarpenterMenu>(Town, "carpenterMenu");
-			game.Click(carpenters, "OnButtonCarpenter");
-			game.Click(TownWorld.Field<CarpenterAddMenu>(carpenters, "carpenterAddMenu"), "OnClickAction");
-			Assert.True(game.Until(() => TownWorld.Player.town.carpenterNum == 2, 300));
-			Assert.True(game.AnswerDialog(Dialog.Result.Yes));
+			CarpenterMenu carpenters = GameWorld.Field<CarpenterMenu>(Town, "carpenterMenu");
+			game.Press(carpenters, "Button", "OnButtonCarpenter");
+			game.Press(GameWorld.Field<CarpenterAddMenu>(carpenters, "carpenterAddMenu"), "Button", "OnClickAction");
+			Assert.True(game.Until(() => GameWorld.Player.town.carpenterNum == 2, 300));
+			game.Answer("Yes");
 			Assert.Equal(50, Status.crystal);
-			Assert.Equal(200, TownWorld.Player.town.crystalForCarpenter);
-			Assert.Equal("2/2", TownWorld.Field<UILabel>(carpenters, "carpenterValueLabel").text);
+			Assert.Equal(200, GameWorld.Player.town.crystalForCarpenter);
+			Assert.Equal("2/2", GameWorld.Field<UILabel>(carpenters, "carpenterValueLabel").text);
 		}
 	}
 
@@ -104,11 +104,11 @@ public class TownJobTests
 			DateTime now = DateTime.Now;
 			ServerPlayer player = game.OpenTown(p => p.Build(game, 18, 1, 16, 16, TownBuildingState.Complete, now, now.AddSeconds(-120)));
 			Building mine = game.Building(18);
-			ProductionValueIcon icon = TownWorld.Field<ProductionValueIcon>(mine, "productionValueIcon");
+			ProductionValueIcon icon = GameWorld.Field<ProductionValueIcon>(mine, "productionValueIcon");
 			Assert.True(game.Until(() => icon.IsShow(), 60));
 			Assert.InRange(mine.ProductionValue, 120, 140);
 			int gold = Status.gold;
-			game.Click(icon, "OnButton");
+			game.Press(icon, "Button");
 			Assert.True(game.Until(() => Status.gold > gold, 300));
 			Assert.InRange(Status.gold - gold, 120, 140);
 			Assert.Equal(player.status.money, Status.gold);
@@ -123,7 +123,7 @@ public class TownJobTests
 		using (GameWorld game = new GameWorld())
 		{
 			ServerPlayer player = game.OpenTown();
-			List<TownCharacter> citizens = TownWorld.Field<List<TownCharacter>>(Town, "walkCharas");
+			List<TownCharacter> citizens = GameWorld.Field<List<TownCharacter>>(Town, "walkCharas");
 			TownCharacter citizen = citizens.First(c => c.Card.cId != 10100000);
 			string ucId = citizen.Card.ucId;
 			citizen.OnSelectPlayer();
@@ -149,10 +149,10 @@ public class TownJobTests
 				card.talkEventName0Status = card.talkEventName1Status = card.talkEventName2Status = card.talkEventName3Status = card.talkEventName4Status = 2;
 				game.Server.State.AddItem(p, 3, 1);
 			});
-			TownCharacter citizen = TownWorld.Field<List<TownCharacter>>(Town, "walkCharas").Single(c => c.Card.ucId == card.ucId);
+			TownCharacter citizen = GameWorld.Field<List<TownCharacter>>(Town, "walkCharas").Single(c => c.Card.ucId == card.ucId);
 			citizen.OnSelectPlayer();
 			Assert.True(Town.GiftMenu.gameObject.activeSelf);
-			game.Click(Town.GiftMenu, "OnButtonOK");
+			game.Press(Town.GiftMenu, "Button", "OnButtonOK");
 			Assert.True(game.Until(() => Town.IsEvolu, 300));
 			Assert.Equal(card.cId, Town.EvoluCardId);
 			Assert.Equal(1, card.awakeFlag);
@@ -172,11 +172,11 @@ public class TownJobTests
 			game.OpenTown(p => p.Build(game, 2, 1, 20, 16, TownBuildingState.Complete, now, now));
 			Building bath = game.Building(2);
 			game.TapBuilding(bath);
-			game.Click(Town.BuildingMenu, "OnClickAction");
+			game.Press(Town.BuildingMenu, "Button", "OnClickAction");
 			Assert.True(game.Until(() => Town.State.CurrentState is TownStateInTheBath, 300));
-			List<TownCharacter> bathing = TownWorld.Field<List<TownCharacter>>(Town, "bathCharas");
+			List<TownCharacter> bathing = GameWorld.Field<List<TownCharacter>>(Town, "bathCharas");
 			Assert.True(game.Until(() => bathing.Count > 0, 60));
-			Assert.Equal(TownWorld.Player.CurrentDeck.HandUnits.Count, bathing.Count);
+			Assert.Equal(GameWorld.Player.CurrentDeck.HandUnits.Count, bathing.Count);
 			Assert.All(bathing, c => Assert.Equal(Vector3.one, c.transform.localScale));
 		}
 	}
@@ -193,15 +193,15 @@ public class TownJobTests
 				friend = game.Server.State.CreatePlayer(Guid.NewGuid().ToString("N"));
 				p.follows.Add(friend.info.id);
 			});
-			game.Click(Town.MainMenu, "OnClickOdekake");
+			game.Press(Town.MainMenu, "Button", "OnClickOdekake");
 			Assert.True(game.Until(() => Town.NowPlayingMode == TownManager.PlayingMode.Odekake && Town.State.CurrentState is TownStateIdle, 3000));
 			Assert.Equal(friend.info.id, Town.OdekakeFriendInfo.userInfo.id);
-			OdekakeMenu odekake = TownWorld.Field<OdekakeMenu>(Town, "odekakeMenu");
+			OdekakeMenu odekake = GameWorld.Field<OdekakeMenu>(Town, "odekakeMenu");
 			Assert.True(odekake.gameObject.activeSelf);
 			Assert.False(Town.MainMenu.gameObject.activeSelf);
 			Assert.Same(Singleton<GlobalDataManager>.I.m_FriendCity, Town.Data);
 
-			game.Click(odekake, "OnClickGoHome");
+			game.Press(odekake, "Button", "OnClickGoHome");
 			Assert.True(game.Until(() => Town.NowPlayingMode == TownManager.PlayingMode.MyHome && Town.State.CurrentState is TownStateIdle, 3000));
 			Assert.True(Town.MainMenu.gameObject.activeSelf);
 		}
@@ -223,10 +223,10 @@ public class TownJobTests
 			Assert.IsType<BuildingStateConstructionComplete>(Town.CityBases.StateContext.CurrentState);
 
 			game.TapBuilding(Town.CityBases);
-			Assert.True(game.Until(() => TownWorld.Player.town.regionId == 2, 300));
+			Assert.True(game.Until(() => GameWorld.Player.town.regionId == 2, 300));
 			// the hall's finishing: its logo, then its dialog; then the region's upgrade
 			Assert.True(game.Until(() => game.OpenDialog() != null, 300));
-			Assert.True(game.AnswerDialog(Dialog.Result.Yes));
+			game.Answer("Yes");
 			Assert.True(game.Until(() => Town.RegionPosList.Count == 196 && !Town.IsRegulateUI, 3000));
 			Assert.Equal(2, player.town.regionId);
 		}

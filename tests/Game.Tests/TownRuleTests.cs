@@ -22,7 +22,7 @@ public class TownRuleTests : IDisposable
 
 	static TownManager Town { get { return TownWorld.Town; } }
 
-	static PlayerModel.Param Player { get { return TownWorld.Player; } }
+	static PlayerModel.Param Player { get { return GameWorld.Player; } }
 
 	static BuildingModel.Param Master(int bId)
 	{
@@ -51,13 +51,13 @@ public class TownRuleTests : IDisposable
 		game.OpenTown();
 		Assert.True(Town.CheckBuildingMaterial(Master(18), 1));
 		Assert.False(Town.CheckBuildingMaterial(Master(12), 1));	// a Rune of Power
-		Assert.True(game.AnswerDialog(Dialog.Result.Yes));
+		game.Answer("Yes");
 		Player.status.crystal = 5;
 		Assert.False(Town.CheckBuildingMaterial(Master(1), 1));		// 10 crystals
-		Assert.True(game.AnswerDialog(Dialog.Result.Yes));
+		game.Answer("Yes");
 		Player.status.gold = 100;
 		Assert.False(Town.CheckBuildingMaterial(Master(18), 1));	// 500 gold
-		Assert.True(game.AnswerDialog(Dialog.Result.Yes));
+		game.Answer("Yes");
 		Assert.False(Town.CheckBuildingMaterial(Master(18), 9));	// no such level
 	}
 
@@ -66,12 +66,12 @@ public class TownRuleTests : IDisposable
 	{
 		game.OpenTown();
 		UI_BuildingConfirm confirm = Town.BuildingConfirmMenu;
-		UIButton decide = TownWorld.Field<UIButton>(confirm, "decideButton");
+		UIButton decide = GameWorld.Field<UIButton>(confirm, "decideButton");
 		bool? result = null;
 		confirm.Open(18, 1, false, r => result = r);
 		Assert.True(decide.isEnabled);
 		Assert.Equal(18, confirm.BuildingId);
-		game.Click(confirm, "OnClickClose");
+		game.Press(confirm, "Button", "OnClickClose");
 		Assert.False(result);
 		Assert.False(confirm.gameObject.activeSelf);
 
@@ -83,7 +83,7 @@ public class TownRuleTests : IDisposable
 		Assert.False(decide.isEnabled);
 		Player.status.gold = 5000;
 		confirm.Open(18, 1, false, r => result = r);
-		game.Click(confirm, "OnClickDecide");
+		game.Press(confirm, "Button", "OnClickDecide");
 		Assert.True(result);
 
 		Assert.Equal("town_building_18", UI_BuildingConfirm.GetBuildingItemSaveName(18));
@@ -100,7 +100,7 @@ public class TownRuleTests : IDisposable
 		Assert.True(mine.isStartup);
 		Assert.NotNull(mine.Character);
 		Assert.False(Town.CheckCarpentersFree());
-		Assert.True(game.AnswerDialog(Dialog.Result.Yes));
+		game.Answer("Yes");
 
 		Assert.True(game.Until(() => { Thread.Sleep(10); return mine.StateContext.CurrentState is BuildingStateConstructionComplete; }, 1000));
 		Assert.True(Town.CheckCarpentersFree());
@@ -116,8 +116,8 @@ public class TownRuleTests : IDisposable
 		ServerPlayer player = OpenTownBuildingAMine(DateTime.Now.AddMinutes(5));
 		Building mine = game.Building(18);
 		game.TapBuilding(mine);
-		game.Click(Town.BuildingMenu, "OnClickCancel");
-		Assert.True(game.AnswerDialog(Dialog.Result.Yes));
+		game.Press(Town.BuildingMenu, "Button", "OnClickCancel");
+		game.Answer("Yes");
 		Assert.True(game.Until(() => game.Building(18) == null, 300));
 		Assert.Equal(5500, Player.status.gold);
 		Assert.DoesNotContain(player.town.userCityBuildingArr, b => b.bId == 18);
@@ -128,14 +128,14 @@ public class TownRuleTests : IDisposable
 	{
 		ServerPlayer player = game.OpenTown();
 		player.status.money = 0;		// spent elsewhere meanwhile
-		ShopMenu shop = TownWorld.Field<ShopMenu>(Town.MainMenu, "shopMenu");
-		game.Click(Town.MainMenu, "OnClickShop");
-		game.Click(TownWorld.Field<UI_ShopCategory>(shop, "caetgoryMenu"), "OnButtonResource");
+		ShopMenu shop = GameWorld.Field<ShopMenu>(Town.MainMenu, "shopMenu");
+		game.Press(Town.MainMenu, "Button", "OnClickShop");
+		game.Press(GameWorld.Field<UI_ShopCategory>(shop, "caetgoryMenu"), "Button", "OnButtonResource");
 		Engine.Run(5);
-		game.Click(shop.GetComponentInChildren<ShopBuildingList>().ItemList.Single(i => i.BuildingId == 18), "OnButtonBuild");
-		game.Click(Town.BuildingConfirmMenu, "OnClickDecide");
+		game.Press(shop.GetComponentInChildren<ShopBuildingList>().ItemList.Single(i => i.BuildingId == 18), "Button", "OnButtonBuild");
+		game.Press(Town.BuildingConfirmMenu, "Button", "OnClickDecide");
 		Engine.Run(5);
-		game.Click(Town.MoveMenu, "OnClickDecide");
+		game.Press(Town.MoveMenu, "Button", "OnClickDecide");
 		Assert.True(game.Until(() => game.OpenDialog() != null, 300));
 		Assert.Null(game.Building(18).Info);
 		Assert.DoesNotContain(Player.town.userCityBuildingArr, b => b.bId == 18);

@@ -19,16 +19,16 @@ public class UnitTests
 	{
 		UI_Inn inn = InnWorld.OpenInn(game);
 		game.Tap(button, "UI_Inn.OnButton");
-		T list = InnWorld.Field<T>(inn, field);
-		Assert.True(game.Until(() => InnWorld.At(game, state) && !InnWorld.Field<GameObject>(list, "m_OverAll").activeSelf), "the list");
+		T list = GameWorld.Field<T>(inn, field);
+		Assert.True(game.Until(() => InnWorld.At(game, state) && !GameWorld.Field<GameObject>(list, "m_OverAll").activeSelf), "the list");
 		return list;
 	}
 
 	// a tap on a unit of the list: its press, then its release where it was pressed
 	static void TapUnit(GameWorld game, UI_UnitListItem item)
 	{
-		InnWorld.Press(game, item, "Button", "OnPressButton");
-		InnWorld.Press(game, item, "Button", "OnReleaseButton");
+		game.Press(item, "Button", "OnPressButton");
+		game.Press(item, "Button", "OnReleaseButton");
 	}
 
 	[Fact]
@@ -42,21 +42,21 @@ public class UnitTests
 			Assert.False(brawler.Card.IsValidDetail());
 
 			TapUnit(game, list.StockUnitListItems.Single(i => i.m_Unit == brawler));
-			UI_UnitMenu menu = InnWorld.Field<UI_UnitMenu>(list, "m_UnitMenu");
-			Assert.Equal("Brawler", InnWorld.Field<UILabel>(menu, "m_NameLabel").text);
-			UI_UnitListItem shadow = InnWorld.Field<UI_UnitListItem>(menu, "m_UnitListItem");
-			InnWorld.Press(game, shadow, "Button", "OnPressButton");
-			InnWorld.Press(game, shadow, "Button");
+			UI_UnitMenu menu = GameWorld.Field<UI_UnitMenu>(list, "m_UnitMenu");
+			Assert.Equal("Brawler", GameWorld.Field<UILabel>(menu, "m_NameLabel").text);
+			UI_UnitListItem shadow = GameWorld.Field<UI_UnitListItem>(menu, "m_UnitListItem");
+			game.Press(shadow, "Button", "OnPressButton");
+			game.Press(shadow, "Button");
 
 			UI_UnitDetail detail = game.Find<UI_UnitDetail>();
 			Assert.True(game.Until(() => brawler.Card.IsValidDetail()), "the card's detail");
 			Assert.Same(brawler, detail.m_Unit);
 			Assert.Equal("Brawler of the party.", brawler.Card.desc);
-			UI_UnitDetailSkillWindow skills = InnWorld.Field<UI_UnitDetailSkillWindow>(detail, "m_SkillWindow");
-			Assert.Equal("Courage", InnWorld.Field<UILabel>(skills, "leaderSkillName").text);
-			Assert.Equal("Brawler Strike", InnWorld.Field<UILabel>(skills, "actionSkillName1").text);
+			UI_UnitDetailSkillWindow skills = GameWorld.Field<UI_UnitDetailSkillWindow>(detail, "m_SkillWindow");
+			Assert.Equal("Courage", GameWorld.Field<UILabel>(skills, "leaderSkillName").text);
+			Assert.Equal("Brawler Strike", GameWorld.Field<UILabel>(skills, "actionSkillName1").text);
 
-			InnWorld.Press(game, detail, "Button OK");
+			game.Press(detail, "Button OK");
 			Assert.False(detail.gameObject.activeSelf);
 		}
 	}
@@ -72,18 +72,18 @@ public class UnitTests
 			Assert.All(list.SelectUnits, u => Assert.Null(u));
 
 			InnWorld.Drop(game, list, list.StockUnitListItems.First(i => i.gameObject.activeSelf && i.m_Unit.Name == "Axeman"), "Empty0");
-			InnWorld.Press(game, list, "Button Decide");
-			Assert.Equal("Axeman\nを売却しますか？", InnWorld.Dialog(game));
-			InnWorld.Answer(game, "Yes");
-			Assert.Equal("200ゴールド\nで売却しました。", InnWorld.Dialog(game));
-			InnWorld.Answer(game, "OK");
+			game.Press(list, "Button Decide");
+			Assert.Equal("Axeman\nを売却しますか？", game.Dialog());
+			game.Answer("Yes");
+			Assert.Equal("200ゴールド\nで売却しました。", game.Dialog());
+			game.Answer("OK");
 
 			Assert.True(game.Until(() => InnWorld.At(game, UI_Inn.State.InnTop)), "back at the inn's top");
 			Assert.DoesNotContain(axeman, player.cards);
 			Assert.All(player.decks, d => Assert.DoesNotContain(d.units, u => u.ucId == axeman.ucId));
 			Assert.Equal(5200, player.status.money);
-			Assert.Equal(5200, InnWorld.Player.status.gold);
-			Assert.DoesNotContain(InnWorld.Player.stockCards, c => c.ucId == axeman.ucId);
+			Assert.Equal(5200, GameWorld.Player.status.gold);
+			Assert.DoesNotContain(GameWorld.Player.stockCards, c => c.ucId == axeman.ucId);
 		}
 	}
 
@@ -97,7 +97,7 @@ public class UnitTests
 
 			InnWorld.Drop(game, list, list.StockUnitListItems.First(i => i.gameObject.activeSelf && i.m_Unit.Name == "Hero"), "Empty0");
 			Assert.All(list.SelectUnits, u => Assert.Null(u));
-			InnWorld.Press(game, list, "Button Decide");
+			game.Press(list, "Button Decide");
 
 			Assert.True(game.Until(() => InnWorld.At(game, UI_Inn.State.InnTop)), "back at the inn's top");
 			Assert.Equal(3, player.cards.Count);
@@ -118,14 +118,14 @@ public class UnitTests
 				card.talkEventName0Status = card.talkEventName1Status = card.talkEventName2Status = card.talkEventName3Status = card.talkEventName4Status = 2;
 				game.Server.State.AddItem(p, 3, 1);
 			});
-			TownCharacter citizen = TownWorld.Field<List<TownCharacter>>(TownWorld.Town, "walkCharas").Single(c => c.Card.ucId == card.ucId);
+			TownCharacter citizen = GameWorld.Field<List<TownCharacter>>(TownWorld.Town, "walkCharas").Single(c => c.Card.ucId == card.ucId);
 			citizen.OnSelectPlayer();
-			game.Click(TownWorld.Town.GiftMenu, "OnButtonOK");
+			game.Press(TownWorld.Town.GiftMenu, "Button", "OnButtonOK");
 
 			UI_CharaEvolu evolu = null;
-			Assert.True(game.Until(() => (evolu = game.Find<UI_CharaEvolu>()) != null && InnWorld.Field<UI_CharaEvoluActing>(evolu, "evoluActing") != null, 900), "the evolution plays");
+			Assert.True(game.Until(() => (evolu = game.Find<UI_CharaEvolu>()) != null && GameWorld.Field<UI_CharaEvoluActing>(evolu, "evoluActing") != null, 900), "the evolution plays");
 			Assert.Equal(1, card.awakeFlag);
-			Assert.Equal(1, InnWorld.Player.stockCards.Single(c => c.ucId == card.ucId).awakeFlag);
+			Assert.Equal(1, GameWorld.Player.stockCards.Single(c => c.ucId == card.ucId).awakeFlag);
 
 			Gesture.RaiseShortTap(Vector2.zero);
 			Assert.True(game.Until(() => Singleton<OutGameManager>.I.GetCurrentScene() == OutGameManager.Scene.Town && game.Find<UI_CharaEvolu>() == null), "back in the town");

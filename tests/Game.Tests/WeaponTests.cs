@@ -24,19 +24,19 @@ public class WeaponTests
 		Assert.True(game.Until(() => InnWorld.At(game, UI_Inn.State.WeaponTop)), "the weapon shop");
 		game.Tap("Button (" + screen + ") WeaponTop", "UI_Inn.OnButton");
 		Assert.True(game.Until(() => InnWorld.At(game, state)), "the shop's " + screen);
-		return InnWorld.Field<UI_WeaponEditList>(inn, list);
+		return GameWorld.Field<UI_WeaponEditList>(inn, list);
 	}
 
 	static List<UI_WeaponEditListItem> Items(UI_WeaponEditList list)
 	{
-		return InnWorld.Field<List<UI_WeaponEditListItem>>(list, "m_WeaponListItems");
+		return GameWorld.Field<List<UI_WeaponEditListItem>>(list, "m_WeaponListItems");
 	}
 
 	// the player taps the weapon in the list and decides
 	static void Choose(GameWorld game, UI_WeaponEditList list, ServerWeapon weapon)
 	{
-		InnWorld.Press(game, Items(list).Single(i => i.m_Weapon.uwId == weapon.uwId), "Button");
-		InnWorld.Press(game, list, "Button Decide");
+		game.Press(Items(list).Single(i => i.m_Weapon.uwId == weapon.uwId), "Button");
+		game.Press(list, "Button Decide");
 	}
 
 	// the weapon's detail (enhance or evolution) with its OK pressed; then the dialog's text
@@ -45,16 +45,16 @@ public class WeaponTests
 		UI_WeaponDetail detail = null;
 		Assert.True(game.Until(() => (detail = game.Find<UI_WeaponDetail>()) != null), "the weapon's detail");
 		Engine.Run(2);
-		InnWorld.Press(game, detail, "Button OK");
-		return InnWorld.Dialog(game);
+		game.Press(detail, "Button OK");
+		return game.Dialog();
 	}
 
 	// the detail's back button, once its message is answered
 	static void BackFromDetail(GameWorld game)
 	{
-		InnWorld.Answer(game, "OK");
+		game.Answer("OK");
 		UI_WeaponDetail detail = game.Find<UI_WeaponDetail>();
-		InnWorld.Press(game, detail, "Button Back");
+		game.Press(detail, "Button Back");
 		Assert.True(game.Until(() => game.Find<UI_WeaponDetail>() == null), "the detail closes");
 	}
 
@@ -73,7 +73,7 @@ public class WeaponTests
 			UI_Inn inn = InnWorld.OpenInn(game);
 			game.Tap("Button Weapon Change", "UI_UnitBar.OnButton");
 			Assert.True(game.Until(() => InnWorld.At(game, UI_Inn.State.InnWeaponEdit)), "the weapon edit");
-			UI_WeaponEditList list = InnWorld.Field<UI_WeaponEditList>(inn, "m_InnWeaponEditList");
+			UI_WeaponEditList list = GameWorld.Field<UI_WeaponEditList>(inn, "m_InnWeaponEditList");
 			Assert.True(game.Until(() => Items(list).Count > 0), "the weapons");
 			// the default weapon and the swords, no bow
 			Assert.Equal(new[] { "Short Sword", "Knight Sword" }, Items(list).Select(i => i.m_Weapon.name));
@@ -82,7 +82,7 @@ public class WeaponTests
 
 			Assert.True(game.Until(() => InnWorld.At(game, UI_Inn.State.InnTop)), "back at the inn's top");
 			Assert.Equal(sword.uwId, LeaderWeapon(player));
-			Assert.Equal("Knight Sword", InnWorld.Player.CurrentDeck.HandLeaderUnit.Weapon.name);
+			Assert.Equal("Knight Sword", GameWorld.Player.CurrentDeck.HandLeaderUnit.Weapon.name);
 		}
 	}
 
@@ -103,12 +103,12 @@ public class WeaponTests
 			UI_Inn inn = InnWorld.OpenInn(game);
 			game.Tap("Button Weapon Change", "UI_UnitBar.OnButton");
 			Assert.True(game.Until(() => InnWorld.At(game, UI_Inn.State.InnWeaponEdit)), "the weapon edit");
-			UI_WeaponEditList list = InnWorld.Field<UI_WeaponEditList>(inn, "m_InnWeaponEditList");
+			UI_WeaponEditList list = GameWorld.Field<UI_WeaponEditList>(inn, "m_InnWeaponEditList");
 			Assert.True(game.Until(() => Items(list).Count > 0), "the weapons");
 
 			Choose(game, list, sword);
-			Assert.Equal("WEAPON_EQUIP_CONFIRM_SWAP", InnWorld.Dialog(game));
-			InnWorld.Answer(game, "Yes");
+			Assert.Equal("WEAPON_EQUIP_CONFIRM_SWAP", game.Dialog());
+			game.Answer("Yes");
 
 			Assert.True(game.Until(() => InnWorld.At(game, UI_Inn.State.InnTop)), "back at the inn's top");
 			Assert.Equal(sword.uwId, LeaderWeapon(player));
@@ -128,15 +128,15 @@ public class WeaponTests
 			Choose(game, list, sword);
 			Assert.Equal("WEAPON_ENHANCE_CONFIRM", PressDetailOK(game));
 			Assert.Equal(2, game.Find<UI_WeaponDetail>().mNextLevelData.compoWeapon.level);
-			InnWorld.Answer(game, "Yes");
+			game.Answer("Yes");
 			Assert.True(game.Until(() => game.Find<UI_WeaponEnhanceResult>() != null), "the enhance plays");
 
 			Assert.Equal(2, sword.level);
 			Assert.Equal(32, sword.atk);
 			Assert.Equal(4700, player.status.money);
-			Assert.Equal(4700, InnWorld.Player.status.gold);
-			Assert.Equal(2, InnWorld.Player.stockWeapons.Single(w => w.uwId == sword.uwId).level);
-			InnWorld.Press(game, game.Find<UI_WeaponEnhanceResult>(), "Button Cancel");
+			Assert.Equal(4700, GameWorld.Player.status.gold);
+			Assert.Equal(2, GameWorld.Player.stockWeapons.Single(w => w.uwId == sword.uwId).level);
+			game.Press(game.Find<UI_WeaponEnhanceResult>(), "Button Cancel");
 			Assert.True(game.Until(() => InnWorld.At(game, UI_Inn.State.WeaponEnhance)), "back at the enhance list");
 		}
 	}
@@ -183,7 +183,7 @@ public class WeaponTests
 
 			Choose(game, list, sword);
 			Assert.Equal("WEAPON_EVOL_CONFIRM", PressDetailOK(game));
-			InnWorld.Answer(game, "Yes");
+			game.Answer("Yes");
 			Assert.True(game.Until(() => game.Find<UI_WeaponEvolutionResult>() != null), "the evolution plays");
 
 			Assert.Equal(KnightSword + 1, sword.wId);
@@ -191,8 +191,8 @@ public class WeaponTests
 			Assert.Equal(1, sword.level);
 			Assert.Equal(2000, player.status.money);
 			Assert.Empty(player.items);
-			Assert.Equal(KnightSword + 1, InnWorld.Player.stockWeapons.Single(w => w.uwId == sword.uwId).wId);
-			InnWorld.Press(game, game.Find<UI_WeaponEvolutionResult>(), "BG Collider");
+			Assert.Equal(KnightSword + 1, GameWorld.Player.stockWeapons.Single(w => w.uwId == sword.uwId).wId);
+			game.Press(game.Find<UI_WeaponEvolutionResult>(), "BG Collider");
 			Assert.True(game.Until(() => InnWorld.At(game, UI_Inn.State.WeaponEvolution)), "back at the evolution list");
 		}
 	}
@@ -241,18 +241,18 @@ public class WeaponTests
 			Assert.True(game.Until(() => InnWorld.At(game, UI_Inn.State.WeaponTop)), "the weapon shop");
 			game.Tap("Button (Create) WeaponTop", "UI_Inn.OnButton");
 			Assert.True(game.Until(() => InnWorld.At(game, UI_Inn.State.WeaponCreate)), "the create list");
-			UI_WeaponCreateList list = InnWorld.Field<UI_WeaponCreateList>(inn, "m_WeaponCreateList");
-			List<UI_WeaponCreateListItem> items = InnWorld.Field<List<UI_WeaponCreateListItem>>(list, "m_Items");
-			UILabel name = InnWorld.Field<UILabel>(list, "m_LabelName");
+			UI_WeaponCreateList list = GameWorld.Field<UI_WeaponCreateList>(inn, "m_WeaponCreateList");
+			List<UI_WeaponCreateListItem> items = GameWorld.Field<List<UI_WeaponCreateListItem>>(list, "m_Items");
+			UILabel name = GameWorld.Field<UILabel>(list, "m_LabelName");
 			Assert.Equal("", name.text);
 
 			// a weapon at its level max is masked and not taken
-			InnWorld.Press(game, items.Single(i => i.m_Weapon.uwId == top.uwId), "Button");
+			game.Press(items.Single(i => i.m_Weapon.uwId == top.uwId), "Button");
 			Assert.False(list.m_ButtonCreate.isEnabled);
-			InnWorld.Press(game, items.Single(i => i.m_Weapon.uwId == sword.uwId), "Button");
+			game.Press(items.Single(i => i.m_Weapon.uwId == sword.uwId), "Button");
 			Assert.Equal("Knight Sword", name.text);
-			Assert.Equal("30", InnWorld.Field<UILabel>(list, "m_LabelAtk").text);
-			InnWorld.Press(game, list, "Button Create");
+			Assert.Equal("30", GameWorld.Field<UILabel>(list, "m_LabelAtk").text);
+			game.Press(list, "Button Create");
 
 			Assert.True(game.Until(() => InnWorld.At(game, UI_Inn.State.WeaponEnhance) && game.Find<UI_WeaponDetail>() != null), "the weapon's enhance");
 			Assert.Equal(sword.uwId, game.Find<UI_WeaponDetail>().m_Weapon.uwId);
@@ -269,16 +269,16 @@ public class WeaponTests
 			UI_WeaponEditList list = OpenShop(game, "Sell", UI_Inn.State.WeaponSell, "m_WeaponSellList");
 
 			Choose(game, list, bow);
-			Assert.Equal("WEAPON_SELL_CONFIRM", InnWorld.Dialog(game));
-			InnWorld.Answer(game, "Yes");
-			Assert.StartsWith("Long Bowを\n150ゴールド", InnWorld.Dialog(game));
-			InnWorld.Answer(game, "OK");
+			Assert.Equal("WEAPON_SELL_CONFIRM", game.Dialog());
+			game.Answer("Yes");
+			Assert.StartsWith("Long Bowを\n150ゴールド", game.Dialog());
+			game.Answer("OK");
 
 			Assert.True(game.Until(() => InnWorld.At(game, UI_Inn.State.WeaponTop)), "back at the shop's top");
 			Assert.Equal(5150, player.status.money);
 			Assert.DoesNotContain(player.weapons, w => w.uwId == bow.uwId);
-			Assert.Equal(new[] { "Short Sword" }, InnWorld.Player.stockWeapons.Select(w => w.name));
-			Assert.Equal(5150, InnWorld.Player.status.gold);
+			Assert.Equal(new[] { "Short Sword" }, GameWorld.Player.stockWeapons.Select(w => w.name));
+			Assert.Equal(5150, GameWorld.Player.status.gold);
 		}
 	}
 
@@ -293,8 +293,8 @@ public class WeaponTests
 			Assert.Equal("Hero", Items(list).Single().m_EquipedUnit.Name);
 
 			Choose(game, list, sword);
-			Assert.Equal("WEAPON_SELL_WARN_EQUIP", InnWorld.Dialog(game));
-			InnWorld.Answer(game, "OK");
+			Assert.Equal("WEAPON_SELL_WARN_EQUIP", game.Dialog());
+			game.Answer("OK");
 
 			Assert.True(InnWorld.At(game, UI_Inn.State.WeaponSell));
 			Assert.Contains(player.weapons, w => w.uwId == sword.uwId);

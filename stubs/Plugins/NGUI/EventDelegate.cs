@@ -1,5 +1,5 @@
-// Stand-in for the NGUI plug-in's EventDelegate: a callback, or a method named on a
-// MonoBehaviour (called by reflection, without arguments), that lists of handlers run.
+// Stand-in for the NGUI plug-in's EventDelegate: a method named on a MonoBehaviour (called by
+// reflection, without arguments), that lists of handlers run.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -8,15 +8,10 @@ using UnityEngine;
 [Serializable]
 public class EventDelegate
 {
-	public delegate void Callback();
-
 	[SerializeField] MonoBehaviour mTarget;
 	[SerializeField] string mMethodName;
-	Callback mCallback;
 
 	public EventDelegate() { }
-
-	public EventDelegate(Callback call) { mCallback = call; }
 
 	public EventDelegate(MonoBehaviour target, string methodName)
 	{
@@ -26,11 +21,6 @@ public class EventDelegate
 
 	public bool Execute()
 	{
-		if (mCallback != null)
-		{
-			mCallback();
-			return true;
-		}
 		if (mTarget == null || string.IsNullOrEmpty(mMethodName)) return false;
 		for (Type t = mTarget.GetType(); t != null; t = t.BaseType)
 		{

@@ -11,6 +11,8 @@ public abstract class UITweener : MonoBehaviour
 	public Style style = Style.Once;
 	public float duration = 1f;
 	public int tweenGroup = 0;
+	// as NGUI's: a tween runs on unscaled time unless told otherwise (dialogs move while the game is stopped)
+	public bool ignoreTimeScale = true;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	float mFactor = 0f;
@@ -34,7 +36,7 @@ public abstract class UITweener : MonoBehaviour
 
 	void Update()
 	{
-		float step = (duration > 0f) ? Time.deltaTime / duration : 1f;
+		float step = (duration > 0f) ? (ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime) / duration : 1f;
 		mFactor += step * mDirection;
 
 		if (style == Style.Loop)

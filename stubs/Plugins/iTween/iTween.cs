@@ -73,16 +73,11 @@ public class iTween : MonoBehaviour
 	// ---- starting tweens -----------------------------------------------------------------------
 
 	public static void MoveTo(GameObject target, Hashtable args) { Launch(target, args, Kind.Move, false); }
-	public static void MoveTo(GameObject target, Vector3 position, float time) { MoveTo(target, Hash("position", position, "time", time)); }
 	public static void MoveFrom(GameObject target, Hashtable args) { Launch(target, args, Kind.Move, true); }
-	public static void MoveFrom(GameObject target, Vector3 position, float time) { MoveFrom(target, Hash("position", position, "time", time)); }
 	public static void ScaleTo(GameObject target, Hashtable args) { Launch(target, args, Kind.Scale, false); }
-	public static void ScaleTo(GameObject target, Vector3 scale, float time) { ScaleTo(target, Hash("scale", scale, "time", time)); }
 	public static void ScaleFrom(GameObject target, Hashtable args) { Launch(target, args, Kind.Scale, true); }
-	public static void ScaleFrom(GameObject target, Vector3 scale, float time) { ScaleFrom(target, Hash("scale", scale, "time", time)); }
 	public static void RotateTo(GameObject target, Hashtable args) { Launch(target, args, Kind.Rotate, false); }
 	public static void RotateAdd(GameObject target, Hashtable args) { Launch(target, WithMode(args, "add"), Kind.Rotate, false); }
-	public static void RotateAdd(GameObject target, Vector3 amount, float time) { RotateAdd(target, Hash("amount", amount, "time", time)); }
 	public static void RotateBy(GameObject target, Hashtable args) { Launch(target, WithMode(args, "by"), Kind.Rotate, false); }
 	public static void ValueTo(GameObject target, Hashtable args) { Launch(target, args, Kind.Value, false); }
 	public static void ColorTo(GameObject target, Hashtable args) { Launch(target, args, Kind.Color, false); }

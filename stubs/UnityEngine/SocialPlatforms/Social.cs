@@ -7,16 +7,12 @@ namespace UnityEngine.SocialPlatforms
 	public interface ILocalUser
 	{
 		bool authenticated { get; }
-		string userName { get; }
-		string id { get; }
 		void Authenticate(Action<bool> callback);
 	}
 
 	internal sealed class LocalUser : ILocalUser
 	{
 		public bool authenticated { get { return false; } }
-		public string userName { get { return ""; } }
-		public string id { get { return ""; } }
 		public void Authenticate(Action<bool> callback)
 		{
 			if (callback != null) callback(false);
