@@ -1,9 +1,7 @@
-// The battle's test world (jobs 53-64, 59): a registered device's player signed in at the title as
-// the title signs in (ajax/regist/check with the saved token, the default weapons), the start-up
-// download, the world, area
-// and quest chosen and the quest generated as the area screen does (its lists, the quest's NPC
-// helper, ajax/quest/generate), then the InGame scene loaded as OutGameManager's GoToInGame does,
-// up to the stage's play. The example quest's map (StageData/00000001): the party starts at the
+// The battle's test world (jobs 53-64, 59): a player signed in at the title as the title signs in
+// (GameWorld.SignIn), the start-up download, the world, area and quest chosen and the quest
+// generated as the area screen does (its lists, the quest's NPC helper, ajax/quest/generate), then
+// the InGame scene loaded as OutGameManager's GoToInGame does, up to the stage's play. The example quest's map (StageData/00000001): the party starts at the
 // origin, enemies at (0, 6) and (3, 8), a pot at (-2, 2), a poison mushroom at (2, -3), a switch
 // at (-4, -4) opening the door at (0, 11), a treasure box at (4, 2), the goal at (0, 14).
 extern alias server;
@@ -21,20 +19,9 @@ internal sealed class BattleWorld : IDisposable
 
 	public BattleWorld(int questId = 1, bool play = true)
 	{
-		Game = new GameWorld(false);
-		Player = Game.RegisteredDevice();
-		Game.BootToTitle();
+		Game = new GameWorld();
+		Player = Game.SignIn();
 		GlobalDataManager data = Singleton<GlobalDataManager>.I;
-		CheckRegisterModel registered = Request<object, CheckRegisterModel>(CheckRegisterModel.URL, null);
-		data.m_Player.info = registered.result.userInfo;
-		data.m_Player.status = registered.result.userStatus;
-		data.m_Player.addParameter = registered.result.addParameter;
-		data.m_Player.stockCards = registered.result.cards;
-		data.m_Player.stockWeapons = registered.result.weapons;
-		data.m_Player.stockItems = registered.result.items;
-		data.m_Player.decks = registered.result.decks;
-		data.m_Environment.defaultWeapons = Request<object, DefaultWeaponModel>(DefaultWeaponModel.URL, null).result;
-		data.m_Player.RefreshDecks();
 		// the start-up download (the battle's effects among its assets), which hands on to the area
 		Singleton<OutGameManager>.I.ChangeScene(OutGameManager.Scene.StartupDownload);
 		Assert.True(Game.Until(() => Singleton<OutGameManager>.I.GetCurrentScene() == OutGameManager.Scene.Area), "the start-up download");
@@ -56,6 +43,23 @@ internal sealed class BattleWorld : IDisposable
 		{
 			Assert.True(Game.Until(() => StageIs<StageManagerStatePlaying>()), "the stage plays");
 		}
+	}
+
+	BattleWorld(GameWorld game, ServerPlayer player)
+	{
+		Game = game;
+		Player = player;
+	}
+
+	// the player, at the area map, takes the quest, its helper and the deck and starts it, as the
+	// area screen is played (AreaPlay); the battle plays
+	public static BattleWorld FromTheArea()
+	{
+		GameWorld game = new GameWorld(false);
+		BattleWorld world = new BattleWorld(game, game.ToAreaMap());
+		game.StartQuest();
+		Assert.True(game.Until(() => StageIs<StageManagerStatePlaying>()), "the stage plays");
+		return world;
 	}
 
 	// the stage manager is in a state of that type
@@ -102,16 +106,6 @@ internal sealed class BattleWorld : IDisposable
 		const int attackId = 99000001;
 		AttackTable.Datas[attackId] = new AttackTable.Data { attackId = attackId, hitDatas = { new AttackTable.HitData { attackId = attackId, effect = (int)status, stat = 1, statVal1 = strength } } };
 		Assert.NotNull(chara.SetupStatus(null, attackId, 0));
-	}
-
-	// a button of a screen's prefab: its UIButtonMessage sends function with the button to the screen
-	public void Press(Component screen, string button, string function = "OnButton")
-	{
-		GameObject go = new GameObject(button);
-		go.transform.parent = screen.transform;
-		screen.gameObject.SendMessage(function, go, SendMessageOptions.RequireReceiver);
-		UnityEngine.Object.Destroy(go);
-		Engine.Run(5);
 	}
 
 	T Request<S, T>(string url, S send) where T : BaseModel, new()

@@ -1,0 +1,40 @@
+// The quest's result (63): a quest started from the area screen is played to its clear; its drops
+// go to the server with the result, the result screen shows what the complete answer gave, and its
+// buttons lead back to the area.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class ResultTests
+{
+	[Fact]
+	public void AQuestStartedFromTheAreaIsPlayedToAResultShowingWhatTheCompleteAnswerGave()
+	{
+		using (BattleWorld world = BattleWorld.FromTheArea())
+		{
+			int money;
+			lock (world.Game.Server.State) money = world.Player.status.money;
+			Assert.True(world.Defeat(1));
+			Assert.True(world.Defeat(2));
+			Assert.True(world.Game.Until(() => world.Game.Find<UI_Result>() != null, 600));
+			// the enemies' gold and the rune the second one dropped were gathered at the clear
+			Assert.Equal(100, InGameManager.I.result.gold);
+			Assert.Equal(new[] { 1 }, InGameManager.I.result.itemIds.ToArray());
+			lock (world.Game.Server.State)
+			{
+				Assert.Equal(money + 400, world.Player.status.money);	// the quest's 300 and the 100 gathered
+				Assert.Contains(world.Player.items, i => i.iId == 1);
+			}
+			UI_Result result = world.Game.Find<UI_Result>();
+			Assert.True(world.Game.Until(() => Host.Screen().Contains("m_LabelGoldAdd: \"400\""), 300));
+			Assert.Contains("m_LabelExpAdd: \"(↑50)\"", Host.Screen());
+
+			world.Game.Press(result, "Button Chara Next");
+			world.Game.Press(result, "Button Player Next");
+			Assert.True(world.Game.Until(() => Host.Screen().Contains("m_ButtonOK"), 120));
+			world.Game.Press(world.Game.Find<UI_ResultRewardDialog>(), "Button OK");
+			Assert.True(world.Game.Until(() => SceneManager.CurrentScene == SceneManager.Scene.OutGame && OutGameManager.IsValid() && OutGameManager.I.GetCurrentScene() == OutGameManager.Scene.Area, 600));
+		}
+	}
+}
