@@ -211,6 +211,16 @@ public static class Host
 			prefab.AddComponent<BoxCollider>().size = new Vector3(4f, 3f, 0.5f);
 		});
 		Engine.RegisterPrefab("OutGame/Portal/Portal", prefab => prefab.AddComponent<UI_PortalCounter>());
+		// the portal: its menus lie closed until it opens one (their Awake reads the owner it sets first);
+		// the room menu's four player slots; its emotion menu has no battle screen (the battle's sets it)
+		Engine.RegisterPrefab("UI/Prefabs/UI_Portal", prefab => {
+			foreach (string menu in new[] { "topMenu", "questMenu", "selectMenu", "searchNumMenu", "roomMenu" }) prefab.transform.Find(menu).gameObject.SetActive(false);
+			UI_PortalRoomMenu room = prefab.transform.Find("roomMenu").GetComponent<UI_PortalRoomMenu>();
+			UI_PortalPlayer[] slots = new UI_PortalPlayer[4];
+			for (int i = 0; i < slots.Length; i++) slots[i] = (UI_PortalPlayer)Engine.AddPrefabComponent(Child(room.gameObject, "Slot" + i), typeof(UI_PortalPlayer));
+			Serialize(room, "slotObjects", slots);
+			Unset(Field<UI_EmotionMenu>(room, "emotionMenu"), "inGameUI");
+		});
 		// the soul board: its nodes' list scrolls, its four limit-break gems and the four background circles; the menu (made by Open) is not in it
 		Engine.RegisterPrefab("UI/Prefabs/SoulBoard/UI_UnitEnhanceTree", prefab => {
 			UI_UnitEnhanceTree tree = prefab.GetComponent<UI_UnitEnhanceTree>();
@@ -343,6 +353,12 @@ public static class Host
 			UIButtonMessage ok = reward.transform.Find("okButton").gameObject.AddComponent<UIButtonMessage>();
 			ok.target = reward.gameObject;
 			ok.functionName = "OnClickOK";
+		});
+		// a quest of a list: its background button sends the tap to the item
+		Engine.RegisterPrefab("UI/Prefabs/UI_QuestListItem", prefab => {
+			UIButtonMessage message = prefab.transform.Find("m_ButtonBG").gameObject.AddComponent<UIButtonMessage>();
+			message.target = prefab;
+			message.functionName = "OnButton";
 		});
 		// a quest's helper in the helper list
 		Engine.RegisterPrefab("UI/Prefabs/UI_FriendListItemQuest", prefab => Engine.AddPrefabComponent(prefab, typeof(UI_FriendListItem)));
@@ -503,12 +519,13 @@ public static class Host
 		return arrived;
 	}
 
-	// the player taps the field: an attack (the next of the combo)
-	public static void TapField()
+	// the player taps the field (at a point of the screen, in pixels): in a battle an attack (the next
+	// of the combo), in the town the building there
+	public static void TapField(Vector2? at = null)
 	{
-		Gesture.RaiseTouchDown(TouchStart);
+		Gesture.RaiseTouchDown(at ?? TouchStart);
 		Engine.Step();
-		Gesture.RaiseTouchUp(TouchStart);
+		Gesture.RaiseTouchUp(at ?? TouchStart);
 		Engine.Run(2);
 	}
 

@@ -3,6 +3,7 @@
  * stand-in first (dotnet run --project stubs/GameServer). Commands, one a line:
  *   tap NAME [FUNCTION]   taps the object NAME (or the screen's button of that name, whose
  *                         handler FUNCTION may be named as OnClick or UI_Title.OnClick)
+ *   type NAME TEXT        types TEXT into the input field NAME (e.g. m_InputWcatEmail)
  *   frames N              runs N frames
  *   talk NAME             plays the talk script Event/NAME.txt of the resources folder as the game
  *                         plays a talk (UI_Common.OpenTalk); `tap Sprite Window BG UI_Talk.OnButton`
@@ -10,6 +11,8 @@
  *   walk X Z              in a battle: holds the virtual stick toward the field point (X, Z) until
  *                         the character is there
  *   attack [N]            in a battle: taps the field N times (attacks; 1 by default)
+ *   touch X Y             touches the screen (1136 x 640) at the pixel (X, Y), from the bottom left: the
+ *                         3D field's thing there (e.g. the town's building at the centre, 568 320)
  *   quit
  * After each command the active screen is printed, and in a battle the field (characters, objects).
  */
@@ -36,6 +39,19 @@ static class Program
 				case "frames":
 					Engine.Run(int.Parse(words[1]));
 					break;
+				case "type":
+					string[] typed = words.Length > 1 ? words[1].Split(' ', 2) : new string[0];
+					UIInput input = typed.Length == 2 && GameObject.Find(typed[0]) != null ? GameObject.Find(typed[0]).GetComponent<UIInput>() : null;
+					if (input != null) input.value = typed[1];
+					else Console.WriteLine("no input field: " + (typed.Length > 0 ? typed[0] : ""));
+					Engine.Run(5);
+					break;
+				case "touch":
+					string[] point = words.Length > 1 ? words[1].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0];
+					if (point.Length == 2) Host.TapField(new Vector2(float.Parse(point[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(point[1], System.Globalization.CultureInfo.InvariantCulture)));
+					else Console.WriteLine("touch X Y");
+					Engine.Run(30);
+					break;
 				case "talk":
 					UIManager.I.CommonUI.OpenTalk(words[1], UIManager.I.gameObject, () => Console.WriteLine("(the talk has ended)"));
 					Engine.Run(60);
@@ -55,7 +71,7 @@ static class Program
 					for (int i = words.Length > 1 ? int.Parse(words[1]) : 1; i > 0; i--)
 					{
 						Host.TapField();
-						Engine.RunUntil(() => CharacterManager.I.myChara == null || !(CharacterManager.I.myChara.StateContext.CurrentState is PlayerStateAction), 30);
+						Engine.RunUntil(() => CharacterManager.I == null || CharacterManager.I.myChara == null || !(CharacterManager.I.myChara.StateContext.CurrentState is PlayerStateAction), 30);
 					}
 					Engine.Run(30);
 					break;

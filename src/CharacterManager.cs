@@ -392,6 +392,8 @@ public class CharacterManager : Singleton<CharacterManager>
 			Debug.LogError("[Character] no enemy AI: " + aiPath);
 		}
 		chara.SetupHpBar();
+		// down at the end of its death, it leaves the stage
+		chara.DepopCharacter = DePopCharacter;
 		if (enemy.data.IsBoss())
 		{
 			chara.SetupIcon(UI_Life.IconType.Boss);

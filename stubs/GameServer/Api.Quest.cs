@@ -232,7 +232,7 @@ namespace GameServer
 			{
 				{ "qt", qt },
 				{ "ct", ct },
-				{ "scenarioFlag", 0 },
+				{ "scenarioFlag", quest.scenarioFlag },
 				{ "subMission", new List<object>() },
 				{ "stageDatas", quest.stages },
 				{ "monsters", Master.Monsters },

@@ -58,6 +58,7 @@ namespace GameServer
 			public int exp = 50;
 			public int money = 300;
 			public int soul = 10;
+			public int scenarioFlag;				// 1: a scenario (the hero can't fall; a stage event ends it)
 			public List<StageMaster> stages = new List<StageMaster>();
 
 			public List<int> MapIds
@@ -74,6 +75,7 @@ namespace GameServer
 			public int stageId;
 			public int mapId;
 			public int routeId;
+			public string ev;						// the stage event graph (AISystem/StageEvent/<ev>), if any
 			public List<EnemyParamMaster> stageEnemyParams = new List<EnemyParamMaster>();
 			public List<EnemyMaster> stageEnemies = new List<EnemyMaster>();
 			public List<WarpMaster> stageWarps = new List<WarpMaster>();
@@ -251,7 +253,7 @@ namespace GameServer
 			StoryBefore(NewQuest(2, 1, "1-2", 1), "talk_quest_0002_before", "Before the bridge"),
 			NewQuest(3, 2, "2-1", 1),
 			NewQuest(4, 3, "3-1", 1),
-			NewQuest(DreamQuestId, 0, "Dream", 1),
+			Scenario(NewQuest(DreamQuestId, 0, "Dream", 1), "Dream"),
 		};
 
 		/// <summary>
@@ -307,6 +309,17 @@ namespace GameServer
 		{
 			quest.beforeTalkEventName = talk;
 			quest.beforeTalkEventNameTitle = title;
+			return quest;
+		}
+
+		/// <summary>
+		/// A scenario quest (the dream): the hero can't fall, and the stage event graph
+		/// AISystem/StageEvent/&lt;ev&gt; ends it (the dream: its enemies down, the quest fails on to the area).
+		/// </summary>
+		private static QuestMaster Scenario(QuestMaster quest, string ev)
+		{
+			quest.scenarioFlag = 1;
+			quest.stages[0].ev = ev;
 			return quest;
 		}
 

@@ -32,7 +32,18 @@ namespace GameServer
 				Console.Error.WriteLine("GAME_SERVER_PORT is not a port number: " + setting);
 				return 1;
 			}
-			using (RunningServer server = Start(port))
+			// the accounts it starts with (env GAME_SERVER_ACCOUNTS, "mail:password" a space apart): players
+			// past the tutorial whose mail account a new device takes over at the title
+			State state = new State();
+			foreach (string account in (Environment.GetEnvironmentVariable("GAME_SERVER_ACCOUNTS") ?? "").Split(' ', StringSplitOptions.RemoveEmptyEntries))
+			{
+				Player player = state.CreatePlayer(State.NewToken());
+				player.accountMail = player.info.advancedUserMail = account.Split(':')[0];
+				player.accountPassword = account.Substring(player.accountMail.Length + 1);
+				player.info.advanced = player.info.modiedName = 1;
+				player.info.isAdvancedUser = true;
+			}
+			using (RunningServer server = Start(port, state))
 			{
 				Console.WriteLine("Game server stand-in listening on http://127.0.0.1:" + server.Port + "/ (Ctrl+C to stop)");
 				server.WaitForShutdown();

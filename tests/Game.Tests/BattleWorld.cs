@@ -90,12 +90,17 @@ internal sealed class BattleWorld : IDisposable
 	// the player goes up to the enemy and attacks it until it is down (at most taps attacks)
 	public bool Defeat(int id, int taps = 40)
 	{
-		Character enemy = Enemy(id);
+		return Defeat(Game, Enemy(id), taps);
+	}
+
+	public static bool Defeat(GameWorld game, Character enemy, int taps = 40)
+	{
+		Character me = CharacterManager.I.myChara;
 		for (int i = 0; i < taps && enemy.IsAlive(); i++)
 		{
-			if ((enemy.myTransform.position - Me.myTransform.position).magnitude > 1.6f) Host.Walk(enemy.myTransform.position, 1.2f);
+			if ((enemy.myTransform.position - me.myTransform.position).magnitude > 1.6f) Host.Walk(enemy.myTransform.position, 1.2f);
 			Host.TapField();
-			Game.Until(() => !(Me.StateContext.CurrentState is PlayerStateAction), 30);
+			game.Until(() => !(me.StateContext.CurrentState is PlayerStateAction), 30);
 		}
 		return !enemy.IsAlive();
 	}

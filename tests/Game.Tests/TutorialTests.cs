@@ -25,8 +25,10 @@ public class TutorialTests
 			game.TapStart();
 			Assert.True(game.Until(() => SceneManager.CurrentScene == SceneManager.Scene.InGame, 1500), "the dream quest");
 
-			// the dream's end leads to the area map, which the tutorial's first quest turns into the intro
-			SceneManager.ChangeOutGame(OutGameManager.Scene.Area);
+			// the dream's stage event fails it once its enemies are down: the area map, which the
+			// tutorial's first quest turns into the intro
+			Assert.True(game.Until(() => BattleWorld.StageIs<StageManagerStatePlaying>(), 600));
+			foreach (Character enemy in CharacterManager.I.GetEnemies().ToList()) Assert.True(BattleWorld.Defeat(game, enemy));
 			Assert.True(game.Until(() => game.Find<UI_Intro>() != null, 1500), "the intro");
 			Assert.True(game.Until(() => SceneManager.CurrentScene == SceneManager.Scene.InGame, 1500), "the first quest");
 			ServerPlayer player = game.Server.State.Players.Values.Single();
