@@ -212,7 +212,8 @@ public static class Host
 		});
 		Engine.RegisterPrefab("OutGame/Portal/Portal", prefab => prefab.AddComponent<UI_PortalCounter>());
 		// the portal: its menus lie closed until it opens one (their Awake reads the owner it sets first);
-		// the room menu's four player slots; its emotion menu has no battle screen (the battle's sets it)
+		// the room menu's four player slots; its emotion menu has no battle screen (the battle's sets it);
+		// its decide button sends OnButtonDecide to it
 		Engine.RegisterPrefab("UI/Prefabs/UI_Portal", prefab => {
 			foreach (string menu in new[] { "topMenu", "questMenu", "selectMenu", "searchNumMenu", "roomMenu" }) prefab.transform.Find(menu).gameObject.SetActive(false);
 			UI_PortalRoomMenu room = prefab.transform.Find("roomMenu").GetComponent<UI_PortalRoomMenu>();
@@ -220,6 +221,9 @@ public static class Host
 			for (int i = 0; i < slots.Length; i++) slots[i] = (UI_PortalPlayer)Engine.AddPrefabComponent(Child(room.gameObject, "Slot" + i), typeof(UI_PortalPlayer));
 			Serialize(room, "slotObjects", slots);
 			Unset(Field<UI_EmotionMenu>(room, "emotionMenu"), "inGameUI");
+			UIButtonMessage decide = Field<UIButton>(room, "decideButton").gameObject.AddComponent<UIButtonMessage>();
+			decide.target = room.gameObject;
+			decide.functionName = "OnButtonDecide";
 		});
 		// the soul board: its nodes' list scrolls, its four limit-break gems and the four background circles; the menu (made by Open) is not in it
 		Engine.RegisterPrefab("UI/Prefabs/SoulBoard/UI_UnitEnhanceTree", prefab => {

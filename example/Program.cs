@@ -13,6 +13,8 @@
  *   attack [N]            in a battle: taps the field N times (attacks; 1 by default)
  *   touch X Y             touches the screen (1136 x 640) at the pixel (X, Y), from the bottom left: the
  *                         3D field's thing there (e.g. the town's building at the centre, 568 320)
+ *   drop UNIT PART        in a unit list (the inn's party edit): drags the unit of that name onto the
+ *                         part PART (a slot Empty0..Empty3, or StockUnitWindow to take it out)
  *   quit
  * After each command the active screen is printed, and in a battle the field (characters, objects).
  */
@@ -30,6 +32,8 @@ static class Program
 		string line;
 		while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
 		{
+			// a line of its own from # on is a comment (the sessions of example/sessions/)
+			if (line.TrimStart().StartsWith("#")) continue;
 			string[] words = line.Trim().Split(' ', 2);
 			switch (words[0])
 			{
@@ -61,6 +65,11 @@ static class Program
 					if (!Host.Tap(tap[0], tap[1])) Console.WriteLine("nothing to tap: " + tap[0]);
 					Engine.Run(60);
 					break;
+				case "drop":
+					int part = words.Length > 1 ? words[1].LastIndexOf(' ') : -1;
+					if (part <= 0 || !Drop(words[1].Substring(0, part), words[1].Substring(part + 1))) Console.WriteLine("nothing to drop: " + (words.Length > 1 ? words[1] : ""));
+					Engine.Run(30);
+					break;
 				case "walk":
 					string[] at = words.Length > 1 ? words[1].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0];
 					if (at.Length == 2) Host.Walk(new Vector3(float.Parse(at[0], System.Globalization.CultureInfo.InvariantCulture), 0f, float.Parse(at[1], System.Globalization.CultureInfo.InvariantCulture)));
@@ -85,6 +94,18 @@ static class Program
 		}
 		// the input ended: the app quits
 		if (!Engine.QuitRequested) Engine.Quit();
+	}
+
+	// the finger lets the list's unit of that name go over the part named part (what the list's drop finds under it)
+	static bool Drop(string unit, string part)
+	{
+		UI_UnitSelectList list = (UI_UnitSelectList)UnityEngine.Object.FindObjectOfType(typeof(UI_UnitSelectList));
+		UI_UnitListItem item = list == null ? null : System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.Concat(list.SelectUnitListItems, list.StockUnitListItems), i => i.gameObject.activeInHierarchy && i.m_Unit != null && i.m_Unit.Name == unit);
+		if (item == null) return false;
+		GameObject onto = new GameObject(part);
+		typeof(UI_UnitSelectList).GetMethod("OnDropItem", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(list, new object[] { item, onto });
+		UnityEngine.Object.Destroy(onto);
+		return true;
 	}
 
 	// "NAME" or "NAME FUNCTION", where NAME may hold spaces ("Button (btn_start)") and FUNCTION is a method name

@@ -413,7 +413,6 @@ public class CharacterManager : Singleton<CharacterManager>
 	public Player PopOutGameCharacter(UnitModel.Param unit, Vector3 pos, Quaternion rot, int layer)
 	{
 		Player player = CreatePlayer<Player>(unit.Card.modelId, pos, rot, layer);
-		player.baseData = new InGameManager.Data();
 		player.SetupParameterFromUnitModel(unit);
 		player.motionType = unit.Card.motionType;
 		charas.Add(player);
@@ -426,7 +425,6 @@ public class CharacterManager : Singleton<CharacterManager>
 	public Player PopWeaponEquipPlayer(CardModel.Param card, WeaponModel.Param weapon)
 	{
 		Player player = CreatePlayer<Player>(card.modelId, Vector3.zero, Quaternion.identity, LayerMask.NameToLayer("Player"));
-		player.baseData = new InGameManager.Data();
 		player.motionType = card.motionType;
 		player.SetupParameterFromCardModel(card);
 		player.SetupWeapon(weapon);
@@ -440,7 +438,6 @@ public class CharacterManager : Singleton<CharacterManager>
 	public Player PopGachaPlayer(int cId, int motionType)
 	{
 		Player player = CreatePlayer<Player>(cId, Vector3.zero, Quaternion.identity, LayerMask.NameToLayer("Player"));
-		player.baseData = new InGameManager.Data();
 		player.motionType = motionType;
 		charas.Add(player);
 		return player;
