@@ -568,12 +568,15 @@ public static class Host
 	{
 		if (!t.gameObject.activeInHierarchy) return;
 		UILabel label = t.GetComponent<UILabel>();
-		bool shown = t.parent == null || (label != null && !string.IsNullOrEmpty(label.text)) || t.GetComponent<UIButton>() != null || t.GetComponent<UIController>() != null;
+		UISlider slider = t.GetComponent<UISlider>();
+		bool shown = t.parent == null || (label != null && !string.IsNullOrEmpty(label.text)) || t.GetComponent<UIButton>() != null || t.GetComponent<UIController>() != null || slider != null;
 		if (shown)
 		{
 			text.Append(' ', depth * 2).Append(t.name);
 			// the text as the label shows it: NGUI's colour codes ([FFFFFF], [-]) are not shown
 			if (label != null && !string.IsNullOrEmpty(label.text)) text.Append(": \"").Append(System.Text.RegularExpressions.Regex.Replace(label.text, @"\[([0-9a-fA-F]{6}|-)\]", "").Replace("\n", "\\n")).Append('"');
+			// a slider's position, as its thumb shows it (0 to 1)
+			if (slider != null) text.Append(": ").Append(slider.value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
 			text.Append('\n');
 			depth++;
 		}

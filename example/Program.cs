@@ -3,8 +3,11 @@
  * stand-in first (dotnet run --project stubs/GameServer). Commands, one a line:
  *   tap NAME [FUNCTION]   taps the object NAME (or the screen's button of that name, whose
  *                         handler FUNCTION may be named as OnClick or UI_Title.OnClick)
- *   type NAME TEXT        types TEXT into the input field NAME (e.g. m_InputWcatEmail)
+ *   type NAME TEXT        types TEXT into the input field NAME (e.g. m_InputWcatEmail), or drags the
+ *                         slider NAME to TEXT (0 to 1, e.g. m_SliderBGM 0.2)
  *   frames N              runs N frames
+ *   wait S                waits S seconds of the wall clock (the town's building and production
+ *                         times run on it), then runs a frame
  *   talk NAME             plays the talk script Event/NAME.txt of the resources folder as the game
  *                         plays a talk (UI_Common.OpenTalk); `tap Sprite Window BG UI_Talk.OnButton`
  *                         reads on, `tap Button Skip Talk UI_Talk.OnButton` skips
@@ -43,10 +46,16 @@ static class Program
 				case "frames":
 					Engine.Run(int.Parse(words[1]));
 					break;
+				case "wait":
+					System.Threading.Thread.Sleep(int.Parse(words[1]) * 1000);
+					Engine.Run(1);
+					break;
 				case "type":
 					string[] typed = words.Length > 1 ? words[1].Split(' ', 2) : new string[0];
 					UIInput input = typed.Length == 2 && GameObject.Find(typed[0]) != null ? GameObject.Find(typed[0]).GetComponent<UIInput>() : null;
+					UISlider slider = typed.Length == 2 && GameObject.Find(typed[0]) != null ? GameObject.Find(typed[0]).GetComponent<UISlider>() : null;
 					if (input != null) input.value = typed[1];
+					else if (slider != null) slider.value = float.Parse(typed[1], System.Globalization.CultureInfo.InvariantCulture);
 					else Console.WriteLine("no input field: " + (typed.Length > 0 ? typed[0] : ""));
 					Engine.Run(5);
 					break;

@@ -126,12 +126,14 @@ namespace GameServer
 			if (!Master.Areas.Any(a => a.areaId == aid)) { throw new ApiException(Error.Unknown); }
 			List<Master.QuestMaster> quests = Master.QuestsOfArea(aid).Where(q => QuestStatus(player, q) != QuestLock).ToList();
 			List<Master.LocationMaster> locations = Master.Locations.Where(l => quests.Any(q => q.locationId == l.locationId)).ToList();
-			List<object> friends = State.Players.Values.Where(p => p != player).Take(10).Select(p => (object)FriendInfo(player, p)).ToList();
+			// the other players: an "adventurer" (not followed) is offered to follow after the quest (UI_Result)
+			List<object> friends = State.Players.Values.Where(p => p != player).Take(10).Select(p => { Dictionary<string, object> f = FriendInfo(player, p); f["adventureFlag"] = !player.follows.Contains(p.info.id); return (object)f; }).ToList();
 			return new Dictionary<string, object>
 			{
 				{ "areaStatus", AreaStatus(player, aid) },
 				{ "locations", locations },
-				{ "quests", quests.Select(q => QuestParam(player, q)).ToList() },
+				// out of the tutorial, with other players to help, a quest has no NPC of its own (UI_Area lists its NPC instead of them)
+				{ "quests", quests.Select(q => { Dictionary<string, object> param = QuestParam(player, q); if (player.tutorial == Player.TutorialNone && friends.Count > 0) param["npc"] = new List<object>(); return param; }).ToList() },
 				{ "friends", friends },
 				{ "banner", new List<object>() },
 			};

@@ -55,6 +55,8 @@ public class InnTests
 			Assert.True(game.Until(() => InnWorld.At(game, UI_Inn.State.InnTop)), "back at the inn's top");
 			Assert.Equal(new[] { "Hero", "Brawler", "Archer", "Axeman" }, ServerParty(player));
 			Assert.Equal(new[] { "Hero", "Brawler", "Archer", "Axeman" }, GameWorld.Player.CurrentDeck.HandUnits.Select(u => u.Name));
+			// the inn's characters stand there, out of any battle: none is down
+			Assert.All(Object.FindObjectsOfType<Player>(), p => Assert.True(p.IsAlive()));
 		}
 	}
 
