@@ -11,7 +11,8 @@ public static class HostShop
 {
 	public static void Register()
 	{
-		// a row of the rune list: three slots (count label, empty mark, rune picture)
+		// a row of the rune list: three slots (count label, empty mark, rune picture, and the slot's
+		// button, whose message sends the tap to the row)
 		Engine.RegisterPrefab("UI/Prefabs/UI_RuneListRow", prefab => {
 			UI_RuneListRow row = prefab.GetComponent<UI_RuneListRow>();
 			for (int i = 0; i < 3; i++)
@@ -19,6 +20,9 @@ public static class HostShop
 				List<UILabel>(row, "m_LabelNums").Add(Child(prefab, "Num" + i).AddComponent<UILabel>());
 				List<UISprite>(row, "m_SpriteEmpties").Add(Child(prefab, "Empty" + i).AddComponent<UISprite>());
 				List<UITexture>(row, "m_RuneTextures").Add(Child(prefab, "Rune" + i).AddComponent<UITexture>());
+				UIButtonMessage button = Child(prefab, "Button Rune" + i).AddComponent<UIButtonMessage>();
+				button.target = prefab;
+				button.functionName = "OnButton";
 			}
 		});
 		// the gacha screen: its list panel scrolls; the offer row it draws from is made at run time
@@ -51,6 +55,13 @@ public static class HostShop
 		});
 		// the weapon gacha's terms: named other than its script, which is the rune terms' (UI_Gacha reads its height so)
 		Engine.RegisterPrefab("UI/Prefabs/Gacha/UI_GachaTermsWeapon", prefab => Engine.AddPrefabComponent(prefab, typeof(UI_GachaTermsRune)));
+		// the weapon gacha's result: its weapon panel, whose labels and sprites show the drawn weapon
+		Engine.RegisterPrefab("UI/Prefabs/Gacha/UI_GachaWeaponResult", prefab => {
+			UI_GachaWeaponResult.WeaponInfo info = new UI_GachaWeaponResult.WeaponInfo { obj = Child(prefab, "Weapon Panel"), rarity = new System.Collections.Generic.List<UISprite>() };
+			foreach (FieldInfo f in typeof(UI_GachaWeaponResult.WeaponInfo).GetFields())
+				if (typeof(Component).IsAssignableFrom(f.FieldType)) f.SetValue(info, Child(info.obj, f.Name).AddComponent(f.FieldType));
+			List<UI_GachaWeaponResult.WeaponInfo>(prefab.GetComponent<UI_GachaWeaponResult>(), "weaponPanelList").Add(info);
+		});
 		// the birthday entry: the year's and the month's choice lists show the choice on the labels
 		// the entry reads
 		Engine.RegisterPrefab("UI/Prefabs/UI_InputBirthday", prefab => {

@@ -4,7 +4,8 @@
  *   tap NAME [FUNCTION]   taps the object NAME (or the screen's button of that name, whose
  *                         handler FUNCTION may be named as OnClick or UI_Title.OnClick)
  *   type NAME TEXT        types TEXT into the input field NAME (e.g. m_InputWcatEmail), or drags the
- *                         slider NAME to TEXT (0 to 1, e.g. m_SliderBGM 0.2)
+ *                         slider NAME to TEXT (0 to 1, e.g. m_SliderBGM 0.2), or chooses TEXT in the
+ *                         choice list NAME (e.g. m_PopupYear 1990)
  *   frames N              runs N frames
  *   wait S                waits S seconds of the wall clock (the town's building and production
  *                         times run on it), then runs a frame
@@ -54,8 +55,10 @@ static class Program
 					string[] typed = words.Length > 1 ? words[1].Split(' ', 2) : new string[0];
 					UIInput input = typed.Length == 2 && GameObject.Find(typed[0]) != null ? GameObject.Find(typed[0]).GetComponent<UIInput>() : null;
 					UISlider slider = typed.Length == 2 && GameObject.Find(typed[0]) != null ? GameObject.Find(typed[0]).GetComponent<UISlider>() : null;
+					UIPopupList list = typed.Length == 2 && GameObject.Find(typed[0]) != null ? GameObject.Find(typed[0]).GetComponent<UIPopupList>() : null;
 					if (input != null) input.value = typed[1];
 					else if (slider != null) slider.value = float.Parse(typed[1], System.Globalization.CultureInfo.InvariantCulture);
+					else if (list != null) list.value = typed[1];
 					else Console.WriteLine("no input field: " + (typed.Length > 0 ? typed[0] : ""));
 					Engine.Run(5);
 					break;

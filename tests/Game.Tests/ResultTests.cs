@@ -1,9 +1,13 @@
 // The quest's result (63): a quest started from the area screen is played to its clear; its drops
 // go to the server with the result, the result screen shows what the complete answer gave, and its
-// buttons lead back to the area.
+// buttons lead back to the area; another player who helped is offered to be followed.
+extern alias server;
+
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using ServerPlayer = server::GameServer.Player;
+using ServerState = server::GameServer.State;
 
 [Collection("Engine")]
 public class ResultTests
@@ -35,6 +39,29 @@ public class ResultTests
 			Assert.True(world.Game.Until(() => Host.Screen().Contains("m_ButtonOK"), 120));
 			world.Game.Press(world.Game.Find<UI_ResultRewardDialog>(), "Button OK");
 			Assert.True(world.Game.Until(() => SceneManager.CurrentScene == SceneManager.Scene.OutGame && OutGameManager.IsValid() && OutGameManager.I.GetCurrentScene() == OutGameManager.Scene.Area, 600));
+		}
+	}
+
+	[Fact]
+	public void AnotherPlayerWhoHelpedIsOfferedToBeFollowedAtTheResult()
+	{
+		using (GameWorld game = new GameWorld(false))
+		{
+			ServerPlayer other;
+			lock (game.Server.State) other = game.Server.State.CreatePlayer(ServerState.NewToken());
+			ServerPlayer player = game.ToAreaMap();
+			game.StartQuest();
+			Assert.True(game.Until(() => BattleWorld.StageIs<StageManagerStatePlaying>(), 600), "the stage plays");
+			Assert.Equal(other.info.id, GlobalDataManager.I.m_HelperInfo.userInfo.id);
+			foreach (Character enemy in CharacterManager.I.GetEnemies().ToList()) Assert.True(BattleWorld.Defeat(game, enemy));
+			Assert.True(game.Until(() => game.Find<UI_Result>() != null, 600));
+
+			UI_Result result = game.Find<UI_Result>();
+			game.Press(result, "Button Chara Next");
+			game.Press(result, "Button Player Next");
+			game.ReadDialog("をフォローしますか", "Yes");
+			game.ReadDialog("をフォローしました");
+			lock (game.Server.State) Assert.Contains(other.info.id, player.follows);
 		}
 	}
 }
