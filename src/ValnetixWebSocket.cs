@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Text.Json;
 using UnityEngine;
 
@@ -19,7 +18,7 @@ using UnityEngine;
 /// sent again is handed on once). A heartbeat goes to the server every heartbeatInterval seconds
 /// and the server answers it; when nothing has come from the server for heartbeatTimeout seconds,
 /// or the connection breaks, the socket is closed and HeartbeatDisconnected raised.
-/// Times are wall-clock seconds.
+/// Times are the app's running seconds (Time.realtimeSinceStartup).
 /// </summary>
 public class ValnetixWebSocket : KtbWebSocket
 {
@@ -67,7 +66,6 @@ public class ValnetixWebSocket : KtbWebSocket
 	private readonly List<Promise> promises = new List<Promise>();
 	private readonly HashSet<string> receivedKeys = new HashSet<string>();
 	private readonly Queue<string> receivedOrder = new Queue<string>();
-	private readonly Stopwatch clock = Stopwatch.StartNew();
 	private string fromId = string.Empty;
 	private int sequenceNo;
 	private double lastReceiveTime;
@@ -282,6 +280,6 @@ public class ValnetixWebSocket : KtbWebSocket
 
 	private double Now
 	{
-		get { return clock.Elapsed.TotalSeconds; }
+		get { return Time.realtimeSinceStartup; }
 	}
 }
