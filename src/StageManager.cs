@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -904,7 +905,7 @@ public class StageManager : Singleton<StageManager>
 	/// </summary>
 	public List<StageObject> GetObjects(int eventId)
 	{
-		return stageObjects.FindAll(o => o != null && o is StageEvent && ((StageEvent)o).EventID == eventId);
+		return SearchEvents(eventId).ToList<StageObject>();
 	}
 
 	/// <summary>
@@ -912,35 +913,17 @@ public class StageManager : Singleton<StageManager>
 	/// </summary>
 	public List<StageEvent> SearchEvents(int eventId)
 	{
-		List<StageEvent> events = new List<StageEvent>();
-		foreach (StageObject obj in stageObjects)
-		{
-			StageEvent ev = obj as StageEvent;
-			if (ev != null && ev.EventID == eventId)
-			{
-				events.Add(ev);
-			}
-		}
-		return events;
+		return stageObjects.OfType<StageEvent>().Where(ev => ev != null && ev.EventID == eventId).ToList();
 	}
 
 	public StageEvent GetEvent(int eventId)
 	{
-		List<StageEvent> events = SearchEvents(eventId);
-		return (events.Count > 0) ? events[0] : null;
+		return SearchEvents(eventId).FirstOrDefault();
 	}
 
 	public EnemySpawnPoint GetEnemySpawnPoint(int spawnId)
 	{
-		foreach (StageObject obj in stageObjects)
-		{
-			EnemySpawnPoint spawnPoint = obj as EnemySpawnPoint;
-			if (spawnPoint != null && spawnPoint.spawnId == spawnId)
-			{
-				return spawnPoint;
-			}
-		}
-		return null;
+		return stageObjects.OfType<EnemySpawnPoint>().FirstOrDefault(spawnPoint => spawnPoint != null && spawnPoint.spawnId == spawnId);
 	}
 
 	/// <summary>
@@ -948,16 +931,7 @@ public class StageManager : Singleton<StageManager>
 	/// </summary>
 	public List<SwitchBase> GetSwitchs(int objectId)
 	{
-		List<SwitchBase> switchs = new List<SwitchBase>();
-		foreach (StageObject obj in stageObjects)
-		{
-			SwitchBase sw = obj as SwitchBase;
-			if (sw != null && sw.objectId == objectId)
-			{
-				switchs.Add(sw);
-			}
-		}
-		return switchs;
+		return stageObjects.OfType<SwitchBase>().Where(sw => sw != null && sw.objectId == objectId).ToList();
 	}
 
 	/// <summary>

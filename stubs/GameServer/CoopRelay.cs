@@ -102,17 +102,6 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// The access ids connected to the room.
-		/// </summary>
-		public List<string> Connected(string roomId)
-		{
-			lock (state)
-			{
-				return connections.Where(c => c.roomId == roomId).Select(c => c.accessId).ToList();
-			}
-		}
-
-		/// <summary>
 		/// Drops every connection (the server stops: the members see the room server gone).
 		/// </summary>
 		public void AbortAll()

@@ -155,27 +155,17 @@ namespace UnityEngine
 	{
 		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
-		public static bool Raycast(Vector3 origin, Vector3 direction) { RaycastHit hit; return Cast(origin, direction, out hit, float.PositiveInfinity, DefaultRaycastLayers, null); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { RaycastHit hit; return Cast(origin, direction, out hit, distance, DefaultRaycastLayers, null); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { RaycastHit hit; return Cast(origin, direction, out hit, distance, layerMask, null); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { return Cast(origin, direction, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers, null); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { return Cast(origin, direction, out hitInfo, distance, DefaultRaycastLayers, null); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) { return Cast(origin, direction, out hitInfo, distance, layerMask, null); }
-		public static bool Raycast(Ray ray) { return Raycast(ray.origin, ray.direction); }
 		public static bool Raycast(Ray ray, float distance) { return Raycast(ray.origin, ray.direction, distance); }
-		public static bool Raycast(Ray ray, float distance, int layerMask) { return Raycast(ray.origin, ray.direction, distance, layerMask); }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray.origin, ray.direction, out hitInfo); }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray.origin, ray.direction, out hitInfo, distance); }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) { return Raycast(ray.origin, ray.direction, out hitInfo, distance, layerMask); }
 
-		public static bool Linecast(Vector3 start, Vector3 end) { return Linecast(start, end, DefaultRaycastLayers); }
-		public static bool Linecast(Vector3 start, Vector3 end, int layerMask) { RaycastHit hit; return Linecast(start, end, out hit, layerMask); }
-		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo) { return Linecast(start, end, out hitInfo, DefaultRaycastLayers); }
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask) { return Cast(start, end - start, out hitInfo, (end - start).magnitude, layerMask, null); }
 
 		public static void IgnoreCollision(Collider collider1, Collider collider2) { }
-		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore) { }
-		public static void IgnoreLayerCollision(int layer1, int layer2) { }
 		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { }
 
 		public const int DefaultRaycastLayers = ~(1 << 2);
@@ -219,14 +209,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class Cloth : Component
-	{
-		bool m_Enabled = true;
-
-		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-	}
-
-	public class InteractiveCloth : Cloth
+	public class InteractiveCloth : Component
 	{
 		Vector3 m_ExternalAcceleration;
 

@@ -61,6 +61,9 @@ public class BattleTests
 			int hp = enemy.Hp;
 			Host.TapField();
 			Assert.True(world.Game.Until(() => enemy.Hp < hp, 60));
+			// (attack - defence / 2) / 2, give or take 5 % (a critical hit halves the defence)
+			float expected = (world.Me.AttackValue - enemy.defence.DefenseValue / 2f) / 2f;
+			Assert.InRange(hp - enemy.Hp, (int)(expected * 0.95f), (int)(expected * 1.05f + enemy.defence.DefenseValue / 4f));
 			Assert.Contains(world.Me, enemy.HateMap.Keys);
 
 			Assert.True(world.Defeat(2));

@@ -21,21 +21,11 @@ public class CoopBattleTests
 			coop.Clear();
 
 			// the host's room, a member in it, the quest started (as in the room menu)
-			bool? created = null;
-			coop.CreateRoom(1, ret => created = ret);
-			Assert.True(CoopTestWorld.Pump(() => created.HasValue) && created.Value);
-			RoomModel.UserLobby lobby = coop.RoomInfo.userLobby;
-			int guestUserId;
-			string guestToken = world.NewPlayer(out guestUserId);
-			JsonElement joined = world.Call("ajax/coop/apply", new { questId = 1, partyNumber = lobby.partyNumber }, guestToken).GetProperty("userLobby");
-			string guestId = joined.GetProperty("slotInfos")[1].GetProperty("userInfo").GetProperty("token").GetString();
-			using (CoopTestMember guest = new CoopTestMember(lobby.wsHost, guestId, 1))
+			string guestId, guestToken;
+			using (CoopTestMember guest = world.RoomWithGuest(coop, CoopManager.ClientStatus.READY, out guestId, out guestToken))
 			{
-				Assert.True(guest.Join(lobby.id).positive);
-				guest.Send(new Coop_Model_ClientStatus { status = (int)CoopManager.ClientStatus.READY, dest_object_id = 1000 }, ValnetixWebSocket.BROADCAST_ID);
-				Assert.True(CoopTestWorld.Pump(() => coop.GetClientInfo(guestId) != null && coop.GetClientInfo(guestId).status == CoopManager.ClientStatus.READY));
 				bool? started = null;
-				coop.StartMatch(new QuestGenerateModel.RequestCoop { id = lobby.id, questToken = coop.CoopQuestToken }, ret => started = ret);
+				coop.StartMatch(new QuestGenerateModel.RequestCoop { id = coop.RoomInfo.userLobby.id, questToken = coop.CoopQuestToken }, ret => started = ret);
 				Assert.True(CoopTestWorld.Pump(() => started.HasValue) && started.Value);
 
 				Player user;

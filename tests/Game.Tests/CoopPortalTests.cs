@@ -138,20 +138,10 @@ public class CoopPortalTests
 			string token = world.StartGame();
 			CoopManager coop = OpenPortal();
 
-			bool? created = null;
-			coop.CreateRoom(1, ret => created = ret);
-			Assert.True(CoopTestWorld.Pump(() => created.HasValue) && created.Value);
-			RoomModel.UserLobby lobby = coop.RoomInfo.userLobby;
-
-			int guestUserId;
-			string guestToken = world.NewPlayer(out guestUserId);
-			JsonElement joined = world.Call("ajax/coop/apply", new { questId = 1, partyNumber = lobby.partyNumber }, guestToken).GetProperty("userLobby");
-			string guestId = joined.GetProperty("slotInfos")[1].GetProperty("userInfo").GetProperty("token").GetString();
-			using (CoopTestMember guest = new CoopTestMember(lobby.wsHost, guestId, 1))
+			string guestId, guestToken;
+			using (CoopTestMember guest = world.RoomWithGuest(coop, CoopManager.ClientStatus.WAIT, out guestId, out guestToken))
 			{
-				Assert.True(guest.Join(lobby.id).positive);
-				guest.Send(new Coop_Model_ClientStatus { status = (int)CoopManager.ClientStatus.WAIT, dest_object_id = 1000 }, ValnetixWebSocket.BROADCAST_ID);
-				Assert.True(CoopTestWorld.Pump(() => coop.GetClientInfo(guestId) != null));
+				RoomModel.UserLobby lobby = coop.RoomInfo.userLobby;
 
 				// the host changes its character (UI_PortalRoomMenu.OnButtonCharaChange): another unit of its party
 				server::GameServer.Player hostPlayer = world.Server.State.FindByToken(token);
@@ -202,20 +192,9 @@ public class CoopPortalTests
 			world.StartGame();
 			CoopManager coop = OpenPortal();
 
-			bool? created = null;
-			coop.CreateRoom(1, ret => created = ret);
-			Assert.True(CoopTestWorld.Pump(() => created.HasValue) && created.Value);
-			RoomModel.UserLobby lobby = coop.RoomInfo.userLobby;
-
-			int guestUserId;
-			string guestToken = world.NewPlayer(out guestUserId);
-			JsonElement joined = world.Call("ajax/coop/apply", new { questId = 1, partyNumber = lobby.partyNumber }, guestToken).GetProperty("userLobby");
-			string guestId = joined.GetProperty("slotInfos")[1].GetProperty("userInfo").GetProperty("token").GetString();
-			using (CoopTestMember guest = new CoopTestMember(lobby.wsHost, guestId, 1))
+			string guestId, guestToken;
+			using (CoopTestMember guest = world.RoomWithGuest(coop, CoopManager.ClientStatus.WAIT, out guestId, out guestToken))
 			{
-				Assert.True(guest.Join(lobby.id).positive);
-				guest.Send(new Coop_Model_ClientStatus { status = (int)CoopManager.ClientStatus.WAIT, dest_object_id = 1000 }, ValnetixWebSocket.BROADCAST_ID);
-				Assert.True(CoopTestWorld.Pump(() => coop.GetClientInfo(guestId) != null));
 
 				coop.KickUser(guestId);
 				Coop_Model_RoomLeave leave = guest.Take<Coop_Model_RoomLeave>();

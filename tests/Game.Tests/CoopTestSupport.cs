@@ -119,6 +119,28 @@ internal sealed class CoopTestWorld : IDisposable
 	}
 
 	/// <summary>
+	/// The host makes a room (UI_PortalSelectMenu.CreateRoom); another player applies to it by its
+	/// party number, joins its socket and tells the room its status: that member (its access id
+	/// and session token), once the host knows of it.
+	/// </summary>
+	public CoopTestMember RoomWithGuest(CoopManager coop, CoopManager.ClientStatus status, out string guestId, out string guestToken)
+	{
+		bool? created = null;
+		coop.CreateRoom(1, ret => created = ret);
+		Assert.True(Pump(() => created.HasValue) && created.Value);
+		RoomModel.UserLobby lobby = coop.RoomInfo.userLobby;
+		int guestUserId;
+		guestToken = NewPlayer(out guestUserId);
+		JsonElement joined = Call("ajax/coop/apply", new { questId = 1, partyNumber = lobby.partyNumber }, guestToken).GetProperty("userLobby");
+		string id = guestId = joined.GetProperty("slotInfos")[1].GetProperty("userInfo").GetProperty("token").GetString();
+		CoopTestMember guest = new CoopTestMember(lobby.wsHost, guestId, 1);
+		Assert.True(guest.Join(lobby.id).positive);
+		guest.Send(new Coop_Model_ClientStatus { status = (int)status, dest_object_id = 1000 }, ValnetixWebSocket.BROADCAST_ID);
+		Assert.True(Pump(() => coop.GetClientInfo(id) != null && coop.GetClientInfo(id).status == status));
+		return guest;
+	}
+
+	/// <summary>
 	/// Runs frames (giving the network a moment between them) until done holds; false when it
 	/// has not after timeoutMs.
 	/// </summary>

@@ -1,5 +1,5 @@
-// Damage (57): the player's hit on a monster, and the rules of a hit's damage: attack against
-// defence, the defender's block of the weapon's attribute, the element's damage and its block,
+// Damage (57; the player's hit on a monster and its attack against defence: BattleTests): the rules
+// of a hit's damage: the defender's block of the weapon's attribute, the element's damage and its block,
 // a guarded hit.
 using UnityEngine;
 using Xunit;
@@ -7,22 +7,6 @@ using Xunit;
 [Collection("Engine")]
 public class DamageTests
 {
-	[Fact]
-	public void APlayersHitTakesTheMonstersHpByTheAttackAgainstItsDefence()
-	{
-		using (BattleWorld world = new BattleWorld())
-		{
-			Character enemy = world.Enemy(2);
-			Assert.True(world.Walk(3f, 8f, 1.2f));
-			int hp = enemy.Hp;
-			Host.TapField();
-			Assert.True(world.Game.Until(() => enemy.Hp < hp, 60));
-			// (attack - defence / 2) / 2, give or take 5 % (a critical hit halves the defence)
-			float expected = (world.Me.AttackValue - enemy.defence.DefenseValue / 2f) / 2f;
-			Assert.InRange(hp - enemy.Hp, (int)(expected * 0.95f), (int)(expected * 1.05f + enemy.defence.DefenseValue / 4f));
-		}
-	}
-
 	[Fact]
 	public void AnAttributeTheDefenderIsWeakToHitsHarderAndOneItBlocksHitsLess()
 	{

@@ -1,13 +1,11 @@
 // Stand-in for the InputTouches touch-gesture plug-in (Gesture with its static events and handler
 // delegates, Tap, SwipeInfo, DragInfo, PinchInfo). There is no touch screen: nothing fires by
-// itself; the host raises a gesture with the Gesture.Raise... calls, which fire the events.
+// itself; the host raises a touch with the Gesture.Raise... calls, which fire the events.
 using UnityEngine;
 
 public class Tap
 {
 	public Vector2 pos;
-
-	public Tap(Vector2 pos) { this.pos = pos; }
 }
 
 public class SwipeInfo
@@ -16,15 +14,6 @@ public class SwipeInfo
 	public Vector2 endPoint;
 	public float angle;
 	public int index;
-
-	public SwipeInfo(Vector2 startPoint, Vector2 endPoint, int index)
-	{
-		this.startPoint = startPoint;
-		this.endPoint = endPoint;
-		this.index = index;
-		Vector2 d = endPoint - startPoint;
-		angle = Mathf.Atan2(d.y, d.x) * Mathf.Rad2Deg;
-	}
 }
 
 public class DragInfo
@@ -32,20 +21,11 @@ public class DragInfo
 	public Vector2 pos;
 	public Vector2 delta;
 	public int index;
-
-	public DragInfo(Vector2 pos, Vector2 delta, int index)
-	{
-		this.pos = pos;
-		this.delta = delta;
-		this.index = index;
-	}
 }
 
 public class PinchInfo
 {
 	public float magnitude;
-
-	public PinchInfo(float magnitude) { this.magnitude = magnitude; }
 }
 
 public class Gesture : MonoBehaviour
@@ -78,13 +58,4 @@ public class Gesture : MonoBehaviour
 	public static void RaiseTouchDown(Vector2 pos) { if (onTouchDownE != null) onTouchDownE(pos); }
 	public static void RaiseTouchUp(Vector2 pos) { if (onTouchUpE != null) onTouchUpE(pos); }
 	public static void RaiseShortTap(Vector2 pos) { if (onShortTapE != null) onShortTapE(pos); }
-	public static void RaiseLongTap(Tap tap) { if (onLongTapE != null) onLongTapE(tap); }
-	public static void RaiseSwipeStart(SwipeInfo sw) { if (onSwipeStartE != null) onSwipeStartE(sw); }
-	public static void RaiseSwiping(SwipeInfo sw) { if (onSwipingE != null) onSwipingE(sw); }
-	public static void RaiseSwipeEnd(SwipeInfo sw) { if (onSwipeEndE != null) onSwipeEndE(sw); }
-	public static void RaiseSwipe(SwipeInfo sw) { if (onSwipeE != null) onSwipeE(sw); }
-	public static void RaiseDraggingStart(DragInfo info) { if (onDraggingStartE != null) onDraggingStartE(info); }
-	public static void RaiseDragging(DragInfo info) { if (onDraggingE != null) onDraggingE(info); }
-	public static void RaiseDraggingEnd(DragInfo info) { if (onDraggingEndE != null) onDraggingEndE(info); }
-	public static void RaisePinch(PinchInfo info) { if (onPinchE != null) onPinchE(info); }
 }
