@@ -20,6 +20,9 @@ public static class Host
 
 	static readonly string[] SceneManagers = { "UIManager", "TransitionManager", "CharacterManager" };
 
+	// the scenes the example holds (registered below) and boots when named
+	public static readonly SceneManager.Scene[] Scenes = { SceneManager.Scene.OutGame, SceneManager.Scene.InGame, SceneManager.Scene.Town, SceneManager.Scene.ActionEditor, SceneManager.Scene.EmptyScene };
+
 	static bool s_Registered;
 
 	// registers the scenes and the prefabs' contents with the engine (once a process)
@@ -41,6 +44,8 @@ public static class Host
 			Put(root, "CutSceneManager"); Put(root, "AreaManager");
 			// and of its 3D view (InGame, too, makes its own of each: Singleton<X>.I must find that one there)
 			Put(root, "CameraManager"); });
+		// the town as a scene of its own: the scene's managers and the town's prefab (as OutGame makes it for its town)
+		Engine.RegisterScene("Town", () => { GameObject root = Scene(SceneManager.Scene.Town); foreach (string m in SceneManagers) Put(root, m); Put(root, "CameraManager"); Put(root, "Town/TownManager").name = "TownManager"; });
 		Engine.RegisterScene("InGame", () => Put(Scene(SceneManager.Scene.InGame), "InGameManager"));
 		Engine.RegisterScene("ActionEditor", () => { GameObject root = Scene(SceneManager.Scene.ActionEditor); foreach (string m in SceneManagers) Put(root, m); Put(root, "ActionEditor"); Put(root, "CameraManager");
 			// the editor's floor, which the test enemy stands on (its top at y = 0)
@@ -452,8 +457,14 @@ public static class Host
 	// are not here), the button's UIButtonMessage is played: the newest live script with a handler
 	// (`function`, as "Method" or "Script.Method", else OnButton or OnClick taking the button; a
 	// named one may take nothing, as SendMessage reaches it) gets a button of that name
+	// (as on a phone, the finger is mouse button 0: down for a frame, then up as the click comes; at the
+	// screen's centre, the stand-in knows no button's place)
 	public static bool Tap(string name, string function = null)
 	{
+		Vector2 centre = new Vector2(UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
+		Input.TouchDown(centre);
+		Engine.Step();
+		Input.TouchUp(centre);
 		GameObject go = GameObject.Find(name);
 		if (go != null)
 		{
@@ -527,8 +538,10 @@ public static class Host
 	// of the combo), in the town the building there
 	public static void TapField(Vector2? at = null)
 	{
+		Input.TouchDown(at ?? TouchStart);
 		Gesture.RaiseTouchDown(at ?? TouchStart);
 		Engine.Step();
+		Input.TouchUp(at ?? TouchStart);
 		Gesture.RaiseTouchUp(at ?? TouchStart);
 		Engine.Run(2);
 	}
@@ -569,7 +582,9 @@ public static class Host
 		if (!t.gameObject.activeInHierarchy) return;
 		UILabel label = t.GetComponent<UILabel>();
 		UISlider slider = t.GetComponent<UISlider>();
-		bool shown = t.parent == null || (label != null && !string.IsNullOrEmpty(label.text)) || t.GetComponent<UIButton>() != null || t.GetComponent<UIController>() != null || slider != null;
+		WebViewObject web = t.GetComponent<WebViewObject>();
+		if (web != null && !web.visibility) web = null;
+		bool shown = t.parent == null || (label != null && !string.IsNullOrEmpty(label.text)) || t.GetComponent<UIButton>() != null || t.GetComponent<UIController>() != null || slider != null || web != null;
 		if (shown)
 		{
 			text.Append(' ', depth * 2).Append(t.name);
@@ -577,6 +592,8 @@ public static class Host
 			if (label != null && !string.IsNullOrEmpty(label.text)) text.Append(": \"").Append(System.Text.RegularExpressions.Regex.Replace(label.text, @"\[([0-9a-fA-F]{6}|-)\]", "").Replace("\n", "\\n")).Append('"');
 			// a slider's position, as its thumb shows it (0 to 1)
 			if (slider != null) text.Append(": ").Append(slider.value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
+			// an open web view: its URL and the page's text as it reads (no head, no tags)
+			if (web != null) text.Append(": web view ").Append(web.url).Append(" \"").Append(web.page == null ? "(loading)" : System.Text.RegularExpressions.Regex.Replace(System.Text.RegularExpressions.Regex.Replace(web.page, @"(?s)<head>.*</head>|<[^>]*>", " "), @"\s+", " ").Trim()).Append('"');
 			text.Append('\n');
 			depth++;
 		}

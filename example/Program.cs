@@ -29,7 +29,13 @@ static class Program
 {
 	static void Main(string[] args)
 	{
-		SceneManager.Scene scene = args.Length > 0 ? (SceneManager.Scene)Enum.Parse(typeof(SceneManager.Scene), args[0]) : SceneManager.Scene.OutGame;
+		SceneManager.Scene scene = SceneManager.Scene.OutGame;
+		// a scene the example doesn't hold (e.g. StageEditor, which has no script in src): the ones it offers
+		if (args.Length > 0 && (!Enum.TryParse(args[0], out scene) || Array.IndexOf(Host.Scenes, scene) < 0))
+		{
+			Console.WriteLine("no scene " + args[0] + " here; the example offers: " + string.Join(", ", Host.Scenes));
+			return;
+		}
 		Host.Boot(scene);
 		Engine.Run(150);
 		Console.Write(Host.Screen());

@@ -1,5 +1,6 @@
-// Stand-in for the unity-webview plug-in's WebViewObject: no page is shown or loaded. It keeps
-// what it was asked for (the URL, the cookies, the visibility). No page runs, so the page callback
+// Stand-in for the unity-webview plug-in's WebViewObject: no page is shown; LoadURL loads the page
+// with a plain HTTP GET (page: its HTML once answered, the next frame). It keeps what it was asked
+// for (the URL, the cookies, the visibility). No page's script runs, so the page callback
 // given to Init is called only when the host passes a page message to CallFromJS (the way the
 // native view reports one); m_OnDestroy runs when the object is destroyed.
 using System;
@@ -22,7 +23,16 @@ public class WebViewObject : MonoBehaviour
 		mCallback = cb;
 	}
 
-	public void LoadURL(string url) { this.url = url; }
+	WWW m_Page;
+
+	// the page's HTML (or its error), once loaded
+	public string page { get { return m_Page == null || !m_Page.isDone ? null : m_Page.error ?? m_Page.text; } }
+
+	public void LoadURL(string url)
+	{
+		this.url = url;
+		m_Page = new WWW(url, null, null);
+	}
 
 	public void EvaluateJS(string js) { }
 
