@@ -21,7 +21,7 @@ public static class Host
 	static readonly string[] SceneManagers = { "UIManager", "TransitionManager", "CharacterManager" };
 
 	// the scenes the example holds (registered below) and boots when named
-	public static readonly SceneManager.Scene[] Scenes = { SceneManager.Scene.OutGame, SceneManager.Scene.InGame, SceneManager.Scene.Town, SceneManager.Scene.ActionEditor, SceneManager.Scene.EmptyScene };
+	public static readonly SceneManager.Scene[] Scenes = { SceneManager.Scene.OutGame, SceneManager.Scene.InGame, SceneManager.Scene.ActionEditor, SceneManager.Scene.EmptyScene };
 
 	static bool s_Registered;
 
@@ -44,8 +44,6 @@ public static class Host
 			Put(root, "CutSceneManager"); Put(root, "AreaManager");
 			// and of its 3D view (InGame, too, makes its own of each: Singleton<X>.I must find that one there)
 			Put(root, "CameraManager"); });
-		// the town as a scene of its own: the scene's managers and the town's prefab (as OutGame makes it for its town)
-		Engine.RegisterScene("Town", () => { GameObject root = Scene(SceneManager.Scene.Town); foreach (string m in SceneManagers) Put(root, m); Put(root, "CameraManager"); Put(root, "Town/TownManager").name = "TownManager"; });
 		Engine.RegisterScene("InGame", () => Put(Scene(SceneManager.Scene.InGame), "InGameManager"));
 		Engine.RegisterScene("ActionEditor", () => { GameObject root = Scene(SceneManager.Scene.ActionEditor); foreach (string m in SceneManagers) Put(root, m); Put(root, "ActionEditor"); Put(root, "CameraManager");
 			// the editor's floor, which the test enemy stands on (its top at y = 0)
