@@ -451,20 +451,22 @@ public static class Host
 	// a tap on the object of that name; where the screen has no such object (its prefab's buttons
 	// are not here), the button's UIButtonMessage is played: the newest live script with a handler
 	// (`function`, as "Method" or "Script.Method", else OnButton or OnClick taking the button; a
-	// named one may take nothing, as SendMessage reaches it) gets a button of that name
+	// named one may take nothing, as SendMessage reaches it) gets a button of that name.
+	// NAME#N: the Nth (from 1) object of that name, or script with the handler, as the screen lists them
 	public static bool Tap(string name, string function = null)
 	{
-		GameObject go = GameObject.Find(name);
+		GameObject go = Find(name);
 		if (go != null)
 		{
 			UICamera.Tap(go);
 			return true;
 		}
+		int nth = Nth(ref name);
 		MonoBehaviour target = null;
 		MethodInfo handler = null;
 		string script = function != null && function.Contains(".") ? function.Substring(0, function.LastIndexOf('.')) : null;
 		if (script != null) function = function.Substring(script.Length + 1);
-		foreach (MonoBehaviour behaviour in Object.FindObjectsOfType<MonoBehaviour>())
+		foreach (MonoBehaviour behaviour in nth == 0 ? Object.FindObjectsOfType<MonoBehaviour>() : System.Linq.Enumerable.ToArray(System.Linq.Enumerable.SelectMany(Listed(), g => g.GetComponents<MonoBehaviour>())))
 		{
 			if (script != null && behaviour.GetType().Name != script) continue;
 			foreach (string method in function != null ? new[] { function } : new[] { "OnButton", "OnClick" })
@@ -477,12 +479,41 @@ public static class Host
 					break;
 				}
 			}
+			if (target == behaviour && --nth == 0) break;
 		}
-		if (target == null) return false;
+		if (target == null || nth > 0) return false;
 		GameObject button = Child(target.gameObject, name);
 		handler.Invoke(target, handler.GetParameters().Length == 0 ? null : new object[] { button });
 		Object.Destroy(button);
 		return true;
+	}
+
+	// the object NAME, or with NAME#N the Nth (from 1) active object of that name as the screen lists them
+	public static GameObject Find(string name)
+	{
+		int nth = Nth(ref name);
+		return nth == 0 ? GameObject.Find(name) : System.Linq.Enumerable.ElementAtOrDefault(System.Linq.Enumerable.Where(Listed(), go => go.name == name), nth - 1);
+	}
+
+	// N of a name NAME#N (the name without it), else 0
+	static int Nth(ref string name)
+	{
+		int mark = name.LastIndexOf('#');
+		int nth;
+		if (mark <= 0 || !int.TryParse(name.Substring(mark + 1), out nth) || nth < 1) return 0;
+		name = name.Substring(0, mark);
+		return nth;
+	}
+
+	// the active objects in the order the screen prints them (each before its children)
+	static IEnumerable<GameObject> Listed(Transform t = null)
+	{
+		foreach (Transform child in t != null ? (System.Collections.IEnumerable)t : System.Linq.Enumerable.Select(Engine.Roots, r => r.transform))
+		{
+			if (!child.gameObject.activeInHierarchy) continue;
+			yield return child.gameObject;
+			foreach (GameObject go in Listed(child)) yield return go;
+		}
 	}
 
 	static MethodInfo Handler(Type type, string name, Type[] parameters)
@@ -530,6 +561,21 @@ public static class Host
 		Gesture.RaiseTouchDown(at ?? TouchStart);
 		Engine.Step();
 		Gesture.RaiseTouchUp(at ?? TouchStart);
+		Engine.Run(2);
+	}
+
+	// the player's finger goes down at one point of the screen (in pixels), moves to another over a
+	// few frames and lifts there: in the town a building in its move mode is carried so
+	public static void DragField(Vector2 from, Vector2 to)
+	{
+		Gesture.RaiseTouchDown(from);
+		Engine.Step();
+		for (int i = 1; i <= 10; i++)
+		{
+			Gesture.RaiseTouch(from + (to - from) * (i / 10f));
+			Engine.Step();
+		}
+		Gesture.RaiseTouchUp(to);
 		Engine.Run(2);
 	}
 

@@ -2,10 +2,12 @@
  * The example: plays the game as Unity would, on the engine stand-in. Start the game server
  * stand-in first (dotnet run --project stubs/GameServer). Commands, one a line:
  *   tap NAME [FUNCTION]   taps the object NAME (or the screen's button of that name, whose
- *                         handler FUNCTION may be named as OnClick or UI_Title.OnClick)
+ *                         handler FUNCTION may be named as OnClick or UI_Title.OnClick); NAME#N taps the
+ *                         Nth (from 1, as the screen lists them) of several objects of that name, or of
+ *                         several scripts with that handler (e.g. `tap Button BG#2 UI_ItemShopListItem.OnButton`)
  *   type NAME TEXT        types TEXT into the input field NAME (e.g. m_InputWcatEmail), or drags the
  *                         slider NAME to TEXT (0 to 1, e.g. m_SliderBGM 0.2), or chooses TEXT in the
- *                         choice list NAME (e.g. m_PopupYear 1990)
+ *                         choice list NAME (e.g. m_PopupYear 1990); NAME#N as in tap
  *   frames N              runs N frames
  *   wait S                waits S seconds of the wall clock (the town's building and production
  *                         times run on it), then runs a frame
@@ -17,6 +19,8 @@
  *   attack [N]            in a battle: taps the field N times (attacks; 1 by default)
  *   touch X Y             touches the screen (1136 x 640) at the pixel (X, Y), from the bottom left: the
  *                         3D field's thing there (e.g. the town's building at the centre, 568 320)
+ *   drag X1 Y1 X2 Y2      drags a finger on the screen from the pixel (X1, Y1) to (X2, Y2) (as touch): the
+ *                         town's building being moved (its menu's move button) goes along and is put down
  *   drop UNIT PART        in a unit list (the inn's party edit): drags the unit of that name onto the
  *                         part PART (a slot Empty0..Empty3, or StockUnitWindow to take it out)
  *   quit
@@ -53,9 +57,9 @@ static class Program
 					break;
 				case "type":
 					string[] typed = words.Length > 1 ? words[1].Split(' ', 2) : new string[0];
-					UIInput input = typed.Length == 2 && GameObject.Find(typed[0]) != null ? GameObject.Find(typed[0]).GetComponent<UIInput>() : null;
-					UISlider slider = typed.Length == 2 && GameObject.Find(typed[0]) != null ? GameObject.Find(typed[0]).GetComponent<UISlider>() : null;
-					UIPopupList list = typed.Length == 2 && GameObject.Find(typed[0]) != null ? GameObject.Find(typed[0]).GetComponent<UIPopupList>() : null;
+					UIInput input = typed.Length == 2 && Host.Find(typed[0]) != null ? Host.Find(typed[0]).GetComponent<UIInput>() : null;
+					UISlider slider = typed.Length == 2 && Host.Find(typed[0]) != null ? Host.Find(typed[0]).GetComponent<UISlider>() : null;
+					UIPopupList list = typed.Length == 2 && Host.Find(typed[0]) != null ? Host.Find(typed[0]).GetComponent<UIPopupList>() : null;
 					if (input != null) input.value = typed[1];
 					else if (slider != null) slider.value = float.Parse(typed[1], System.Globalization.CultureInfo.InvariantCulture);
 					else if (list != null) list.value = typed[1];
@@ -66,6 +70,12 @@ static class Program
 					string[] point = words.Length > 1 ? words[1].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0];
 					if (point.Length == 2) Host.TapField(new Vector2(float.Parse(point[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(point[1], System.Globalization.CultureInfo.InvariantCulture)));
 					else Console.WriteLine("touch X Y");
+					Engine.Run(30);
+					break;
+				case "drag":
+					string[] ends = words.Length > 1 ? words[1].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0];
+					if (ends.Length == 4) Host.DragField(new Vector2(float.Parse(ends[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(ends[1], System.Globalization.CultureInfo.InvariantCulture)), new Vector2(float.Parse(ends[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(ends[3], System.Globalization.CultureInfo.InvariantCulture)));
+					else Console.WriteLine("drag X1 Y1 X2 Y2");
 					Engine.Run(30);
 					break;
 				case "talk":
