@@ -47,10 +47,14 @@ public static class Host
 			BoxCollider floor = Child(root, "Floor").AddComponent<BoxCollider>(); floor.size = new Vector3(100f, 1f, 100f); floor.center = new Vector3(0f, -0.5f, 0f); });
 		Engine.RegisterScene("EmptyScene", () => Put(Root("EmptyScene"), "EmptyScene"));
 
-		// UI_Common: its ten object layers
+		// UI_Common: its ten object layers; the hint's label and picture sit in the hint window, the
+		// download's label, progress and gauge in its window (hiding a window hides them)
 		Engine.RegisterPrefab("UI/Prefabs/UI_Common", prefab => {
 			UI_Common common = prefab.GetComponent<UI_Common>();
 			for (int i = 0; i < (int)UI_Common.Layer.Max; i++) common.m_ObjectLayer.Add(Child(prefab, "Layer" + i));
+			foreach (string part in new[] { "m_LabelHint", "m_TextureHint" }) Field<Component>(common, part).transform.parent = Field<UISprite>(common, "m_WindowHint").transform;
+			UI_Common.DownloadingInfo download = Field<UI_Common.DownloadingInfo>(common, "m_DownloadingInfo");
+			foreach (Component part in new Component[] { download.m_LabelMessage, download.m_LabelProgress, download.m_SpriteParts, download.m_SpriteGauge }) part.transform.parent = download.m_SpriteBG.transform;
 		});
 		// UI_Dialog: its anchor carries the open and the close tween (idle until played); the close tween, when finished, calls OnCloseComplete
 		Engine.RegisterPrefab("UI/Prefabs/UI_Dialog", prefab => {
@@ -213,7 +217,7 @@ public static class Host
 		Engine.RegisterPrefab("OutGame/Portal/Portal", prefab => prefab.AddComponent<UI_PortalCounter>());
 		// the portal: its menus lie closed until it opens one (their Awake reads the owner it sets first);
 		// the room menu's four player slots; its emotion menu has no battle screen (the battle's sets it);
-		// its decide button sends OnButtonDecide to it
+		// its decide, cancel, change-character and change-weapon buttons send their handlers to it
 		Engine.RegisterPrefab("UI/Prefabs/UI_Portal", prefab => {
 			foreach (string menu in new[] { "topMenu", "questMenu", "selectMenu", "searchNumMenu", "roomMenu" }) prefab.transform.Find(menu).gameObject.SetActive(false);
 			UI_PortalRoomMenu room = prefab.transform.Find("roomMenu").GetComponent<UI_PortalRoomMenu>();
@@ -221,9 +225,12 @@ public static class Host
 			for (int i = 0; i < slots.Length; i++) slots[i] = (UI_PortalPlayer)Engine.AddPrefabComponent(Child(room.gameObject, "Slot" + i), typeof(UI_PortalPlayer));
 			Serialize(room, "slotObjects", slots);
 			Unset(Field<UI_EmotionMenu>(room, "emotionMenu"), "inGameUI");
-			UIButtonMessage decide = Field<UIButton>(room, "decideButton").gameObject.AddComponent<UIButtonMessage>();
-			decide.target = room.gameObject;
-			decide.functionName = "OnButtonDecide";
+			foreach (string[] button in new[] { new[] { "decideButton", "OnButtonDecide" }, new[] { "cancelButton", "OnButtonCancel" }, new[] { "changeCharacterButton", "OnButtonCharaChange" }, new[] { "changeWeaponButton", "OnButtonEquip" } })
+			{
+				UIButtonMessage message = Field<UIButton>(room, button[0]).gameObject.AddComponent<UIButtonMessage>();
+				message.target = room.gameObject;
+				message.functionName = button[1];
+			}
 		});
 		// the soul board: its nodes' list scrolls, its four limit-break gems and the four background circles; the menu (made by Open) is not in it
 		Engine.RegisterPrefab("UI/Prefabs/SoulBoard/UI_UnitEnhanceTree", prefab => {
@@ -290,13 +297,14 @@ public static class Host
 			}
 		});
 		// the party slots' unit items (named other than their script)
-		foreach (string item in new[] { "UI/Prefabs/UI_UnitListItemMM", "UI/Prefabs/UI_UnitListItemM" }) Engine.RegisterPrefab(item, prefab => Engine.AddPrefabComponent(prefab, typeof(UI_UnitListItem)));
-		// the inn's unit lists: the party's four slots (the slot, the unit's place in it, the empty mark Empty0-3)
-		foreach (string list in new[] { "UI/Prefabs/UI_UnitEditList", "UI/Prefabs/UI_UnitSellList" })
+		foreach (string item in new[] { "UI/Prefabs/UI_UnitListItemMM", "UI/Prefabs/UI_UnitListItemM", "UI/Prefabs/UI_UnitListItemMP" }) Engine.RegisterPrefab(item, prefab => Engine.AddPrefabComponent(prefab, typeof(UI_UnitListItem)));
+		// the inn's unit lists: the party's four slots (the slot, the unit's place in it, the empty mark Empty0-3);
+		// the coop list's one slot (the player's own unit in the room)
+		foreach (string list in new[] { "UI/Prefabs/UI_UnitEditList", "UI/Prefabs/UI_UnitSellList", "UI/Prefabs/UI_UnitCoopList" })
 		{
 			Engine.RegisterPrefab(list, prefab => {
 				UI_UnitSelectList select = prefab.GetComponent<UI_UnitSelectList>();
-				for (int i = 0; i < 4; i++)
+				for (int i = 0; i < (select is UI_UnitCoopList ? 1 : 4); i++)
 				{
 					GameObject slot = Child(prefab, "Slot" + i);
 					Field<List<GameObject>>(select, "m_SlotItems").Add(slot);
@@ -351,9 +359,10 @@ public static class Host
 		}
 		// the title's recommendation of a transferable account: its window's open tween
 		Engine.RegisterPrefab("UI/Prefabs/UI_AdvancedRecommend", prefab => Serialize(prefab.GetComponent<UI_AdvancedRecommend>(), "openTween", Child(prefab, "openTween").AddComponent<TweenAlpha>()));
-		// the menu's talk-read reward: its OK button sends OnClickOK to it
+		// the menu's talk-read reward: closed until a reward is set up; its OK button sends OnClickOK to it
 		Engine.RegisterPrefab("UI/Prefabs/UI_Menu", prefab => {
 			Component reward = prefab.GetComponent<UI_Menu>().AreaTalkReadReward;
+			reward.gameObject.SetActive(false);
 			UIButtonMessage ok = reward.transform.Find("okButton").gameObject.AddComponent<UIButtonMessage>();
 			ok.target = reward.gameObject;
 			ok.functionName = "OnClickOK";

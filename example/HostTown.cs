@@ -33,7 +33,18 @@ public static class HostTown
 			Part(prefab, "UI_BuildingConfirm", typeof(UI_BuildingConfirm));
 			Part(prefab, "BuildingMoveMenu", typeof(BuildingMoveMenu));
 			Part(prefab, "UI_CarpenterMenu", typeof(CarpenterMenu));
-			Part(prefab, "UI_GiftMenu", typeof(UI_GiftMenu));
+			// the gift's three cost rows (the item, its fade, picture, needed count, the stock's label and count) on its items' base
+			UI_GiftMenu gift = Part(prefab, "UI_GiftMenu", typeof(UI_GiftMenu)).GetComponent<UI_GiftMenu>();
+			GameObject itemsBase = (GameObject)typeof(UI_GiftMenu).GetField("itemsBase", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(gift);
+			List<UI_GiftMenu.ItemInfo> rows = new List<UI_GiftMenu.ItemInfo>();
+			for (int i = 0; i < 3; i++)
+			{
+				UI_GiftMenu.ItemInfo row = new UI_GiftMenu.ItemInfo { itemObject = Part(itemsBase, "Item" + i, typeof(Transform)) };
+				foreach (FieldInfo f in typeof(UI_GiftMenu.ItemInfo).GetFields())
+					if (typeof(Component).IsAssignableFrom(f.FieldType)) f.SetValue(row, Part(row.itemObject, f.Name, f.FieldType).GetComponent(f.FieldType));
+				rows.Add(row);
+			}
+			typeof(UI_GiftMenu).GetField("itemInfos", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(gift, rows);
 			Part(prefab, "UI_RegionUpgrade", typeof(UI_RegionUpgrade));
 		});
 		// prefabs named other than their script

@@ -119,10 +119,11 @@ static class Program
 	}
 
 	// the finger lets the list's unit of that name go over the part named part (what the list's drop finds under it)
+	// (a list of fewer slots than units, as the coop list, has no item for the others)
 	static bool Drop(string unit, string part)
 	{
 		UI_UnitSelectList list = (UI_UnitSelectList)UnityEngine.Object.FindObjectOfType(typeof(UI_UnitSelectList));
-		UI_UnitListItem item = list == null ? null : System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.Concat(list.SelectUnitListItems, list.StockUnitListItems), i => i.gameObject.activeInHierarchy && i.m_Unit != null && i.m_Unit.Name == unit);
+		UI_UnitListItem item = list == null ? null : System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.Concat(list.SelectUnitListItems, list.StockUnitListItems), i => i != null && i.gameObject.activeInHierarchy && i.m_Unit != null && i.m_Unit.Name == unit);
 		if (item == null) return false;
 		GameObject onto = new GameObject(part);
 		typeof(UI_UnitSelectList).GetMethod("OnDropItem", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(list, new object[] { item, onto });
