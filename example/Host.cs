@@ -50,10 +50,14 @@ public static class Host
 			BoxCollider floor = Child(root, "Floor").AddComponent<BoxCollider>(); floor.size = new Vector3(100f, 1f, 100f); floor.center = new Vector3(0f, -0.5f, 0f); });
 		Engine.RegisterScene("EmptyScene", () => Put(Root("EmptyScene"), "EmptyScene"));
 
-		// UI_Common: its ten object layers
+		// UI_Common: its ten object layers; the hint's label and picture sit in the hint window, the
+		// download's label, progress and gauge in its window (hiding a window hides them)
 		Engine.RegisterPrefab("UI/Prefabs/UI_Common", prefab => {
 			UI_Common common = prefab.GetComponent<UI_Common>();
 			for (int i = 0; i < (int)UI_Common.Layer.Max; i++) common.m_ObjectLayer.Add(Child(prefab, "Layer" + i));
+			foreach (string part in new[] { "m_LabelHint", "m_TextureHint" }) Field<Component>(common, part).transform.parent = Field<UISprite>(common, "m_WindowHint").transform;
+			UI_Common.DownloadingInfo download = Field<UI_Common.DownloadingInfo>(common, "m_DownloadingInfo");
+			foreach (Component part in new Component[] { download.m_LabelMessage, download.m_LabelProgress, download.m_SpriteParts, download.m_SpriteGauge }) part.transform.parent = download.m_SpriteBG.transform;
 		});
 		// UI_Dialog: its anchor carries the open and the close tween (idle until played); the close tween, when finished, calls OnCloseComplete
 		Engine.RegisterPrefab("UI/Prefabs/UI_Dialog", prefab => {
@@ -216,7 +220,7 @@ public static class Host
 		Engine.RegisterPrefab("OutGame/Portal/Portal", prefab => prefab.AddComponent<UI_PortalCounter>());
 		// the portal: its menus lie closed until it opens one (their Awake reads the owner it sets first);
 		// the room menu's four player slots; its emotion menu has no battle screen (the battle's sets it);
-		// its decide button sends OnButtonDecide to it
+		// its decide, cancel, change-character and change-weapon buttons send their handlers to it
 		Engine.RegisterPrefab("UI/Prefabs/UI_Portal", prefab => {
 			foreach (string menu in new[] { "topMenu", "questMenu", "selectMenu", "searchNumMenu", "roomMenu" }) prefab.transform.Find(menu).gameObject.SetActive(false);
 			UI_PortalRoomMenu room = prefab.transform.Find("roomMenu").GetComponent<UI_PortalRoomMenu>();
@@ -224,9 +228,12 @@ public static class Host
 			for (int i = 0; i < slots.Length; i++) slots[i] = (UI_PortalPlayer)Engine.AddPrefabComponent(Child(room.gameObject, "Slot" + i), typeof(UI_PortalPlayer));
 			Serialize(room, "slotObjects", slots);
 			Unset(Field<UI_EmotionMenu>(room, "emotionMenu"), "inGameUI");
-			UIButtonMessage decide = Field<UIButton>(room, "decideButton").gameObject.AddComponent<UIButtonMessage>();
-			decide.target = room.gameObject;
-			decide.functionName = "OnButtonDecide";
+			foreach (string[] button in new[] { new[] { "decideButton", "OnButtonDecide" }, new[] { "cancelButton", "OnButtonCancel" }, new[] { "changeCharacterButton", "OnButtonCharaChange" }, new[] { "changeWeaponButton", "OnButtonEquip" } })
+			{
+				UIButtonMessage message = Field<UIButton>(room, button[0]).gameObject.AddComponent<UIButtonMessage>();
+				message.target = room.gameObject;
+				message.functionName = button[1];
+			}
 		});
 		// the soul board: its nodes' list scrolls, its four limit-break gems and the four background circles; the menu (made by Open) is not in it
 		Engine.RegisterPrefab("UI/Prefabs/SoulBoard/UI_UnitEnhanceTree", prefab => {
@@ -293,13 +300,14 @@ public static class Host
 			}
 		});
 		// the party slots' unit items (named other than their script)
-		foreach (string item in new[] { "UI/Prefabs/UI_UnitListItemMM", "UI/Prefabs/UI_UnitListItemM" }) Engine.RegisterPrefab(item, prefab => Engine.AddPrefabComponent(prefab, typeof(UI_UnitListItem)));
-		// the inn's unit lists: the party's four slots (the slot, the unit's place in it, the empty mark Empty0-3)
-		foreach (string list in new[] { "UI/Prefabs/UI_UnitEditList", "UI/Prefabs/UI_UnitSellList" })
+		foreach (string item in new[] { "UI/Prefabs/UI_UnitListItemMM", "UI/Prefabs/UI_UnitListItemM", "UI/Prefabs/UI_UnitListItemMP" }) Engine.RegisterPrefab(item, prefab => Engine.AddPrefabComponent(prefab, typeof(UI_UnitListItem)));
+		// the inn's unit lists: the party's four slots (the slot, the unit's place in it, the empty mark Empty0-3);
+		// the coop list's one slot (the player's own unit in the room)
+		foreach (string list in new[] { "UI/Prefabs/UI_UnitEditList", "UI/Prefabs/UI_UnitSellList", "UI/Prefabs/UI_UnitCoopList" })
 		{
 			Engine.RegisterPrefab(list, prefab => {
 				UI_UnitSelectList select = prefab.GetComponent<UI_UnitSelectList>();
-				for (int i = 0; i < 4; i++)
+				for (int i = 0; i < (select is UI_UnitCoopList ? 1 : 4); i++)
 				{
 					GameObject slot = Child(prefab, "Slot" + i);
 					Field<List<GameObject>>(select, "m_SlotItems").Add(slot);
@@ -354,9 +362,10 @@ public static class Host
 		}
 		// the title's recommendation of a transferable account: its window's open tween
 		Engine.RegisterPrefab("UI/Prefabs/UI_AdvancedRecommend", prefab => Serialize(prefab.GetComponent<UI_AdvancedRecommend>(), "openTween", Child(prefab, "openTween").AddComponent<TweenAlpha>()));
-		// the menu's talk-read reward: its OK button sends OnClickOK to it
+		// the menu's talk-read reward: closed until a reward is set up; its OK button sends OnClickOK to it
 		Engine.RegisterPrefab("UI/Prefabs/UI_Menu", prefab => {
 			Component reward = prefab.GetComponent<UI_Menu>().AreaTalkReadReward;
+			reward.gameObject.SetActive(false);
 			UIButtonMessage ok = reward.transform.Find("okButton").gameObject.AddComponent<UIButtonMessage>();
 			ok.target = reward.gameObject;
 			ok.functionName = "OnClickOK";
@@ -454,7 +463,8 @@ public static class Host
 	// a tap on the object of that name; where the screen has no such object (its prefab's buttons
 	// are not here), the button's UIButtonMessage is played: the newest live script with a handler
 	// (`function`, as "Method" or "Script.Method", else OnButton or OnClick taking the button; a
-	// named one may take nothing, as SendMessage reaches it) gets a button of that name
+	// named one may take nothing, as SendMessage reaches it) gets a button of that name.
+	// NAME#N: the Nth (from 1) object of that name, or script with the handler, as the screen lists them
 	// (as on a phone, the finger is mouse button 0: down for a frame, then up as the click comes; at the
 	// screen's centre, the stand-in knows no button's place)
 	public static bool Tap(string name, string function = null)
@@ -463,17 +473,18 @@ public static class Host
 		Input.TouchDown(centre);
 		Engine.Step();
 		Input.TouchUp(centre);
-		GameObject go = GameObject.Find(name);
+		GameObject go = Find(name);
 		if (go != null)
 		{
 			UICamera.Tap(go);
 			return true;
 		}
+		int nth = Nth(ref name);
 		MonoBehaviour target = null;
 		MethodInfo handler = null;
 		string script = function != null && function.Contains(".") ? function.Substring(0, function.LastIndexOf('.')) : null;
 		if (script != null) function = function.Substring(script.Length + 1);
-		foreach (MonoBehaviour behaviour in Object.FindObjectsOfType<MonoBehaviour>())
+		foreach (MonoBehaviour behaviour in nth == 0 ? Object.FindObjectsOfType<MonoBehaviour>() : System.Linq.Enumerable.ToArray(System.Linq.Enumerable.SelectMany(Listed(), g => g.GetComponents<MonoBehaviour>())))
 		{
 			if (script != null && behaviour.GetType().Name != script) continue;
 			foreach (string method in function != null ? new[] { function } : new[] { "OnButton", "OnClick" })
@@ -486,12 +497,41 @@ public static class Host
 					break;
 				}
 			}
+			if (target == behaviour && --nth == 0) break;
 		}
-		if (target == null) return false;
+		if (target == null || nth > 0) return false;
 		GameObject button = Child(target.gameObject, name);
 		handler.Invoke(target, handler.GetParameters().Length == 0 ? null : new object[] { button });
 		Object.Destroy(button);
 		return true;
+	}
+
+	// the object NAME, or with NAME#N the Nth (from 1) active object of that name as the screen lists them
+	public static GameObject Find(string name)
+	{
+		int nth = Nth(ref name);
+		return nth == 0 ? GameObject.Find(name) : System.Linq.Enumerable.ElementAtOrDefault(System.Linq.Enumerable.Where(Listed(), go => go.name == name), nth - 1);
+	}
+
+	// N of a name NAME#N (the name without it), else 0
+	static int Nth(ref string name)
+	{
+		int mark = name.LastIndexOf('#');
+		int nth;
+		if (mark <= 0 || !int.TryParse(name.Substring(mark + 1), out nth) || nth < 1) return 0;
+		name = name.Substring(0, mark);
+		return nth;
+	}
+
+	// the active objects in the order the screen prints them (each before its children)
+	static IEnumerable<GameObject> Listed(Transform t = null)
+	{
+		foreach (Transform child in t != null ? (System.Collections.IEnumerable)t : System.Linq.Enumerable.Select(Engine.Roots, r => r.transform))
+		{
+			if (!child.gameObject.activeInHierarchy) continue;
+			yield return child.gameObject;
+			foreach (GameObject go in Listed(child)) yield return go;
+		}
 	}
 
 	static MethodInfo Handler(Type type, string name, Type[] parameters)
@@ -541,6 +581,23 @@ public static class Host
 		Engine.Step();
 		Input.TouchUp(at ?? TouchStart);
 		Gesture.RaiseTouchUp(at ?? TouchStart);
+		Engine.Run(2);
+	}
+
+	// the player's finger goes down at one point of the screen (in pixels), moves to another over a
+	// few frames and lifts there: in the town a building in its move mode is carried so
+	public static void DragField(Vector2 from, Vector2 to)
+	{
+		Input.TouchDown(from);
+		Gesture.RaiseTouchDown(from);
+		Engine.Step();
+		for (int i = 1; i <= 10; i++)
+		{
+			Gesture.RaiseTouch(from + (to - from) * (i / 10f));
+			Engine.Step();
+		}
+		Input.TouchUp(to);
+		Gesture.RaiseTouchUp(to);
 		Engine.Run(2);
 	}
 
