@@ -154,6 +154,8 @@ public static class Host
 				GameObject root = Child(prefab, "Root");
 				foreach (string bone in new[] { "Head", "Foot_R", "Foot_L", "WepPos_R", "WepPos_L" }) Child(root, bone);
 			});
+		// the monster model (the server stand-in's slime): the bones its scripts find by name
+		Engine.RegisterPrefab("Character/Prefabs/Monster/mns_00000001", prefab => Child(Child(prefab, "Root"), "Status_pos"));
 		// the battle's HUD (for the right or the left hand): its minimap is drawn on a texture; the
 		// party's faces are buttons (a tap on a member's face switches to it), so is the pause button
 		foreach (string hand in new[] { "Right", "Left" })
@@ -178,6 +180,8 @@ public static class Host
 		// the battle's logos (start, complete, failed, boss, victory): a Logo with its animation
 		foreach (string logo in new[] { "logo_start", "logo_missioncomplete", "logo_missionfaild", "logo_boss", "logo_victory" })
 			Engine.RegisterPrefab("Logo/Prefabs/" + logo, prefab => Engine.AddPrefabComponent(prefab, typeof(Logo)));
+		// the result's boost logo: a LogoItemBoost
+		Engine.RegisterPrefab("Logo/Prefabs/logo_itemboost", prefab => Engine.AddPrefabComponent(prefab, typeof(LogoItemBoost)));
 		// what a fallen enemy or an opened box drops: a DropItem the player picks up
 		foreach (string drop in new[] { "coins", "soul", "cards", "SphereSP", "SphereHP" })
 			Engine.RegisterPrefab("Item/Prefabs/" + drop, prefab => prefab.AddComponent<DropItem>());

@@ -96,6 +96,50 @@ public class BattleTests
 		}
 	}
 
+	[Fact]
+	public void AHelperOfEveryWeaponTypeRunsAFriendAIGraphWhoseStatesReadItsOwnParameters()
+	{
+		using (BattleWorld world = new BattleWorld())
+		{
+			foreach (Refer.WeaponType type in new[] { Refer.WeaponType.Sword, Refer.WeaponType.Glove, Refer.WeaponType.Axe, Refer.WeaponType.Spear, Refer.WeaponType.Bow, Refer.WeaponType.Rod })
+			{
+				// loaded as the battle loads its helper's (CharacterManager.LoadAsyncFriendUnit)
+				AssetModel asset = ResourceManager.I.LoadAsyncRequest_Immediate("AISystem/Player/FriendAI_" + ((int)type).ToString("0000") + "00.asset", world.Me);
+				Assert.True(world.Game.Until(() => asset.isDone));
+				FriendAIController ai = CharacterManager.I.helper.gameObject.AddComponent<FriendAIController>();
+				ai.SetupAIController(type, 0);
+				AISystem.AIController graph = ai.aiRuntimeController.controller;
+				Assert.Equal((int)type * 10000 + 100, ((AISystem.IntParameter)graph.GetParameter("AttackSkillId")).Value);
+				Assert.IsType<AISystem.GameObjectParameter>(graph.GetParameter("Leader"));
+				foreach (AISystem.BaseNode node in graph.GetNodes())
+					foreach (System.Reflection.FieldInfo field in node.GetType().GetFields())
+					{
+						AISystem.StoreParameterAttribute store = (AISystem.StoreParameterAttribute)System.Attribute.GetCustomAttribute(field, typeof(AISystem.StoreParameterAttribute));
+						string name = store == null ? null : (string)field.GetValue(node);
+						if (!string.IsNullOrEmpty(name) && name != store.DefaultName) Assert.IsType(store.ParameterType, graph.GetParameter(name));
+					}
+				Object.DestroyImmediate(ai.aiRuntimeController);
+				Object.DestroyImmediate(ai);
+			}
+		}
+	}
+
+	[Fact]
+	public void TheHelperGoesForAnEnemyThatComesNearAndHitsIt()
+	{
+		using (BattleWorld world = new BattleWorld())
+		{
+			Character helper = CharacterManager.I.helper, enemy = world.Enemy(1);
+			Vector3 start = helper.myTransform.position;
+			// the player lures the enemy over to the helper, then stands still (it hits nothing)
+			world.Walk(0f, 2.5f, 0.3f);
+			world.Game.Until(() => false, 40);
+			world.Walk(0f, 0.5f, 0.3f);
+			Assert.True(world.Game.Until(() => enemy.Hp < enemy.MaxHp, 300));
+			Assert.NotEqual(start, helper.myTransform.position);
+		}
+	}
+
 	static Vector3 Flat(StageObject o)
 	{
 		Vector3 p = o.myTransform.position;

@@ -43,6 +43,26 @@ public class ResultTests
 	}
 
 	[Fact]
+	public void ABoostedQuestEndsInItsResultWithTheBoostLogoAndTheRankUpItsDoubledExpGives()
+	{
+		using (BattleWorld world = BattleWorld.FromTheArea())
+		{
+			// an exp boost running; 60 exp short of the next level (the quest gives 50, doubled 100)
+			lock (world.Game.Server.State)
+			{
+				world.Player.status.boostType = (int)Refer.BoostCategory.Type1_Exp;
+				world.Player.boostEnd = world.Game.Server.State.Now().AddHours(1);
+				world.Player.status.exp = world.Player.status.expNext - 60;
+			}
+			Assert.True(world.Defeat(1));
+			Assert.True(world.Defeat(2));
+			Assert.True(world.Game.Until(() => world.Game.Find<UI_Result>() != null, 600));
+			Assert.True(world.Game.Until(() => world.Game.Find<LogoItemBoost>() != null, 300));
+			Assert.True(world.Game.Until(() => world.Game.Find<UI_RankUp>() != null, 600));
+		}
+	}
+
+	[Fact]
 	public void AnotherPlayerWhoHelpedIsOfferedToBeFollowedAtTheResult()
 	{
 		using (GameWorld game = new GameWorld(false))
