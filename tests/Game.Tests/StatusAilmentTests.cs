@@ -80,6 +80,7 @@ public class StatusAilmentTests
 		using (BattleWorld world = new BattleWorld())
 		{
 			Character enemy = world.Enemy(1);
+			CharacterManager.I.helper.gameObject.SetActive(false);	// the helper would fell the wandering enemy
 			Assert.True(world.Walk(0f, 3f, 0.5f));
 			Assert.True(world.Game.Until(() => enemy.TargetObject != null, 60));
 			BattleWorld.Afflict(enemy, Refer.Status.Darkness, 0);
