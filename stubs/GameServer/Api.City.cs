@@ -213,7 +213,7 @@ namespace GameServer
 			}
 			foreach (Card card in player.cards.Where(c => !player.town.walkCardArr.Any(w => w.ucId == c.ucId)))
 			{
-				player.town.walkCardArr.Add(new WalkCard { ucId = card.ucId, costs = { new EvoluCost { iId = 3, name = Master.GetItem(3).name, num = 1 } } });
+				player.town.walkCardArr.Add(new WalkCard { ucId = card.ucId, costs = { new EvoluCost { iId = 200020, name = Master.GetItem(200020).name, num = 1 } } });
 			}
 			player.town.walkCardArr.RemoveAll(w => player.FindCard(w.ucId) == null);
 			foreach (Card card in player.cards)

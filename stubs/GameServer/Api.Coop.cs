@@ -103,6 +103,7 @@ namespace GameServer
 	public sealed partial class Api
 	{
 		private const int CoopListId = 1;
+		private const int CoopTeamBp = 50;
 		private const int MaxCoopRooms = 100;
 		private const int CoopRoomLifeSeconds = 60 * 60;
 
@@ -113,7 +114,7 @@ namespace GameServer
 
 		/// <summary>
 		/// CoopQuestModel.Param: one coop mission (the portal shows the first of the list) whose
-		/// quests are the map's quests.
+		/// quests are the map's quests, and the event's mission with the event's quests.
 		/// </summary>
 		[Url("ajax/coop/questlist")]
 		object CoopQuestList(Call call)
@@ -125,11 +126,11 @@ namespace GameServer
 				quests.Add(new Dictionary<string, object>
 				{
 					{ "questId", quest.questId },
-					{ "listId", CoopListId },
+					{ "listId", quest.locationId == Master.EventLocationId ? Master.EventLocationId : CoopListId },
 					{ "appear", 1 },
 					{ "name", quest.name },
 					{ "teamExp", quest.exp },
-					{ "teamBp", 10 },
+					{ "teamBp", CoopTeamBp },
 					{ "talkEventName", string.Empty },
 					{ "clearRequirement", quest.clearRequirement },
 					{ "difficulty", 1 },
@@ -139,7 +140,7 @@ namespace GameServer
 			return new Dictionary<string, object>
 			{
 				{ "coopLists", new List<object> { new Dictionary<string, object> { { "locationId", CoopListId }, { "name", "Coop Mission" } } } },
-				{ "coopEventLists", new List<object>() },
+				{ "coopEventLists", Master.Locations.Where(l => l.locationId == Master.EventLocationId).Select(l => new Dictionary<string, object> { { "locationId", l.locationId }, { "name", l.name }, { "bannerImg", "event_001" }, { "limitTimeInfo", EventLimitTimeInfo() } }).ToList() },
 				{ "coopQuests", quests },
 			};
 		}

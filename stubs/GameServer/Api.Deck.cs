@@ -65,7 +65,7 @@ namespace GameServer
 
 		/// <summary>
 		/// DeckUpdateEquipmentSendParam (ueid, uwid; "-1" or "0" takes the weapon off) -> DeckAll.
-		/// A weapon is held by one unit of a deck at a time.
+		/// The unit holds it in every deck; a weapon is held by one unit at a time.
 		/// </summary>
 		[Url("ajax/deck/updateequipment")]
 		object UpdateEquipment(Call call)
@@ -73,21 +73,11 @@ namespace GameServer
 			Player player = call.Player;
 			string ueid = call.Str("ueid");
 			string uwid = call.Str("uwid");
-			Deck deck = player.decks.FirstOrDefault(d => d.units.Any(u => u.ueId == ueid));
-			if (deck == null) { throw new ApiException(Error.ERR_DECK_NO_SET_CARD); }
-			Unit unit = deck.units.First(u => u.ueId == ueid);
-			if (uwid == "-1" || uwid == "0")
+			if (!player.decks.Any(d => d.units.Any(u => u.ueId == ueid))) { throw new ApiException(Error.ERR_DECK_NO_SET_CARD); }
+			if (uwid != "-1" && uwid != "0" && player.FindWeapon(uwid) == null) { throw new ApiException(Error.ERR_DECK_EMPTY_WEAPON_ID); }
+			foreach (Unit unit in player.decks.SelectMany(d => d.units).Where(u => u.ueId == ueid || u.uwId == uwid))
 			{
-				unit.uwId = "0";
-			}
-			else
-			{
-				if (player.FindWeapon(uwid) == null) { throw new ApiException(Error.ERR_DECK_EMPTY_WEAPON_ID); }
-				foreach (Unit other in deck.units.Where(u => u.uwId == uwid))
-				{
-					other.uwId = "0";
-				}
-				unit.uwId = uwid;
+				unit.uwId = (unit.ueId == ueid && uwid != "-1") ? uwid : "0";
 			}
 			return DeckAll(player);
 		}
@@ -180,7 +170,7 @@ namespace GameServer
 		{
 			return new List<Dictionary<string, object>>
 			{
-				new Dictionary<string, object> { { "exceedType", 1 }, { "iId", 1 }, { "name", Master.GetItem(1).name }, { "num", card.exceedCnt + 1 } },
+				new Dictionary<string, object> { { "exceedType", 1 }, { "iId", 100120 }, { "name", Master.GetItem(100120).name }, { "num", card.exceedCnt + 1 } },
 			};
 		}
 
@@ -212,14 +202,14 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Takes num of an item from the player (notEnough when there are fewer).
+		/// Takes num of an item from the player (notEnough when there are fewer); a used-up item stays
+		/// with num 0 (the client's lists refresh their rows from the items they are sent).
 		/// </summary>
 		private static void TakeItem(Player player, int iId, int num, Error notEnough)
 		{
 			Item item = player.items.FirstOrDefault(i => i.iId == iId);
 			if (item == null || item.num < num) { throw new ApiException(notEnough); }
 			item.num -= num;
-			if (item.num == 0) { player.items.Remove(item); }
 		}
 
 		//==========================================================================================
@@ -332,7 +322,7 @@ namespace GameServer
 				if (player.decks.Any(d => d.units.Any(u => u.uwId == uwid))) { throw new ApiException(Error.ERR_DECK_NOT_SELL_WEAPON); }
 				if (!sold.Contains(weapon)) { sold.Add(weapon); }
 			}
-			int sellMoney = sold.Sum(w => w.sMoney * w.level);
+			int sellMoney = sold.Sum(w => w.sMoney);
 			foreach (Weapon weapon in sold)
 			{
 				player.weapons.Remove(weapon);
@@ -395,7 +385,7 @@ namespace GameServer
 					{
 						{ "crystalNum", node.crystalNum },
 						{ "soul", node.soul },
-						{ "itemCost", node.runeNum > 0 ? new List<Item> { new Item { iId = 2, num = node.runeNum, name = Master.GetItem(2).name } } : new List<Item>() },
+						{ "itemCost", node.runeNum > 0 ? new List<Item> { new Item { iId = 100520, num = node.runeNum, name = Master.GetItem(100520).name } } : new List<Item>() },
 					}
 				},
 			}).ToList();
@@ -439,7 +429,7 @@ namespace GameServer
 			else
 			{
 				if (player.status.soul < node.soul) { throw new ApiException(Error.ERR_SKILL_NOT_ENOUGH_SOUL); }
-				if (node.runeNum > 0) { TakeItem(player, 2, node.runeNum, Error.ERR_SKILL_NOT_ENOUGH_ITEM); }
+				if (node.runeNum > 0) { TakeItem(player, 100520, node.runeNum, Error.ERR_SKILL_NOT_ENOUGH_ITEM); }
 				player.status.soul -= node.soul;
 			}
 			card.learnedSkills.Add(no);

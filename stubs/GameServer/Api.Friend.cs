@@ -143,7 +143,7 @@ namespace GameServer
 	}
 
 	/// <summary>
-	/// A message from one player to another (nothing in the client sends one; tests put them here).
+	/// A message from one player to another (nothing in the client sends one; tests and GAME_SERVER_MESSAGES put them here).
 	/// </summary>
 	public sealed class FriendMessage
 	{

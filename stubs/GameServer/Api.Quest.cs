@@ -39,7 +39,7 @@ namespace GameServer
 			{
 				return progress.status;
 			}
-			List<Master.QuestMaster> line = Master.Quests.Where(q => q.locationId != 0).ToList();
+			List<Master.QuestMaster> line = Master.Quests.Where(q => Master.AreaOfQuest(q) != 0).ToList();
 			int index = line.IndexOf(quest);
 			if (index <= 0)
 			{
@@ -113,8 +113,8 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// QuestListSendParam (hard, wid, aid) -> the area's state, its open locations and quests,
-		/// and the helpers (other players, then the NPC of the quests).
+		/// QuestListSendParam (hard, wid, aid) -> the area's state, its open locations and quests
+		/// (newest first, as UI_Area reads them), and the helpers (other players, then the NPC of the quests).
 		/// </summary>
 		[Url("ajax/quest/list")]
 		object QuestList(Call call)
@@ -124,7 +124,7 @@ namespace GameServer
 			call.Int("wid");
 			call.Int("hard");
 			if (!Master.Areas.Any(a => a.areaId == aid)) { throw new ApiException(Error.Unknown); }
-			List<Master.QuestMaster> quests = Master.QuestsOfArea(aid).Where(q => QuestStatus(player, q) != QuestLock).ToList();
+			List<Master.QuestMaster> quests = Master.QuestsOfArea(aid).Where(q => QuestStatus(player, q) != QuestLock).Reverse().ToList();
 			List<Master.LocationMaster> locations = Master.Locations.Where(l => quests.Any(q => q.locationId == l.locationId)).ToList();
 			// the other players: an "adventurer" (not followed) is offered to follow after the quest (UI_Result)
 			List<object> friends = State.Players.Values.Where(p => p != player).Take(10).Select(p => { Dictionary<string, object> f = FriendInfo(player, p); f["adventureFlag"] = !player.follows.Contains(p.info.id); return (object)f; }).ToList();
@@ -140,13 +140,23 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// QuestEventListModel: no event is on.
+		/// QuestEventListModel: the event's location (LocationEventModel.Param) and its quests.
 		/// </summary>
 		[Url("ajax/quest/eventlist")]
 		object QuestEventList(Call call)
 		{
 			Player player = call.Player;
-			return new Dictionary<string, object> { { "events", new List<object>() }, { "quests", new List<object>() } };
+			Master.LocationMaster l = Master.Locations.First(x => x.locationId == Master.EventLocationId);
+			Dictionary<string, object> location = new Dictionary<string, object> { { "locationId", l.locationId }, { "name", l.name }, { "bgImg", l.bgImg }, { "iconName", l.iconName }, { "limitTimeInfo", EventLimitTimeInfo() }, { "bannerImg", "event_001" }, { "advertiseImg", "event_001" } };
+			return new Dictionary<string, object> { { "events", new List<object> { location } }, { "quests", Master.Quests.Where(q => q.locationId == Master.EventLocationId).Select(q => QuestParam(player, q)).ToList() } };
+		}
+
+		/// <summary>
+		/// The event's period as the client shows it: to the end of the month.
+		/// </summary>
+		private string EventLimitTimeInfo()
+		{
+			return "~" + new DateTime(State.Now().Year, State.Now().Month, 1).AddMonths(1).AddDays(-1).ToString("yyyy/MM/dd") + " 23:59";
 		}
 
 		/// <summary>
@@ -163,11 +173,11 @@ namespace GameServer
 			QuestProgress progress = player.Quest(quest.questId);
 			if ((baType == 0 ? progress.beforeRead : progress.afterRead) != 0) { throw new ApiException(Error.ERR_QUEST_READED); }
 			if (baType == 0) { progress.beforeRead = 1; } else { progress.afterRead = 1; }
-			Present present = State.AddPresent(player, 8, "1,1", Master.GetItem(1).name);
+			Present present = State.AddPresent(player, 8, "100120,1", Master.GetItem(100120).name);
 			return new Dictionary<string, object>
 			{
 				{ "presentNum", player.status.presentNum },
-				{ "reward", new Dictionary<string, object> { { "id", 0 }, { "rewardType", present.type }, { "rewardId", 1 }, { "rewardNum", 1 } } },
+				{ "reward", new Dictionary<string, object> { { "id", 0 }, { "rewardType", present.type }, { "rewardId", 100120 }, { "rewardNum", 1 } } },
 			};
 		}
 
@@ -294,7 +304,8 @@ namespace GameServer
 		/// <summary>
 		/// QuestCompleteSendParam (qt, result: gold, soul, cardIds, weaponIds, itemIds, ...) ->
 		/// QuestCompleteModel.Param: the quest is cleared; its exp, gold and soul (doubled by a
-		/// running boost) and what the battle dropped go to the player; the first and the second
+		/// running boost) and what the battle dropped go to the player, a coop quest gives its team bp
+		/// (Master.AddBp), a level up opens buildings (openBuildList); the first and the second
 		/// quest of the tutorial move it on.
 		/// </summary>
 		[Url("ajax/quest/complete")]
@@ -316,6 +327,7 @@ namespace GameServer
 			Master.AddExp(player.status, quest.exp * expRate);
 			player.status.money += money;
 			player.status.soul += soul;
+			Master.AddBp(player.status, call.Url == "ajax/coop/complete" ? CoopTeamBp : 0);
 
 			List<int> itemIds = result.IntList("itemIds").Where(Master.Items.ContainsKey).ToList();
 			foreach (int iId in itemIds)
@@ -340,7 +352,7 @@ namespace GameServer
 				{ "before", before },
 				{ "after", player.status },
 				{ "expInfos", Enumerable.Range(before.level, player.status.level - before.level + 1).Select(lv => new Dictionary<string, object> { { "level", lv }, { "expPrev", lv > 1 ? Master.ExpNext(lv - 1) : 0 }, { "expNext", Master.ExpNext(lv) } }).ToList() },
-				{ "bpInfos", new List<object> { new Dictionary<string, object> { { "bpLevel", player.status.bpLevel }, { "bpPrev", player.status.bpPrev }, { "bpNext", player.status.bpNext }, { "bpName", player.status.bpName } } } },
+				{ "bpInfos", Enumerable.Range(before.bpLevel, player.status.bpLevel - before.bpLevel + 1).Select(lv => new Dictionary<string, object> { { "bpLevel", lv }, { "bpPrev", lv > 1 ? Master.ExpNext(lv - 1) : 0 }, { "bpNext", Master.ExpNext(lv) }, { "bpName", Master.BpNames[lv - 1] } }).ToList() },
 			};
 			data["userCards"] = new List<object>();
 			data["retRewards"] = new Dictionary<string, object>
@@ -348,7 +360,7 @@ namespace GameServer
 				{ "questRewards", new Dictionary<string, object> { { "getMoney", money }, { "getAether", 0 }, { "getCrystal", 0 } } },
 				{ "drops", new Dictionary<string, object> { { "getItems", itemIds }, { "getCards", cardIds }, { "getWeapons", weaponIds } } },
 			};
-			data["openBuildList"] = new List<object>();
+			data["openBuildList"] = OpenBuildings(before.level, player.status.level);
 			data["achievements"] = new List<object>();
 			return data;
 		}

@@ -58,7 +58,7 @@ namespace GameServer
 		/// <summary>
 		/// AssetBundleVersionModel: the asset versions (none: this server holds no asset bundles,
 		/// the client reads its assets locally), and the caller's info and status; a banned caller
-		/// gets ERR_BAN_USER with them.
+		/// gets ERR_BAN_USER with them, a resigned one ERR_RESIGNED_USER.
 		/// </summary>
 		[Url("ajax/asset/version")]
 		object AssetVersion(Call call)
@@ -68,9 +68,9 @@ namespace GameServer
 			{
 				result["userInfo"] = call.Player.info;
 				result["userStatus"] = call.Player.status;
-				if (call.Player.banned)
+				if (call.Player.banned || call.Player.resigned)
 				{
-					throw new ApiException(Error.ERR_BAN_USER, result);
+					throw new ApiException(call.Player.banned ? Error.ERR_BAN_USER : Error.ERR_RESIGNED_USER, result);
 				}
 			}
 			return new Reply { result = result, assetVersion = new List<AssetVersionInfo>() };
@@ -194,8 +194,8 @@ namespace GameServer
 			owner.status.canInviteCount--;
 			player.info.inputInviteFlag = true;
 			player.inputInviteCode = code;
-			State.AddPresent(owner, 8, "3,1", "Rune of Skill");
-			State.AddPresent(player, 8, "3,1", "Rune of Skill");
+			State.AddPresent(owner, 8, "200020,1", "Rune of Skill");
+			State.AddPresent(player, 8, "200020,1", "Rune of Skill");
 			return player.info;
 		}
 

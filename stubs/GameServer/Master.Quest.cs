@@ -243,7 +243,10 @@ namespace GameServer
 			new LocationMaster { locationId = 1, areaId = 1, name = "Village Road", posX = -100, posY = 0, bgImg = "a_bg_001", iconName = "icon_001" },
 			new LocationMaster { locationId = 2, areaId = 1, name = "Old Bridge", posX = 100, posY = 50, prevLocationId = 1, bgImg = "a_bg_002", iconName = "icon_002" },
 			new LocationMaster { locationId = 3, areaId = 2, name = "Deep Woods", posX = 0, posY = 0, bgImg = "a_bg_003", iconName = "icon_003" },
+			new LocationMaster { locationId = EventLocationId, name = "Harvest Festival", bgImg = "a_bg_001", iconName = "icon_001" },
 		};
+
+		public const int EventLocationId = 100;	// the event's location (in no area): ajax/quest/eventlist, the coop event mission
 
 		public const int DreamQuestId = 9999999;	// the id UI_Dream asks for
 
@@ -253,12 +256,13 @@ namespace GameServer
 			StoryBefore(NewQuest(2, 1, "1-2", 1), "talk_quest_0002_before", "Before the bridge"),
 			NewQuest(3, 2, "2-1", 1),
 			NewQuest(4, 3, "3-1", 1),
+			NewQuest(5, EventLocationId, "Festival", 1),
 			Scenario(NewQuest(DreamQuestId, 0, "Dream", 1), "Dream"),
 		};
 
 		/// <summary>
 		/// A quest of one stage on mapId (StageData/00000001: a boss map, cleared when its enemies are
-		/// down, with a goal warp too) with two small monsters, the second dropping item 1; a treasure
+		/// down, with a goal warp too) with two small monsters, the second dropping a Rune of Power; a treasure
 		/// box of gold, a pot, a poison mushroom, and a switch that opens the door.
 		/// </summary>
 		private static QuestMaster NewQuest(int questId, int locationId, string name, int mapId)
@@ -267,7 +271,7 @@ namespace GameServer
 			StageMaster stage = new StageMaster { stageId = 1, mapId = mapId };
 			stage.stageEnemyParams.Add(new EnemyParamMaster { smonId = 1, monsterId = 1, hp = 100 + (questId == DreamQuestId ? 0 : questId * 20), atk = 60, def = 10, hit = 10, agi = 10, exp = 10, gold = 50, range = 5f });
 			stage.stageEnemies.Add(new EnemyMaster { id = 1, spawnId = 1, smonId = 1 });
-			stage.stageEnemies.Add(new EnemyMaster { id = 2, spawnId = 2, smonId = 1, dropId = 8, dropNum = 1, itemId = 1 });
+			stage.stageEnemies.Add(new EnemyMaster { id = 2, spawnId = 2, smonId = 1, dropId = 8, dropNum = 1, itemId = 100120 });
 			stage.stageWarps.Add(new WarpMaster { id = 1, mapId = mapId, spawnId = 1 });
 			stage.stageTreasures.Add(new TreasureMaster { id = 1, mapId = mapId, spawnId = 1, dropId = 2, dropNum = 100 });
 			stage.stageObjects.Add(new PlacementMaster { id = 1, spawnId = 1, name = "obj_00010001", hp = 1 });

@@ -43,10 +43,30 @@ namespace GameServer
 			status.maxWeapon = 50;
 			status.maxFollow = 20;
 			status.canInviteCount = 5;
-			status.bpName = "Rookie";
+			status.bpName = BpNames[0];
 			status.bpLevel = 1;
-			status.bpNext = 100;
+			status.bpNext = ExpNext(1);
 			return status;
+		}
+
+		/// <summary>
+		/// The classes of battle points (coop quests); a class ends at the bp a level's exp ends at.
+		/// </summary>
+		public static readonly string[] BpNames = { "Rookie", "Soldier", "Knight", "Captain", "General" };
+
+		/// <summary>
+		/// Adds bp to the status, raising the class while the bp reaches the next (up to the last).
+		/// </summary>
+		public static void AddBp(UserStatus status, int bp)
+		{
+			status.bp += bp;
+			while (status.bp >= status.bpNext && status.bpLevel < BpNames.Length)
+			{
+				status.bpLevel++;
+				status.bpPrev = status.bpNext;
+				status.bpNext = ExpNext(status.bpLevel);
+				status.bpName = BpNames[status.bpLevel - 1];
+			}
 		}
 
 		/// <summary>
@@ -138,7 +158,7 @@ namespace GameServer
 				level = 1, levelMax = 10 + rar * 10, evolMax = 3, evolve = wId + 1,
 				cMoney = 100 * rar, sMoney = 50 * rar, eMoney = 1000 * rar,
 				evolveName = name + "+",
-				itemCost = new List<Item> { new Item { iId = 1, num = rar, name = "Rune of Power" } },
+				itemCost = new List<Item> { new Item { iId = 100120, num = rar, name = "Rune of Power" } },
 			};
 		}
 
@@ -153,8 +173,8 @@ namespace GameServer
 			throw new ApiException(Error.Unknown);
 		}
 
-		// the client's own item ids: runes of a colour (UI_RuneList, 1001x0-1006x0, 20002x-20004x),
-		// boosts among the other items (UI_OtherItemList)
+		// the client's own item ids: runes of a colour (UI_RuneList, 1001x0-1006x0, 20002x-20004x; the
+		// runes of power, guard and skill: red, blue, rainbow), boosts among the other items (UI_OtherItemList)
 		public const int BoostExpItemId = 300110;
 		public const int BoostMoneyItemId = 300210;
 		public const int BoostSoulItemId = 300310;
@@ -162,9 +182,9 @@ namespace GameServer
 
 		public static readonly Dictionary<int, Item> Items = new List<Item>
 		{
-			new Item { iId = 1, rar = 1, price = 100, name = "Rune of Power", text = "A rune that raises attack." },
-			new Item { iId = 2, rar = 1, price = 100, name = "Rune of Guard", text = "A rune that raises defense." },
-			new Item { iId = 3, rar = 2, price = 300, name = "Rune of Skill", text = "A rune that raises skill." },
+			new Item { iId = 100120, rar = 1, price = 100, name = "Rune of Power", text = "A rune that raises attack." },
+			new Item { iId = 100520, rar = 1, price = 100, name = "Rune of Guard", text = "A rune that raises defense." },
+			new Item { iId = 200020, rar = 2, price = 300, name = "Rune of Skill", text = "A rune that raises skill." },
 			new Item { iId = BoostExpItemId, rar = 2, price = 0, name = "Exp Boost", text = "Exp of quests up for an hour." },
 			new Item { iId = BoostMoneyItemId, rar = 2, price = 0, name = "Gold Boost", text = "Gold of quests up for an hour." },
 			new Item { iId = BoostSoulItemId, rar = 2, price = 0, name = "Soul Boost", text = "Soul of quests up for an hour." },
@@ -263,11 +283,11 @@ namespace GameServer
 		public static readonly List<Present> LoginBonus = new List<Present>
 		{
 			new Present { type = 2, val = "1000", name = "1000 Gold" },
-			new Present { type = 8, val = "1,1", name = "Rune of Power" },
+			new Present { type = 8, val = "100120,1", name = "Rune of Power" },
 			new Present { type = 2, val = "2000", name = "2000 Gold" },
-			new Present { type = 8, val = "2,1", name = "Rune of Guard" },
+			new Present { type = 8, val = "100520,1", name = "Rune of Guard" },
 			new Present { type = 2, val = "3000", name = "3000 Gold" },
-			new Present { type = 8, val = "3,1", name = "Rune of Skill" },
+			new Present { type = 8, val = "200020,1", name = "Rune of Skill" },
 			new Present { type = 5, val = "5", name = "5 Crystals" },
 		};
 
@@ -281,7 +301,7 @@ namespace GameServer
 
 		public static readonly List<Serial> Serials = new List<Serial>
 		{
-			new Serial { id = 1, name = "Welcome campaign", code = "WELCOME2024", present = new Present { type = 8, val = "3,1", name = "Rune of Skill" } },
+			new Serial { id = 1, name = "Welcome campaign", code = "WELCOME2024", present = new Present { type = 8, val = "200020,1", name = "Rune of Skill" } },
 		};
 	}
 }

@@ -32,16 +32,33 @@ namespace GameServer
 				Console.Error.WriteLine("GAME_SERVER_PORT is not a port number: " + setting);
 				return 1;
 			}
-			// the accounts it starts with (env GAME_SERVER_ACCOUNTS, "mail:password" a space apart): players
-			// past the tutorial whose mail account a new device takes over at the title
+			// the service's state (env GAME_SERVER_STATE: maintenance or update) and the accounts it starts
+			// with (env GAME_SERVER_ACCOUNTS, "mail:password" or "mail:password:banned|resigned" a space
+			// apart): players past the tutorial whose mail account a new device takes over at the title
 			State state = new State();
+			state.Maintenance = Environment.GetEnvironmentVariable("GAME_SERVER_STATE") == "maintenance";
+			state.UpdateForce = Environment.GetEnvironmentVariable("GAME_SERVER_STATE") == "update";
 			foreach (string account in (Environment.GetEnvironmentVariable("GAME_SERVER_ACCOUNTS") ?? "").Split(' ', StringSplitOptions.RemoveEmptyEntries))
 			{
+				string[] fields = account.Split(':');
 				Player player = state.CreatePlayer(State.NewToken());
-				player.accountMail = player.info.advancedUserMail = account.Split(':')[0];
-				player.accountPassword = account.Substring(player.accountMail.Length + 1);
+				player.accountMail = player.info.advancedUserMail = fields[0];
+				player.accountPassword = fields[1];
+				player.banned = fields.Length > 2 && fields[2] == "banned";
+				player.resigned = fields.Length > 2 && fields[2] == "resigned";
 				player.info.advanced = player.info.modiedName = 1;
 				player.info.isAdvancedUser = true;
+			}
+			// messages between seeded players (env GAME_SERVER_MESSAGES, "from-mail>to-mail:text" a '|'
+			// apart), who follow each other
+			foreach (string message in (Environment.GetEnvironmentVariable("GAME_SERVER_MESSAGES") ?? "").Split('|', StringSplitOptions.RemoveEmptyEntries))
+			{
+				string[] mails = message.Substring(0, message.IndexOf(':')).Split('>');
+				Player from = state.Players.Values.First(p => p.accountMail == mails[0]);
+				Player to = state.Players.Values.First(p => p.accountMail == mails[1]);
+				from.follows.Add(to.info.id);
+				to.follows.Add(from.info.id);
+				state.SendMessage(from, to, message.Substring(message.IndexOf(':') + 1));
 			}
 			using (RunningServer server = Start(port, state))
 			{

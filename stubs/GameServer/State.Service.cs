@@ -1,7 +1,7 @@
 /*
  * The service's own state (set by whoever runs the stand-in, e.g. a test): maintenance and a
- * forced update close the API to every caller; a banned player gets ERR_BAN_USER where the client
- * asks whether it may play (the asset version request at start-up).
+ * forced update close the API to every caller; a banned player gets ERR_BAN_USER, a resigned one
+ * ERR_RESIGNED_USER where the client asks whether it may play (the asset version request at start-up).
  */
 using System.Text.Json.Serialization;
 using App.Network;
@@ -43,5 +43,10 @@ namespace GameServer
 		/// The player is banned from the game.
 		/// </summary>
 		[JsonIgnore] public bool banned;
+
+		/// <summary>
+		/// The player has resigned from the game.
+		/// </summary>
+		[JsonIgnore] public bool resigned;
 	}
 }

@@ -94,16 +94,17 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Gives player a card of the master's cId, as a unit of every deck (out of the party).
+		/// Gives player a card of the master's cId, as a unit (one ueId) of every deck (out of the party).
 		/// </summary>
 		public Card AddCard(Player player, int cId)
 		{
 			Card card = Master.Clone(Master.GetCard(cId));
 			card.ucId = NewId();
 			player.cards.Add(card);
+			string ueId = NewId();
 			foreach (Deck deck in player.decks)
 			{
-				deck.units.Add(new Unit { ueId = NewId(), ucId = card.ucId, uwId = "0", odrNo = -1 });
+				deck.units.Add(new Unit { ueId = ueId, ucId = card.ucId, uwId = "0", odrNo = -1 });
 			}
 			return card;
 		}

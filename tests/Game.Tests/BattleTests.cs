@@ -71,7 +71,7 @@ public class BattleTests
 			Assert.False(InGameManager.I.stages[1].enemies.First(e => e.data.id == 2).IsAlive);
 			// the rune it dropped lies where it fell, for the picking
 			Host.Walk(enemy.myTransform.position, 0.2f);
-			Assert.True(world.Game.Until(() => InGameManager.I.result.itemIds.Contains(1), 30));
+			Assert.True(world.Game.Until(() => InGameManager.I.result.itemIds.Contains(100120), 30));
 		}
 	}
 

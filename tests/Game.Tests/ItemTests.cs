@@ -111,7 +111,7 @@ public class ItemTests
 			game.Answer("Yes");
 			game.Answer("OK");
 			Assert.Equal((int)Refer.BoostCategory.Type1_Exp, game.On(() => player.status.boostType));
-			Assert.DoesNotContain(game.On(() => player.items), i => i.iId == Master.BoostExpItemId);
+			Assert.Equal(0, game.On(() => player.items.Find(i => i.iId == Master.BoostExpItemId).num));
 			Assert.Equal((int)Refer.BoostCategory.Type1_Exp, GlobalDataManager.I.m_Player.status.boostType);
 			Assert.False(use.gameObject.activeSelf);
 		}

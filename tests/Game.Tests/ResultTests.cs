@@ -24,11 +24,11 @@ public class ResultTests
 			Assert.True(world.Game.Until(() => world.Game.Find<UI_Result>() != null, 600));
 			// the enemies' gold and the rune the second one dropped were gathered at the clear
 			Assert.Equal(100, InGameManager.I.result.gold);
-			Assert.Equal(new[] { 1 }, InGameManager.I.result.itemIds.ToArray());
+			Assert.Equal(new[] { 100120 }, InGameManager.I.result.itemIds.ToArray());
 			lock (world.Game.Server.State)
 			{
 				Assert.Equal(money + 400, world.Player.status.money);	// the quest's 300 and the 100 gathered
-				Assert.Contains(world.Player.items, i => i.iId == 1);
+				Assert.Contains(world.Player.items, i => i.iId == 100120);
 			}
 			UI_Result result = world.Game.Find<UI_Result>();
 			Assert.True(world.Game.Until(() => Host.Screen().Contains("m_LabelGoldAdd: \"400\""), 300));

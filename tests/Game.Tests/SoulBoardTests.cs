@@ -67,7 +67,7 @@ public class SoulBoardTests
 	{
 		using (GameWorld game = new GameWorld())
 		{
-			ServerPlayer player = InnWorld.Guest(game, p => { p.status.soul = 100; game.Server.State.AddItem(p, 2, 1); });
+			ServerPlayer player = InnWorld.Guest(game, p => { p.status.soul = 100; game.Server.State.AddItem(p, 100520, 1); });
 			UI_UnitEnhanceTree tree = OpenSoulBoard(game);
 
 			Learn(game, tree, 1, "Button OK Normal");
@@ -78,7 +78,7 @@ public class SoulBoardTests
 			Assert.True(game.Until(() => Nodes(tree)[1].m_Skill.IsLearned()), "the second node is open");
 
 			Assert.Equal(70, player.status.soul);
-			Assert.Empty(player.items);
+			Assert.Equal(0, player.items.Single().num);
 			Assert.Equal(50, player.status.crystal);
 			Assert.Equal(70, GameWorld.Player.status.soul);
 		}
@@ -128,7 +128,7 @@ public class SoulBoardTests
 	{
 		using (GameWorld game = new GameWorld())
 		{
-			ServerPlayer player = InnWorld.Guest(game, p => game.Server.State.AddItem(p, 1, 1));
+			ServerPlayer player = InnWorld.Guest(game, p => game.Server.State.AddItem(p, 100120, 1));
 			UI_UnitEnhanceTree tree = OpenSoulBoard(game);
 
 			game.Press(tree.m_Menu.limitBreakButton, "Button", "OnClickLimitBreak");
@@ -139,7 +139,7 @@ public class SoulBoardTests
 
 			Assert.True(game.Until(() => tree.m_Unit.Card.exceedCnt == 1 && tree.m_Menu.gameObject.activeSelf), "the limit break plays");
 			Assert.Equal(1, Leader(player).exceedCnt);
-			Assert.Empty(player.items);
+			Assert.Equal(0, player.items.Single().num);
 			Assert.True(tree.limitBreakGems[0].isValid);
 			Assert.False(tree.limitBreakGems[1].isValid);
 		}

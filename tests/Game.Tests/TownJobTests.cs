@@ -147,7 +147,7 @@ public class TownJobTests
 				card.talkEventName0 = "talk_town_a"; card.talkEventName1 = "talk_town_b"; card.talkEventName2 = "talk_town_c";
 				card.talkEventName3 = "talk_town_d"; card.talkEventName4 = "talk_town_e"; card.talkEventName5 = "talk_town_f";
 				card.talkEventName0Status = card.talkEventName1Status = card.talkEventName2Status = card.talkEventName3Status = card.talkEventName4Status = 2;
-				game.Server.State.AddItem(p, 3, 1);
+				game.Server.State.AddItem(p, 200020, 1);
 			});
 			TownCharacter citizen = GameWorld.Field<List<TownCharacter>>(Town, "walkCharas").Single(c => c.Card.ucId == card.ucId);
 			citizen.OnSelectPlayer();
@@ -156,7 +156,7 @@ public class TownJobTests
 			Assert.True(game.Until(() => Town.IsEvolu, 300));
 			Assert.Equal(card.cId, Town.EvoluCardId);
 			Assert.Equal(1, card.awakeFlag);
-			Assert.DoesNotContain(player.items, i => i.iId == 3);
+			Assert.Equal(0, player.items.Single().num);
 			// the awakening's screen
 			Assert.True(game.Until(() => Singleton<OutGameManager>.I.GetCurrentScene() == OutGameManager.Scene.CharaEvolu, 600));
 		}

@@ -91,7 +91,9 @@ public class TutorialTests
 			Assert.True(Fingers(game));
 			game.Tap("Location", "UI_AreaLocation.OnButton");
 			Assert.True(game.Until(() => game.AreaSettled() && game.Find<UI_QuestListItem>() != null));
-			game.Tap("Quest", "UI_QuestListItem.OnButton");
+			// the finger sits on the location's newest quest, 1-2 (its story first), whose quest item is tapped
+			Assert.Equal(2, game.Find<UI_Finger>().transform.parent.GetComponent<UI_QuestListItem>().m_Quest.questId);
+			game.Press(Object.FindObjectsOfType<UI_QuestListItem>().First(i => i.m_ItemType == UI_QuestListItem.ItemType.Quest), "Quest");
 
 			// the helper list: a talk of two pages tells of the helpers
 			Assert.True(game.Until(() => game.Find<UI_SimpleTalk>() != null && Host.Screen().Contains("TUTO_TALK_AREA_HELPER_0")), "the helper talk");

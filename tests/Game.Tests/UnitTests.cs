@@ -116,7 +116,7 @@ public class UnitTests
 				card = p.cards[1];
 				card.love = card.loveMax;
 				card.talkEventName0Status = card.talkEventName1Status = card.talkEventName2Status = card.talkEventName3Status = card.talkEventName4Status = 2;
-				game.Server.State.AddItem(p, 3, 1);
+				game.Server.State.AddItem(p, 200020, 1);
 			});
 			TownCharacter citizen = GameWorld.Field<List<TownCharacter>>(TownWorld.Town, "walkCharas").Single(c => c.Card.ucId == card.ucId);
 			citizen.OnSelectPlayer();

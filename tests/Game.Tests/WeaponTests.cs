@@ -177,7 +177,7 @@ public class WeaponTests
 			{
 				sword = game.Server.State.AddWeapon(p, KnightSword);
 				sword.level = sword.levelMax;
-				game.Server.State.AddItem(p, 1, 3);
+				game.Server.State.AddItem(p, 100120, 3);
 			});
 			UI_WeaponEditList list = OpenShop(game, "Evolution", UI_Inn.State.WeaponEvolution, "m_WeaponEvolutionList");
 
@@ -190,7 +190,7 @@ public class WeaponTests
 			Assert.Equal("Knight Sword+", sword.name);
 			Assert.Equal(1, sword.level);
 			Assert.Equal(2000, player.status.money);
-			Assert.Empty(player.items);
+			Assert.Equal(0, player.items.Single().num);
 			Assert.Equal(KnightSword + 1, GameWorld.Player.stockWeapons.Single(w => w.uwId == sword.uwId).wId);
 			game.Press(game.Find<UI_WeaponEvolutionResult>(), "BG Collider");
 			Assert.True(game.Until(() => InnWorld.At(game, UI_Inn.State.WeaponEvolution)), "back at the evolution list");
