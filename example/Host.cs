@@ -51,11 +51,12 @@ public static class Host
 		Engine.RegisterScene("EmptyScene", () => Put(Root("EmptyScene"), "EmptyScene"));
 
 		// UI_Common: its ten object layers; the hint's label and picture sit in the hint window, the
-		// download's label, progress and gauge in its window (hiding a window hides them)
+		// download's label, progress and gauge in its window, the line dialog's text in the line dialog (hiding a window hides them)
 		Engine.RegisterPrefab("UI/Prefabs/UI_Common", prefab => {
 			UI_Common common = prefab.GetComponent<UI_Common>();
 			for (int i = 0; i < (int)UI_Common.Layer.Max; i++) common.m_ObjectLayer.Add(Child(prefab, "Layer" + i));
 			foreach (string part in new[] { "m_LabelHint", "m_TextureHint" }) Field<Component>(common, part).transform.parent = Field<UISprite>(common, "m_WindowHint").transform;
+			Field<UILabel>(common, "m_LineDialogText").transform.parent = common.m_LineDialog.transform;
 			UI_Common.DownloadingInfo download = Field<UI_Common.DownloadingInfo>(common, "m_DownloadingInfo");
 			foreach (Component part in new Component[] { download.m_LabelMessage, download.m_LabelProgress, download.m_SpriteParts, download.m_SpriteGauge }) part.transform.parent = download.m_SpriteBG.transform;
 		});
