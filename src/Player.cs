@@ -678,7 +678,7 @@ public class Player : Character {
         CleanupWeapon();
         EquipWeapon = new Weapon();
         EquipWeapon.SetupModel(id);
-        EquipWeapon.type = (Refer.WeaponType)(id / 10000);
+        EquipWeapon.type = (Refer.WeaponType)(id / 10000 % 10);
         PostSetupWeapon();
     }
 	
