@@ -22,6 +22,8 @@ public static class HostTown
 			prefab.AddComponent<UIPanel>();
 			GameObject main = Part(prefab, "MainMenu", typeof(TownMainMenu));
 			main.transform.Find("shopMenu/caetgoryMenu/decoObject").gameObject.AddComponent<UIButton>();
+			// the visit's friend list (and its back button) opens when the visit button is tapped
+			main.transform.Find("friendListObject").gameObject.SetActive(false);
 			GameObject buildingMenu = Part(prefab, "BuildingMenu", typeof(BuildingMenu));
 			// the obstacle's clearing cost under the destroy button
 			Part(Part(buildingMenu.transform.Find("destroyButton").gameObject, "ValueItem", typeof(Transform)), "ValueLabel", typeof(UILabel));

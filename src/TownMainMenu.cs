@@ -2,7 +2,8 @@
  * The main menu of my town: the shop, walk and visit buttons, slid in and out with the other town
  * menus. The shop button opens the ShopMenu (with its tutorial on, and a finger on the button,
  * while the building tutorial runs); the walk button switches the walking mode; the visit button
- * asks for the friend list (city/friendlist) and goes to the town of the first friend in it.
+ * asks for the friend list (city/friendlist), shows it as the friend screen does (a page at a time)
+ * and goes to the town of the friend chosen in it; its back button goes nowhere.
  */
 using UnityEngine;
 
@@ -31,6 +32,12 @@ public class TownMainMenu : MonoBehaviour
 	// おでかけボタン
 	[SerializeField]
 	private UIButton odekakeButton;
+
+	// おでかけ先のフレンド一覧（戻るボタンつき）
+	[SerializeField]
+	private GameObject friendListObject;
+
+	private UI_FriendList friendList;
 
 	private UI_Finger m_Finger;
 
@@ -191,15 +198,37 @@ public class TownMainMenu : MonoBehaviour
 		}
 	}
 
-	// おでかけ（フレンドの街へ）
+	// おでかけ（フレンドの街へ）: 一覧から選んだフレンドの街へ行く
 	private void OnClickOdekake()
 	{
 		if (Singleton<TownManager>.I.IsRegulateUI)
 		{
 			return;
 		}
+		RequestFriendList(0, ret =>
+		{
+			GameObject obj = Instantiate(Resources.Load("UI/Prefabs/UI_FriendList")) as GameObject;
+			obj.transform.parent = friendListObject.transform;
+			obj.transform.localPosition = Vector3.zero;
+			obj.transform.localScale = Vector3.one;
+			friendList = obj.GetComponent<UI_FriendList>();
+			friendList.m_RequestNextPageItems = (list, page) => RequestFriendList(page, next => list.AddListItems(next, page));
+			friendList.m_OpenFriendDetailDialog = info =>
+			{
+				OnClickOdekakeBack();
+				Singleton<TownManager>.I.OdekakeFriendInfo = info;
+				Singleton<TownManager>.I.ChangeScene(TownManager.NextScene.Odekake);
+			};
+			friendListObject.SetActive(true);
+			friendList.CreateFriendList(ret, UI_FriendList.DispType.FOLLOW);
+		});
+	}
+
+	// フレンド一覧の1ページを取得する
+	private void RequestFriendList(int page, System.Action<FriendModel> onSuccess)
+	{
 		TownFriendModel.RequestFriendList requestData = new TownFriendModel.RequestFriendList();
-		requestData.page = 0;
+		requestData.page = page;
 		Singleton<TownManager>.I.InRegulateUI();
 		Singleton<NetworkManager>.I.Request<TownFriendModel.RequestFriendList, TownFriendModel>(TownFriendModel.RequestFriendList.path, requestData,
 			ret =>
@@ -210,12 +239,21 @@ public class TownMainMenu : MonoBehaviour
 					Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, null);
 					return;
 				}
-				if (0 == ret.result.friendInfoList.Count)
-				{
-					return;
-				}
-				Singleton<TownManager>.I.OdekakeFriendInfo = ret.result.friendInfoList[0];
-				Singleton<TownManager>.I.ChangeScene(TownManager.NextScene.Odekake);
+				FriendModel friendModel = new FriendModel();
+				friendModel.result.friendInfoList = ret.result.friendInfoList;
+				friendModel.result.pageNumMax = ret.result.pageNumMax;
+				onSuccess(friendModel);
 			}, string.Empty);
+	}
+
+	// おでかけの戻る（一覧を閉じる）
+	private void OnClickOdekakeBack()
+	{
+		if (null != friendList)
+		{
+			Object.Destroy(friendList.gameObject);
+			friendList = null;
+		}
+		friendListObject.SetActive(false);
 	}
 }

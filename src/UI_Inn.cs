@@ -16,7 +16,6 @@ public class UI_Inn : UIController
         InnExit,
         WeaponEnter,
         WeaponTop,
-        WeaponCreate,
         WeaponEnhance,
         WeaponEnhanceExec,
         WeaponEvolution,
@@ -1268,35 +1267,6 @@ public class UI_Inn : UIController
         }
     }
 
-    public class State_WeaponCreate : State_Base
-    {
-        public override void Open()
-        {
-            Singleton<OutGameManager>.I.Menu.CloseTopMenu();
-            Singleton<OutGameManager>.I.Menu.OpenBottomMenu();
-
-            this.owner.m_PlaceInn.SetActive(false);
-            this.owner.m_PlaceWeapon.SetActive(true);
-            this.owner.m_PlaceWeaponCreate.SetActive(true);
-
-            // 作成する武器を選んだら、その武器から強化を始める
-            this.owner.m_WeaponCreateList.gameObject.SetActive(true);
-            this.owner.m_WeaponCreateList.Open(Singleton<GlobalDataManager>.I.m_Player.stockWeapons, (weapon) =>
-            {
-                this.owner.m_WeaponShop.m_LastEnhancedWeapon = weapon;
-                this.owner.m_StateContext.ChangeState(weapon != null ? UI_Inn.State.WeaponEnhance : UI_Inn.State.WeaponTop);
-            });
-        }
-
-        public override void Close(State nextState, System.Action onComplete)
-        {
-            this.owner.m_WeaponCreateList.Clear();
-            this.owner.m_WeaponCreateList.gameObject.SetActive(false);
-
-            base.Close(nextState, onComplete);
-        }
-    }
-
     public class State_WeaponEnhance : State_Base
     {
         UI_WeaponDetail m_WeaponDetail = null;
@@ -2118,8 +2088,6 @@ public class UI_Inn : UIController
     // Weapon
     private UI_WeaponShop m_WeaponShop = null;
 
-    UI_WeaponCreateList m_WeaponCreateList = null;
-
     UI_WeaponEditList m_WeaponEnhanceList = null;
     Dictionary<string, DeckGetCompoWeaponDataModel.Param> m_CacheLeveledUpData = new Dictionary<string, DeckGetCompoWeaponDataModel.Param>();
 
@@ -2226,13 +2194,6 @@ public class UI_Inn : UIController
         m_InnWeaponEditList.gameObject.SetActive(false);
 
         // weapon
-        GameObject objWeaponCreate = Object.Instantiate(Resources.Load("UI/Prefabs/UI_WeaponCreateList")) as GameObject;
-        objWeaponCreate.transform.parent = m_PlaceWeaponCreate.transform;
-        objWeaponCreate.transform.localScale = Vector3.one;
-        objWeaponCreate.transform.localPosition = Vector3.zero;
-        m_WeaponCreateList = objWeaponCreate.GetComponent<UI_WeaponCreateList>();
-        m_WeaponCreateList.gameObject.SetActive(false);
-
         GameObject objWeaponEnhance = Object.Instantiate(Resources.Load("UI/Prefabs/UI_WeaponEditList")) as GameObject;
         objWeaponEnhance.transform.parent = m_PlaceWeaponCreate.transform;
         objWeaponEnhance.transform.localScale = Vector3.one;
@@ -2361,10 +2322,6 @@ public class UI_Inn : UIController
             // weapon
             case "Button (btn_back) WeaponEnhance":
             this.m_StateContext.ChangeState(State.WeaponTop);
-                break;
-
-            case "Button (Create) WeaponTop":
-            this.m_StateContext.ChangeState(State.WeaponCreate);
                 break;
 
             case "Button (Enhance) WeaponTop":

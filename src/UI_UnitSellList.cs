@@ -28,10 +28,11 @@ public class UI_UnitSellList : UI_UnitSelectList
 		}
 	}
 
-	// 売却枠は空から始まる (デッキのユニットは入れない)
+	// 売却枠と合計は空から始まる (デッキのユニットは入れない)
 	protected override void SetDeckNo(int deckNo)
 	{
 		base.SetDeckNo(deckNo);
+		m_LabelTotalPrice.text = string.Empty;
 
 		for (int i = 0; i < m_SelectUnits.Length; ++i)
 		{

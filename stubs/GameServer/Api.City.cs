@@ -394,24 +394,6 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// RequestFriendList (page) -> the players the caller follows, ten a page, whose towns
-		/// the caller may visit.
-		/// </summary>
-		[Url("ajax/city/friendlist")]
-		object CityFriendList(Call call)
-		{
-			const int pageSize = 10;
-			Player player = call.Player;
-			int page = call.Int("page");
-			List<Player> friends = player.follows.Select(id => State.FindByUserId(id)).Where(p => p != null).ToList();
-			return new Dictionary<string, object>
-			{
-				{ "friendInfoList", friends.Skip(page * pageSize).Take(pageSize).Select(p => FriendInfo(player, p)).ToList() },
-				{ "pageNumMax", Math.Max(0, (friends.Count - 1) / pageSize) },
-			};
-		}
-
-		/// <summary>
 		/// RequestBuiltBuilding (bId, posX, posZ) -> the new building, under construction.
 		/// </summary>
 		[Url("ajax/city/build")]

@@ -65,9 +65,10 @@ namespace GameServer
 
 		/// <summary>
 		/// FriendModel.RequestFriendList (page, from 0) -> a page of the players followed, and the
-		/// number of pages.
+		/// number of pages; the town's visit asks the same (TownFriendModel.RequestFriendList).
 		/// </summary>
 		[Url("ajax/friend/followlist")]
+		[Url("ajax/city/friendlist")]
 		object FriendFollowList(Call call)
 		{
 			Player player = call.Player;

@@ -1,6 +1,7 @@
 // The town's jobs (69-75), each played from the town's own menus against the server stand-in: the
 // town opens; a building is bought, placed, built and finished; a carpenter is hired; a mine's gold
-// is collected; a citizen is greeted, and one awakens; a friend's town is visited; the region grows.
+// is collected; a citizen is greeted, and one awakens; a friend's town, chosen from the list, is
+// visited; the region grows.
 extern alias server;
 
 using System;
@@ -74,6 +75,26 @@ public class TownJobTests
 			Assert.Equal(49, Status.crystal);
 			Assert.Equal(50, Status.exp);
 			Assert.Equal(1, player.town.userCityBuildingArr.Single(b => b.bId == 18).status);
+		}
+	}
+
+	// 70
+	[Fact]
+	public void RubbleIsClearedByACarpenterAndGoes()
+	{
+		using (GameWorld game = new GameWorld())
+		{
+			ServerPlayer player = game.OpenTown();
+			Building rubble = game.Building(23);
+			game.TapBuilding(rubble);
+			game.Press(Town.BuildingMenu, "Button", "OnClickDestroy");
+			Assert.True(game.Until(() => rubble.Info.status == (int)TownBuildingState.Destroy, 300));
+			game.TapBuilding(rubble);
+			game.Press(Town.BuildingMenu, "Button", "OnClickComplete");
+			game.Press(GameWorld.Field<BuildingSkipMenu>(Town.BuildingMenu, "skipMenu"), "Button", "OnClickAction");
+			Assert.True(game.Until(() => game.Building(23) == null, 600));
+			Assert.DoesNotContain(GameWorld.Player.town.userCityBuildingArr, b => b.bId == 23);
+			Assert.DoesNotContain(player.town.userCityBuildingArr, b => b.bId == 23);
 		}
 	}
 
@@ -183,17 +204,21 @@ public class TownJobTests
 
 	// 74
 	[Fact]
-	public void AFriendsTownIsVisitedAndLeft()
+	public void AFriendChosenFromTheListIsVisitedAndLeft()
 	{
 		using (GameWorld game = new GameWorld())
 		{
 			ServerPlayer friend = null;
 			game.OpenTown(p =>
 			{
+				p.follows.Add(game.Server.State.CreatePlayer(Guid.NewGuid().ToString("N")).info.id);
 				friend = game.Server.State.CreatePlayer(Guid.NewGuid().ToString("N"));
 				p.follows.Add(friend.info.id);
 			});
 			game.Press(Town.MainMenu, "Button", "OnClickOdekake");
+			UI_FriendList list = game.Find<UI_FriendList>();
+			Assert.Equal(2, list.m_ItemList.Count);
+			game.Press(list.m_ItemList[1], "Root");
 			Assert.True(game.Until(() => Town.NowPlayingMode == TownManager.PlayingMode.Odekake && Town.State.CurrentState is TownStateIdle, 3000));
 			Assert.Equal(friend.info.id, Town.OdekakeFriendInfo.userInfo.id);
 			OdekakeMenu odekake = GameWorld.Field<OdekakeMenu>(Town, "odekakeMenu");

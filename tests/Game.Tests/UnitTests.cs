@@ -84,6 +84,10 @@ public class UnitTests
 			Assert.Equal(5200, player.status.money);
 			Assert.Equal(5200, GameWorld.Player.status.gold);
 			Assert.DoesNotContain(GameWorld.Player.stockCards, c => c.ucId == axeman.ucId);
+			// opened again: no total of the last sale
+			game.Tap("Button (Sell) Inn", "UI_Inn.OnButton");
+			Assert.True(game.Until(() => InnWorld.At(game, UI_Inn.State.InnUnitSell)), "the list again");
+			Assert.Equal("", GameWorld.Field<UILabel>(list, "m_LabelTotalPrice").text);
 		}
 	}
 

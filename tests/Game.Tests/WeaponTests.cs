@@ -1,5 +1,5 @@
-// Jobs 29-33 (the weapons: equip ajax/deck/updateequipment; the weapon shop's enhance
-// getcompoweapondata/compoweapon, evolve evolveweapon, sell sellweapon, its create list) and their
+// Jobs 29-32 (the weapons: equip ajax/deck/updateequipment; the weapon shop's enhance
+// getcompoweapondata/compoweapon, evolve evolveweapon, sell sellweapon) and their
 // rules: the equip list holds the unit's weapon type, a weapon moves from the unit that holds it
 // after a yes, the level, gold and rune checks, an equipped weapon is not sold.
 extern alias server;
@@ -226,36 +226,6 @@ public class WeaponTests
 
 			Assert.Equal(KnightSword, runeless.wId);
 			Assert.Equal(5000, player.status.money);
-		}
-	}
-
-	[Fact]
-	public void AWeaponTakenFromTheCreateListIsBroughtToItsEnhance()
-	{
-		using (GameWorld game = new GameWorld())
-		{
-			ServerWeapon sword = null, top = null;
-			InnWorld.Guest(game, p => { sword = game.Server.State.AddWeapon(p, KnightSword); top = game.Server.State.AddWeapon(p, ShortSword); top.level = top.levelMax; });
-			UI_Inn inn = InnWorld.OpenInn(game);
-			game.Tap("Button (btn_town_buki)", "UI_Inn.OnButton");
-			Assert.True(game.Until(() => InnWorld.At(game, UI_Inn.State.WeaponTop)), "the weapon shop");
-			game.Tap("Button (Create) WeaponTop", "UI_Inn.OnButton");
-			Assert.True(game.Until(() => InnWorld.At(game, UI_Inn.State.WeaponCreate)), "the create list");
-			UI_WeaponCreateList list = GameWorld.Field<UI_WeaponCreateList>(inn, "m_WeaponCreateList");
-			List<UI_WeaponCreateListItem> items = GameWorld.Field<List<UI_WeaponCreateListItem>>(list, "m_Items");
-			UILabel name = GameWorld.Field<UILabel>(list, "m_LabelName");
-			Assert.Equal("", name.text);
-
-			// a weapon at its level max is masked and not taken
-			game.Press(items.Single(i => i.m_Weapon.uwId == top.uwId), "Button");
-			Assert.False(list.m_ButtonCreate.isEnabled);
-			game.Press(items.Single(i => i.m_Weapon.uwId == sword.uwId), "Button");
-			Assert.Equal("Knight Sword", name.text);
-			Assert.Equal("30", GameWorld.Field<UILabel>(list, "m_LabelAtk").text);
-			game.Press(list, "Button Create");
-
-			Assert.True(game.Until(() => InnWorld.At(game, UI_Inn.State.WeaponEnhance) && game.Find<UI_WeaponDetail>() != null), "the weapon's enhance");
-			Assert.Equal(sword.uwId, game.Find<UI_WeaponDetail>().m_Weapon.uwId);
 		}
 	}
 
