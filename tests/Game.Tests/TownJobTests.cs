@@ -223,6 +223,7 @@ public class TownJobTests
 			Assert.Equal(friend.info.id, Town.OdekakeFriendInfo.userInfo.id);
 			OdekakeMenu odekake = GameWorld.Field<OdekakeMenu>(Town, "odekakeMenu");
 			Assert.True(odekake.gameObject.activeSelf);
+			Assert.Equal(friend.info.name, GameWorld.Field<UILabel>(odekake, "townNameLabel").text);
 			Assert.False(Town.MainMenu.gameObject.activeSelf);
 			Assert.Same(Singleton<GlobalDataManager>.I.m_FriendCity, Town.Data);
 
