@@ -38,7 +38,8 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// CheckRegisterModel: the player's data, or ERR_AUTH_FAILED without a token.
+		/// CheckRegisterModel: the player's data (today's login bonus counted in its status), or
+		/// ERR_AUTH_FAILED without a token.
 		/// </summary>
 		[Url("ajax/regist/check")]
 		object RegistCheck(Call call)
@@ -49,6 +50,7 @@ namespace GameServer
 			}
 			Player player = call.Player;
 			player.info.lastLogin = State.Now().ToString("yyyy-MM-dd HH:mm:ss");
+			GiveLoginBonus(player);
 			Dictionary<string, object> data = PlayerData(player);
 			data["recommendUpdate"] = false;
 			data["achievements"] = new List<object>();
@@ -86,23 +88,39 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// DailyBonusModel: on the first call of a day, the next day of the 7-day round goes to the
-		/// present box and is shown (loginBonus); later calls of the day get no loginBonus.
+		/// On the first sign-in of a day of a player past the first quest (the one the title shows
+		/// the bonus), the next day of the 7-day round goes to the present box, to be shown by
+		/// ajax/user/loginbonus.
+		/// </summary>
+		void GiveLoginBonus(Player player)
+		{
+			DateTime today = State.Now().Date;
+			if (player.lastLoginBonus == today || player.tutorial == Player.TutorialQuestDream)
+			{
+				return;
+			}
+			player.lastLoginBonus = today;
+			player.loginCount++;
+			Present bonus = Master.LoginBonus[(player.loginCount - 1) % Master.LoginBonus.Count];
+			player.loginBonus = State.AddPresent(player, bonus.type, bonus.val, bonus.name);
+		}
+
+		/// <summary>
+		/// DailyBonusModel: today's bonus (given at the sign-in, or now on a new day) is shown once
+		/// (loginBonus); later calls of the day get no loginBonus.
 		/// </summary>
 		[Url("ajax/user/loginbonus")]
 		object LoginBonus(Call call)
 		{
 			Player player = call.Player;
-			DateTime today = State.Now().Date;
-			if (player.lastLoginBonus == today)
+			GiveLoginBonus(player);
+			Present given = player.loginBonus;
+			if (given == null)
 			{
 				return new Dictionary<string, object>();
 			}
-			player.lastLoginBonus = today;
-			player.loginCount++;
+			player.loginBonus = null;
 			int day = (player.loginCount - 1) % Master.LoginBonus.Count;
-			Present bonus = Master.LoginBonus[day];
-			Present given = State.AddPresent(player, bonus.type, bonus.val, bonus.name);
 			return new Dictionary<string, object>
 			{
 				{ "loginBonus", new Dictionary<string, object>
@@ -334,6 +352,7 @@ namespace GameServer
 			if (player == null) { throw new ApiException(Error.ERR_WCAT_ACCOUNT_LOGIN_DIFFERENT_EMAIL_OR_PASSWORD); }
 			player.deviceId = call.OptStr("uniqueId");
 			call.SessionPlayer = player;
+			GiveLoginBonus(player);
 			return PlayerData(player);
 		}
 

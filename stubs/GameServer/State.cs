@@ -172,6 +172,7 @@ namespace GameServer
 		[JsonIgnore] public DateTime boostEnd = DateTime.MinValue;
 		[JsonIgnore] public DateTime lastLoginBonus = DateTime.MinValue;
 		[JsonIgnore] public int loginCount;
+		[JsonIgnore] public Present loginBonus;		// today's bonus, not shown yet
 
 		public Card FindCard(string ucId)
 		{

@@ -116,6 +116,7 @@ internal sealed class GameWorld : IDisposable
 		lock (Server.State)
 		{
 			player = Server.State.CreatePlayer(token);
+			player.lastLoginBonus = Server.State.Now().Date;	// today's bonus taken before
 			if (seed != null) seed(player);
 		}
 		Singleton<GlobalDataManager>.I.m_Account.token = token;
