@@ -301,7 +301,7 @@ namespace GameServer
 
 		public static readonly List<Serial> Serials = new List<Serial>
 		{
-			new Serial { id = 1, name = "Welcome campaign", code = "WELCOME2024", present = new Present { type = 8, val = "200020,1", name = "Rune of Skill" } },
+			new Serial { id = 1, name = "Welcome campaign", code = "WELCOME2024", present = new Present { type = 8, val = "100120,1", name = "Rune of Power" } },
 		};
 	}
 }
