@@ -359,6 +359,13 @@ public static class Host
 				bg.AddComponent<UITexture>();
 				Engine.AddPrefabComponent(bg, typeof(UI_CommonBG));
 			}
+			// the event place's advertisement picture; the map's event banner, whose button sends the tap to it
+			area.m_EventSelectInfo.m_TextureAdvertiseBG.Add(Child(prefab, "m_TextureAdvertiseBG").AddComponent<UITexture>());
+			GameObject banner = Child(area.m_MapInfo.m_EventBanner.gameObject, "Button EventBanner");
+			banner.AddComponent<UIButton>();
+			UIButtonMessage message = banner.AddComponent<UIButtonMessage>();
+			message.target = area.m_MapInfo.m_EventBanner.gameObject;
+			message.functionName = "OnButton";
 		});
 		// the locations' scenes (of the server stand-in's locations): their background camera
 		foreach (string bg in new[] { "a_bg_001", "a_bg_002", "a_bg_003" })

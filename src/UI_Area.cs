@@ -1354,6 +1354,8 @@ public partial class UI_Area : UIController {
 		m_DeckInfo.m_UICenterOfChild.onStart += OnCenterOfChild;
 		m_DeckInfo.SetupDefaultPos();
 
+		if( null != m_MapInfo.m_EventBanner ) m_MapInfo.m_EventBanner.OnClick = banner => RequestEventQuestList();
+
 		iTween.ClearInvalidTweeens();
 	    Resources.UnloadUnusedAssets();
 	}

@@ -1,12 +1,13 @@
 // Job 21 (the world and area map, quest, helper and deck choice up to the quest's start), job 22
 // (a story of the quest list and its read reward) and job 16 (the login bonus of the area map),
-// with the area map's own answers to the server's refusals.
+// with the area map's own answers to the server's refusals; the event banner's way to an event quest.
 extern alias server;
 
 using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using Master = server::GameServer.Master;
 using ServerPlayer = server::GameServer.Player;
 
 [Collection("Engine")]
@@ -29,6 +30,26 @@ public class AreaTests
 			Assert.Equal(player.questToken, GlobalDataManager.I.m_CurrentGeneratedQuest.qt);
 			Assert.Equal("Guide", GlobalDataManager.I.m_HelperInfo.userInfo.name);
 			Assert.Equal(1, GlobalDataManager.I.m_CommonSaveData.lastLocationId);
+		}
+	}
+
+	[Fact]
+	public void TheEventBannerLeadsThroughTheEventPlaceToAnEventQuest()
+	{
+		using (GameWorld game = new GameWorld(false))
+		{
+			ServerPlayer player = game.ToAreaMap();
+			game.Press(game.Find<UI_EventBanner>(), "Button EventBanner");
+			Assert.True(game.Until(() => game.AreaSettled() && game.Find<UI_EventLocationListItem>() != null), "the event place");
+			game.Tap("Event", "UI_EventLocationListItem.OnButton");
+			Assert.True(game.Until(() => game.AreaSettled() && game.Find<UI_QuestListItem>() != null), "the event's quests");
+			game.Tap("Quest", "UI_QuestListItem.OnButton");
+			Assert.True(game.Until(() => game.AreaSettled() && game.Find<UI_FriendListItem>() != null), "the helpers");
+			game.Tap("Button", "UI_FriendListItem.OnButton");
+			Assert.True(game.Until(() => game.AreaSettled() && game.Find<UI_DeckListItem>() != null), "the decks");
+			game.Tap("Button (btn_challenge) Deck", "UI_Area.OnButton");
+			Assert.True(game.Until(() => SceneManager.CurrentScene == SceneManager.Scene.InGame), "the event quest starts");
+			Assert.Equal(Master.EventLocationId, Master.GetQuest(player.questId).locationId);
 		}
 	}
 
