@@ -374,6 +374,17 @@ public static class Host
 		}
 		// the title's recommendation of a transferable account: its window's open tween
 		Engine.RegisterPrefab("UI/Prefabs/UI_AdvancedRecommend", prefab => Serialize(prefab.GetComponent<UI_AdvancedRecommend>(), "openTween", Child(prefab, "openTween").AddComponent<TweenAlpha>()));
+		// the ban notice: its back button and its account label (a tap writes a mail to the support) send OnButton to it
+		Engine.RegisterPrefab("UI/Prefabs/UI_BAN", prefab => {
+			foreach (string name in new[] { "Button Back", "Label Account" })
+			{
+				GameObject button = Child(prefab, name);
+				button.AddComponent<UIButton>();
+				UIButtonMessage message = button.AddComponent<UIButtonMessage>();
+				message.target = prefab;
+				message.functionName = "OnButton";
+			}
+		});
 		// the menu's talk-read reward: closed until a reward is set up; its OK button sends OnClickOK to it
 		Engine.RegisterPrefab("UI/Prefabs/UI_Menu", prefab => {
 			Component reward = prefab.GetComponent<UI_Menu>().AreaTalkReadReward;
@@ -651,7 +662,8 @@ public static class Host
 		UISlider slider = t.GetComponent<UISlider>();
 		WebViewObject web = t.GetComponent<WebViewObject>();
 		if (web != null && !web.visibility) web = null;
-		bool shown = t.parent == null || (label != null && !string.IsNullOrEmpty(label.text)) || t.GetComponent<UIButton>() != null || t.GetComponent<UIController>() != null || slider != null || web != null;
+		UI_Finger finger = t.GetComponent<UI_Finger>();
+		bool shown = t.parent == null || (label != null && !string.IsNullOrEmpty(label.text)) || t.GetComponent<UIButton>() != null || t.GetComponent<UIController>() != null || slider != null || web != null || finger != null;
 		if (shown)
 		{
 			text.Append(' ', depth * 2).Append(t.name);
@@ -660,6 +672,8 @@ public static class Host
 			// a slider's position, as its thumb shows it (0 to 1)
 			if (slider != null) text.Append(": ").Append(slider.value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
 			// an open web view: its URL and the page's text as it reads (no head, no tags)
+			// a tutorial finger: what it points at
+			if (finger != null && t.parent != null) text.Append(": on ").Append(t.parent.name);
 			if (web != null) text.Append(": web view ").Append(web.url).Append(" \"").Append(web.page == null ? "(loading)" : System.Text.RegularExpressions.Regex.Replace(System.Text.RegularExpressions.Regex.Replace(web.page, @"(?s)<head>.*</head>|<[^>]*>", " "), @"\s+", " ").Trim()).Append('"');
 			text.Append('\n');
 			depth++;
