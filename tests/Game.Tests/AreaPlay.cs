@@ -68,6 +68,12 @@ internal static class AreaPlay
 	public static void StartQuest(this GameWorld game)
 	{
 		game.Tap("Location", "UI_AreaLocation.OnButton");
+		game.TakeQuest();
+	}
+
+	// on a location's quest list: the (newest) quest, the helper and the deck, and the quest starts
+	public static void TakeQuest(this GameWorld game)
+	{
 		Assert.True(game.Until(() => game.AreaSettled() && game.Find<UI_QuestListItem>() != null), "the quest list");
 		game.Tap("Quest", "UI_QuestListItem.OnButton");
 		Assert.True(game.Until(() => game.AreaSettled() && game.Find<UI_FriendListItem>() != null), "the helpers");

@@ -42,12 +42,7 @@ public class AreaTests
 			game.Press(game.Find<UI_EventBanner>(), "Button EventBanner");
 			Assert.True(game.Until(() => game.AreaSettled() && game.Find<UI_EventLocationListItem>() != null), "the event place");
 			game.Tap("Event", "UI_EventLocationListItem.OnButton");
-			Assert.True(game.Until(() => game.AreaSettled() && game.Find<UI_QuestListItem>() != null), "the event's quests");
-			game.Tap("Quest", "UI_QuestListItem.OnButton");
-			Assert.True(game.Until(() => game.AreaSettled() && game.Find<UI_FriendListItem>() != null), "the helpers");
-			game.Tap("Button", "UI_FriendListItem.OnButton");
-			Assert.True(game.Until(() => game.AreaSettled() && game.Find<UI_DeckListItem>() != null), "the decks");
-			game.Tap("Button (btn_challenge) Deck", "UI_Area.OnButton");
+			game.TakeQuest();
 			Assert.True(game.Until(() => SceneManager.CurrentScene == SceneManager.Scene.InGame), "the event quest starts");
 			Assert.Equal(Master.EventLocationId, Master.GetQuest(player.questId).locationId);
 		}
