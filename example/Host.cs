@@ -671,9 +671,9 @@ public static class Host
 			if (label != null && !string.IsNullOrEmpty(label.text)) text.Append(": \"").Append(System.Text.RegularExpressions.Regex.Replace(label.text, @"\[([0-9a-fA-F]{6}|-)\]", "").Replace("\n", "\\n")).Append('"');
 			// a slider's position, as its thumb shows it (0 to 1)
 			if (slider != null) text.Append(": ").Append(slider.value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
-			// an open web view: its URL and the page's text as it reads (no head, no tags)
 			// a tutorial finger: what it points at
 			if (finger != null && t.parent != null) text.Append(": on ").Append(t.parent.name);
+			// an open web view: its URL and the page's text as it reads (no head, no tags)
 			if (web != null) text.Append(": web view ").Append(web.url).Append(" \"").Append(web.page == null ? "(loading)" : System.Text.RegularExpressions.Regex.Replace(System.Text.RegularExpressions.Regex.Replace(web.page, @"(?s)<head>.*</head>|<[^>]*>", " "), @"\s+", " ").Trim()).Append('"');
 			text.Append('\n');
 			depth++;
