@@ -15,15 +15,23 @@ public static class HostTown
 {
 	public static void Register()
 	{
-		// the town's prefab: its path finding (the town's grid; InGame makes its own)
-		Engine.RegisterPrefab("Town/TownManager", prefab => Part(prefab, "PathFindingManager", typeof(PathFindingManager)));
+		// the town's prefab: its path finding (the town's grid; InGame makes its own); its talk is empty (the
+		// town sets the talk it opens)
+		Engine.RegisterPrefab("Town/TownManager", prefab => {
+			Part(prefab, "PathFindingManager", typeof(PathFindingManager));
+			TownManager town = prefab.GetComponent<TownManager>();
+			Object.DestroyImmediate(town.m_Talk.gameObject, true);
+			town.m_Talk = null;
+		});
 		// the town's panel: a UIPanel, and its menus, which TownManager finds by name
 		Engine.RegisterPrefab("UI/Prefabs/Town/UI_TownPanel", prefab => {
 			prefab.AddComponent<UIPanel>();
 			GameObject main = Part(prefab, "MainMenu", typeof(TownMainMenu));
 			main.transform.Find("shopMenu/caetgoryMenu/decoObject").gameObject.AddComponent<UIButton>();
-			// the visit's friend list (and its back button) opens when the visit button is tapped
-			main.transform.Find("friendListObject").gameObject.SetActive(false);
+			// the visit's friend list (and its back button, which sends its tap to the menu) opens when the visit button is tapped
+			GameObject friendList = main.transform.Find("friendListObject").gameObject;
+			friendList.SetActive(false);
+			Message(Part(friendList, "backButton", typeof(UIButton)), main, "OnClickOdekakeBack");
 			GameObject buildingMenu = Part(prefab, "BuildingMenu", typeof(BuildingMenu));
 			// the obstacle's clearing cost under the destroy button
 			Part(Part(buildingMenu.transform.Find("destroyButton").gameObject, "ValueItem", typeof(Transform)), "ValueLabel", typeof(UILabel));
@@ -31,7 +39,9 @@ public static class HostTown
 			buildingMenu.transform.Find("skipMenu").parent = prefab.transform;
 			buildingMenu.transform.Find("warningMenu").parent = prefab.transform;
 			Part(prefab, "BuildingInfo", typeof(BuildingInfoMenu));
-			Part(prefab, "OdekakeMenu", typeof(OdekakeMenu));
+			// the visit panel's home button sends its tap to the panel
+			GameObject odekake = Part(prefab, "OdekakeMenu", typeof(OdekakeMenu));
+			Message(Part(odekake, "homeButton", typeof(UIButton)), odekake, "OnClickGoHome");
 			Part(prefab, "UI_BuildingConfirm", typeof(UI_BuildingConfirm));
 			Part(prefab, "BuildingMoveMenu", typeof(BuildingMoveMenu));
 			Part(prefab, "UI_CarpenterMenu", typeof(CarpenterMenu));
@@ -55,9 +65,12 @@ public static class HostTown
 			Part(prefab, "Label", typeof(UILabel));
 		});
 		Engine.RegisterPrefab("UI/Prefabs/Town/UI_ProductionValueIcon", prefab => Carry(prefab, typeof(ProductionValueIcon)));
+		// the shop list: its item prefab is an asset of its own, not a row of the list
 		Engine.RegisterPrefab("UI/Prefabs/Town/UI_ShopList", prefab => {
 			Carry(prefab, typeof(ShopBuildingList));
-			Carry(prefab.transform.Find("listItemPrefab").gameObject, typeof(ShopBuildingListItem));
+			GameObject item = prefab.transform.Find("listItemPrefab").gameObject;
+			item.transform.parent = null;
+			Carry(item, typeof(ShopBuildingListItem));
 		});
 		Engine.RegisterPrefab("UI/Prefabs/Town/UI_CompleteLogo", prefab => {
 			Carry(prefab, typeof(CompleteLogo));
@@ -114,6 +127,14 @@ public static class HostTown
 		part.name = name;
 		part.transform.parent = parent.transform;
 		return part;
+	}
+
+	// the button's tap is sent to the target as its handler's message
+	static void Message(GameObject button, GameObject target, string function)
+	{
+		UIButtonMessage message = button.AddComponent<UIButtonMessage>();
+		message.target = target;
+		message.functionName = function;
 	}
 
 	// the prefab carries the script, its serialized fields filled as a blank placeholder's are

@@ -1,6 +1,6 @@
 /*
- * Fills and shows a town-visit panel (the friend's name and level) from a FriendInfo, then loads
- * the friend's card icon asynchronously; its buttons leave for home or toggle walking mode.
+ * Fills and shows a town-visit panel from a FriendInfo, then loads the friend's card icon
+ * asynchronously; its buttons leave for home or toggle walking mode.
  */
 using UnityEngine;
 
@@ -16,7 +16,7 @@ public class OdekakeMenu : MonoBehaviour
 
 	public void Open (FriendInfo info)
 	{
-		this.townNameLabel.text = info.userInfo.name;
+		this.townNameLabel.text = "";
 		this.townLevelLabel.text = Singleton<MessageManager>.I.GetMessage (Message.Common_msg.CMN_LV) + "." + info.userStatus.level;
 
 		this.gameObject.SetActive (true);

@@ -213,6 +213,7 @@ public class TownJobTests
 			{
 				p.follows.Add(game.Server.State.CreatePlayer(Guid.NewGuid().ToString("N")).info.id);
 				friend = game.Server.State.CreatePlayer(Guid.NewGuid().ToString("N"));
+				friend.status.level = 7;
 				p.follows.Add(friend.info.id);
 			});
 			game.Press(Town.MainMenu, "Button", "OnClickOdekake");
@@ -223,7 +224,7 @@ public class TownJobTests
 			Assert.Equal(friend.info.id, Town.OdekakeFriendInfo.userInfo.id);
 			OdekakeMenu odekake = GameWorld.Field<OdekakeMenu>(Town, "odekakeMenu");
 			Assert.True(odekake.gameObject.activeSelf);
-			Assert.Equal(friend.info.name, GameWorld.Field<UILabel>(odekake, "townNameLabel").text);
+			Assert.EndsWith(".7", GameWorld.Field<UILabel>(odekake, "townLevelLabel").text);
 			Assert.False(Town.MainMenu.gameObject.activeSelf);
 			Assert.Same(Singleton<GlobalDataManager>.I.m_FriendCity, Town.Data);
 
