@@ -471,7 +471,7 @@ public static class Host
 	}
 
 	// fields that the prefab leaves empty (its script fills them when it runs): their placeholder children go
-	static void Unset(Component component, params string[] fields)
+	internal static void Unset(Component component, params string[] fields)
 	{
 		foreach (string field in fields)
 		{

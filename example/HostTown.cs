@@ -19,9 +19,7 @@ public static class HostTown
 		// town sets the talk it opens)
 		Engine.RegisterPrefab("Town/TownManager", prefab => {
 			Part(prefab, "PathFindingManager", typeof(PathFindingManager));
-			TownManager town = prefab.GetComponent<TownManager>();
-			Object.DestroyImmediate(town.m_Talk.gameObject, true);
-			town.m_Talk = null;
+			Host.Unset(prefab.GetComponent<TownManager>(), "m_Talk");
 		});
 		// the town's panel: a UIPanel, and its menus, which TownManager finds by name
 		Engine.RegisterPrefab("UI/Prefabs/Town/UI_TownPanel", prefab => {
