@@ -54,7 +54,7 @@ namespace AISystem
 				Vector3 direction = this.owner.transform.position - this.mTarget.transform.position;
 				// Direction runs from the target to the owner, and only the y component of the
 				// rotated result is tested below.
-				Vector3 angle = this.owner.transform.rotation * Util.LookRotation (direction).eulerAngles;
+				Vector3 angle = (Quaternion.Inverse (this.owner.transform.rotation) * Util.LookRotation (direction)).eulerAngles;
 
 				// 指定の角度以内に居るかを判定
 				if (this.minAngle <= angle.y && this.maxAngle >= angle.y) {
