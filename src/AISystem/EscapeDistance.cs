@@ -51,8 +51,8 @@ namespace AISystem
             else
             {
                 // Nothing hit within value units means the whole escape distance is free, which
-                // passes whatever the comparer.
-                return true;
+                // passes every comparer except Less.
+                return comparer != FloatComparer.Less;
             }
 
             switch (comparer)
