@@ -54,9 +54,13 @@ namespace AISystem
 				return this.mTarget > this.value;
 			case FloatComparer.Less:
 				return this.mTarget < this.value;
+			case FloatComparer.GreaterEqual:
+				return this.mTarget >= this.value;
+			case FloatComparer.LessEqual:
+				return this.mTarget <= this.value;
 			}
 
-			// Any comparer other than Greater or Less reaches here and fails.
+			// Any other comparer reaches here and fails.
 			return false;
 		}
 	}
