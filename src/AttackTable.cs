@@ -96,6 +96,7 @@ public class AttackTable {
 
 	public static void Load(string path) {
 		Datas.Clear();
+		AttackTable.keys.Clear();
 		var asset = Resources.Load(path) as TextAsset;
 		if(asset == null) {
 			Debug.LogError(path + " is not found.");
