@@ -800,8 +800,8 @@ public class Building : StageObject
 	/// <returns></returns>
 	private bool GetBuildingPosition(Vector3 pos, BuildingModel.Param info, out int retPosX, out int retPosZ)
 	{
-		retPosX = (int)((Mathf.Ceil(pos.x + (Singleton<GlobalDataManager>.I.townMaster.fieldXMax / 2) * 2) + 1f) / 2f);
-		retPosZ = (int)((Mathf.Ceil(pos.z + (Singleton<GlobalDataManager>.I.townMaster.fieldZMax / 2) * 2) + 1f) / 2f);
+		retPosX = (int)((Mathf.Ceil(pos.x + (Singleton<GlobalDataManager>.I.townMaster.fieldXMax / 2) * 2) + 2f) / 2f);
+		retPosZ = (int)((Mathf.Ceil(pos.z + (Singleton<GlobalDataManager>.I.townMaster.fieldZMax / 2) * 2) + 2f) / 2f);
 
 		if (0 > retPosX)
 		{
@@ -880,7 +880,7 @@ public class Building : StageObject
 
 		if (rz_min > refPosZ)
 		{
-			refPosZ = rz_min - info.gridZ;
+			refPosZ = rz_min;
 		}
 
 		if (rz_max < refPosZ + info.gridZ)
@@ -1136,6 +1136,9 @@ public class Building : StageObject
 
 		if( ProductionValue == nowValue ){
 			// 数値に変化なし
+			if( ProductionValue >= 10 && !productionValueIcon.IsShow() ){
+				productionValueIcon.Show( true, this );
+			}
 			return;
 		}
 
