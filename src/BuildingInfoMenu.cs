@@ -201,7 +201,7 @@ public class BuildingInfoMenu : MonoBehaviour
 
 	private void SetupMaxStatus(MaxStatusType type, BuildingModel.BuildingInfo info)
 	{
-		statusType = StatusType.Production;
+		statusType = StatusType.Max;
 		maxStatusObject.BaseObject.SetActive(true);
 		maxStatusObject.DeckObject.SetActive(false);
 		maxStatusObject.FollowObject.SetActive(false);
@@ -230,6 +230,7 @@ public class BuildingInfoMenu : MonoBehaviour
 
 		weaponStatusObject.AtkValueLabel.text = "+" + info.atkUp.ToString() + "%";
 		weaponStatusObject.DefValueLabel.text = "+" + info.defUp.ToString() + "%";
+		weaponStatusObject.AgiValueLabel.text = "+" + info.agiUp.ToString() + "%";
 		weaponStatusObject.HitValueLabel.text = "+" + info.hitUp.ToString() + "%";
 	}
 
