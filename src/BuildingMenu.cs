@@ -104,7 +104,7 @@ public class BuildingMenu : MonoBehaviour
 
 				var collider = tran.GetComponent<BoxCollider>();
 				totalWidth += collider.size.x;
-				if (i != 0)
+				if (buttonList.Count > 1)
 					totalWidth += 10.0f;
 			}
 			baseObject.transform.localPosition = new Vector3(-(totalWidth * 0.5f), 200.0f);
@@ -115,7 +115,7 @@ public class BuildingMenu : MonoBehaviour
 			foreach (var button in buttonList)
 			{
 				button.localPosition = new Vector3(width, 0.0f);
-				width += button.GetComponent<BoxCollider>().size.x;
+				width += button.GetComponent<BoxCollider>().size.x + 10.0f;
 			}
 
 			if (target.Data.category == 5)
