@@ -46,6 +46,7 @@ public class BuildingTable
 		//名称と実名のキーを取得
 		line = reader.ReadLine ();
 		string[] wordList = line.Split(',');
+		keys.Clear ();
 		for (int i = 0; i < wordList.Length; i++) {
 			keys.Add (wordList [i]);
 		}
@@ -59,7 +60,7 @@ public class BuildingTable
 
 			//コメント行なら飛ばす
 			//最低1つの要素がいる
-			if (w[0].Contains("#")) {
+			if (line.Length == 0 || w[0].Contains("#")) {
 				continue;
 			}
 			for (int i = 0; i < w.Length; ++i) {
