@@ -853,7 +853,7 @@ public class Character : StageObject
 		{
 			return;
 		}
-		this.TargetRotate = Util.LookRotation(this.GetTargetPosition());
+		this.TargetRotate = Util.LookRotation(this.GetTargetPosition() - this.myTransform.position);
 	}
 
 	public virtual CharacterStateMoveToTarget MoveToTarget()
@@ -2391,7 +2391,10 @@ public class Character : StageObject
 		}
 		foreach (Renderer renderer in this.toonRenderers)
 		{
-			renderer.material.SetColor("_AddColor", color);
+			if (renderer != null)
+			{
+				renderer.material.SetColor("_AddColor", color);
+			}
 		}
 	}
 
