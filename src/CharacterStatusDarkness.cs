@@ -75,6 +75,7 @@ public class CharacterStatusDarkness : CharacterStatus
     {
         if (screenEffect != null)
         {
+            screenEffect.gameObject.SetActive(true);
             // 終了エフェクト
             iTween.ValueTo(screenEffect.gameObject, iTween.Hash("from", 1.5f,
                                                                 "to", 30f,
