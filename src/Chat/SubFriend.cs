@@ -13,7 +13,7 @@ namespace Chat
 		public global::Chat.ChatModel.Param param;
 	}
 
-	[SerializeField]
+	[System.Serializable]
 	public class ChatInfo
 	{
 		public int LeaderChara;
