@@ -21,6 +21,7 @@ public abstract class CoopEventEmitter : MonoBehaviour {
         while (true) {
             if (!Singleton<StageManager>.IsValid() || !Singleton<StageManager>.I.IsUserControlable()) {
                 yield return new WaitForEndOfFrame();
+                continue;
             }
 
             var model = CreateCoopEvent();
@@ -32,7 +33,7 @@ public abstract class CoopEventEmitter : MonoBehaviour {
                 }
             }
 
-            yield return new WaitForSeconds(interval);
+            yield return new WaitForSeconds(emissionInterval);
         }
     }
 
