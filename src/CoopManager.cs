@@ -1657,7 +1657,7 @@ public class CoopManager : Singleton<CoopManager>
 
 		if (IsCoop && bAutoRefreshRoomInfo)
 		{
-			StartCoroutine(RefreshRoomInfo());                        
+			StartCoroutine( "RefreshRoomInfo" );                        
 		}
 	}
 
@@ -1744,7 +1744,7 @@ public class CoopManager : Singleton<CoopManager>
 	                clientInfo.slotIndex = currentCounter;
 					clientInfo.accessId  = token;
 					
-					clientInfo.message = Singleton<GlobalDataManager>.I.m_Player.info.comment;
+					clientInfo.message = ( userInfo.userId == Singleton<GlobalDataManager>.I.m_Player.info.id ) ? Singleton<GlobalDataManager>.I.m_Player.info.comment : string.Empty;
                     clientInfo.status = (clientInfo.isOwner) ? ClientStatus.READY : ClientStatus.WAIT;
 					clientInfo.userName  = userInfo.name;
                     clientInfo.level     = userInfo.level;
@@ -1753,7 +1753,8 @@ public class CoopManager : Singleton<CoopManager>
 				// 管理しているクライアントに既にいたら
 				} else
 				{
-					clientInfo = SlotList[currentCounter].clientInfo;
+					clientInfo = findClientInfo;
+					clientInfo.slotIndex = currentCounter;
 				}                 
                 clientInfo.equipment = userInfo.equipment;
 				clientInfo.weapon    = userInfo.weapon;
@@ -1920,6 +1921,16 @@ public class CoopManager : Singleton<CoopManager>
 				IsCoop = true;
 				
 				yield return StartCoroutine( RequestCoroutineConnect( RoomInfo.userLobby.wsHost, GetLocalAccessId(), GetLocalClientInfo().slotIndex ) );
+				
+				// ソケット通信していない状態
+				if ( !Singleton<ValnetixWebSocket>.I.IsConnected() )
+				{
+					if ( onComplete != null )
+					{
+						onComplete( false );
+					}
+					yield break;
+				}
 				
 				Coop_Model_RoomJoin joinPacket = new Coop_Model_RoomJoin();
 				joinPacket.roomId = GetRoomId();
