@@ -86,6 +86,7 @@ public class CutSceneManager : Singleton<CutSceneManager>
         Shader.SetGlobalColor("_HorizontalColor", new Color(0.83137256f, 0.92941177f, 1f, 1f));
 
         this.playingGameObject = cut;
+        this.animator = null;
 
         foreach (var ani in playingGameObject.GetComponentsInChildren<Animator>())
         {
