@@ -166,6 +166,7 @@ public class DamageData
         if (IsCritical)
         {
             HitEfficacy = Efficacy.Excellent;
+            return;
         }
 
         int blockValue = GetGuardValue(attackerWeaponAttribute);
@@ -414,6 +415,7 @@ public class DamageData
         this.HitSE = SoundManager.SE.None;
 
         if (IsGuard) {
+            this.HitSE = SoundManager.SE.guard;
             return;
         }
 
