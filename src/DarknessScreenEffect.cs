@@ -70,12 +70,12 @@ public class DarknessScreenEffect : MonoBehaviour
 
             // 円のサイズ
             var temp = Singleton<CameraManager>.I.root2D.ScreenToWorldPoint(Singleton<CameraManager>.I.root3D.WorldToScreenPoint(distPos));
-            // The far point is scaled by the full panel width and height before its distance to
-            // the center is measured.
-            temp.x *= panelWidth;
-            temp.y *= panelHeight;
+            // The far point is scaled the same way as the center, and twice its distance to the
+            // center gives the circle diameter.
+            temp.x *= panelWidth * 0.5f;
+            temp.y *= panelHeight * 0.5f;
             temp.z = circleCenter.z;    // 中心の算出が補正されているためz情報合わせが必要
-            circleSize = Vector3.Distance(circleCenter, temp);
+            circleSize = Vector3.Distance(circleCenter, temp) * 2f;
         }
 
         // 中央
