@@ -100,6 +100,7 @@ public class DeathFlower : PlacementObject
 		}
 
 		Hp = 0;
+		StopCoroutine("DelayShoot");
 		base.animation.Play("death");
 		state = State.Dead;
 	}
