@@ -70,7 +70,7 @@ public class Door : PlacementObject
 			if (isMoving == true)
 			{
 				Door	door = (owner as Door);
-				if (door.animator.GetCurrentAnimatorStateInfo(0).IsName ("Opening") == true)
+				if (door.animator != null && door.animator.GetCurrentAnimatorStateInfo(0).IsName ("Opening") == true)
 				{
 					door.DoUpdateDynamicGridObstacle();
 					isMoving = false;
@@ -132,7 +132,7 @@ public class Door : PlacementObject
 			if (isMoving == true)
 			{
 				Door	door = (owner as Door);
-				if (door.animator.GetCurrentAnimatorStateInfo(0).IsName ("Closing") == true)
+				if (door.animator != null && door.animator.GetCurrentAnimatorStateInfo(0).IsName ("Closing") == true)
 				{
 					door.DoUpdateDynamicGridObstacle();
 					isMoving = false;
