@@ -244,9 +244,13 @@ public class EffectController : MonoBehaviour
                 }
             }
 
-            if (animatorCache != null)
+            if (animatorCache != null && animatorCache.isActiveAndEnabled && animatorCache.runtimeAnimatorController != null)
             {
-                isWaiting = true;
+                var stateInfo = animatorCache.GetCurrentAnimatorStateInfo(0);
+                if (stateInfo.loop || stateInfo.normalizedTime < 1f || animatorCache.IsInTransition(0))
+                {
+                    isWaiting = true;
+                }
             }
 
             if (timeCounter <= 0)

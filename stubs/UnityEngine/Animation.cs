@@ -178,6 +178,14 @@ namespace UnityEngine
 		internal string m_Name;
 
 		public bool IsName(string name) { return m_Name == name; }
+
+		// no clip plays in the stand-in: a state neither loops nor moves on
+		public bool loop { get { return false; } }
+		public float normalizedTime { get { return 0f; } }
+	}
+
+	public class RuntimeAnimatorController : Object
+	{
 	}
 
 	// keeps its parameters and the state last played
@@ -189,7 +197,11 @@ namespace UnityEngine
 		public void SetBool(string name, bool value) { m_Bools[name] = value; }
 		public bool GetBool(string name) { bool v; return m_Bools.TryGetValue(name, out v) && v; }
 
+		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+
 		public void Play(string stateName) { m_State = stateName ?? ""; }
+
+		public bool IsInTransition(int layerIndex) { return false; }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{

@@ -50,5 +50,7 @@ namespace UnityEngine
 			}
 		}
 
+		public bool isActiveAndEnabled { get { return m_Enabled && gameObject.activeInHierarchy; } }
+
 	}
 }
