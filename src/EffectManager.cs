@@ -107,6 +107,7 @@ public class EffectManager : Singleton<EffectManager>
         }
 
         e.myTransform.parent = parent;
+        e.Parent = parent;
 
         e.LocalScale = e.myTransform.localScale;
         e.LocalRotation = e.myTransform.localRotation;
