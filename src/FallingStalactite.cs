@@ -32,6 +32,7 @@ public class FallingStalactite : PlacementObject
 		if ( Singleton<InGameManager>.IsValid () )
 		{
 			defaultPosition = myTransform.position + Vector3.up * 8.0f;	// 初期位置を上部に移動
+			Ready();
 		}
 		base.Start();
 	}
