@@ -500,6 +500,7 @@ public class FieldModel : MonoBehaviour
 						// 一番左上の地形テクスチャ番号を指定
 						string mapChipPath = GetMapChipPath(chipTextureNo[0]);
 						GameObject obj = CreateMapChip(mapChipPath, x, z);
+						if (obj == null) continue;
 
                         obj.transform.parent = outSideObj.transform;
                         combineObjs.Add(obj);
@@ -509,6 +510,7 @@ public class FieldModel : MonoBehaviour
 						// 一番上の地形テクスチャ番号を指定
 						string mapChipPath = GetMapChipPath(chipTextureNo[x]);
 						GameObject obj = CreateMapChip(mapChipPath, x, z);
+						if (obj == null) continue;
 
                         obj.transform.parent = outSideObj.transform;
                         combineObjs.Add(obj);
@@ -518,6 +520,7 @@ public class FieldModel : MonoBehaviour
 						// 一番右上の地形テクスチャ番号を指定
 						string mapChipPath = GetMapChipPath(chipTextureNo[mapChipXSize - 1]);
 						GameObject obj = CreateMapChip(mapChipPath, x, z);
+						if (obj == null) continue;
 
                         obj.transform.parent = outSideObj.transform;
                         combineObjs.Add(obj);
@@ -571,6 +574,7 @@ public class FieldModel : MonoBehaviour
 						string mapChipPath = GetMapChipPath(chipTextureNo[mapChipXSize * (mapChipZSize - 1)]);
 						
 						GameObject obj = CreateMapChip(mapChipPath, x, z);
+						if (obj == null) continue;
 						obj.transform.parent = outSideObj.transform;
                         combineObjs.Add(obj);
 					}
@@ -579,6 +583,7 @@ public class FieldModel : MonoBehaviour
 						// 一番下の地形テクスチャ番号を指定
 						string mapChipPath = GetMapChipPath(chipTextureNo[mapChipXSize * (mapChipZSize - 1) + x]);
 						GameObject obj = CreateMapChip(mapChipPath, x, z);
+						if (obj == null) continue;
                         obj.transform.parent = outSideObj.transform;
                         combineObjs.Add(obj);
 					}
@@ -588,6 +593,7 @@ public class FieldModel : MonoBehaviour
 						string mapChipPath = GetMapChipPath(chipTextureNo[mapChipXSize * mapChipZSize - 1]);
 
 						GameObject obj = CreateMapChip(mapChipPath, x, z);
+						if (obj == null) continue;
                         obj.transform.parent = outSideObj.transform;
                         combineObjs.Add(obj);
 					}
@@ -1165,10 +1171,10 @@ public class FieldModel : MonoBehaviour
 
 	void OnDestroy()
 	{	
-        if (GetComponent<MeshFilter>())
+        foreach (var combinedMeshFilter in GetComponentsInChildren<MeshFilter>())
         {
-            UnityEngine.Mesh combinedMeshData = GetComponent<MeshFilter>().sharedMesh;
-            UnityEngine.Object.DestroyImmediate(combinedMeshData, true);
+            UnityEngine.Mesh combinedMeshData = combinedMeshFilter.sharedMesh;
+            if (combinedMeshData != null) UnityEngine.Object.DestroyImmediate(combinedMeshData, true);
         }
 		
         // エフェクトの破棄
@@ -1240,6 +1246,18 @@ public class FieldModel : MonoBehaviour
 		{
 			Destroy(attributeTexture);
 			attributeTexture = null;
+		}
+
+		if(miniMapTexture)
+		{
+			Destroy(miniMapTexture);
+			miniMapTexture = null;
+		}
+
+		if(miniMapLineTexture)
+		{
+			Destroy(miniMapLineTexture);
+			miniMapLineTexture = null;
 		}
 	}
 
