@@ -78,6 +78,7 @@ public class FriendAIController : AIControllerBase
         else
         {
             leader = null;
+            LeaderParam.Value = null;
         }
 
         UpdateSensorInside();
