@@ -707,7 +707,11 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 							placementObjectDatas = new PlacementObjectData[max][];
 							for (int i = 0; i < max; i++)
 							{
-								Dictionary<int, PlacementObjectData> dic2 = datas[i];
+								Dictionary<int, PlacementObjectData> dic2;
+								if (!datas.TryGetValue(i, out dic2))
+								{
+									continue;
+								}
 								int num2 = 0;
 								foreach (int key in dic2.Keys)
 								{
