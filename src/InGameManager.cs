@@ -526,12 +526,11 @@ public class InGameManager : Singleton<InGameManager>
                 // stageIdが存在しないステージは無視
                 continue;
             }
-            if (stageMaps.ContainsKey(s.mapId))
+            if (!stageMaps.ContainsKey(s.mapId))
             {
-                continue;
+                // ステージを読み込む
+                yield return StartCoroutine(LoadAsyncStageMapData(s.mapId));
             }
-            // ステージを読み込む
-            yield return StartCoroutine(LoadAsyncStageMapData(s.mapId));
             var stage = new InGameManager.Stage(s, stageMaps[s.mapId]);
             stages.Add(s.stageId, stage);
 
