@@ -146,10 +146,6 @@ public class JaggerStateJump : CharacterState
 
 					step = Step.Stop;
 				}
-				else
-				{
-					time += Singleton<TimeManager>.I.DeltaTime3D;
-				}
 				break;
 			
 			case Step.Stop:
