@@ -101,6 +101,7 @@ public class KingCrabStateIdleWaterDive : CharacterState
                 }
                 else
                 {
+                    timer = 0f;
                     step = Step.Diving;
                 }
 
@@ -112,7 +113,8 @@ public class KingCrabStateIdleWaterDive : CharacterState
                 {
                     timer = 0f;
                     step = Step.Appear;
-                    endPos = new Vector3(owner.TargetObject.myTransform.position.x, defaultPos.y, defaultPos.z);
+                    float appearX = owner.TargetObject != null ? owner.TargetObject.myTransform.position.x : defaultPos.x;
+                    endPos = new Vector3(appearX, defaultPos.y, defaultPos.z);
                     startPos = endPos + Vector3.up * -10f;
 
                     owner.myTransform.position = startPos;
