@@ -69,6 +69,7 @@ public class LocationManager : Singleton<LocationManager>
         {
             Debug.LogError("LocationManger\tStatus\tTimeOut");
             this.CurrentStatus = LocationManager.STATUS.TIME_OUT;
+            Input.location.Stop();
             if (onComplete != null) { onComplete(); }
             yield break;
         }
@@ -77,6 +78,7 @@ public class LocationManager : Singleton<LocationManager>
         {
             Debug.LogError("LocationManger\tStatus\tFailed");
             this.CurrentStatus = LocationManager.STATUS.FAILED;
+            Input.location.Stop();
             if (onComplete != null) { onComplete(); }
             yield break;
         }
