@@ -55,6 +55,7 @@ public class Monster : Character
 	protected virtual void Angry(float time)
 	{
 		angryTime = time;
+		if(angryEffect!=null) { Singleton<EffectManager>.I.Destroy(angryEffect); }
 		angryEffect = Singleton<EffectManager>.I.Create(62, statusTransform);
 		if(angryEffect!=null) {
 			angryEffect.Parent = statusTransform;
