@@ -62,6 +62,7 @@ public class MonsterStateMove : StateBase<Monster>
         int i = 0;
         for (i = 0; i < MaxCheckWalk; ++i)
         {
+            if (i > 0) startCheckY = null;
             owner.TargetRotate = Quaternion.Euler(0, StartCheckY, 0);
             Vector3 toTargetPositionVector = owner.myTransform.position + owner.TargetRotate * Vector3.forward * owner.GetWalkSpeed() * MovingTime;
 
