@@ -94,6 +94,7 @@ public static class MonsterTable {
 			// サーバーに存在があるか、僕らで使うKey
 			line = reader.ReadLine();
 			string[] keys = line.Split(new char[]{','});
+			MonsterTable.keys.Clear();
 			for(int i = 0; i < keys.Length; ++i){
 				MonsterTable.keys.Add(keys[i]);
 			}
@@ -103,7 +104,7 @@ public static class MonsterTable {
 				string[] dataS = line.Split(new char[]{','});
 				Data  dataTmp = new Data ();
 
-				if(dataS[0].Contains("#"))
+				if(line.Length == 0 || dataS[0].Contains("#"))
 					continue;
 
 				for(int i = 0; i < dataS.Length; ++i){
