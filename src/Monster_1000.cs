@@ -184,7 +184,10 @@ public class Monster_1000 : MiddleMonster
 		JaggerStateJump state = new JaggerStateJump(this);
 
 		Vector3 targetPosition;
-		IsEnableJump(JaggerStateJump.TargetDirection.Back, out targetPosition);
+		if(!IsEnableJump(JaggerStateJump.TargetDirection.Back, out targetPosition)) {
+			Idle(false);
+			return;
+		}
 		state.Setup(targetPosition, false);
 
 		StateContext.SetState(state);
