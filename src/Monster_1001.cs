@@ -66,7 +66,9 @@ public class Monster_1001 : MiddleMonster
 	
 	public void DestroySlowArea()
 	{
-		Destroy(slowArea);
+		if( slowArea != null ) {
+			Destroy(slowArea.gameObject);
+		}
 		slowArea = null;
 	}
 	
