@@ -240,12 +240,13 @@ public class Monster_2000 : BossMonster
             pos.Remove(a);
         }
 
-        pos.Sort((StageEvent a, StageEvent b) => {
-            return Random.Range(-1, 2);
-        });
-        pos.Sort((StageEvent a, StageEvent b) => {
-            return Random.Range(-1, 2);
-        });
+        for (int s = pos.Count - 1; s > 0; --s)
+        {
+            int r = Random.Range(0, s + 1);
+            StageEvent tmp = pos[s];
+            pos[s] = pos[r];
+            pos[r] = tmp;
+        }
 
         // 生成数を決める
         int createNum = Mathf.Min(Random.Range(1, 3), pos.Count - 1);
