@@ -31,7 +31,7 @@ public partial class Monster_2001 : BossMonster
             BoxCollider bc = (BoxCollider)collision.GetComponent(typeof(BoxCollider));
             ac.SetCollisionData(2.5f + (i * 0.25f), bc.center, bc.size, 100, Hit);
             ac.attacker = this; // 主を手動で設定する
-            Vector3 targetPos = TargetObject.GetWeakPointTransform(null).position;
+            Vector3 targetPos = TargetObject != null ? TargetObject.GetWeakPointTransform(null).position : myTransform.position;
             targetPos.y = height;
             // ヘイトをあわせる
             if ( i == targetId )
