@@ -72,7 +72,7 @@ public class OperationQueue : MonoBehaviour
                 }
             }
 
-            _waitingOperations = _waitingOperations.Except(operations).ToList();
+            _waitingOperations.RemoveAll(o => operations.Contains(o));
         }
     }
 }
