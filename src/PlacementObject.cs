@@ -182,7 +182,7 @@ public class PlacementObject : StageEvent
 
 		InGameManager.PlacementObject	placementData = baseData as InGameManager.PlacementObject;
 
-		if( placementData.generateData != null )
+		if( placementData.isMain && placementData.generateData != null )
 		{
 			questData.hp = questData.maxHp = placementData.generateData.hp;
 		}
