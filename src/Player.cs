@@ -540,16 +540,12 @@ public class Player : Character {
 				hasPinch = true;
 				pinchHpRate = passiveSkill.PinchHpRate;
 				pinchStatusBoostRate = passiveSkill.PinchStatusBoostRate;
-			} else {
-				hasPinch = false;
 			}
 			// HP満タン
 			if (passiveSkill.HasHpEnough) {
 				hasHpEnough = true;
 				enoughHpRate = passiveSkill.EnoughHpRate;
 				enoughHpStatusBoostRate = passiveSkill.EnoughStatusBoostRate;
-			} else {
-				hasHpEnough = false;
 			}
 			// ねばる
 			if (passiveSkill.HasPatience) {
@@ -1212,16 +1208,16 @@ public class Player : Character {
         if (tmpDamage <= 0) {
             tmpDamage = 1;
         }
-        // ねばる分
-		if (HasPatience && Hp >= PatienceHp && tmpDamage > Hp) {
-            tmpDamage = Hp - 1;
-        }
         // 「弓の距離」補正値でのダメージ補正
         float bowDistanceCorrection = GetBowDistanceCorrection(damage);
         tmpDamage = CalculateCorrectionDamage(damage, tmpDamage, bowDistanceCorrection);
         // 「剣のピタ当て」補正値でのダメージ補正
         float hitNumCorrection = GetSwordHitNumCorrection(damage);
         tmpDamage = CalculateCorrectionDamage(damage, tmpDamage, hitNumCorrection);
+        // ねばる分
+		if (HasPatience && Hp >= PatienceHp && tmpDamage > Hp) {
+            tmpDamage = Hp - 1;
+        }
         return tmpDamage;
     }
 
