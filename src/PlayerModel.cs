@@ -67,7 +67,7 @@ public class PlayerModel : BaseModel
 			foreach (var deck in decks) {
 				// Decks are searched in list order, so the first deck holding a unit with this
 				// card ID wins; null if no deck has one.
-				var hero = deck.units.Find (o => o.Card.cardId == 10100000);
+				var hero = deck.units.Find (o => o.Card != null && o.Card.cardId == 10100000);
 				if (hero != null) {
 					return hero;
 				}
