@@ -67,7 +67,7 @@ public class PlayerStateMove : CharacterState
         }
         else
         {
-            if (player.MoveState == Character.MoveStateType.Walk)
+            if (player.MoveState != Character.MoveStateType.Run)
             {
                 player.MoveState = Character.MoveStateType.Run;
             }
