@@ -124,7 +124,7 @@ public class ResourceManager : Singleton<ResourceManager> {
 	/// <param name="isPreload"></param>
 	public void LoadAsyncRequest( List<string> paths, Object owner, System.Action<AssetsModel> onComplete = null,
 		bool isAssetLoad = true, bool isPreload = false ) {
-		StartCoroutine( LoadAsync( paths, owner, onComplete, isAssetLoad, false ) );
+		StartCoroutine( LoadAsync( paths, owner, onComplete, isAssetLoad, isPreload ) );
 	}
 
 	public IEnumerator LoadAsync( List<string> paths, Object owner, System.Action<AssetsModel> onComplete = null,
@@ -169,6 +169,7 @@ public class ResourceManager : Singleton<ResourceManager> {
 			yield return new WaitForEndOfFrame();
 		}
 		if( !m_isPreloadContinuation ) {
+			if( onComplete != null ) { onComplete(); }
 			yield break;
 		}
 
@@ -195,6 +196,7 @@ public class ResourceManager : Singleton<ResourceManager> {
 				if ( null != stageDataAsset ) {
 					stageDataAsset.UnloadAssetBundle( true );
 				}
+				if( onComplete != null ) { onComplete(); }
 				yield break;
 			}
 			while ( NetworkManager.I.IsConnecting() && m_isPreloadContinuation ) {
@@ -206,6 +208,7 @@ public class ResourceManager : Singleton<ResourceManager> {
 				if ( null != stageDataAsset ) {
 					stageDataAsset.UnloadAssetBundle( true );
 				}
+				if( onComplete != null ) { onComplete(); }
 				yield break;
 			}
 
@@ -226,6 +229,7 @@ public class ResourceManager : Singleton<ResourceManager> {
 				if ( null != fieldTableAsset ) {
 					fieldTableAsset.UnloadAssetBundle( true );
 				}
+				if( onComplete != null ) { onComplete(); }
 				yield break;
 			}
 
@@ -243,6 +247,7 @@ public class ResourceManager : Singleton<ResourceManager> {
 				if ( null != fieldTableAsset ) {
 					fieldTableAsset.UnloadAssetBundle( true );
 				}
+				if( onComplete != null ) { onComplete(); }
 				yield break;
 			}
 			while ( NetworkManager.I.IsConnecting() && m_isPreloadContinuation ) {
@@ -257,6 +262,7 @@ public class ResourceManager : Singleton<ResourceManager> {
 				if ( null != fieldTableAsset ) {
 					fieldTableAsset.UnloadAssetBundle( true );
 				}
+				if( onComplete != null ) { onComplete(); }
 				yield break;
 			}
 
@@ -288,6 +294,7 @@ public class ResourceManager : Singleton<ResourceManager> {
 					if ( null != fieldTableAsset ) {
 						fieldTableAsset.UnloadAssetBundle( true );
 					}
+					if( onComplete != null ) { onComplete(); }
 					yield break;
 				}
 			}
@@ -320,6 +327,7 @@ public class ResourceManager : Singleton<ResourceManager> {
 					if ( null != fieldTableAsset ) {
 						fieldTableAsset.UnloadAssetBundle( true );
 					}
+					if( onComplete != null ) { onComplete(); }
 					yield break;
 				}
 			}
@@ -359,6 +367,7 @@ public class ResourceManager : Singleton<ResourceManager> {
 						if ( null != fieldTableAsset ) {
 							fieldTableAsset.UnloadAssetBundle( true );
 						}
+						if( onComplete != null ) { onComplete(); }
 						yield break;
 					}
 				}
@@ -404,6 +413,7 @@ public class ResourceManager : Singleton<ResourceManager> {
 					if ( null != fieldTableAsset ) {
 						fieldTableAsset.UnloadAssetBundle( true );
 					}
+					if( onComplete != null ) { onComplete(); }
 					yield break;
 				}
 			}
@@ -418,6 +428,7 @@ public class ResourceManager : Singleton<ResourceManager> {
 		m_isPreloadContinuation = false;
 		IsPreloadInGameAsset    = false;
 		IsNotCareInGameError    = false;
+		if( onComplete != null ) { onComplete(); }
 	}
 
 	public void CancelInGameGenerateQuest() {
@@ -592,7 +603,7 @@ public class ResourceManager : Singleton<ResourceManager> {
 			string requestURL   = NetworkManager.GetRequestURL( path );
 
 			int version        = NetworkManager.GetAssetVersion( path );
-			bool isCachedAsset = NetworkManager.UseAssetBundle && Caching.IsVersionCached( requestURL, version );
+			bool isCachedAsset = !NetworkManager.UseAssetBundle || Caching.IsVersionCached( requestURL, version );
 			if( !isCachedAsset ) {
 				// アセットを削除する
 				RemoveAsset( path );

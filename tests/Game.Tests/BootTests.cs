@@ -84,7 +84,8 @@ public class BootTests
 			OutGameManager.I.ChangeScene(OutGameManager.Scene.StartupDownload);
 			Assert.True(game.Until(() => OutGameManager.I.GetCurrentScene() == OutGameManager.Scene.StartupDownload));
 			Assert.True(game.Until(() => OutGameManager.I.GetCurrentScene() != OutGameManager.Scene.StartupDownload));
-			Assert.Equal(2, NetworkManager.I.requestCompleteNum);
+			// Data/Effect.bytes is loaded already (EffectManager) and is not loaded again
+			Assert.Equal(1, NetworkManager.I.requestCompleteNum);
 			Assert.Equal(OutGameManager.Scene.Dream, OutGameManager.I.GetCurrentScene());
 		}
 	}
