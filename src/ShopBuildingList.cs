@@ -266,6 +266,7 @@ public class ShopBuildingList : MonoBehaviour
 		}
 
 		this.itemList.Clear();
+		this.buildingItems.Clear();
 	}//DestroyShopBuildingList
 
 	/// <summary>
