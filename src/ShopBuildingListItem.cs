@@ -168,6 +168,7 @@ public class ShopBuildingListItem : MonoBehaviour
 
 		// 所持数が最大数を超えていた場合選択不可グレー画像を表示
 		bool isAvailable = true;
+		this.buildNum.color = Color.white;
 		// Reaching the limit already locks the entry: with 3 built and bNum 3, the count turns
 		// red.
 		if (buildable.bNum <= num)
