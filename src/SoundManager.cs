@@ -680,6 +680,7 @@ public class SoundManager : Singleton<SoundManager>
 			
 			yield return new WaitForSeconds (waitTime);
 		}
+		m_AudioSourceBGM.Stop();
 	}
 	
 	void PlayBGM(BGM index, bool isLoop, System.Action onPlay = null)
@@ -691,6 +692,7 @@ public class SoundManager : Singleton<SoundManager>
 		
 		if(m_LastBgmIndex == index)
 		{
+			m_AudioSourceBGM.volume = Singleton<GlobalDataManager>.I.m_Config.volumeBgm;
 			if(!m_AudioSourceBGM.isPlaying)
 			{
 				m_AudioSourceBGM.Play();
@@ -823,7 +825,7 @@ public class SoundManager : Singleton<SoundManager>
 		string base_path = "Sound/SE";
 		if (isLocal)
 		{
-			clip = Resources.Load(base_path + name) as AudioClip;
+			clip = Resources.Load(base_path + "/" + name) as AudioClip;
 		}else{
 			string path = base_path + "/" + name + ".wav";
 			if (!NetworkManager.UseAssetBundle) {
