@@ -7,6 +7,8 @@ public class StageManagerStateSetting : StageManagerStateBase {
 
 	private float elapsedTimer;
 
+	private bool isStopMatchRequested;
+
 	private const float COOP_SETTING_TIME_OUT = 90f;
 
 	/// <summary>
@@ -43,7 +45,8 @@ public class StageManagerStateSetting : StageManagerStateBase {
 			if( Singleton<CoopManager>.I.IsValidPlayersSettingCompleteStatus() ){
       			owner.StateContext.SetState(new StageManagerStateStageIn(owner));
 			}else{
-				if( COOP_SETTING_TIME_OUT <= elapsedTimer ){
+				if( !isStopMatchRequested && COOP_SETTING_TIME_OUT <= elapsedTimer ){
+					isStopMatchRequested = true;
 					// 時間切れなのでCoop Matchを解消
 					Singleton<CoopManager>.I.StopMatch(()=>{
 
