@@ -1090,7 +1090,10 @@ public class StageObject : MonoBehaviour
 
         // ITweenなどの処理ができるAttackオブジェクトをアタッチする。
 		AttackCollision attackCollision = obj.AddComponent< AttackCollision >();
-		bullet.attackCollision = attackCollision;
+		if (bullet != null)
+		{
+			bullet.attackCollision = attackCollision;
+		}
 
 		// AttackColliderのアトリビュート設定
 		SetupShootAttackCollision(attackCollision, data.lifeTime, hitData, attackValue, hit, equipWeapon);
@@ -1108,7 +1111,10 @@ public class StageObject : MonoBehaviour
 			trail.transform.localScale = Vector3.one;
 		}
 
-		bullet.Setup(data);
+		if (bullet != null)
+		{
+			bullet.Setup(data);
+		}
 
 		// 自分が出した弾のうちいずれかがヒットしたかどうかを判定するため
 		IsShoot = true;
