@@ -105,6 +105,14 @@ public class StepOnSwitch : SwitchBase
 			}
 		}
 
+		for (int i = usersOnMyself.Count - 1; i >= 0; i--)
+		{
+			if (!characters.Contains(usersOnMyself[i]))
+			{
+				StepOut(usersOnMyself[i]);
+			}
+		}
+
         //switchの状態更新
         UpdateSwitchState();
 	}
