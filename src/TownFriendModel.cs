@@ -855,15 +855,15 @@ public class UserStatusModel : BaseModel
         public System.DateTime BoostEndDate
         {
             // Recomputed on every read. It looks up the timezone id, formats the zone's base
-            // offset with zzz, and parses the date with that offset appended. If anything throws,
-            // such as an unknown id, or a negative offset that the DateTime constructor rejects,
+            // offset as signed hours and minutes, and parses the date with that offset appended.
+            // If anything throws, such as an unknown id,
             // it parses the date alone. date must match yyyy-MM-dd HH:mm:ss under the invariant
             // culture, or the fallback throws too.
             get {
                 try {
                     System.TimeZoneInfo timeZone = System.TimeZoneInfo.FindSystemTimeZoneById(boostEndDate.timezone);
-                    System.DateTime offset = new System.DateTime(timeZone.BaseUtcOffset.Ticks);
-                    string dateStr = boostEndDate.date + " " + offset.ToString("zzz");
+                    System.TimeSpan offset = timeZone.BaseUtcOffset;
+                    string dateStr = boostEndDate.date + " " + (offset < System.TimeSpan.Zero ? "-" : "+") + offset.ToString("hh\\:mm");
                     return System.DateTime.ParseExact(dateStr, "yyyy-MM-dd HH:mm:ss zzz", System.Globalization.CultureInfo.InvariantCulture);
                 } catch {
                     return System.DateTime.ParseExact(boostEndDate.date, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
