@@ -475,7 +475,7 @@ public class TownManager : Singleton<TownManager>
 		yield return StartCoroutine(Singleton<CharacterManager>.I.LoadCardModels(cards));
 		yield return StartCoroutine(Singleton<CharacterManager>.I.LoadCarpenter());
 		yield return StartCoroutine(SetupData());
-		yield return StartCoroutine(SetupFieldModel(Singleton<GlobalDataManager>.I.m_Player.town.regionId));
+		yield return StartCoroutine(SetupFieldModel(Data.regionId));
 		yield return new WaitForEndOfFrame();
 
 		SetupPathFinding();
@@ -957,12 +957,12 @@ public class TownManager : Singleton<TownManager>
 
 		if (0 < RoadPosList.Count)
 		{
-			roadIdx = UnityEngine.Random.Range(0, RoadPosList.Count - 1);
+			roadIdx = UnityEngine.Random.Range(0, RoadPosList.Count);
 			pos = Building.GetFieldPosition(RoadPosList[roadIdx].posX, RoadPosList[roadIdx].posZ);
 		}
 		else
 		{
-			roadIdx = UnityEngine.Random.Range(0, RegionPosList.Count - 1);
+			roadIdx = UnityEngine.Random.Range(0, RegionPosList.Count);
 			pos = Building.GetFieldPosition(RegionPosList[roadIdx].posX, RegionPosList[roadIdx].posZ);
 		}
 
@@ -1555,7 +1555,7 @@ public class TownManager : Singleton<TownManager>
 			if (max < i)
 				max = i;
 		}
-		if (-1 == min && -1 != max)
+		if (-1 == min || -1 == max)
 		{
 			return (false);
 		}
@@ -2078,7 +2078,10 @@ public class TownManager : Singleton<TownManager>
 							sel => 
 							{
 								if (sel == Dialog.Result.Yes)
+								{
+									--target.Level;
 									RequestServerLevelupBuilding(target);
+								}
 								else
 									SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
 							}
@@ -2108,7 +2111,10 @@ public class TownManager : Singleton<TownManager>
 							sel => 
 							{
 								if (sel == Dialog.Result.Yes)
+								{
+									--target.Level;
 									RequestServerLevelupBuilding(target);
+								}
 								else
 									SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
 							}
