@@ -32,7 +32,7 @@ public class TownRegionCarpenterController : ControllerBase
         switch (Step)
         {
             case StepID.Appar:
-                Vector3 diff = Singleton<TownManager>.I.CityBases.ModelObject.transform.position - owner.myTransform.position;
+                Vector3 diff = Singleton<TownManager>.I.CityBases.GetFrontPosition() - owner.myTransform.position;
                 if (diff.sqrMagnitude < 0.25f)
                 {
                     owner.MovePos(TargetPosition, true);
@@ -55,7 +55,7 @@ public class TownRegionCarpenterController : ControllerBase
                 break;
 
             case StepID.ReturnToAjito:
-                diff = Singleton<TownManager>.I.CityBases.ModelObject.transform.position - owner.myTransform.position;
+                diff = Singleton<TownManager>.I.CityBases.GetFrontPosition() - owner.myTransform.position;
                 if (diff.sqrMagnitude < 0.25f)
                 {
                     owner.MovePos(Singleton<TownManager>.I.CityBases.ModelObject.transform.position, false);
