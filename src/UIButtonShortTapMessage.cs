@@ -30,7 +30,7 @@ public class UIButtonShortTapMessage : MonoBehaviour
 
         if (string.IsNullOrEmpty(this.m_FunctionName))
         {
-            m_FunctionName = "OnClickDragArea";
+            m_FunctionName = "OnShortTap";
         }
 
         if (m_Target == null)
