@@ -51,7 +51,7 @@ public class UIInputWcatValidation : MonoBehaviour
         {
             if (Char.IsSurrogate(source, i))
             {
-                source = source.Remove(i, 2);
+                source = source.Remove(i, Char.IsSurrogatePair(source, i) ? 2 : 1);
                 source = source.Insert(i, "*");
                 return Validation(source);
             }
