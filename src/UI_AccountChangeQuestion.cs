@@ -18,6 +18,7 @@ public class UI_AccountChangeQuestion : MonoBehaviour
 	public void Open( Action onComplete )
 	{
 		// 秘密の質問を追加
+		popupListSecretQuestion.items.Clear();
 		popupListSecretQuestion.items.Add( Singleton<MessageManager>.I.GetMessage( Message.Common_msg.SECRET_Q_1 ) );
 		popupListSecretQuestion.items.Add( Singleton<MessageManager>.I.GetMessage( Message.Common_msg.SECRET_Q_2 ) );
 		popupListSecretQuestion.items.Add( Singleton<MessageManager>.I.GetMessage( Message.Common_msg.SECRET_Q_3 ) );
