@@ -322,7 +322,7 @@ public partial class UI_Area : UIController {
 			if( m_EventLocationListItems.Count<1 ) { CompAnimeA(); }
 			else 
 			{
-				int LASTIDX = ((m_EventLocationListItems.Count<EventLocationListItemTweenCount) ? m_EventLocationListItems.Count-1 : EventLocationListItemTweenCount-1);
+				int LASTIDX = m_EventLocationListItems.Count-1;
 				
 				foreach( var p in m_EventLocationListItems.Select((v,i)=>new{v,i}) )
 				{
@@ -557,7 +557,7 @@ public partial class UI_Area : UIController {
 							"time", m_EaseTimeListItemIn, 
 							"delay", (m_DelayTimeListItem * p.i), 
 							"easetype", m_EaseTypeListItemIn, 
-							"oncomplete", ( p.i < LASTIDX ? CompAnimeAnmy : CompAnimeA )
+							"oncomplete", ( p.i != LASTIDX ? CompAnimeAnmy : CompAnimeA )
 							) );
 					}
 				}
@@ -907,6 +907,7 @@ public partial class UI_Area : UIController {
 					
 				};
 				
+				if( m_FriendListItems.Count==0 ) { CompAnimeA(); }
 				foreach( var p in m_FriendListItems.Select((v,i)=>new{v,i}) )
 				{
 					iTween.MoveTo( p.v.gameObject, iTween.Hash(
@@ -2633,10 +2634,13 @@ public partial class UI_Area : UIController {
 			if( null != onComplete ) onComplete( ret.result );
 			break;
 		default:
+			bool retry = false;
 			Singleton<UIManager>.I.CommonUI.OpenDialog( Dialog.Type.YesNo, ret.Error, sel => {
-				if( sel == Dialog.Result.Yes ) StartCoroutine( RequestDailyBonus( onComplete ) );
+				if( sel == Dialog.Result.Yes ) retry = true;
 				else SceneManager.ChangeOutGame( OutGameManager.Scene.Fatal );
 			});
+			while( !retry ) yield return null;
+			yield return StartCoroutine( RequestDailyBonus( onComplete ) );
 			break;
 		}
 	}
