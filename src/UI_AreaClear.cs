@@ -93,6 +93,7 @@ public class UI_AreaClear : MonoBehaviour {
 
 	IEnumerator CloseImp()
 	{
+		isOpen = false;
 		messageObject.SetActive( false );
 
 		logoAnimation.Play( "OUT" );
