@@ -13,7 +13,7 @@ public class UI_BAN : MonoBehaviour {
 			int userId = 0 < Singleton<GlobalDataManager>.I.m_Player.info.id ? Singleton<GlobalDataManager>.I.m_Player.info.id : m_UserId;
 			string userLevel = 0 < Singleton<GlobalDataManager>.I.m_Player.status.level ? Singleton<GlobalDataManager>.I.m_Player.status.level.ToString() : string.Empty;
 			string userName = Singleton<GlobalDataManager>.I.m_Player.info.name;
-			string now = System.DateTime.Now.ToString ( "yyyy/MM/dd hh:mm:ss" );
+			string now = System.DateTime.Now.ToString ( "yyyy/MM/dd HH:mm:ss" );
 			string advancedUserMail = Singleton<GlobalDataManager>.I.m_Player.info.advancedUserMail;
 			string agent = NetworkNative.getDefaultUserAgent();
 			string versionName = NetworkNative.getNativeVersionName();
