@@ -182,7 +182,7 @@ public class UI_BuildingConfirmParam : MonoBehaviour
 				{
 					this.maxStatusObject.DeckNowObject.SetActive( false );
 					this.maxStatusObject.DeckkUpObject.SetActive( true );
-					this.maxStatusObject.DeckNowValueLabel.text		 = nextInfo.defUp.ToString();
+					this.maxStatusObject.DeckNowValueLabel.text		 = nextInfo.costUp.ToString();
 					this.maxStatusObject.DeckPrevValueLabel.text	 = deckMaxCost.ToString() + "(+0)";
 					this.maxStatusObject.DeckNextValueLabel.text	 = (deckMaxCost + nextInfo.costUp).ToString() + "(+" + nextInfo.costUp.ToString() + ")";
 				}
