@@ -70,7 +70,7 @@ public class UI_CitizenIcon : MonoBehaviour {
 		nameLabel.text = string.Format( Singleton<MessageManager>.I.GetMessage( Message.Common_msg.TOWN_GREET_NAME_FORMAT ), card.name );
 
 		//カードの顔アイコンを表示
-		faceIconObject.gameObject.SetActive( false );
+		faceIconObject.gameObject.SetActive( true );
 		loveSprite.gameObject.SetActive( false );
 		eventSprite.gameObject.SetActive( false );
 
