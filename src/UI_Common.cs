@@ -48,7 +48,7 @@ public class UI_Common : UIController {
 			m_ShowValue = Mathf.Clamp01(m_ShowValue);
 
 			isShow = (m_ShowValue > 0)  && Singleton<NetworkManager>.I.IsNotPreload();
-			m_SpriteBG.gameObject.SetActive( isShow );
+			m_SpriteBG.gameObject.SetActive( isShow || mState != State.None );
 			
 			System.Action onCompleteLoading = () => {
 				m_SpriteBG.alpha = 0;
