@@ -14,6 +14,7 @@ public class UI_CommonBG : MonoBehaviour {
 	[SerializeField]
 	private Texture m_TextureCommonBG;
 	private float m_height;
+	private float m_heightLocationImg;
 	/// <summary>
 	/// Original pixel heights cached by Init; later adjustments measure against these, not the
 	/// widget's current size.
@@ -37,10 +38,11 @@ public class UI_CommonBG : MonoBehaviour {
 
 	public float HeightLocationImg {
 		get {
-			return m_height;
+			return m_heightLocationImg;
 		}
 		set {
 			AdjustLocationHeight(value);
+			m_heightLocationImg = value;
 		}
 	}
 	// Use this for initialization
@@ -106,7 +108,7 @@ public class UI_CommonBG : MonoBehaviour {
 		
 		Rect rect;
 		rect = m_TextureLocation.uvRect;
-		m_Texture.uvRect = new Rect(rect.xMin, offsetUV , rect.width, rect.height);
+		m_TextureLocation.uvRect = new Rect(rect.xMin, offsetUV , rect.width, rect.height);
 
 		// The bar sits one original location-image height below the image's new position.
 		m_SpriteBar.transform.localPosition = m_TextureLocation.transform.localPosition + Vector3.down*heightTextureLocationImage;
