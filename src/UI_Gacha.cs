@@ -151,7 +151,7 @@ public class UI_Gacha : UIController {
 	private GameObject        m_Finger;
 	/// <summary>
 	/// Reassigned for every character offer row that OpenCharaGachaPage builds, so after the loop
-	/// it holds the last offer row. The repeat draw on the result page reads its m_GachaMaster.
+	/// it holds the last offer row.
 	/// </summary>
 	public UI_GachaCharaCrystal uiCharaGacha;
 	public GameObject         topButtonRoot;
@@ -1543,11 +1543,11 @@ public class UI_Gacha : UIController {
 			if (!Singleton<UIManager>.I.CommonUI.FrontalCollider){
 				Singleton<UIManager>.I.CommonUI.FrontalCollider = true;
 				
-				// A repeat draw uses the offer held by uiCharaGacha. On success the result object
+				// A repeat draw uses CurrentGachaMaster. On success the result object
 				// is destroyed and the new reveal takes over. In both cases the block is cleared
 				// and the jewel label is refreshed with the new balance.
 				if (ret) {
-					this.RequestCharaGacha( uiCharaGacha.m_GachaMaster, (b) =>{
+					this.RequestCharaGacha( CurrentGachaMaster, (b) =>{
 						if (!b) {
 							Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
 						} else {
@@ -1759,9 +1759,9 @@ public class UI_Gacha : UIController {
 		m_ObjGachaWeaponBG.SetActive(false);
 		Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
 		
-		// True only when the player's stock holds no weapon with the result's wId at this moment;
-		// it drives the new mark on the logo.
-		bool isNew = 0 > Singleton<GlobalDataManager>.I.m_Player.stockWeapons.FindIndex((WeaponModel.Param o) => o.wId == this.m_GachaWeaponResult.weapon.wId);
+		// True only when the player's stock holds no weapon with the result's wId other than the
+		// one just drawn; it drives the new mark on the logo.
+		bool isNew = (this.m_GachaWeaponResult.presentFlag ? 0 : 1) >= Singleton<GlobalDataManager>.I.m_Player.stockWeapons.FindAll((WeaponModel.Param o) => o.wId == this.m_GachaWeaponResult.weapon.wId).Count;
 		string pathBGTextureNormal     = "OutGame/WeaponGacha/Textures/bukigachakamado.png";
 		string pathBGTextureSilver     = "OutGame/WeaponGacha/Textures/bukigachakamado_silver.png";
 		string pathBGTextureGold       = "OutGame/WeaponGacha/Textures/bukigachakamado_gold.png";

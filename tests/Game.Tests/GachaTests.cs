@@ -60,6 +60,9 @@ public class GachaTests
 			game.Press(game.Find<UI_GachaWeaponCrystal>(), "Button Exec");
 			game.Answer("Yes");
 			Assert.True(game.Until(() => GameWorld.Field<GameObject>(gacha, "m_PageActing").activeSelf), "the reveal plays");
+			GameObject logo = null;
+			Assert.True(game.Until(() => (logo = GameWorld.Field<GameObject>(gacha, "m_ObjGachaEffectRarity")) != null), "the rarity logo");
+			Assert.True(logo.transform.Find("new").gameObject.activeSelf, "the new weapon's mark");
 			game.Press(gacha, "Page Acting");
 			Assert.True(game.Until(() => game.Find<UI_GachaWeaponResult>() != null && Shown()), "the result is shown");
 
