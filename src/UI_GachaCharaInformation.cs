@@ -51,7 +51,7 @@ public class UI_GachaCharaInformation : MonoBehaviour
         modelBasePlate.gameObject.SetActive(false);
         button.transform.localPosition = new Vector3(0.0f, -84.0f, 0.0f);
         isSimple = true;
-        bg.width = 220;
+        bg.height = 220;
     }
 
     public void ChangeDispMode()
