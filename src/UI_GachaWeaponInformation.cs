@@ -34,9 +34,9 @@ public class UI_GachaWeaponInformation : MonoBehaviour
     private void OnUpdateOpen(float value)
     {
         // The UV height grows from 0.00001 to 1 and the color goes from clear white to opaque
-        // black, so at 0.5 the UV height is about 0.5 and the color is (0.5, 0.5, 0.5, 0.5).
+        // white, so at 0.5 the UV height is about 0.5 and the color is (1, 1, 1, 0.5).
         modelView.uvRect = new Rect(0f, 0f, 1f, Mathf.Lerp(0.00001f, 1.0f, value));
-        modelView.color = Color.Lerp(new Color(1f, 1f, 1f, 0f), new Color(0f, 0f, 0f, 1f), value);
+        modelView.color = Color.Lerp(new Color(1f, 1f, 1f, 0f), new Color(1f, 1f, 1f, 1f), value);
     }
 
     // Use this for initialization
