@@ -80,13 +80,19 @@ public class UI_GiftMenu : MonoBehaviour {
 					itemInfos[i].invalidFade.gameObject.SetActive( true );
 					// PingPong cycles the count and its label between a fixed color and red, one
 					// second each way.
-					TweenColor tween = itemInfos[i].posessionCount.gameObject.AddComponent<TweenColor>();
+					TweenColor tween = itemInfos[i].posessionCount.GetComponent<TweenColor>();
+					if ( tween == null ) {
+						tween = itemInfos[i].posessionCount.gameObject.AddComponent<TweenColor>();
+					}
 					tween.from = new Color( 0.2901961f, 0.21568628f, 0.0f, 1.0f );
 					tween.to = Color.red;
 					tween.duration = 1.0f;
 					tween.style = UITweener.Style.PingPong;
 
-					tween = itemInfos[i].posessionLabel.gameObject.AddComponent<TweenColor>();
+					tween = itemInfos[i].posessionLabel.GetComponent<TweenColor>();
+					if ( tween == null ) {
+						tween = itemInfos[i].posessionLabel.gameObject.AddComponent<TweenColor>();
+					}
 					tween.from = new Color( 0.2901961f, 0.21568628f, 0.0f, 1.0f );
 					tween.to = Color.red;
 					tween.duration = 1.0f;
