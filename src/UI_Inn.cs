@@ -2393,6 +2393,7 @@ public class UI_Inn : UIController
 
         editList.Open(possessionWeapons, equipments, editUnit);
 
+        var prevOnChangeScene = Singleton<OutGameManager>.I.m_OnChangeScene;
         Singleton<OutGameManager>.I.m_OnChangeScene = oncomplete =>
             {
                 editList.m_OnClose = (weapon) =>
@@ -2423,7 +2424,7 @@ public class UI_Inn : UIController
 
         editList.m_OnClose = (weapon) =>
             {
-                Singleton<OutGameManager>.I.m_OnChangeScene = null;
+                Singleton<OutGameManager>.I.m_OnChangeScene = prevOnChangeScene;
 
                 var SnatchedPossession = weapon != null && weapon.uwId != editUnit.Weapon.uwId;
                 if (SnatchedPossession)
@@ -2465,7 +2466,7 @@ public class UI_Inn : UIController
 
     void LoadCharacterWeapon(WeaponModel.Param weapon, System.Action onClose = null)
     {
-        var info = this.m_InnCharacterInfos.Where(i => i.m_Unit.Weapon.uwId == weapon.uwId).FirstOrDefault();
+        var info = this.m_InnCharacterInfos.Where(i => i.m_Unit != null && i.m_Unit.Weapon.uwId == weapon.uwId).FirstOrDefault();
         if (info == null)
         {
             if (onClose != null)
@@ -2508,6 +2509,7 @@ public class UI_Inn : UIController
                             SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
                         }
                     });
+                    return;
                 }
 
                 info.m_Character.CleanupWeapon();
