@@ -72,7 +72,7 @@ public class UI_Intro : UIController
 		{
 			if( m_ObjPrologue == null || m_TargetAnimator == null )
 			{
-				ChangeNext();
+				if( m_State != State.FadeOut ) ChangeNext();
 				return this;
 			}
 
