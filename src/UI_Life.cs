@@ -39,6 +39,7 @@ public class UI_Life : MonoBehaviour
     protected Vector3 labelOffset = Vector3.up * 1f;
 	private float panelWidth = 600.0f;
 	private float panelHeight = 800.0f;
+	private Vector3 defaultScale = Vector3.one;
 
 	/// <summary>
 	/// Start this instance.
@@ -47,6 +48,7 @@ public class UI_Life : MonoBehaviour
 	{
 		this.panelWidth = UIManager.I.HPBarsPanelWidth;
 		this.panelHeight = UIManager.I.HPBarsPanelHeight;
+		this.defaultScale = this.transform.localScale;
 	}
 
 	/// <summary>
@@ -73,7 +75,7 @@ public class UI_Life : MonoBehaviour
     {
         if (this.isDisplay || this.icon.gameObject.activeInHierarchy)
         {
-			if (this.parent != null && !this.parent.gameObject.activeInHierarchy)
+			if (this.parent == null || !this.parent.gameObject.activeInHierarchy)
 			{
 				this.DispOff();
 				return;
@@ -117,10 +119,11 @@ public class UI_Life : MonoBehaviour
         if (worldPos.z < 0)
         {
             // 後方.
-            this.gameObject.SetActive(false);
+            this.transform.localScale = Vector3.zero;
             return;
         }
         this.gameObject.SetActive(true);
+        this.transform.localScale = this.defaultScale;
 
 		if (CameraManager.I.root2D != null)
         {
