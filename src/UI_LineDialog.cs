@@ -33,10 +33,11 @@ public class UI_LineDialog : MonoBehaviour {
 
     public void Open(string text, LineDialogOpenInfo info, Action onComplete = null)
     {
-        m_CompleteHandle = onComplete;
-
         gameObject.SetActive(true);
         iTween.StopAndCompleteByName(gameObject, "OpenLineDialog");
+
+        m_CompleteHandle = onComplete;
+        gameObject.SetActive(true);
 
         gameObject.transform.localPosition = info.m_BeginPosition;
         m_LabelBody.text = text;
