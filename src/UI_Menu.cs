@@ -148,8 +148,21 @@ public class UI_Menu : UIController
 			m_SpriteIconAchievement_ggl.gameObject.SetActive(false);
 		if (m_SpriteIconAchievement_ios != null)
 			m_SpriteIconAchievement_ios.gameObject.SetActive(false);
+#if UNITY_ANDROID
+		if (m_SpriteIconAchievement_ggl != null)
+			m_SpriteIconAchievement_ggl.gameObject.SetActive(true);
+#else
 		if (m_SpriteIconAchievement_ios != null)
 			m_SpriteIconAchievement_ios.gameObject.SetActive(true);
+#endif
+	}
+
+	TweenColor GetOrAddTweenColor(GameObject target)
+	{
+		TweenColor tween = target.GetComponent<TweenColor>();
+		if (tween == null)
+			tween = target.AddComponent<TweenColor>();
+		return tween;
 	}
 
 	public void CloseAll()
@@ -418,23 +431,23 @@ public class UI_Menu : UIController
 		{
 		case OutGameManager.Scene.Area:
 			m_SpriteBottomQuestSelectingLight.gameObject.SetActive(true);
-			light = m_SpriteBottomQuestSelectingLight.gameObject.AddComponent<TweenColor>();
+			light = GetOrAddTweenColor(m_SpriteBottomQuestSelectingLight.gameObject);
 			break;
 		case OutGameManager.Scene.Town:
 			m_SpriteBottomTownSelectingLight.gameObject.SetActive(true);
-			light = m_SpriteBottomTownSelectingLight.gameObject.AddComponent<TweenColor>();
+			light = GetOrAddTweenColor(m_SpriteBottomTownSelectingLight.gameObject);
 			break;
 		case OutGameManager.Scene.Inn:
 			m_SpriteBottomInnSelectingLight.gameObject.SetActive(true);
-			light = m_SpriteBottomInnSelectingLight.gameObject.AddComponent<TweenColor>();
+			light = GetOrAddTweenColor(m_SpriteBottomInnSelectingLight.gameObject);
 			break;
 		case OutGameManager.Scene.Portal:
 			m_SpriteBottomPortalSelectingLight.gameObject.SetActive(true);
-			light = m_SpriteBottomPortalSelectingLight.gameObject.AddComponent<TweenColor>();
+			light = GetOrAddTweenColor(m_SpriteBottomPortalSelectingLight.gameObject);
 			break;
 		case OutGameManager.Scene.Gacha:
 			m_SpriteBottomGachaSelectingLight.gameObject.SetActive(true);
-			light = m_SpriteBottomGachaSelectingLight.gameObject.AddComponent<TweenColor>();
+			light = GetOrAddTweenColor(m_SpriteBottomGachaSelectingLight.gameObject);
 			break;
 		}
 		
