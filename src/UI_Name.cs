@@ -20,7 +20,7 @@ public class UI_Name : MonoBehaviour
 		if (isDisplay)
 		{
 			//親が存在しなくなったら非表示にする
-			if (parent != null && !parent.gameObject.activeInHierarchy)
+			if (!ReferenceEquals(parent, null) && (parent == null || !parent.gameObject.activeInHierarchy))
 			{
 				DispOff();
 				return;
