@@ -63,7 +63,7 @@ public class UI_OtherItemList : MonoBehaviour
 				m_ListItems.Add(item);
 			}
 		});
-		m_LabelItemNotFound.gameObject.SetActive(false);
+		m_LabelItemNotFound.gameObject.SetActive(!m_Items.Any(w => IsOtherItem(w.iId)));
 	}
 
 	public void RefreshItems(List<BaseParam> items)
