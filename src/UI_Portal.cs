@@ -217,8 +217,8 @@ public class UI_Portal : UIController
 			iTween.MoveTo(this.m_LocationName, iTween.Hash(
 				"x", 0,
 				"islocal", true,
-				"time", m_EaseTimeLocationOut,
-				"easetype", m_EaseTypeLocationOut,
+				"time", m_EaseTimeLocationIn,
+				"easetype", m_EaseTypeLocationIn,
 				"oncomplete", onCompleteTween
 			));
 			
@@ -227,8 +227,8 @@ public class UI_Portal : UIController
 			iTween.MoveTo(this.m_CreateButton, iTween.Hash(
 				"x", 0,
 				"islocal", true,
-				"time", m_EaseTimeButtonOut,
-				"easetype", m_EaseTypeButtonOut,
+				"time", m_EaseTimeButtonIn,
+				"easetype", m_EaseTypeButtonIn,
 				"oncomplete", onCompleteTween
 			));
 
@@ -237,8 +237,8 @@ public class UI_Portal : UIController
 			iTween.MoveTo(this.m_JoinButton, iTween.Hash(
 				"x", 0,
 				"islocal", true,
-				"time", m_EaseTimeButtonOut,
-				"easetype", m_EaseTypeButtonOut,
+				"time", m_EaseTimeButtonIn,
+				"easetype", m_EaseTypeButtonIn,
 				"oncomplete", onCompleteTween
 			));
 
@@ -247,8 +247,8 @@ public class UI_Portal : UIController
 			iTween.MoveTo(this.m_BackButton, iTween.Hash(
 				"y", 0,
 				"islocal", true,
-				"time", m_EaseTimeBackButtonOut,
-				"easetype", m_EaseTypeBackButtonOut,
+				"time", m_EaseTimeBackButtonIn,
+				"easetype", m_EaseTypeBackButtonIn,
 				"oncomplete", onCompleteTween
 			));
 		}
@@ -377,7 +377,7 @@ public class UI_Portal : UIController
 			iTween.MoveTo(m_HeaderInfo, iTween.Hash(
 				"x", (Vector3.left * this.m_EaseHeaderOffset).x,
 				"islocal", true,
-				"time", m_EaseTimePanelOut,
+				"time", m_EaseTimeHeaderOut,
 				"easetype", m_EaseTypeHeaderOut,
 				"oncomplete", onCompleteTween
 			));
