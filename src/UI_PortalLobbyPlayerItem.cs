@@ -117,6 +117,7 @@ public class UI_PortalLobbyPlayerItem : MonoBehaviour
 		StopCoroutine("SetupImp");
 
 		DestroyCharacter();
+		UnitParam = null;
 	}
 
 
