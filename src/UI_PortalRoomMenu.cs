@@ -168,6 +168,7 @@ public class UI_PortalRoomMenu : MonoBehaviour
         this.bCalcelWait = false;
         this.bPositiveClose = false;
         this.bShowRefreshRoomCallbackDialog = false;
+        this.lobbyLifeTime = 0.0f;
 
         // ボタンを押せるように
         this.decideButton.collider.enabled = (this.decideButton.isEnabled = true);
@@ -416,8 +417,11 @@ public class UI_PortalRoomMenu : MonoBehaviour
             quitLabel.gameObject.SetActive(!isActive);
 
             // プレイヤー部分表示も合わせて更新
-            var slot = slotObjects[myClientInfo.slotIndex];
-            slot.Setup(slot.StyleType, myClientInfo);
+            if (myClientInfo != null)
+            {
+                var slot = slotObjects[myClientInfo.slotIndex];
+                slot.Setup(slot.StyleType, myClientInfo);
+            }
         }
     }
 
