@@ -250,7 +250,7 @@ public class UI_Present : MonoBehaviour
                                         () =>
                                         {
                                             Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
-                                            m_PageMaxImpl--;
+                                            if( m_Presents.Count <= 0 ) m_PageMaxImpl--;
                                             RequestPresentList( m_PageNow );
                                         }
                                     );
