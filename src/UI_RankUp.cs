@@ -20,6 +20,7 @@ public class UI_RankUp : MonoBehaviour {
 
 	//======================================//
 	private bool bOpen = false;
+	private bool bBuildingStarted = false;
 	/// <summary>
 	/// Kept by Open and read later by ShowOpenBuilding.
 	/// </summary>
@@ -36,6 +37,7 @@ public class UI_RankUp : MonoBehaviour {
 		}
 		
 		bOpen = true;
+		bBuildingStarted = false;
 		// Puts a common message from the message manager on the first line, with the caller's
 		// message below it.
 		messageLabel.text = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_COST_RESTORED) + "\n" + message;
@@ -98,6 +100,10 @@ public class UI_RankUp : MonoBehaviour {
 
 	private System.Collections.IEnumerator ShowOpenBuilding()
 	{
+		if (bBuildingStarted == true) {
+			yield break;
+		}
+		bBuildingStarted = true;
 		// Waits until the player closes the building dialog before allowing a new Open and
 		// starting the closing animation.
 		yield return StartCoroutine(ShowBuildingAllDialog(openBuildingList));

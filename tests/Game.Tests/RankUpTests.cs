@@ -43,6 +43,19 @@ public class RankUpTests
 	}
 
 	[Fact]
+	public void ARankUpTappedBeforeItsBuildingsShowOpensTheirDialogOnce()
+	{
+		using (GameWorld game = new GameWorld())
+		{
+			UI_RankUp rankup = Open<UI_RankUp>("UI/Prefabs/UI_RankUp");
+			rankup.Open("Rank 2", new List<BuildingCompleteModel.OpenBuilding> { Building("Inn", 0, 0, 1, 1) });
+			game.Tap("OK", "UI_RankUp.OnButtonOK");
+			game.Until(() => false, 60);
+			Assert.Single(Object.FindObjectsOfType<UI_ResultOpenBuildingDialog>());
+		}
+	}
+
+	[Fact]
 	public void ARankUpOpeningNothingOrAClassUpEndsByItself()
 	{
 		using (GameWorld game = new GameWorld())
