@@ -50,7 +50,9 @@ public class UI_ResultOpenBuildingDialog : MonoBehaviour
 
 		if (m_OnClose != null)
 		{
-			m_OnClose();
+			var onClose = m_OnClose;
+			m_OnClose = null;
+			onClose();
 		}
 	}
 
