@@ -246,7 +246,7 @@ public class UI_ResultRewardDialog : MonoBehaviour
 			count++;
 		}
 		//既にリストにあったものを退避(reward を 4 件一緒に表示するので)
-		StartCoroutine(SlideOutItems(oldItemList, false));
+		StartCoroutine(SlideOutItems(oldItemList, false, () => destroyItems(oldItemList)));
 		//少し待ってから新しいものをMove
 		yield return new WaitForSeconds(oldItemList.Count > 0 ? 0.5f : 0f);
 		//新しいものを表示させる
@@ -370,10 +370,23 @@ public class UI_ResultRewardDialog : MonoBehaviour
 		m_ButtonOK.isEnabled = m_ButtonOK.collider.enabled = false;
 		// Starts the slide-out but does not wait for it. OnCloseComplete below runs the close
 		// callback in the same call, while the rows are still moving.
-		StartCoroutine(SlideOutItems(m_RewardListItemList));
+		List<UI_ResultRewardListItem> closingItems = m_RewardListItemList;
+		StartCoroutine(SlideOutItems(closingItems, true, () => destroyItems(closingItems)));
 		m_RewardListItemList = new List<UI_ResultRewardListItem>();
 
 		OnCloseComplete();
+	}
+
+	/// <summary>
+	/// Destroys the row objects once they have slid off screen.
+	/// </summary>
+	void destroyItems(List<UI_ResultRewardListItem> items)
+	{
+		foreach (UI_ResultRewardListItem item in items)
+		{
+			if (item != null)
+				Destroy(item.gameObject);
+		}
 	}
 
 	/// <summary>
