@@ -27,6 +27,8 @@ public class UI_RuneList : MonoBehaviour
 	List<ItemModel.Param> m_Items = new List<ItemModel.Param>();
 	// 生成した列
 	List<UI_RuneListRow> m_RuneListRows = new List<UI_RuneListRow>();
+	// 最新のOpen呼び出しの番号
+	int m_OpenRequestId = 0;
 
 	public static string GetRuneTypeName(RuneType runeType)
 	{
@@ -109,8 +111,14 @@ public class UI_RuneList : MonoBehaviour
 		// RefreshItems does nothing.
 		m_RuneListRows.Clear();
 
+		var requestId = ++m_OpenRequestId;
 		LoadResouces((textures) =>
 			{
+				// 古いOpenからのロード完了は無視する
+				if (requestId != m_OpenRequestId)
+				{
+					return;
+				}
 				// The index is cast to RuneType, so the first seven enum values, RED to RAINBOW,
 				// each get a row, and NUM gets none.
 				for (int i = 0; i < 7; i++)
