@@ -76,9 +76,9 @@ public class UI_StartupDownload : UIController
                             allassetnames ,
                             Singleton<GlobalDataManager>.I ,
                             ( AssetsModel assets ) =>{
-                                if( asset.error != 0 )
+                                if( assets.error != 0 )
                                 {
-                                    Singleton<OutGameManager>.I.ChangeScene( OutGameManager.Scene.Fatal );
+                                    ChangeFatal();
                                 }
                                 else
                                 {
