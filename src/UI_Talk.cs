@@ -323,7 +323,7 @@ public partial class UI_Talk : MonoBehaviour
                 "islocal", true,
                 "time", this.EaseTimeTalkDown,
                 "easetype", this.EaseTypeTalkDown,
-                "oncomplete", onComplete
+                "oncomplete", m_TalkListItems.IndexOf(item) == 0 ? onComplete : (System.Action)(() => { })
             ));
         };
         this.m_TalkListItems.ForEach(x => MoveDown(x));
@@ -480,7 +480,7 @@ public partial class UI_Talk : MonoBehaviour
     {
         FocusDepth(Target.L, target == Target.L || target == Target.LR);
         FocusColor(Target.L, target == Target.L || target == Target.LR);
-        if (this.LastTarget != target && target == Target.L || target == Target.LR)
+        if (this.LastTarget != target && (target == Target.L || target == Target.LR))
         {
             FocusFirst(Target.L);
         }
@@ -496,7 +496,7 @@ public partial class UI_Talk : MonoBehaviour
         FocusDepth(Target.R, target == Target.R || target == Target.LR);
         FocusColor(Target.R, target == Target.R || target == Target.LR);
 
-        if (this.LastTarget != target && target == Target.R || target == Target.LR)
+        if (this.LastTarget != target && (target == Target.R || target == Target.LR))
         {
             FocusFirst(Target.R);
         }
