@@ -190,7 +190,7 @@ public class UI_TalkListItem : MonoBehaviour
 		m_WindowHeightDefault = SpriteWindowBG.height;
 
 		mTextSrc = m_ColorCdeDefault + message.Replace("[FFFFFF]", m_ColorCdeDefault);
-		mTalkName = talkName;
+		mTalkName = talkName ?? string.Empty;
 		mTarget = talkTarget;
 
 		LabelName.text = mTalkName ?? string.Empty;
