@@ -171,7 +171,7 @@ public class UI_Tutorial : MonoBehaviour
 			return;
 		}
 		Singleton<ResourceManager>.I.LoadAsyncRequest(path, this, delegate(AssetModel asset) {
-			if (m_TextureImage != null) {
+			if (m_TextureImage != null && m_LastPath == path) {
 				m_TextureImage.mainTexture = asset.asset as Texture2D;
 				m_TextureImage.gameObject.SetActive(true);
 			}
