@@ -344,7 +344,7 @@ public class UI_UnitEnhanceTree : MonoBehaviour
 
     /// <summary>
     /// Two independent checks that can both pass in one call. The first check shows a two-page talk
-    /// and then the finger on the first node when the "soul_board" flag is not saved yet; with the
+    /// and then the finger on the first node when the "soul_board_intro" flag is not saved yet; with the
     /// flag saved, it shows the finger directly. The second check points the finger at the back
     /// button and, while the flag is unsaved, shows a closing talk.
     /// </summary>
@@ -365,7 +365,7 @@ public class UI_UnitEnhanceTree : MonoBehaviour
             };
 
             //協力スキルゲージの増加GEMをタップして、説明を表示 
-            if (!Singleton<GlobalDataManager>.I.m_CommonSaveData.read.IsTutorial("soul_board"))
+            if (!Singleton<GlobalDataManager>.I.m_CommonSaveData.read.IsTutorial("soul_board_intro"))
             {
                 var tutoTalk = CreateSimpleTalk(Singleton<UIManager>.I.SystemGUIParent);
                 var talkInfo = new UI_SimpleTalk.OpenInfo();
@@ -413,7 +413,7 @@ public class UI_UnitEnhanceTree : MonoBehaviour
                 talkInfo.m_PageInfos.Add(page1);
                 tutoTalk.Open(talkInfo, () =>
                 {
-                    // Saves "soul_board", so later calls skip both talks.
+                    // Saves "soul_board", so later calls skip the closing talk.
                     Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial("soul_board");
                     DestroySimpleTalk();
                 });
@@ -733,11 +733,11 @@ public class UI_UnitEnhanceTree : MonoBehaviour
                     return;
                 }
                 item.m_Skill.LearnStatus = SkillTreeListModel.Skill.LearnStatusIndex.Learned;
+                m_Unit = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.units.Find(uni => uni.UcId == m_Unit.UcId);
+                m_Menu.SetUnit(m_CardDetail, m_Unit);
+                UpdateViewAll();
             });
         }
-        m_Unit = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.units.Find(uni => uni.UcId == m_Unit.UcId);
-        m_Menu.SetUnit(m_CardDetail, m_Unit);
-        UpdateViewAll();
     }
 
     public void PreviewItem(UI_UnitEnhanceTreeItem item)
