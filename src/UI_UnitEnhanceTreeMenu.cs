@@ -669,7 +669,7 @@ public class UI_UnitEnhanceTreeMenu : MonoBehaviour
                                 this.PreviewItem(null);
                                 item.m_Skill.LearnStatus = SkillTreeListModel.Skill.LearnStatusIndex.Learned;
                                 EffectController effect = Singleton<EffectManager>.I.Create(291, item.transform);
-                                Transform[] transArray = effect.GetComponentsInChildren<Transform>();
+                                Transform[] transArray = effect != null ? effect.GetComponentsInChildren<Transform>() : new Transform[0];
                                 foreach (Transform trans in transArray)
                                 {
                                     trans.gameObject.layer = LayerMask.NameToLayer("3DEffect");
