@@ -216,6 +216,11 @@ public class UI_UnitListItem : MonoBehaviour
 			m_LabelHit.text = string.Empty;
 		}
 		
+		if(m_LabelAgi != null)
+		{
+			m_LabelAgi.text = string.Empty;
+		}
+		
 		if(m_LabelTotal != null)
 		{
 			m_LabelTotal.text = string.Empty;
@@ -275,6 +280,13 @@ public class UI_UnitListItem : MonoBehaviour
 		{
 			if(paramShowType == ParamShowType.HIT || paramShowType == ParamShowType.ALL) {
 				m_LabelHit.text = unit.Hit.ToString();
+			}
+		}
+		// AGI
+		if(m_LabelAgi != null)
+		{
+			if(paramShowType == ParamShowType.AGI || paramShowType == ParamShowType.ALL) {
+				m_LabelAgi.text = unit.Agi.ToString();
 			}
 		}
 		// 統率力
