@@ -201,9 +201,7 @@ public class UI_WeaponDetail : MonoBehaviour
 			bool enableLevel = (m_Type == Type.Enhance) ? _m_Weapon.level < _m_Weapon.levelMax : _m_Weapon.level >= _m_Weapon.levelMax;
 			m_LabelName.text = _m_Weapon.name;
 			string sPlus = string.Empty;
-			if (!enableLevel) {
-				m_TweenWarnLevel.enabled = true;
-			}
+			m_TweenWarnLevel.enabled = !enableLevel;
             if (m_Type == Type.Enhance)
             {
 				m_LabelLevel.text = string.Format( "Lv {0}", _m_Weapon.level );
@@ -227,6 +225,8 @@ public class UI_WeaponDetail : MonoBehaviour
                 if (_m_HasEvolution)
                 {
                     m_LabelEvolutionName.text = _m_Weapon.evolveName;
+                    m_LabelEvolutionName.color = m_ColorDefault;
+                    m_LabelEVolutionLevel.color = m_ColorDefault;
                     // The evolved weapon is previewed at level 1 out of the current weapon's
                     // levelMax.
                     m_LabelEVolutionLevel.text = sPlus + string.Format( "Lv {0}/{1}", 1, _m_Weapon.levelMax );
@@ -290,6 +290,7 @@ public class UI_WeaponDetail : MonoBehaviour
 					m_LabelElm.text = sPlus2 + _m_Weapon.elemAtk.ToString("#,0");
 					m_SpriteElmName.spriteName = _m_Weapon.GetSpriteElementName();
 					m_SpriteElm.gameObject.SetActive(true);
+					m_LabelElmAfter.gameObject.SetActive(true);
 				}
 				else {
 					m_LabelElm.text = sSpace + WeaponModel.Param.ElementNoDamageLabel;
@@ -303,6 +304,7 @@ public class UI_WeaponDetail : MonoBehaviour
 					m_LabelBad.text = string.Format("{0}{1}", Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_LV), _m_Weapon.statLv );
 					m_SpriteBadName.spriteName = _m_Weapon.GetSpriteBadStatusName();
 					m_SpriteBad.gameObject.SetActive(true);
+					m_LabelBadAfter.gameObject.SetActive(true);
 				}
 				else {
 					m_LabelBad.text = sSpace + _m_Weapon.GetBadStatusName();
@@ -323,6 +325,8 @@ public class UI_WeaponDetail : MonoBehaviour
                 goldCost = 0;
             }
 			bool enoughGold = ( goldOwn >= goldCost );
+            m_TweenWarnCost.enabled = false;
+            m_LabelCostGold.color = m_ColorDefault;
             // The cost shows "-" when the enhance level rule failed or there is no evolution
             // target, but enoughGold is still applied below. Example: owning 500 against a cost of
             // 800 starts the warning tween and disables confirming.
@@ -522,6 +526,7 @@ public class UI_WeaponDetail : MonoBehaviour
 					UnityEngine.Object obj = asset.asset;
 					if ( obj == null ) return;
 
+					if ( m_LastPath != path ) return;
 					m_WeaponObject = GameObject.Instantiate(obj) as GameObject;
 					if ( m_WeaponObject == null ) return;
 					
@@ -553,6 +558,7 @@ public class UI_WeaponDetail : MonoBehaviour
 					    UnityEngine.Object obj = asset.asset;
 					    if ( obj == null ) return;
 
+					    if ( m_LastEvolvePath != evolPath ) return;
 					    m_WeaponEvolveObject = GameObject.Instantiate(obj) as GameObject;
 					    if ( m_WeaponEvolveObject == null ) return;
 
@@ -565,6 +571,13 @@ public class UI_WeaponDetail : MonoBehaviour
 					    m_WeaponEvolveObject.transform.localRotation = WeaponRotationTable[(int)m_Weapon.WeaponType - 1];
 				    }) );
             }
+		}
+		else {
+			m_LastEvolvePath = string.Empty;
+			if ( m_WeaponEvolveObject != null ) {
+				Destroy( m_WeaponEvolveObject );
+				m_WeaponEvolveObject = null;
+			}
 		}
     }
 
