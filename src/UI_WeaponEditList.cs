@@ -379,6 +379,7 @@ public partial class UI_WeaponEditList : MonoBehaviour
 		if (mMode == MODE.EQUIPMENT)
 		{
 			m_EaseUnitName.EaseOut(delegate () { });
+			m_EaseModel.EaseOut(delegate () { });
 		}
 		else if (mMode == MODE.ENHANCE || mMode == MODE.EVOL)
 		{
