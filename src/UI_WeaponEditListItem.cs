@@ -66,6 +66,9 @@ public class UI_WeaponEditListItem : MonoBehaviour
 
 		// Texture
 		m_TextureImage.gameObject.SetActive(!string.IsNullOrEmpty(m_LastPath));
+		if(!string.IsNullOrEmpty(m_LastPath)) {
+			LoadWeaponObject();
+		}
 
 		// Every star gets the rarity sprite, but only the first `rarity` stay active. With five
 		// slots and rarity 3, indices 0–2 show and 3–4 hide.
