@@ -70,6 +70,8 @@ public class UI_WeaponEnhanceResult : MonoBehaviour
 				m_LabelElm.text	                = weapon.elemAtk.ToString();
 				m_SpriteElmName.spriteName	    = weapon.GetSpriteElementName();
 				m_SpriteElm.gameObject.SetActive(true);
+				m_SpriteElmName.gameObject.SetActive(true);
+				m_SpriteElmArrow.gameObject.SetActive(true);
 			} else {
 				// When compare is given, a weapon with no element damage shows a blank label. Only
 				// a panel with no comparison shows ElementNoDamageLabel.
@@ -83,6 +85,8 @@ public class UI_WeaponEnhanceResult : MonoBehaviour
 				m_LabelBad.text	                = "" + Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_LV) + weapon.statLv.ToString();
 				m_SpriteBadName.spriteName      = weapon.GetSpriteBadStatusName();
 				m_SpriteBad.gameObject.SetActive(true);
+				m_SpriteBadName.gameObject.SetActive(true);
+				m_SpriteBadArrow.gameObject.SetActive(true);
 			} else {
 				// Follows the same rule as the element label: the bad-status name is shown only on
 				// a panel with no comparison.
