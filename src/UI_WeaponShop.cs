@@ -207,6 +207,7 @@ public class UI_WeaponShop : MonoBehaviour
                         
                         // カメラ アニメーション再生
                         m_AnimatorInputEnhanceEffect.gameObject.SetActive(false);
+                        m_AnimatorInputEvolutionEffect.gameObject.SetActive(false);
                         PlayAnimation(m_AnimationCamera, "OUT_enshutu_create");
 
                         // アイテム アニメーション再生 Main
@@ -261,7 +262,7 @@ public class UI_WeaponShop : MonoBehaviour
                             if (onContinue != null)
                             {
                                 Destroy(weaponEnhanceResult.gameObject);
-                                onContinue(() => {});
+                                onContinue(CloseProc);
                             }
                             else 
                             {
