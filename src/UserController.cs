@@ -133,11 +133,11 @@ public class UserController : UserControllerBase
 	public override void Death()
 	{
 		base.Death();
-		owner.LostTarget();
 		if(owner.TargetObject != null)
 		{
 			owner.TargetObject.SetupDefaultShader();
 		}
+		owner.LostTarget();
 		ResetCharge();
 	}
 	#endregion
@@ -257,7 +257,7 @@ public class UserController : UserControllerBase
 		   && UICamera.lastHit.collider != null)
 		{
 			string name = UICamera.lastHit.collider.name;
-			int slotNo = 0;
+			int slotNo = -1;
 
 			if( name == "Skill1")
 			{
@@ -267,7 +267,7 @@ public class UserController : UserControllerBase
 			{
 				slotNo = 1;
 			}
-			int actionId = player.GetSlotActionSkillId( slotNo );
+			int actionId = slotNo >= 0 ? player.GetSlotActionSkillId( slotNo ) : -1;
 			if( actionId >= 0 
 			   && player.HasSkillSp( actionId ) )
 			{
@@ -691,7 +691,7 @@ public class UserController : UserControllerBase
 		if(owner.TargetObject != null )
 		{
 			Vector3 ownerToTarget = (owner.TargetObject.transform.position - owner.transform.position);
-			ang = Mathf.Atan2(ownerToTarget.y,-ownerToTarget.x) * Mathf.Rad2Deg;
+			ang = Mathf.Atan2(ownerToTarget.z,-ownerToTarget.x) * Mathf.Rad2Deg;
 
 			Camera nowCam = Singleton<CameraManager>.I.root3D;
 			if( nowCam.WorldToScreenPoint(owner.TargetObject.transform.position).x > nowCam.WorldToScreenPoint(owner.transform.position).x )
