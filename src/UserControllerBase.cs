@@ -150,6 +150,10 @@ public abstract class UserControllerBase :ControllerBase
         {
             outCam.lookTarget = owner.TargetObject;
         }
+        else
+        {
+            outCam.lookTarget = null;
+        }
 
         // 武器種からズームアウトを決める
         outCam.zoomOutPower = FieldCamera.nearWeaponZoomPower;
