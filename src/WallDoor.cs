@@ -7,7 +7,7 @@ public class WallDoor : Door
 		new Vector2(0, 0f),
 		new Vector2(0, 0.125f),
 		new Vector2(0, 0.25f),
-		new Vector2(0, 0.3725f),
+		new Vector2(0, 0.375f),
 		new Vector2(0, 0.5f),
 		new Vector2(0, 0.625f),
 		new Vector2(0, 0.75f),
