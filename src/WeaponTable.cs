@@ -54,6 +54,7 @@ public class WeaponTable
 		//最後の行は改行トークンの空白があるのでスペースをスプリットするのは禁止
 		line = reader.ReadLine ();
 		string[] wordList = line.Split(',');
+		keys.Clear();
 		for (int i = 0; i < wordList.Length; i++) {
 			keys.Add (wordList [i]);
 		}
@@ -67,7 +68,7 @@ public class WeaponTable
 			
 			//コメント行なら飛ばす
 			//最低1つの要素がいる
-			if (w[0].Contains("#")) {
+			if (line.Length == 0 || w[0].Contains("#")) {
 				continue;
 			}
 			for (int i = 0; i < w.Length; ++i) {
