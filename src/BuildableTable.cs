@@ -15,6 +15,7 @@ public class BuildableTable {
 	
 	public void Load(string path){
 		Datas.Clear();
+		keys.Clear();
 		
 		var asset = Resources.Load (path) as TextAsset;
 		
@@ -40,7 +41,7 @@ public class BuildableTable {
 				line = line.Replace(" ", string.Empty);
 				string[] dataS = line.Split(new char[]{','});
 				Data  dataTmp = new Data ();
-				if(dataS[0].Contains("#"))
+				if(line.Length == 0 || dataS[0].Contains("#"))
 					continue;
 				
 				for(int i = 0; i < dataS.Length; ++i){
