@@ -62,7 +62,7 @@ public class BuildingDataTable {
 				line = line.Replace(" ", string.Empty);
 				string[] dataS = line.Split(new char[]{','});
 				Data  dataTmp = new Data ();
-				if(dataS[0].Contains("#"))
+				if(line.Length == 0 || dataS[0].Contains("#"))
 					continue;
 				
 				LoadData (dataTmp, dataS);
