@@ -408,7 +408,10 @@ public class Character : StageObject
 			}
 		}
 		BulletController bulletController = base.Shoot(this.currentAttack.hitDatas[hitId], type, speed, rotateY, name, offset, this.AttackValue, this.Hit, this.EquipWeapon);
-		bulletController.attackCollision.skillId = skillId;
+		if (bulletController != null)
+		{
+			bulletController.attackCollision.skillId = skillId;
+		}
 		return bulletController;
 	}
 
