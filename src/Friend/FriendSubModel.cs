@@ -13,7 +13,7 @@ namespace Friend
 		public global::Friend.PlayerModel.Param result;
 	}
 
-	[SerializeField]
+	[System.Serializable]
 	public class PlayerInfo
 	{
 		public int MaxFollowingNumber;
@@ -35,7 +35,7 @@ namespace Friend
 		public global::Friend.FriendModel.Param param = new global::Friend.FriendModel.Param();
 	}
 
-	[SerializeField]
+	[System.Serializable]
 	public class FriendInfo
 	{
 		public int lerder_chara;
