@@ -45,6 +45,7 @@ public class UI_WeaponEvolutionResult : MonoBehaviour
 				m_LabelElm.text	                = weapon.elemAtk.ToString("#,0");
 				m_SpriteElmName.spriteName	    = weapon.GetSpriteElementName();
 				m_SpriteElm.gameObject.SetActive(true);
+				m_SpriteElmName.gameObject.SetActive(true);
 			} else {
 				m_LabelElm.text	                = WeaponModel.Param.ElementNoDamageLabel;
 				m_SpriteElmName.gameObject.SetActive(false);
@@ -55,6 +56,7 @@ public class UI_WeaponEvolutionResult : MonoBehaviour
 				m_LabelBad.text	                = "" + Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_LV) + weapon.statLv.ToString();
 				m_SpriteBadName.spriteName      = weapon.GetSpriteBadStatusName();
 				m_SpriteBad.gameObject.SetActive(true);
+				m_SpriteBadName.gameObject.SetActive(true);
 			} else {
 				m_LabelBad.text	                = weapon.GetBadStatusName();
 				m_SpriteBadName.gameObject.SetActive(false);
