@@ -1,4 +1,4 @@
-// Jobs 12-15: taking over an account at the title, registering a transferable account (as the
+// Taking over an account at the title, registering a transferable account (as the
 // title recommends it, and from the options), changing its password and its secret question; the
 // screens' own checks of the input, the server's refusals, and Google's sign-in, which finds no
 // account on this device.

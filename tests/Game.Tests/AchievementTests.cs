@@ -1,4 +1,4 @@
-// Job 51: the achievements of the common menu: the phone's bridge has no achievement service here.
+// The achievements of the common menu: the phone's bridge has no achievement service here.
 using Xunit;
 
 [Collection("Engine")]

@@ -1,4 +1,4 @@
-// Job 78 (action editor): the ActionEditor scene booted as the developer plays it brings up Common,
+// The action editor: the ActionEditor scene booted as the developer plays it brings up Common,
 // spawns the test enemy of 100 HP and loads the placement object and effect data.
 using UnityEngine;
 using Xunit;

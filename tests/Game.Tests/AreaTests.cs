@@ -1,5 +1,5 @@
-// Job 21 (the world and area map, quest, helper and deck choice up to the quest's start), job 22
-// (a story of the quest list and its read reward) and job 16 (the login bonus of the area map),
+// The world and area map, quest, helper and deck choice up to the quest's start, a story of the
+// quest list and its read reward, and the login bonus of the area map,
 // with the area map's own answers to the server's refusals; the event banner's way to an event quest.
 extern alias server;
 

@@ -1,6 +1,5 @@
-// The battle (issue 8) on the stand-ins, driven through the engine's frames: entering the battle
-// (53), the player's control and switching (55), the fighters' state machines (56) and the HUD's
-// extras (64).
+// The battle on the stand-ins, driven through the engine's frames: entering the battle, the
+// player's control and switching, the fighters' state machines and the HUD's extras.
 using System.Linq;
 using UnityEngine;
 using Xunit;

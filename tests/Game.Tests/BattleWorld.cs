@@ -1,4 +1,4 @@
-// The battle's test world (jobs 53-64, 59): a player signed in at the title as the title signs in
+// The battle's test world: a player signed in at the title as the title signs in
 // (GameWorld.SignIn), the start-up download, the world, area and quest chosen and the quest
 // generated as the area screen does (its lists, the quest's NPC helper, ajax/quest/generate), then
 // the InGame scene loaded as OutGameManager's GoToInGame does, up to the stage's play. The example quest's map (StageData/00000001): the party starts at the

@@ -1,4 +1,4 @@
-// Job 40: the birthday entry, which the crystal store opens for a player without a birthday
+// The birthday entry, which the crystal store opens for a player without a birthday
 // before it lists its products; a birthday without a year chosen is refused (nothing is sent).
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// The answers of the asset version request that OutGame's start-up rests on (job 3): maintenance,
+// The answers of the asset version request that OutGame's start-up rests on: maintenance,
 // a forced update and a banned player, set as the server stand-in's state.
 extern alias server;
 

@@ -1,4 +1,4 @@
-// Jobs 8-10: the fatal screen, the common dialogs with their error texts, the news page.
+// The fatal screen, the common dialogs with their error texts, the news page.
 using App.Network;
 using UnityEngine;
 using Xunit;

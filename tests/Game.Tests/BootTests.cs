@@ -1,5 +1,5 @@
-// Jobs 1-5 and 7 (boot, scene switch, OutGame start-up, screen change, soft reset and cache clear,
-// start-up download): the game as the example boots it, with the server stand-in answering.
+// Boot, scene switch, OutGame start-up, screen change, soft reset and cache clear, start-up
+// download: the game as the example boots it, with the server stand-in answering.
 using System.Linq;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// The coop battle's sync (68) on the stand-ins: a room whose quest has started, the battle's
+// The coop battle's sync on the stand-ins: a room whose quest has started, the battle's
 // pieces made as InGameManager makes them for a coop quest (the user's player, the other member's
 // player driven by packets, the stage manager playing), then moves, actions, damage, deaths and
 // the stage's state sent by one member and applied by the other. The other member is played by

@@ -1,6 +1,6 @@
 // The portal's coop jobs on the stand-ins, through CoopManager as the portal's menus call it: the
-// coop quest list (65), making a room and joining one by its party number (66), the room menu:
-// a change of unit, a member getting ready, the host starting the quest for both (67). The other
+// coop quest list, making a room and joining one by its party number, the room menu:
+// a change of unit, a member getting ready, the host starting the quest for both. The other
 // member of the room is played by the test over the room server's socket.
 extern alias server;
 

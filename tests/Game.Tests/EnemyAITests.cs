@@ -1,4 +1,4 @@
-// An enemy in the battle acts through its AI (issue 9's job, 59), and the rules of whom it goes
+// An enemy in the battle acts through its AI, and the rules of whom it goes
 // for: the most hated of those it has sensed; a hidden (stealthy) character is not sensed.
 using UnityEngine;
 using Xunit;

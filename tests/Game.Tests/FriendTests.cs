@@ -1,4 +1,4 @@
-// Job 46: the friend screen (OutGameManager.Scene.Friend, UI_Friend) opened from the common menu:
+// The friend screen (OutGameManager.Scene.Friend, UI_Friend) opened from the common menu:
 // the follow and follower lists, following a follower back and unfollowing from a friend's detail.
 extern alias server;
 

@@ -1,4 +1,4 @@
-// Jobs 44, 45: the character and the weapon gacha, opened from the menu's gacha button: a draw
+// The character and the weapon gacha, opened from the menu's gacha button: a draw
 // spends its crystals, plays its reveal and shows its result page (the screen faded in again),
 // and the result's back button returns to the offers; a gacha runs only with crystals enough and
 // the player's yes.

@@ -1,4 +1,4 @@
-// Job 24 (the inn's party edit, ajax/deck/updatedeck) and the rules of the party list: a unit
+// The inn's party edit (ajax/deck/updatedeck) and the rules of the party list: a unit
 // dropped into a slot joins the party, the leader stays, the cost limit holds, a cancelled edit
 // keeps the old party, the stock is sorted as chosen.
 extern alias server;

@@ -1,4 +1,4 @@
-// Jobs 34, 36, 37: the item pouch (runes by colour, other items), selling a rune from it and using
+// The item pouch (runes by colour, other items), selling a rune from it and using
 // a boost item, opened from the menu as the player opens them; and the sale's count rule (within
 // the stock).
 extern alias server;

@@ -1,4 +1,4 @@
-// Job 80 (debug helpers): the Logging hierarchy. A record goes to its logger's handlers and up to the
+// The debug helpers' Logging hierarchy. A record goes to its logger's handlers and up to the
 // handlers of every logger above it ("Game.Boot" -> "Game" -> ""), if its level is on; the stream and
 // file handlers write it formatted, one line a record.
 using System.IO;

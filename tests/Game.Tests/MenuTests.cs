@@ -1,4 +1,4 @@
-// Job 23 (the main menu: the bottom tabs, the top bar, the common menu) and its lock for a player
+// The main menu (the bottom tabs, the top bar, the common menu) and its lock for a player
 // who has no name yet.
 using UnityEngine;
 using Xunit;

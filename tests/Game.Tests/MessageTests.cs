@@ -1,4 +1,4 @@
-// Job 47: the messages with a mutual follow: the friend screen's message list (UI_FriendList of
+// The messages with a mutual follow: the friend screen's message list (UI_FriendList of
 // DispType.MESSAGE) and a friend's message page (UI_FriendMessageList).
 extern alias server;
 

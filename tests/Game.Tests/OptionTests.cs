@@ -1,4 +1,4 @@
-// Job 48: the options (UI_Option) opened from the top menu: settings kept in the config, which the
+// The options (UI_Option) opened from the top menu: settings kept in the config, which the
 // app saves when it quits and reads back when it starts again; the overuse stopper on the server.
 extern alias server;
 

@@ -1,4 +1,4 @@
-// Job 49: the parental lock (UI_ParentalLock) set and reset from the options with its password.
+// The parental lock (UI_ParentalLock) set and reset from the options with its password.
 extern alias server;
 
 using UnityEngine;

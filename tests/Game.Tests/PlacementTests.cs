@@ -1,4 +1,4 @@
-// Placement objects (60): a pot broken by the player's attack, the treasure box opened and its gold
+// Placement objects: a pot broken by the player's attack, the treasure box opened and its gold
 // picked up, the switch that opens the door while it is stepped on. (The poison mushroom's trap is
 // in StatusAilmentTests.)
 using System.Linq;

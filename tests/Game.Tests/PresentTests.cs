@@ -1,4 +1,4 @@
-// Job 38: the present box, opened from the menu: one present received puts its crystals into the
+// The present box, opened from the menu: one present received puts its crystals into the
 // status; receiving them all adds the card present to the stock and to every deck.
 using System.Collections.Generic;
 using UnityEngine;

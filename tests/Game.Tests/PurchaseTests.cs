@@ -1,4 +1,4 @@
-// Job 39: buying crystals in the crystal store (opened from the gacha screen): the product list,
+// Buying crystals in the crystal store (opened from the gacha screen): the product list,
 // the purchase check, then the phone's store, whose stand-in answers unpaid, so the store closes
 // and nothing is added; only the store's paid answer (driven here, by the test) adds the pack; with
 // the parental lock on, a wrong password stops the purchase before the store.

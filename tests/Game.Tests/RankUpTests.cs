@@ -1,4 +1,4 @@
-// Job 52: the rank-up notice (UI_RankUp, with the buildings it opens) and the class-up notice
+// The rank-up notice (UI_RankUp, with the buildings it opens) and the class-up notice
 // (UI_ClassUp), opened as the quest result and the town open them.
 using System.Collections.Generic;
 using UnityEngine;

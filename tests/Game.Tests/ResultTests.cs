@@ -1,4 +1,4 @@
-// The quest's result (63): a quest started from the area screen is played to its clear; its drops
+// The quest's result: a quest started from the area screen is played to its clear; its drops
 // go to the server with the result, the result screen shows what the complete answer gave, and its
 // buttons lead back to the area; another player who helped is offered to be followed.
 extern alias server;

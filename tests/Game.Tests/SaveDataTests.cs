@@ -1,4 +1,4 @@
-// Job 6 (local save data): a new device gets new save data; settings and read flags stay on the
+// Local save data: a new device gets new save data; settings and read flags stay on the
 // device across a restart of the app.
 using UnityEngine;
 using Xunit;

@@ -1,6 +1,6 @@
-// Job 42: serial and invite codes, entered in the list the menu's serial button opens: a serial
+// Serial and invite codes, entered in the list the menu's serial button opens: a serial
 // campaign's code sends its present to the box, a friend's invite code gives both a present, a
-// wrong code leaves the list open. Job 43: the profile's invite button opens the invitation box
+// wrong code leaves the list open. The profile's invite button opens the invitation box
 // with the player's invite code (no share app on this device: its buttons are hidden).
 extern alias server;
 

@@ -1,4 +1,4 @@
-// Job 35: the item shop, opened from the pouch's other items as the player opens it: an item
+// The item shop, opened from the pouch's other items as the player opens it: an item
 // bought with crystals goes into the pouch; an item dearer than the crystals left offers the
 // crystal store instead.
 extern alias server;

@@ -1,4 +1,4 @@
-// Job 25 (the soul board: ajax/skilltree/list, learnskill; the limit break, ajax/deck/exceed) and
+// The soul board (ajax/skilltree/list, learnskill; the limit break, ajax/deck/exceed) and
 // what a node or a limit break requires: the node before it, soul and runes or crystals, runes of
 // power.
 extern alias server;

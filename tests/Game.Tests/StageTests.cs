@@ -1,5 +1,4 @@
-// The stage's course (issue 8): the stage flow (54), pause and retire (61), continue after a
-// wipe-out (62), and the rules of a stage's end: a boss map is cleared when its enemies are down,
+// The stage's course: the stage flow, pause and retire, continue after a wipe-out, and the rules of a stage's end: a boss map is cleared when its enemies are down,
 // the goal warp clears the stage, a wiped-out party that does not continue fails the quest.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Job 41: stamina recovery, as the area screen asks the player's model for it when a quest's
+// Stamina recovery, as the area screen asks the player's model for it when a quest's
 // stamina falls short: a crystal fills it; full stamina is not recovered; without crystals the
 // crystal store is offered and nothing is recovered.
 extern alias server;

@@ -1,4 +1,4 @@
-// Status ailments (58): the poison mushroom's poison, and each ailment's effect and end as a hit
+// Status ailments: the poison mushroom's poison, and each ailment's effect and end as a hit
 // of the attack table sets it up (Character.SetupStatus): the ones that stop the character from
 // acting, burning, slowing, darkness.
 using System.Linq;

@@ -1,4 +1,4 @@
-// Job 50: the player's status (UI_UserStatus) from the top menu and the brigade's status
+// The player's status (UI_UserStatus) from the top menu and the brigade's status
 // (UI_BrigadeStatus) from it.
 extern alias server;
 

@@ -1,4 +1,4 @@
-// Job 77 (simple talk balloons): a guide's short lines over a screen, made as the screens make them
+// Simple talk balloons: a guide's short lines over a screen, made as the screens make them
 // (UI/Prefabs/UI_SimpleTalk under the system GUI): a tap shows the whole line, the next tap the next
 // page, a page with a timer ends by itself, and after the last page the talk is done.
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Job 76 (the story talk player) and the rules of its commands: the test's own talk script
+// The story talk player and the rules of its commands: the test's own talk script
 // (Event/<name>.txt in the world's resources folder) opened as the game opens one, UI_Common.OpenTalk.
 using System;
 using System.Linq;

@@ -1,5 +1,5 @@
-// Job 11 (the title and its sign-in), job 16 (the daily login bonus) and job 18 (the dream, the
-// first quest of a new player): the title's start as a new, a registered and a returning player.
+// The title and its sign-in, the daily login bonus and the dream (the first quest of a new
+// player): the title's start as a new, a registered and a returning player.
 extern alias server;
 
 using System.Linq;

@@ -1,4 +1,4 @@
-// The town's jobs (69-75), each played from the town's own menus against the server stand-in: the
+// The town's jobs, each played from the town's own menus against the server stand-in: the
 // town opens; a building is bought, placed, built and finished; a carpenter is hired; a mine's gold
 // is collected; a citizen is greeted, and one awakens; a friend's town, chosen from the list, is
 // visited; the region grows.
@@ -19,7 +19,6 @@ public class TownJobTests
 
 	static UserStatusModel.Param Status { get { return GameWorld.Player.status; } }
 
-	// 69
 	[Fact]
 	public void TheTownOpensWithItsHallRubbleAndCarpenter()
 	{
@@ -37,7 +36,6 @@ public class TownJobTests
 		}
 	}
 
-	// 70
 	[Fact]
 	public void AMineIsBoughtPlacedBuiltAndFinishedWithCrystals()
 	{
@@ -78,7 +76,6 @@ public class TownJobTests
 		}
 	}
 
-	// 70
 	[Fact]
 	public void RubbleIsClearedByACarpenterAndGoes()
 	{
@@ -98,7 +95,6 @@ public class TownJobTests
 		}
 	}
 
-	// 71
 	[Fact]
 	public void ACarpenterIsHiredForCrystals()
 	{
@@ -116,7 +112,6 @@ public class TownJobTests
 		}
 	}
 
-	// 72
 	[Fact]
 	public void TheGoldOfAMineIsCollected()
 	{
@@ -137,7 +132,6 @@ public class TownJobTests
 		}
 	}
 
-	// 73
 	[Fact]
 	public void ACitizenIsGreeted()
 	{
@@ -154,7 +148,6 @@ public class TownJobTests
 		}
 	}
 
-	// 73
 	[Fact]
 	public void ACitizenWhoseTalksAreAllSeenAwakens()
 	{
@@ -183,7 +176,6 @@ public class TownJobTests
 		}
 	}
 
-	// 73
 	[Fact]
 	public void TheCitizensBatheInTheBathHouse()
 	{
@@ -202,7 +194,6 @@ public class TownJobTests
 		}
 	}
 
-	// 74
 	[Fact]
 	public void AFriendChosenFromTheListIsVisitedAndLeft()
 	{
@@ -234,7 +225,6 @@ public class TownJobTests
 		}
 	}
 
-	// 75
 	[Fact]
 	public void TheRegionGrowsWhenTheHallReachesLevelTwo()
 	{

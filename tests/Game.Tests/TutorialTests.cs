@@ -1,6 +1,6 @@
-// Job 19 (the intro and the first quest), job 17 (the name: the new player's entry in the first
-// story, the profile's name and comment later) and job 20 (the guidance of the tutorial's second
-// quest: the pointing finger and the short talks), the tutorial's step kept by the server stand-in.
+// The intro and the first quest, the name (the new player's entry in the first story, the
+// profile's name and comment later) and the guidance of the tutorial's second quest (the pointing
+// finger and the short talks), the tutorial's step kept by the server stand-in.
 extern alias server;
 
 using System.Linq;

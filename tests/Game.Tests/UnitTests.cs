@@ -1,4 +1,4 @@
-// Jobs 26-28: a unit's detail (ajax/deck/usercarddetail), the unit sell list that the inn opens
+// A unit's detail (ajax/deck/usercarddetail), the unit sell list that the inn opens
 // (ajax/deck/sellcard; a party's unit is not for sale) and a citizen's evolution (ajax/city/evolution,
 // the CharaEvolu screen).
 extern alias server;

@@ -1,4 +1,4 @@
-// Jobs 29-32 (the weapons: equip ajax/deck/updateequipment; the weapon shop's enhance
+// The weapons (equip ajax/deck/updateequipment; the weapon shop's enhance
 // getcompoweapondata/compoweapon, evolve evolveweapon, sell sellweapon) and their
 // rules: the equip list holds the unit's weapon type, a weapon moves from the unit that holds it
 // after a yes, the level, gold and rune checks, an equipped weapon is not sold.
