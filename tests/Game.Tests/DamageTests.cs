@@ -1,4 +1,4 @@
-// Damage (57; the player's hit on a monster and its attack against defence: BattleTests): the rules
+// Damage (the player's hit on a monster and its attack against defence: BattleTests): the rules
 // of a hit's damage: the defender's block of the weapon's attribute, the element's damage and its block,
 // a guarded hit.
 using UnityEngine;
