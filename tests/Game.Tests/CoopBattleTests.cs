@@ -97,7 +97,7 @@ public class CoopBattleTests
 				coop.JoinRoom(1, lobby.GetProperty("partyNumber").GetString(), RoomModel.SlotInfo.Status.WAITING, ret => joined = ret);
 				Assert.True(CoopTestWorld.Pump(() => joined.HasValue) && joined.Value);
 				world.Call("ajax/coop/coopgenerate", new { id = roomId, questToken = "host-token" }, hostToken);
-				host.Send(new Coop_Model_MatchStart { dest_object_id = 1000 }, ValnetixWebSocket.BROADCAST_ID);
+				host.Send(new Coop_Model_MatchStart { dest_object_id = (int)StageObject.SpecialTargetId.AllRoomCharacters }, ValnetixWebSocket.BROADCAST_ID);
 				Assert.True(CoopTestWorld.Pump(() => coop.IsInGame()));
 				Assert.NotNull(coop.QuestData);
 
@@ -110,9 +110,9 @@ public class CoopBattleTests
 				Assert.Equal(10001, stage.GetStageObjectId(user));
 
 				// the host's stage states come in and are applied here
-				host.Send(new Coop_Model_StageManagerContinue { dest_object_id = 1001 }, ValnetixWebSocket.BROADCAST_ID, false);
+				host.Send(new Coop_Model_StageManagerContinue { dest_object_id = (int)StageObject.SpecialTargetId.AllStageObjects }, ValnetixWebSocket.BROADCAST_ID, false);
 				Assert.True(CoopTestWorld.Pump(() => stage.StateContext.CurrentState is StageManagerStateContinue));
-				host.Send(new Coop_Model_StageManagerPlaying { dest_object_id = 1001 }, ValnetixWebSocket.BROADCAST_ID, false);
+				host.Send(new Coop_Model_StageManagerPlaying { dest_object_id = (int)StageObject.SpecialTargetId.AllStageObjects }, ValnetixWebSocket.BROADCAST_ID, false);
 				Assert.True(CoopTestWorld.Pump(() => stage.StateContext.CurrentState is StageManagerStatePlaying));
 
 				// the host's player moves here

@@ -136,7 +136,7 @@ public class CoopPacketTests
 				Assert.True(guest.Join(roomId).positive);
 
 				bool gaveUp = false;
-				int id = socket.Send(new Coop_Model_ClientInfo { message = "hello", dest_object_id = 1000 }, typeof(Coop_Model_ClientInfo), guestId, true,
+				int id = socket.Send(new Coop_Model_ClientInfo { message = "hello", dest_object_id = (int)StageObject.SpecialTargetId.AllRoomCharacters }, typeof(Coop_Model_ClientInfo), guestId, true,
 					ack => { gaveUp = (ack == null); return true; });
 				Assert.False(socket.IsCompleteSend(id));
 
@@ -156,7 +156,7 @@ public class CoopPacketTests
 
 				// an ack that does come ends the sending
 				Coop_Model_ACK got = null;
-				id = socket.Send(new Coop_Model_ClientStatus { status = 2, dest_object_id = 1000 }, typeof(Coop_Model_ClientStatus), ValnetixWebSocket.BROADCAST_ID, true,
+				id = socket.Send(new Coop_Model_ClientStatus { status = 2, dest_object_id = (int)StageObject.SpecialTargetId.AllRoomCharacters }, typeof(Coop_Model_ClientStatus), ValnetixWebSocket.BROADCAST_ID, true,
 					ack => { got = ack; return true; });
 				Assert.NotNull(guest.Take<Coop_Model_ClientStatus>(s => s.sequence_no == id));
 				Assert.True(CoopTestWorld.Pump(() => got != null));

@@ -153,7 +153,7 @@ public class CoopPortalTests
 				Assert.Equal(otherUeId, coop.GetLocalClientInfo().equipment.eid);
 
 				// the member gets ready (its decide button): the host may start
-				guest.Send(new Coop_Model_ClientStatus { status = (int)CoopManager.ClientStatus.READY, dest_object_id = 1000 }, ValnetixWebSocket.BROADCAST_ID);
+				guest.Send(new Coop_Model_ClientStatus { status = (int)CoopManager.ClientStatus.READY, dest_object_id = (int)StageObject.SpecialTargetId.AllRoomCharacters }, ValnetixWebSocket.BROADCAST_ID);
 				Assert.True(CoopTestWorld.Pump(() => coop.GetClientInfo(guestId).status == CoopManager.ClientStatus.READY));
 
 				// the host decides (UI_PortalRoomMenu.OnButtonDecide)

@@ -135,7 +135,7 @@ internal sealed class CoopTestWorld : IDisposable
 		string id = guestId = joined.GetProperty("slotInfos")[1].GetProperty("userInfo").GetProperty("token").GetString();
 		CoopTestMember guest = new CoopTestMember(lobby.wsHost, guestId, 1);
 		Assert.True(guest.Join(lobby.id).positive);
-		guest.Send(new Coop_Model_ClientStatus { status = (int)status, dest_object_id = 1000 }, ValnetixWebSocket.BROADCAST_ID);
+		guest.Send(new Coop_Model_ClientStatus { status = (int)status, dest_object_id = (int)StageObject.SpecialTargetId.AllRoomCharacters }, ValnetixWebSocket.BROADCAST_ID);
 		Assert.True(Pump(() => coop.GetClientInfo(id) != null && coop.GetClientInfo(id).status == status));
 		return guest;
 	}
