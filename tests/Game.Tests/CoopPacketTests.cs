@@ -227,8 +227,8 @@ public class CoopPacketTests
 			Assert.Equal((int)StageObject.SpecialTargetId.AllRoomCharacters, leave.dest_object_id);
 
 			JsonElement slots = world.Call("ajax/coop/server", new { id = roomId }, hostToken).GetProperty("userLobby").GetProperty("slotInfos");
-			Assert.Equal(20, slots[0].GetProperty("status").GetInt32());
-			Assert.Equal(10, slots[1].GetProperty("status").GetInt32());
+			Assert.Equal((int)RoomModel.SlotInfo.Status.APPLIED, slots[0].GetProperty("status").GetInt32());
+			Assert.Equal((int)RoomModel.SlotInfo.Status.WAITING, slots[1].GetProperty("status").GetInt32());
 			Assert.False(disconnected);
 			Assert.True(socket.IsConnected());
 		}
