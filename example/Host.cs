@@ -39,7 +39,7 @@ public static class Host
 		Engine.RegisterScene("OutGame", () => { GameObject root = Scene(SceneManager.Scene.OutGame);
 			// the managers of a content scene's screens, characters and fades (InGame makes its own)
 			foreach (string m in SceneManagers) Put(root, m);
-			GameObject go = Put(root, "OutGameManager"); go.AddComponent<Camera>();
+			Put(root, "OutGameManager").AddComponent<Camera>();
 			// the out-game's managers beside it: cut scenes (Dream, Intro, town) and the area screen's assets
 			Put(root, "CutSceneManager"); Put(root, "AreaManager");
 			// and of its 3D view (InGame, too, makes its own of each: Singleton<X>.I must find that one there)

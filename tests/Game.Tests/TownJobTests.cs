@@ -138,8 +138,7 @@ public class TownJobTests
 		using (GameWorld game = new GameWorld())
 		{
 			ServerPlayer player = game.OpenTown();
-			List<TownCharacter> citizens = GameWorld.Field<List<TownCharacter>>(Town, "walkCharas");
-			TownCharacter citizen = citizens.First(c => c.Card.cId != 10100000);
+			TownCharacter citizen = GameWorld.Field<List<TownCharacter>>(Town, "walkCharas").First(c => c.Card.cId != 10100000);
 			string ucId = citizen.Card.ucId;
 			citizen.OnSelectPlayer();
 			Assert.True(game.Until(() => citizen.Card.love == 20, 300));

@@ -53,8 +53,7 @@ public class WeaponTests
 	static void BackFromDetail(GameWorld game)
 	{
 		game.Answer("OK");
-		UI_WeaponDetail detail = game.Find<UI_WeaponDetail>();
-		game.Press(detail, "Button Back");
+		game.Press(game.Find<UI_WeaponDetail>(), "Button Back");
 		Assert.True(game.Until(() => game.Find<UI_WeaponDetail>() == null), "the detail closes");
 	}
 
