@@ -308,7 +308,7 @@ public class CharacterManager : Singleton<CharacterManager>
 	{
 		foreach (Refer.EmotionType emotion in Enum.GetValues(typeof(Refer.EmotionType)))
 		{
-			string name = "anm_" + Motion.GetId(30 + (int)emotion, chara.motionType, 0).ToString("00000000");
+			string name = "anm_" + Motion.GetId(30 + (int)emotion, chara.motionType, (int)Motion.DefineFile.WeaponAnimType.NONE).ToString("00000000");
 			chara.AddAnimationClip(LoadCharacterAnimation(name), name);
 		}
 		AttachPlayerAnimation(obj, chara, 1);

@@ -131,62 +131,62 @@ public static class Motion
 
 	public static void CrossFadeWin(Animation animation, Refer.WeaponType weaponType, ref string currentAnimationName)
 	{
-		CrossFade(animation, GetAnimationNameByType(Win, 0, (int)weaponType), ref currentAnimationName);
+		CrossFade(animation, GetAnimationNameByType(Win, (int)DefineFile.MotionType.NONE, (int)weaponType), ref currentAnimationName);
 	}
 
 	public static void CrossFadeCharge(Animation animation, Refer.WeaponType weaponType, ref string currentAnimationName)
 	{
-		CrossFade(animation, GetAnimationNameByType(Charge, 0, (int)weaponType), ref currentAnimationName);
+		CrossFade(animation, GetAnimationNameByType(Charge, (int)DefineFile.MotionType.NONE, (int)weaponType), ref currentAnimationName);
 	}
 
 	public static void CrossFadeChargeWalk(Animation animation, Refer.WeaponType weaponType, ref string currentAnimationName)
 	{
-		CrossFade(animation, GetAnimationNameByType(ChargeWalk, 0, (int)weaponType), ref currentAnimationName);
+		CrossFade(animation, GetAnimationNameByType(ChargeWalk, (int)DefineFile.MotionType.NONE, (int)weaponType), ref currentAnimationName);
 	}
 
 	public static void CrossFadeStepIn(Animation animation, Refer.WeaponType weaponType, ref string currentAnimationName)
 	{
-		CrossFade(animation, GetAnimationNameByType(StepIn, 0, (int)weaponType), ref currentAnimationName);
+		CrossFade(animation, GetAnimationNameByType(StepIn, (int)DefineFile.MotionType.NONE, (int)weaponType), ref currentAnimationName);
 	}
 
 	public static void CrossFadeSkillWaiting(Animation animation, Refer.WeaponType weaponType, ref string currentAnimationName)
 	{
-		CrossFade(animation, GetAnimationNameByType(SkillWaiting, 0, (int)weaponType), ref currentAnimationName);
+		CrossFade(animation, GetAnimationNameByType(SkillWaiting, (int)DefineFile.MotionType.NONE, (int)weaponType), ref currentAnimationName);
 	}
 
 	public static void CrossFadeStandUp(Animation animation, Refer.WeaponType weaponType, ref string currentAnimationName)
 	{
-		CrossFade(animation, GetAnimationNameByType(StandUp, 0, (int)weaponType), ref currentAnimationName);
+		CrossFade(animation, GetAnimationNameByType(StandUp, (int)DefineFile.MotionType.NONE, (int)weaponType), ref currentAnimationName);
 	}
 
 	public static void CrossFadeDamageBlast(Animation animation, Refer.WeaponType weaponType, ref string currentAnimationName)
 	{
-		CrossFade(animation, GetAnimationNameByType(DamageBlast, 0, (int)weaponType), ref currentAnimationName);
+		CrossFade(animation, GetAnimationNameByType(DamageBlast, (int)DefineFile.MotionType.NONE, (int)weaponType), ref currentAnimationName);
 	}
 
 	public static void CrossFadeRolling(Animation animation, ref string currentAnimationName)
 	{
-		CrossFade(animation, GetAnimationNameByType(Rolling, 0, 0), ref currentAnimationName);
+		CrossFade(animation, GetAnimationNameByType(Rolling, (int)DefineFile.MotionType.NONE, (int)DefineFile.WeaponAnimType.NONE), ref currentAnimationName);
 	}
 
 	public static void CrossFadeDamage(Animation animation, ref string currentAnimationName)
 	{
-		CrossFade(animation, GetAnimationNameByType(Damage, 0, 0), ref currentAnimationName);
+		CrossFade(animation, GetAnimationNameByType(Damage, (int)DefineFile.MotionType.NONE, (int)DefineFile.WeaponAnimType.NONE), ref currentAnimationName);
 	}
 
 	public static void CrossFadeFaint(Animation animation, ref string currentAnimationName)
 	{
-		CrossFade(animation, GetAnimationNameByType(Faint, 0, 0), ref currentAnimationName);
+		CrossFade(animation, GetAnimationNameByType(Faint, (int)DefineFile.MotionType.NONE, (int)DefineFile.WeaponAnimType.NONE), ref currentAnimationName);
 	}
 
 	public static void CrossFadeEmergencyDetour(Animation animation, ref string currentAnimationName)
 	{
-		CrossFade(animation, GetAnimationNameByType(EmergencyDetour, 0, 0), ref currentAnimationName);
+		CrossFade(animation, GetAnimationNameByType(EmergencyDetour, (int)DefineFile.MotionType.NONE, (int)DefineFile.WeaponAnimType.NONE), ref currentAnimationName);
 	}
 
 	public static void CrossFadeDie(Animation animation, ref string currentAnimationName)
 	{
-		CrossFade(animation, GetAnimationNameByType(Die, 0, 0), ref currentAnimationName);
+		CrossFade(animation, GetAnimationNameByType(Die, (int)DefineFile.MotionType.NONE, (int)DefineFile.WeaponAnimType.NONE), ref currentAnimationName);
 	}
 
 	private static string GetIdleForInnName(int placementIndex, int motionType, Refer.WeaponType weaponType)
