@@ -322,8 +322,7 @@ public class CharacterManager : Singleton<CharacterManager>
 	public Character PopUserPlayer<T>(UnitModel.Param unit, Vector3 pos, Quaternion rot) where T : ControllerBase
 	{
 		Player player = CreateInGamePlayer(unit, pos, rot, LayerMask.NameToLayer("Player"));
-		T controller = player.gameObject.AddComponent<T>();
-		player.controller = controller;
+		player.controller = player.gameObject.AddComponent<T>();
 		return player;
 	}
 

@@ -30,8 +30,7 @@ public static class Util
 	/// </summary>
 	public static void SetLayerInChildren(Transform root, string layerName)
 	{
-		int layer = LayerMask.NameToLayer(layerName);
-		root.gameObject.layer = layer;
+		root.gameObject.layer = LayerMask.NameToLayer(layerName);
 		foreach (Transform child in root)
 		{
 			SetLayerInChildren(child, layerName);
