@@ -23,7 +23,7 @@ public class HealData
 		AttackTable.HitData hit = ac.hit;
 		if ((Refer.ValueType)hit.type == Refer.ValueType.Rate)
 		{
-			HealValue = (int)((float)ac.attack.AttackValue * (float)hit.value / 100f);
+			HealValue = (int)((float)ac.attack.AttackValue * hit.value / 100f);
 		}
 		else
 		{

@@ -351,7 +351,7 @@ public class NetworkManager : Singleton<NetworkManager>
 	public float GetDownloadProgress()
 	{
 		if (m_AssetRequestNum <= 0) { return -1f; }
-		return (float)requestCompleteNum / (float)m_AssetRequestNum;
+		return (float)requestCompleteNum / m_AssetRequestNum;
 	}
 
 	/// <summary>
