@@ -79,33 +79,33 @@ public static class LocalCardDataUtil
 	}
 
 	// CardModel.Param + CardDetail の逆: the detail part of a card
-	private static DeckUserCardDetailModel.CardDetail ToDetail(CardModel.Param c)
+	private static DeckUserCardDetailModel.CardDetail ToDetail(CardModel.Param card)
 	{
-		var t = new DeckUserCardDetailModel.CardDetail();
-		t.cId = c.cId;
-		t.text = c.desc;
-		t.cvName = c.cvName;
-		t.lsId = c.lsId;
-		t.lsName = c.lsName;
-		t.lsDesc = c.lsDesc;
-		t.lsNum1 = c.lsNum1;
-		t.lsNum2 = c.lsNum2;
-		t.lsNum3 = c.lsNum3;
-		t.lsNum4 = c.lsNum4;
-		t.asId1 = c.asId1;
-		t.asDesc1 = c.asDesc1;
-		t.asSp1 = c.asSp1;
-		t.asRange1 = c.asRange1;
-		t.asCancel1 = c.asCancel1;
-		t.asRecast1 = c.asRecast1;
-		t.asHitFlg1 = c.asHitFlg1;
-		t.asId2 = c.asId2;
-		t.asDesc2 = c.asDesc2;
-		t.asSp2 = c.asSp2;
-		t.asRange2 = c.asRange2;
-		t.asCancel2 = c.asCancel2;
-		t.asRecast2 = c.asRecast2;
-		t.asHitFlg2 = c.asHitFlg2;
-		return t;
+		var detail = new DeckUserCardDetailModel.CardDetail();
+		detail.cId = card.cId;
+		detail.text = card.desc;
+		detail.cvName = card.cvName;
+		detail.lsId = card.lsId;
+		detail.lsName = card.lsName;
+		detail.lsDesc = card.lsDesc;
+		detail.lsNum1 = card.lsNum1;
+		detail.lsNum2 = card.lsNum2;
+		detail.lsNum3 = card.lsNum3;
+		detail.lsNum4 = card.lsNum4;
+		detail.asId1 = card.asId1;
+		detail.asDesc1 = card.asDesc1;
+		detail.asSp1 = card.asSp1;
+		detail.asRange1 = card.asRange1;
+		detail.asCancel1 = card.asCancel1;
+		detail.asRecast1 = card.asRecast1;
+		detail.asHitFlg1 = card.asHitFlg1;
+		detail.asId2 = card.asId2;
+		detail.asDesc2 = card.asDesc2;
+		detail.asSp2 = card.asSp2;
+		detail.asRange2 = card.asRange2;
+		detail.asCancel2 = card.asCancel2;
+		detail.asRecast2 = card.asRecast2;
+		detail.asHitFlg2 = card.asHitFlg2;
+		return detail;
 	}
 }
