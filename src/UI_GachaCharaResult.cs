@@ -177,7 +177,7 @@ public class UI_GachaCharaResult : MonoBehaviour
                 // saved per unit.
                 ResourceSaveData.ResourceData item = resources.ResourcesTemp.GetData(unit.Card.cId);
 
-                resources.Resources.m_Remarked.Add(item);
+                if (item != null) resources.Resources.m_Remarked.Add(item);
                 if (item != null) resources.ResourcesTemp.m_Remarked.Remove(item);
 
                 resources.Resources.Save();

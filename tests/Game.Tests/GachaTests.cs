@@ -42,6 +42,7 @@ public class GachaTests
 			List<Player> shown = GameWorld.Field<List<Player>>(result, "charaList");
 			Assert.Single(shown);
 			Assert.Equal(GlobalDataManager.I.m_Player.stockCards[cards].cId, shown[0].unit.Card.cId);
+			Assert.DoesNotContain(null, GlobalDataManager.I.m_CommonSaveData.res.Resources.m_Remarked);
 
 			game.Press(result, "Button Back", "OnButtonBack");
 			Assert.True(game.Until(() => result == null && game.Find<UI_GachaCharaCrystal>() != null), "back to the offers");
