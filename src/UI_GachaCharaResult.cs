@@ -331,9 +331,12 @@ public class UI_GachaCharaResult : MonoBehaviour
         ac.Emit(this);
         yield return new WaitForSeconds(2.0f);      // アセットが溜まるのを少しまつ
         // While loading, the resource manager is pumped each frame, and each cached item is
-        // instantiated only once (a non-null obj is skipped) and moved to the 3D UI layer.
-        while (ac.IsLoading(this) == true)
+        // instantiated only once (a non-null obj is skipped) and moved to the 3D UI layer; one
+        // more pass follows the end of loading, so items that came in meanwhile are made too.
+        bool loading = true;
+        while (loading)
         {
+            loading = ac.IsLoading(this);
             Singleton<ResourceManager>.I.LoadAsyncRequestUpdate();
             AssetsModel assets = ac.GetAssets(this);
             foreach (var item in items)
