@@ -53,9 +53,9 @@ public class BuildableTable {
 					}
 				}
 				try{
-					Datas.Add(dataTmp.buildId, dataTmp);
+					Datas.Add(dataTmp.brigadeLv, dataTmp);
 				}catch(System.ArgumentException){
-					Debug.LogError("BuildableTable Key = " + dataTmp.buildId + " already exists.");
+					Debug.LogError("BuildableTable Key = " + dataTmp.brigadeLv + " already exists.");
 				}
 			}
 		}
